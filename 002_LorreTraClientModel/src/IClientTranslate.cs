@@ -1,0 +1,9 @@
+namespace LorreTra.ClientModel
+{
+	public interface IClientTranslate
+	{
+		ClientTranslateType Type { get; }
+
+		IClientActionContext Context { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace JumpDemoPlus.Service
+{
+	public interface IMainViewModel : IBaseViewModel
+	{
+		MainViewTypeEnum ViewType { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace JumpDemoPlus.Service
+{
+	public interface IMessageViewModel : IOverlayViewModel
+	{
+		MessageContext Message { get; }
+	}
+}

@@ -1,0 +1,10 @@
+namespace JumpDemoPlus.Service
+{
+	public interface IWindowService
+	{
+		/// <summary>
+		/// Returns the view model of the window it shows.
+		/// </summary>
+		IWindowViewModel ShowWindow(WindowTypeEnum type);
+	}
+}

@@ -1,0 +1,10 @@
+namespace JumpDemoPlus.Service
+{
+	public interface IWindowViewModel : IBaseViewModel
+	{
+		/// <summary>
+		/// Identifies the window.
+		/// </summary>
+		WindowTypeEnum ViewType { get; }
+	}
+}

@@ -1,0 +1,90 @@
+using System.Linq;
+using ELTENOR.Model;
+
+
+
+
+namespace ELTENOR.Client
+{
+    /// <summary>
+    /// An attribute type that also exposes how many times it is used, read from the client service.
+    /// </summary>
+    public class AttributeTypeExtra : AttributeType
+    {
+        private int _UsageCount;
+
+        //~~
+
+        private IClientService _ClientService { get; }
+
+        //~~
+
+        public int UsageCount { get { return _UsageCount; } private set { SetProperty(ref _UsageCount, value); } }
+
+        //~~
+
+        private void _Update()
+        {
+            // Falls back to 0 when no client service is set.
+            UsageCount = _ClientService?.AttributeTypes.GetUsageCount(Id) ?? 0;
+        }
+
+        //~~
+
+        private AttributeTypeExtra(IClientService clientService, AttributeType from, EntityPart part = EntityPart.All)
+        {
+            _ClientService = clientService;
+            this.CopyFromRecord(from, part);
+        }
+
+        /// <summary>
+        /// A null value gives null rather than throwing.
+        /// </summary>
+        public static AttributeTypeExtra FromModel(IClientService clientService, AttributeType value)
+        {
+            if (value == null) return null;
+
+            return new AttributeTypeExtra(clientService, value);
+        }
+
+        //~~
+
+        public override IEntity CopyEntity(EntityPart part = EntityPart.All)
+        {
+            return new AttributeTypeExtra(_ClientService, this, part);
+        }
+
+        /// <summary>
+        /// The base copy runs first. If it fails, the usage count is left unchanged.
+        /// </summary>
+        public override bool CopyFromEntity(IEntity entity, EntityPart part = EntityPart.All)
+        {
+            //~~ Call: base.CopyFromEntity()
+
+            if (base.CopyFromEntity(entity as AttributeType, part) == false)
+            {
+                return false;
+            }
+
+            //~~ Copy: Content
+
+            if (part.HasFlag(EntityPart.Content))
+            {
+                //~~
+
+                if(entity is AttributeTypeExtra typeExtra)
+                {
+                    // Copies the usage count from another extra instead of querying the service
+                    // again. A plain AttributeType has no count, so one is looked up.
+                    UsageCount = typeExtra.UsageCount;
+                }
+                else
+                {
+                    _Update();
+                }
+            }
+
+            return true;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using ELTENOR.Model;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace ELTENOR.Client
+{
+    /// <summary>
+    /// Media accessor; LoadByIdAsync defaults immediate to false.
+    /// </summary>
+    public interface IClientAccessAthleteMedia : IClientAccessEntity<AthleteMedia, AthleteMedia>
+    {
+        Task<AthleteMedia> LoadByIdAsync(Guid id, RegisterType register = RegisterType.Lookup, bool immediate = false);
+
+        Task<IList<AthleteMedia>> GetCollectionAsync(RegisterType register = RegisterType.Lookup);
+    }
+
+}

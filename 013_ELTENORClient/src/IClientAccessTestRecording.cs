@@ -1,0 +1,30 @@
+using ELTENOR.Library;
+using ELTENOR.Model;
+using LorreTra.ClientModel;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace ELTENOR.Client
+{
+    /// <summary>
+    /// Keyed by jump id rather than a recording id.
+    /// </summary>
+    public interface IClientAccessTestRecording : IClientAccessEntity<JumpRecording, JumpRecording>
+    {
+        Task<JumpRecording> GetByIdAsync(Guid jumpId, RegisterType register = RegisterType.Lookup);
+
+        Task<JumpRecording> LoadByIdAsync(Guid jumpId, RegisterType register = RegisterType.LoadLookup, bool immediate = false);
+
+        Task<IList<JumpRecording>> GetCollectionByIdsAsync(IEnumerable<Guid> jumpIds, RegisterType register = RegisterType.Lookup);
+
+        Task<IList<JumpRecording>> LoadCollectionByIdsAsync(IEnumerable<Guid> jumpIds, RegisterType register = RegisterType.LoadLookup, bool immediate = false);
+
+        /// <summary>
+        /// Returns the collection at once together with the task that fills it, so callers can bind
+        /// before loading completes.
+        /// </summary>
+        Tuple<ObservableCollectionEx<JumpRecording>, Task<ClientResult>> GetObservableCollectionAndTask(List<Guid> athleteIds);
+
+    }
+}

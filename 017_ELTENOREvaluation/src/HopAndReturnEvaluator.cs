@@ -1,0 +1,186 @@
+namespace ELTENOR.Evaluation
+{
+    using System;
+    using ELTENOR.Model;
+    using ELTENOR.Sample;
+
+    internal class HopAndReturnEvaluator : EvaluatorBase
+    {
+        internal HopAndReturnEvaluator(double samplingFrequency, double bodyWeight)
+            : base(samplingFrequency, bodyWeight)
+        {
+        }
+
+        protected override void RegenerateTrialPerformanceGraphs(EvaluatorInput input)
+        {
+            var trial = input.Trial;
+            var points = input.TrialPoints;
+
+            double? trialBodyMass = trial.ResultContainer.FindResult(Result.BodyMass)?.ResultValue;
+            double? startOfMovementTime = trial.ResultContainer.FindResult(Result.StartOfMovement)?.ResultValue;
+            // Stored results are reused. The evaluator's body mass and a zero start time are used
+            // when they are absent.
+            CalculatePerformanceGraphs(points, trialBodyMass ?? BodyMass, 0, 0, startOfMovementTime ?? 0, trial.ResultContainer);
+
+            AddCharPoint(points, trial, CharacteristicPoint.Takeoff, Result.Takeoff1Time);
+            AddCharPoint(points, trial, CharacteristicPoint.Landing, Result.Landing1Time);
+            AddCharPoint(points, trial, CharacteristicPoint.Takeoff, Result.Takeoff2Time);
+            AddCharPoint(points, trial, CharacteristicPoint.Landing, Result.Landing2Time);
+            AddCharPoint(points, trial, CharacteristicPoint.Peak2, Result.AbsoluteForceAntPostPeak2);
+            AddCharPoint(points, trial, CharacteristicPoint.Peak1, Result.AbsoluteForceAntPostPeak1);
+            AddCharPoint(points, trial, CharacteristicPoint.StartOfMovement, Result.StartOfMovement);
+
+            // Zero-displacement points are plotted at a value of 0, not at a force reading.
+            AddCharPoint(points, trial, CharacteristicPoint.FirstZeroDisplacement, Result.FirstZeroDisplacementTime, 0);
+            AddCharPoint(points, trial, CharacteristicPoint.FirstZeroDisplacement, Result.SecondZeroDisplacementTime, 0);
+
+            AddCharPoint(points, trial, CharacteristicPoint.WithinWindow, Result.StabiliseTime);
+        }
+
+        protected override void EvaluateTrial(EvaluatorInput input, EvaluationResultContainer results)
+        {
+            Trial trial = input.Trial;
+            ISampleList<DataPoint> points = input.TrialPoints;
+
+            // Later results divide by BodyMass, so evaluation stops if it cannot be set.
+            if (!SetupTrialBodyMass(input, results, points[0].Time))
+            {
+                return;
+            }
+
+            // Basic algorithm - look for two takeoffs and two landings.
+            int takeoff1 = ForwardToTakeoff(points, 0, trial.Limb);
+            // Each search starts from the previous event's index, which keeps the events in order:
+            // takeoff1, landing1, takeoff2, landing2.
+            if (takeoff1 < 0)
+            {
+                results.AddMessage(EvaluationMessageType.Error, trial, trial.StartTime, "Unable to locate first takeoff");
+                return;
+            }
+
+            int landing1 = ForwardToLanding(points, takeoff1);
+            if (landing1 < 0)
+            {
+                results.AddMessage(EvaluationMessageType.Error, trial, points[takeoff1].Time, "Unable to locate first landing");
+                return;
+            }
+
+            int takeoff2 = ForwardToTakeoff(points, landing1, trial.Limb);
+            if (takeoff2 < 0)
+            {
+                results.AddMessage(EvaluationMessageType.Error, trial, points[landing1].Time, "Unable to locate second takeoff");
+                return;
+            }
+
+            int landing2 = ForwardToLanding(points, takeoff2);
+            if (landing2 < 0)
+            {
+                results.AddMessage(EvaluationMessageType.Error, trial, points[takeoff2].Time, "Unable to locate second landing");
+                return;
+            }
+
+            results.AddTimeResult(Result.Takeoff1Time, points[takeoff1].Time);
+            results.AddTimeResult(Result.Landing1Time, points[landing1].Time);
+            results.AddTimeResult(Result.Takeoff2Time, points[takeoff2].Time);
+            results.AddTimeResult(Result.Landing2Time, points[landing2].Time);
+            results.AddCharacteristicPoint(CharacteristicPoint.Takeoff, points[takeoff1]);
+            results.AddCharacteristicPoint(CharacteristicPoint.Landing, points[landing1]);
+            results.AddCharacteristicPoint(CharacteristicPoint.Takeoff, points[takeoff2]);
+            results.AddCharacteristicPoint(CharacteristicPoint.Landing, points[landing2]);
+
+            // Flight time is taken from the first landing to the second takeoff
+            int flightTime = takeoff2 - landing1;
+            double flightTimeSeconds = SamplingPeriod * flightTime;
+            results.AddResult(EvaluationResult.CombinedResult(Result.FlightTime, flightTimeSeconds, points[landing1].Time), true);
+
+            // Calculate anterior/posterior peak values
+            int mid0 = landing1 + (flightTime / 2);
+            // Searches the whole trial before the first takeoff, so the start-of-movement search
+            // below begins from the largest force before leaving the platform.
+            int apPeak0 = points.MaxPointIndex(0, takeoff1);
+            int apPeak1 = points.MaxPointIndex(landing1, mid0);
+            results.AddCombinedResult(Result.AbsoluteForceAntPostPeak1, points[apPeak1]);
+            results.AddCharacteristicPoint(CharacteristicPoint.Peak1, points[apPeak1]);
+            int apPeak2 = points.MaxPointIndex(mid0, takeoff2);
+            results.AddCombinedResult(Result.AbsoluteForceAntPostPeak2, points[apPeak2]);
+            results.AddCharacteristicPoint(CharacteristicPoint.Peak2, points[apPeak2]);
+
+            // Find the start of movement by going back from the force peak before takeoff
+            int startOfMovement = BackToCMJStartOfMovement(points, apPeak0, BodyForce, 20, 0);
+            if (startOfMovement < 0)
+            {
+                // Fall back to searching back from the minimum before the peak
+                int minDisplacement = points.MinPointIndex(0, apPeak0);
+                startOfMovement = points.BackToWithinWindow(BodyForce, 20, minDisplacement, 0);
+                if (startOfMovement < 0)
+                {
+                    startOfMovement = points.BackToWithinWindow(BodyForce, 20, apPeak0, 0);
+                }
+
+                if (startOfMovement < 0)
+                {
+                    results.AddMessage(EvaluationMessageType.Error, trial, points[apPeak0].Time, "Unable to locate start of movement");
+                    return;
+                }
+            }
+
+            results.AddTimeResult(Result.StartOfMovement, points[startOfMovement].Time);
+            results.AddCharacteristicPoint(CharacteristicPoint.StartOfMovement, points[startOfMovement]);
+            // The graphs are rebuilt with time zero at the start of movement, so the displacement
+            // minima below depend on that index.
+            CalculatePerformanceGraphs(points, BodyMass, 0, 0, points[startOfMovement].Time, results);
+            var graphs = results.PerformanceGraphs;
+
+            // Look for first dip based on displacement this is first zero in displacement graph
+            int dip1 = graphs.DisplacementGraph.MinPointIndex(startOfMovement, takeoff1);
+            // A positive test also skips index 0, so a minimum at the very first sample is not
+            // recorded.
+            if (dip1 > 0)
+            {
+                results.AddTimeResult(Result.FirstZeroDisplacementTime, points[dip1].Time);
+                results.AddCharacteristicPoint(CharacteristicPoint.FirstZeroDisplacement, points[dip1].Time, 0.0);
+            }
+
+            // If we failed to find a dip then fall back to the start of movement.
+            if (dip1 < 0)
+            {
+                dip1 = startOfMovement;
+            }
+
+            int dip2 = graphs.DisplacementGraph.MinPointIndex(landing1, takeoff2);
+            if (dip2 > 0)
+            {
+                results.AddTimeResult(Result.SecondZeroDisplacementTime, points[dip2].Time);
+                results.AddCharacteristicPoint(CharacteristicPoint.FirstZeroDisplacement, points[dip2].Time, 0.0);
+            }
+
+            // Work out the recalculated characteristic points based on zero displacement
+            double zeroDisplacementTime1 = (dip2 - landing1) * SamplingPeriod;
+            double zeroDisplacementTime2 = (takeoff2 - dip2) * SamplingPeriod;
+            results.AddResult(EvaluationResult.CombinedResult(Result.RecalculatedFlightTime, zeroDisplacementTime1, points[dip2].Time), true);
+            results.AddResult(EvaluationResult.CombinedResult(Result.RecalculatedGroundContactTime, zeroDisplacementTime2, points[takeoff2].Time), true);
+            // This guards the ratio against a near-zero divisor. In the example above it is 100 *
+            // 0.08 / 0.17, about 47.
+            if (zeroDisplacementTime2 > 1e-3)
+            {
+                results.AddResult(EvaluationResult.CombinedResult(Result.TakeoffFlightTimeContactTimeRatio, 100 * zeroDisplacementTime1 / zeroDisplacementTime2, points[takeoff2].Time), true);
+            }
+
+            results.AddCombinedResult(Result.RecalculatedCombinedAntPost, graphs.Impulse(dip2, takeoff2));
+            var absImpulse = points.AbsoluteImpulse(dip2, takeoff2);
+            // Dividing the absolute impulse by body mass gives a value per kilogram.
+            results.AddCombinedResult(Result.RecalculatedMeanForceAbsAntPost, absImpulse.Z / BodyMass, absImpulse.Time);
+
+            // Find Stabilised time
+            (int StablisedTime, int StabilisedPeak, double StabilisedMaxDeviation, int StabilisedStartTime) stabilisedValues =
+                ForwardToStabilised(points, landing2, points.Count - 1, ResultLimb.Both, 0.5, 15);
+            if (stabilisedValues.StablisedTime > 0)
+            {
+                results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.WithinWindow, points[stabilisedValues.StablisedTime]));
+                // The time is measured from the second landing and placed on the timeline at the
+                // stabilised sample.
+                results.AddCombinedResult(Result.StabiliseTime, points[stabilisedValues.StablisedTime].Time - points[landing2].Time, points[stabilisedValues.StablisedTime].Time);
+            }
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using ELTENOR.Library;
+using ELTENOR.Model;
+
+namespace ELTENOR.ImportExport
+{
+    /// <summary>
+    /// Links an athlete mapping to the archived jump it belongs to.
+    /// </summary>
+    public class MappingEntry
+    {
+        public ImportMapping<Athlete> AthleteMapping;
+
+        public readonly Jump SourceJump;
+
+        public MappingEntry()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ELTENOR.Library
+{
+    /// <summary>
+    /// A read-only selection flag.
+    /// </summary>
+    public interface ISelectableItem
+    {
+        bool IsSelected { get; }
+    }
+}

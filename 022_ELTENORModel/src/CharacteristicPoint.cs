@@ -1,0 +1,58 @@
+namespace ELTENOR.Model
+{
+    /// <summary>
+    /// Values are implicit from 0 in declaration order, so adding a point anywhere but the end
+    /// changes the number of every point after it, including the EIS_ group.
+    /// </summary>
+    public enum CharacteristicPoint
+    {
+        TEN_SEC_SAMPLE,
+        THIRTY_SEC_SAMPLE,
+        THREE_SEC_SAMPLE,
+        FIVE_SEC_SAMPLE,
+        END_MAX_RFD,
+        END_OF_FORCE_DEVELOPMENT,
+        LANDING,
+        PEAK_DROP_FORCE,
+        PEAK_LANDING_FORCE,
+        PEAK_TAKEOFF_FORCE,
+        PEAK_VERTICAL_FORCE,
+        STABILISED,
+        START_MAX_RFD,
+        START_OF_BRAKING_PHASE,
+        START_OF_CONCENTRIC_PHASE,
+        START_OF_MOVEMENT,
+        START_OF_INTEGRATION,
+        START_OF_ECC_DECEL_PHASE,
+        END_OF_ECCENTRIC_PHASE,
+        END_OF_MOVEMENT,
+        TAKEOFF,
+        DROP_LANDING,
+        PEAK_IMPACT_FORCE,
+        PEAK_DRIVEOFF_FORCE,
+        CONTACT_TROUGH,
+        PEAK_FORCE,
+        MIN_FORCE,
+        FIRST_TAKEOFF,
+        FIRST_LANDING,
+        SECOND_TAKEOFF,
+        SECOND_LANDING,
+        BEST_TAKEOFF,
+        BEST_LANDING,
+        BEST_PEAK_FORCE,
+        REPEAT_START,
+        REPEAT_PEAK,
+        REPEAT_END,
+        ISOSOM_200RFD,
+        ISOSOM_250RFD,
+        ISOSOM_OLD_SOM,
+        EIS_AUTO_WEIGHT_START,
+        EIS_FIRST_MOVEMENT,
+        EIS_MIN_TAKEOFF_FORCE,
+        EIS_FIRST_POSITIVE_ACCEL,
+        EIS_PROPULSIVE_START,
+        EIS_PEAK_TAKEOFF_FORCE,
+        EIS_TAKEOFF,
+        EIS_LANDING,
+    }
+}

@@ -1,0 +1,10 @@
+namespace ELTENOR.Model
+{
+    public interface IEmbeddedChildEntity
+    {
+        /// <summary>
+        /// Id of the parent entity that holds this one embedded.
+        /// </summary>
+        EntityId EmbeddedParentId { get; }
+    }
+}

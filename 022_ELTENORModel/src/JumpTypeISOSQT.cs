@@ -1,0 +1,49 @@
+using ELTENOR.Model.Properties;
+
+namespace ELTENOR.Model
+{
+    /// <summary>
+    /// This class represents isometric squat test metrics.
+    /// </summary>
+    public class JumpTypeISOSQT : JumpTypeISOT
+    {
+        #region Jump Type ID
+
+        /// <summary>
+        /// The <see cref="JumpType"/> id.
+        /// </summary>
+        public new const string TYPE_ID = "ISOSQT";
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Gets the type id which uniquely identifies this object type from any other.
+        /// </summary>
+        public override string TypeId => TYPE_ID;
+
+        /// <summary>
+        /// Gets the friendly name of this object type.
+        /// </summary>
+        public override string TypeName => Resources.JUMP_TYPE_ISOSQT;
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Initializes a new instance of the ISOSQT class.
+        /// </summary>
+        public JumpTypeISOSQT()
+        {
+        }
+
+        /// <summary>
+        /// Gets a value indicating whether this jump supports an auto-detecting jump algorithm.
+        /// </summary>
+        public override bool SupportsAutoDetect => false;
+
+        #endregion
+    }
+
+}

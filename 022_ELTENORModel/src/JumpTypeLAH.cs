@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+
+namespace ELTENOR.Model
+{
+	/// <summary>
+	/// Landing test, in the Functional class. It reports only drop-landing force and time to
+	/// stabilisation, so no body weight is needed.
+	/// </summary>
+	public class JumpTypeLAH : JumpType
+	{
+		new public const string	TYPE_ID = "LAH";
+
+		public JumpTypeLAH() : base (PossibleLimbs.Both)
+		{
+		}
+
+		public override string TypeId
+		{
+			get { return TYPE_ID; }
+		}
+
+		public override string TypeName
+		{
+			get { return Properties.Resources.JUMP_TYPE_LAH;	}
+		}
+
+		public override TestClass TestClass
+		{
+			get { return TestClass.Functional; }
+		}
+
+		public override bool RequiresBodyWeight
+		{
+			get { return false; }
+		}
+
+		public override bool SupportsAutoDetect
+		{
+			get { return true; }
+		}
+
+		public override bool IsJumpTest
+		{
+			get { return false; }
+		}
+
+        public override IEnumerable<Result> SupportedResults
+		{
+			get { return SUPPORTED_RESULTS;              }
+		}
+
+		private readonly static Result[] SUPPORTED_RESULTS = new Result[] {
+			Result.DROP_LANDING,
+			Result.PEAK_DROP_FORCE,
+			Result.TIME_TO_STABILISATION
+		};
+	}
+}

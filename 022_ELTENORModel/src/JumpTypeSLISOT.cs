@@ -1,0 +1,112 @@
+using ELTENOR.Model.Properties;
+using ELTENOR.Sample;
+using System.Collections.Generic;
+
+namespace ELTENOR.Model
+{
+    public class JumpTypeSLISOT : JumpType
+    {
+        /// <summary>
+        /// Identifier string for this type, also exposed through TypeId. Changing it changes the
+        /// value TypeId reports.
+        /// </summary>
+        public const string TYPE_ID = "SLISOT";
+
+        public JumpTypeSLISOT()
+            : base(PossibleLimbs.LeftRight)
+        { }
+
+        public override string TypeId
+        {
+            get { return TYPE_ID; }
+        }
+
+        public override string TypeName
+        {
+            get { return Resources.JUMP_TYPE_SLISOT; }
+        }
+
+        /// <summary>
+        /// Unlike JumpTypeSLHAR, this type is grouped as Isometric. It also leaves
+        /// SupportsAutoWeight at the base default.
+        /// </summary>
+        public override TestClass TestClass
+        {
+            get { return ELTENOR.Model.TestClass.Isometric; }
+        }
+
+        public override bool SupportsAutoDetect
+        {
+            get { return true; }
+        }
+
+        public override bool IsJumpTest
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// Fixed times (50, 100, 150 and 200 ms) appear in several families: absolute, net and
+        /// body-mass or body-weight relative force, plus absolute and net impulse. Adding a time to
+        /// one family does not add it to the others. For example, impulse has a 75 ms entry that
+        /// force lacks, and RFD alone has 30 ms and 250 ms plus interval windows such as 50–100 ms.
+        /// </summary>
+        private static readonly Result[] SUPPORTED_RESULTS = new Result[] {
+            Result.BASELINE_FORCE,
+            Result.FORCE_AT_50MS,
+            Result.FORCE_AT_100MS,
+            Result.FORCE_AT_150MS,
+            Result.FORCE_AT_200MS,
+            Result.PEAK_VERTICAL_FORCE,
+            Result.NET_FORCE_AT_50MS,
+            Result.NET_FORCE_AT_100MS,
+            Result.NET_FORCE_AT_150MS,
+            Result.NET_FORCE_AT_200MS,
+            Result.NET_PEAK_VERTICAL_FORCE,
+            Result.ISO_BM_REL_FORCE_50,
+            Result.ISO_BM_REL_FORCE_100,
+            Result.ISO_BM_REL_FORCE_150,
+            Result.ISO_BM_REL_FORCE_200,
+            Result.ISO_BM_REL_FORCE_PEAK,
+            Result.ISO_BW_REL_FORCE_PEAK,
+            Result.ISO_ABS_IMPULSE_50,
+            Result.ISO_ABS_IMPULSE_75,
+            Result.ISO_ABS_IMPULSE_100,
+            Result.ISO_ABS_IMPULSE_150,
+            Result.ISO_ABS_IMPULSE_200,
+            Result.RFD_AT_30MS,
+            Result.RFD_AT_50MS,
+            Result.RFD_AT_75MS,
+            Result.RFD_AT_100MS,
+            Result.RFD_AT_150MS,
+            Result.RFD_AT_200MS,
+            Result.RFD_AT_250MS,
+            Result.RFD_50_100MS,
+            Result.RFD_100_150MS,
+            Result.RFD_100_200MS,
+            Result.RFD_150_200MS,
+            Result.START_OF_MOVEMENT,
+            Result.START_OF_MOVEMENT_THRESHOLD,
+            Result.START_TO_PEAK_FORCE,
+            Result.START_TO_80PC_PEAK_FORCE,
+            Result.ISO_NET_IMPULSE_50,
+            Result.ISO_NET_IMPULSE_75,
+            Result.ISO_NET_IMPULSE_100,
+            Result.ISO_NET_IMPULSE_150,
+            Result.ISO_NET_IMPULSE_200,
+            Result.BW_NET_FORCE_AT_50MS,
+            Result.BW_NET_FORCE_AT_100MS,
+            Result.BW_NET_FORCE_AT_150MS,
+            Result.BW_NET_FORCE_AT_200MS,
+            Result.BW_NET_FORCE_PEAK
+        };
+
+        /// <summary>
+        /// Returns the shared static array, so every caller and every instance get the same one.
+        /// </summary>
+        public override IEnumerable<Result> SupportedResults
+        {
+            get { return SUPPORTED_RESULTS; }
+        }
+    }
+}
