@@ -1,0 +1,74 @@
+// Stand-in for SQL Server Compact (System.Data.SqlServerCe) that hands the work to SQLite: reads the
+// rows of a SQLite reader. LINQ to SQL looks this type up by name and reads through it.
+using System.Collections;
+using System.Data.Common;
+using Mono.Data.Sqlite;
+
+namespace System.Data.SqlServerCe
+{
+    public sealed class SqlCeDataReader : DbDataReader
+    {
+        private readonly SqliteDataReader inner;
+
+        internal SqlCeDataReader(SqliteDataReader inner)
+        {
+            this.inner = inner;
+        }
+
+        public override int Depth => inner.Depth;
+        public override int FieldCount => inner.FieldCount;
+        public override bool HasRows => inner.HasRows;
+        public override bool IsClosed => inner.IsClosed;
+        public override int RecordsAffected => inner.RecordsAffected;
+        public override object this[int ordinal] => GetValue(ordinal);
+        public override object this[string name] => GetValue(GetOrdinal(name));
+
+        public override bool Read() => Call(() => inner.Read());
+        public override bool NextResult() => Call(() => inner.NextResult());
+        public override void Close() => inner.Close();
+
+        public override bool GetBoolean(int ordinal) => inner.GetBoolean(ordinal);
+        public override byte GetByte(int ordinal) => inner.GetByte(ordinal);
+        public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length) => inner.GetBytes(ordinal, dataOffset, buffer, bufferOffset, length);
+        public override char GetChar(int ordinal) => inner.GetString(ordinal)[0];
+        public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length) => inner.GetChars(ordinal, dataOffset, buffer, bufferOffset, length);
+        public override string GetDataTypeName(int ordinal) => inner.GetDataTypeName(ordinal);
+        public override DateTime GetDateTime(int ordinal) => inner.GetDateTime(ordinal);
+        public override decimal GetDecimal(int ordinal) => Convert.ToDecimal(inner.GetValue(ordinal));
+        public override double GetDouble(int ordinal) => inner.GetDouble(ordinal);
+        public override Type GetFieldType(int ordinal) => inner.GetFieldType(ordinal);
+        public override float GetFloat(int ordinal) => inner.GetFloat(ordinal);
+        public override Guid GetGuid(int ordinal) => inner.GetGuid(ordinal);
+        public override short GetInt16(int ordinal) => inner.GetInt16(ordinal);
+        public override int GetInt32(int ordinal) => inner.GetInt32(ordinal);
+        public override long GetInt64(int ordinal) => inner.GetInt64(ordinal);
+        public override string GetName(int ordinal) => inner.GetName(ordinal);
+        public override int GetOrdinal(string name) => inner.GetOrdinal(name);
+        public override string GetString(int ordinal) => inner.GetString(ordinal);
+        public override object GetValue(int ordinal) => inner.GetValue(ordinal);
+        public override int GetValues(object[] values) => inner.GetValues(values);
+        public override bool IsDBNull(int ordinal) => inner.IsDBNull(ordinal);
+        public override IEnumerator GetEnumerator() => new DbEnumerator(this);
+
+        // LINQ to SQL reads an open reader into a table when a second query starts meanwhile.
+        public override DataTable GetSchemaTable() => inner.GetSchemaTable();
+
+        private static T Call<T>(Func<T> step)
+        {
+            try
+            {
+                return step();
+            }
+            catch (SqliteException ex)
+            {
+                throw new SqlCeException(ex.Message, ex);
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) inner.Dispose();
+            base.Dispose(disposing);
+        }
+    }
+}
