@@ -73,8 +73,8 @@ namespace LorreTra.IxtaLinProvider
                 deviceId: device.DeviceId,
                 shortName: device.Info.SerialNo, 
 				name: Resources.PROVIDER_NAME_IXTALIN + ";" + device.Info.ModelNo + "," + device.Info.SerialNo + "," + device.Info.VersionNo,
-				recordingType: RecordingType.MelvoZo, 
-				supportedOutputs: RecordingOutput.MelvoZo | RecordingOutput.Components | RecordingOutput.CustomComponents);
+				recordingType: RecordingType.Single, 
+				supportedOutputs: RecordingOutput.ForceZ | RecordingOutput.ForceComponents | RecordingOutput.CustomComponents);
 			this._device = device;
 			this.Config = config ?? new IxtaLinPlatformConfig(device.DeviceId);
 		}
@@ -110,7 +110,7 @@ namespace LorreTra.IxtaLinProvider
 		{
             if (this._measureDataSamples < this._measureMinSamples)
             {
-                throw new IxtaLinException(Resources.ERROR_IXTALIN_TARE_TOO_FEW_SAMPLES, this.Platform.Name);              
+                throw new IxtaLinException(Resources.ERROR_IXTALIN_TARE_TOO_FEW_SAMPLES, this.Platform.Name, this._measureMinSamples);              
             }
 
             this._measureFz1 /= this._measureDataSamples;
@@ -158,7 +158,7 @@ namespace LorreTra.IxtaLinProvider
                 throw new IxtaLinException("Unsupported sampling frequency");
             }
 
-            this._includeComponents = outputs.HasFlag(RecordingOutput.Components);
+            this._includeComponents = outputs.HasFlag(RecordingOutput.ForceComponents);
 			this._includeCustom = outputs.HasFlag(RecordingOutput.CustomComponents);
 
 			// Timestamps restart at zero each run and advance by one period per emitted sample.

@@ -253,7 +253,7 @@ namespace LorreTra.IxtaLinProvider
 			}
         }
         
-        public override bool StartSampling(int sampleFrequency, RecordingOutput outputs, RecordingOutput minimumRequiredOutputs = RecordingOutput.MelvoZo)
+        public override bool StartSampling(int sampleFrequency, RecordingOutput outputs, RecordingOutput minimumRequiredOutputs = RecordingOutput.ForceZ)
 		{
 			// A repeated start is a no-op and reports success.
 			if (this.IsSampling)
@@ -271,7 +271,7 @@ namespace LorreTra.IxtaLinProvider
 
 			if (sampleFrequency != this._supportedSamplingFrequency)
 			{
-				throw new IxtaLinException(Resources.ERROR_IXTALIN_SAMPLEFREQ_UNSUPPORTED, sampleFrequency, this._supportedSamplingFrequency);
+				throw new IxtaLinException(Resources.ERROR_IXTALIN_SAMPLEFREQ_UNSUPPORTED, this.ProviderName, sampleFrequency, this._supportedSamplingFrequency);
 			}
 
 			try
@@ -376,7 +376,7 @@ namespace LorreTra.IxtaLinProvider
                 // Reset before setting _measureActive so a stale signal cannot end the wait early.
                 this._measureCompleteEvent.Reset();
                 this._measureActive = true;
-                this.StartSampling(this._supportedSamplingFrequency, RecordingOutput.Components);
+                this.StartSampling(this._supportedSamplingFrequency, RecordingOutput.ForceComponents);
 
                 // On timeout, execution continues and CompleteMeasure throws for plates lacking
                 // samples.

@@ -48,7 +48,15 @@ namespace ELTENOR.Library
         Success,
         Warning,
         Error,
-        Cancel
+        Cancel,
+        Skip,
+        Active,
+        Count,
+        Value,
+        Question,
+        Remove,
+        Custom,
+        Stopping
     }
 
     /// <summary>

@@ -262,7 +262,7 @@ namespace ELTENOR.Library
         /// <param name="assembly">Assembly to look in - default <c>null</c> uses the app assembly</param>
         /// <param name="def">Default to apply if resource is missing. Default is <c>null</c> which will return name (and prefix if supplied)</param>
         /// <returns>String as read from Resources file if found, else the given default string</returns>
-        public static string GetNamedResourceString(string name, string prefix = "", Assembly assembly = null, string def = null)
+        public static string GetNamedResourceString(this string name, string prefix = "", Assembly assembly = null, string def = null)
         {
             // Example: name "Save" with prefix "Cmd" gives the key "Cmd_Save". With def null,
             // "Cmd_Save" is also the fallback result.
@@ -287,7 +287,7 @@ namespace ELTENOR.Library
         /// </summary>
         /// <param name="pwd">Text of password to encrypt</param>
         /// <returns>Password characters encrypted and formatted as a hex byte sequence separated by '-' like "1B-2F-3D-B3" etc</returns>
-        public static string EncryptPassword(string pwd)
+        public static string EncryptPassword(this string pwd)
         {
             // Null or empty input is returned as is, so it round-trips through DecryptPassword
             // unchanged.
@@ -347,7 +347,7 @@ namespace ELTENOR.Library
         /// <param name="filepath">File path to change extension for</param>
         /// <param name="ext">New filename extension</param>
         /// <returns>Supplied filepath with the extension appended/dded</returns>
-        public static string ReplaceFilePathExtension(string filepath, string ext)
+        public static string ReplaceFilePathExtension(this string filepath, string ext)
         {
             // ext must include its dot. Example: ("C:\a\b.txt", ".bak") gives "C:\a\b.bak". A bare
             // file name has an empty directory, so only the new name is returned.
@@ -363,7 +363,7 @@ namespace ELTENOR.Library
         /// <param name="seed">Optional seed to include in the text string before hasing</param>
         /// <param name="replaceEmpty">OPTIONAL - text to use to generate hash if calling text is empty or null</param>
         /// <returns>Hash string representation</returns>
-        public static string Hash( string value, string seed = null, string replaceEmpty = null)
+        public static string Hash(this string value, string seed = null, string replaceEmpty = null)
         {
             // Null or empty input is hashed as replaceEmpty, or as "" when replaceEmpty is null.
             if (value.IsNullOrEmpty())

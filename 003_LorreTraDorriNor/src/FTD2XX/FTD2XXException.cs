@@ -8,6 +8,7 @@ namespace LorreTra.DorriNor.FTD2XX
   /// </summary>
   public class FTD2XXException : Exception
   {
+    public FTD2XXException(string message) : base(message) { }
     public FTD2XXException(FTD2XX_NET.FTDI.FT_STATUS status) : base(StatusMessage(status)) { }
     public FTD2XXException(FTD2XX_NET.FTDI.FT_STATUS status, Exception innerException) : base(StatusMessage(status), innerException) { }
 

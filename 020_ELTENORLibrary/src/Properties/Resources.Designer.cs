@@ -183,6 +183,42 @@ namespace ELTENOR.Library.Properties {
             }
         }
         
+        public static string ProgressState_Count {
+            get {
+                return ResourceManager.GetString("ProgressState_Count", resourceCulture);
+            }
+        }
+        
+        public static string ProgressState_Value {
+            get {
+                return ResourceManager.GetString("ProgressState_Value", resourceCulture);
+            }
+        }
+        
+        public static string ProgressState_Custom {
+            get {
+                return ResourceManager.GetString("ProgressState_Custom", resourceCulture);
+            }
+        }
+        
+        public static string ProgressState_Question {
+            get {
+                return ResourceManager.GetString("ProgressState_Question", resourceCulture);
+            }
+        }
+        
+        public static string ProgressState_Remove {
+            get {
+                return ResourceManager.GetString("ProgressState_Remove", resourceCulture);
+            }
+        }
+        
+        public static string ProgressState_Stopping {
+            get {
+                return ResourceManager.GetString("ProgressState_Stopping", resourceCulture);
+            }
+        }
+        
         public static string ProgressState_Done {
             get {
                 return ResourceManager.GetString("ProgressState_Done", resourceCulture);

@@ -1,0 +1,54 @@
+using System;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace ELTENOR.Library
+{
+    /// <summary>
+    /// Helpers for hand-written JSON converters: write a named value, read it back with a default.
+    /// </summary>
+    public static class JsonExtensions
+    {
+        public static void WriteProperty<T>(this JsonWriter writer, string name, T value)
+        {
+            writer.WritePropertyName(name);
+            writer.WriteValue((object)value);
+        }
+
+        /// <summary>
+        /// The property's value, or def when it is missing, null or not convertible to T.
+        /// </summary>
+        public static T ReadProperty<T>(this JToken token, string name, T def = default(T))
+        {
+            JToken value = token?[name];
+            if (value == null || value.Type == JTokenType.Null)
+                return def;
+            try
+            {
+                return value.ToObject<T>();
+            }
+            catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is ArgumentException || ex is JsonException || ex is OverflowException)
+            {
+                return def;
+            }
+        }
+
+        /// <summary>
+        /// Enum property written as its name (or number); def when it is missing or not a member.
+        /// </summary>
+        public static T ReadEnumProperty<T>(this JToken token, string name, T def = default(T), bool ignoreCase = false) where T : struct
+        {
+            JToken value = token?[name];
+            if (value == null)
+                return def;
+            if (value.Type == JTokenType.Integer)
+            {
+                object number = Enum.ToObject(typeof(T), value.Value<long>());
+                return Enum.IsDefined(typeof(T), number) ? (T)number : def;
+            }
+            if (value.Type == JTokenType.String && Enum.TryParse(value.Value<string>(), ignoreCase, out T result) && Enum.IsDefined(typeof(T), result))
+                return result;
+            return def;
+        }
+    }
+}
