@@ -60,7 +60,7 @@ namespace Prirarel.ForceDevice.Firmware
          var manifest = ExtactFirmwareInfo(firmwareImage, out DeviceVersion deviceVersion);
 
          // verify the device type can be determined
-         if (manifest.DeviceType == DeviceType.Undefined)
+         if (manifest.DeviceType == DeviceType.None)
             throw new FirmwarePackageException("Unable to identify device type from firmware image file");
 
          // verify a version can be determined
@@ -77,7 +77,7 @@ namespace Prirarel.ForceDevice.Firmware
          }
 
          // verify a bootloader version can be determined for device types that require it (Dynamo)
-         if (manifest.DeviceType == DeviceType.PRIRARELDynamo)
+         if (manifest.DeviceType == DeviceType.DynaMo)
          {
             if (!manifest.BootloaderVersion.IsSet)
                throw new FirmwarePackageException("Unable to determine bootloader version from firmware image file");
@@ -128,7 +128,7 @@ namespace Prirarel.ForceDevice.Firmware
             var manifest = ExtactFirmwareInfo(appImage, out DeviceVersion deviceVersion);
 
             // verify the device type can be determined
-            if (manifest.DeviceType == DeviceType.Undefined)
+            if (manifest.DeviceType == DeviceType.None)
                throw new FirmwarePackageException("Unable to identify device type from firmware image file");
 
             // verify a version can be determined
@@ -281,7 +281,7 @@ namespace Prirarel.ForceDevice.Firmware
       /// Locates and extracts if present in the firmware image a known device type string that identifies what type of device the firmware is built for.
       /// </summary>
       /// <param name="firmwareImage">Firmware to extract the device type from.</param>
-      /// <returns>The type of device specified in the firmware if a valid boot image was found; if not DeviceType.Undefined.</returns>
+      /// <returns>The type of device specified in the firmware if a valid boot image was found; if not DeviceType.None.</returns>
       internal static DeviceType ExtractDeviceTypeFromBootDeviceInfo(byte[] firmwareImage)
       {
          foreach (var bdi in BootDeviceInfo.DeviceTypeLookup)
@@ -293,7 +293,7 @@ namespace Prirarel.ForceDevice.Firmware
             return bdi.Value;
          }
 
-         return DeviceType.Undefined;
+         return DeviceType.None;
       }
 
       /// <summary>

@@ -138,7 +138,7 @@ namespace Prirarel.ForceDevice.Firmware
 
             // This mirrors the base constructor check, so the error is raised before an updater
             // type is chosen.
-            if (deviceRestartService == null && forceDevice.SupportsFeature(DeviceFeature.EmbeddedFirmwareUpdate))
+            if (deviceRestartService == null && forceDevice.SupportsFeature(DeviceFeature.BootDevice))
                 throw new ArgumentNullException(nameof(deviceRestartService), $"Devices of type {forceDevice.DeviceInfo.DeviceType} require a deviceRestartService");
 			
 			switch (forceDevice.DeviceInfo.DeviceType)
@@ -147,10 +147,10 @@ namespace Prirarel.ForceDevice.Firmware
 					SetFirmwareUpdater(new LorreTraWirelessFirmwareUpdater(forceDevice, deviceRestartService));
 					break;
 				
-				case DeviceType.MelvoZo4:
-				case DeviceType.ForceFrame1:
-				case DeviceType.MelvoZo5:
-				case DeviceType.MelvoZo6:
+				case DeviceType.DynaMo:
+				case DeviceType.DynaMoLite:
+				case DeviceType.DynaMoHome:
+				case DeviceType.SmartSpeedPlus:
 					
 					// The connection type is compared as an exact string. Any value other than
 					// "BLE" selects the DFU updater.
@@ -180,10 +180,10 @@ namespace Prirarel.ForceDevice.Firmware
 			switch (bootDevice.DeviceInfo.DeviceType)
 			{
 				case DeviceType.LorreTraWireless:
-				case DeviceType.MelvoZo4:
-				case DeviceType.ForceFrame1:
-				case DeviceType.MelvoZo5:
-				case DeviceType.MelvoZo6:
+				case DeviceType.DynaMo:
+				case DeviceType.DynaMoLite:
+				case DeviceType.DynaMoHome:
+				case DeviceType.SmartSpeedPlus:
 					throw new InvalidOperationException("Device does not support bootloader mode");
 			}
 				
@@ -298,7 +298,7 @@ namespace Prirarel.ForceDevice.Firmware
 		{
 			_forceDevice = forceDevice ?? throw new ArgumentNullException(nameof(forceDevice));
 
-			if (deviceRestartService == null && _forceDevice.SupportsFeature(DeviceFeature.EmbeddedFirmwareUpdate))
+			if (deviceRestartService == null && _forceDevice.SupportsFeature(DeviceFeature.BootDevice))
                 throw new ArgumentNullException(nameof(deviceRestartService), $"Devices of type {forceDevice.DeviceInfo.DeviceType} require a deviceRestartService");
 
             _deviceRestartService = deviceRestartService;
@@ -929,7 +929,7 @@ namespace Prirarel.ForceDevice.Firmware
 		private async Task EnterBootModeAsync()
 		{
 			// Already in boot mode: no restart is needed.
-			if (_forceDevice.DeviceInfo.Version.DeviceMode == DeviceMode.BootMode) return;
+			if (_forceDevice.DeviceInfo.Version.DeviceMode == DeviceMode.Bootloader) return;
 
 			// Plate index 0 is always used for the boot mode request.
 			await _forceDevice.StartBootModeAsync(0);
@@ -937,7 +937,7 @@ namespace Prirarel.ForceDevice.Firmware
 			await _forceDevice.InitialiseAsync();
 			// The mode is checked after re-initialising, so a device that came back in normal mode
 			// stops the update here.
-			if (_forceDevice.DeviceInfo.Version.DeviceMode != DeviceMode.BootMode)
+			if (_forceDevice.DeviceInfo.Version.DeviceMode != DeviceMode.Bootloader)
 			{
 				throw new FirmwareUpdateException("Device did not restart in bootloader mode");
 			}

@@ -43,7 +43,7 @@ namespace Prirarel.ForceDevice.Sdk
             // cannot steal each other's reply packets.
             using (await ForceDevice.LockCommandAsync().ConfigureAwait(false))
             {
-                await ForceDevice.SendCommandAsync(DeviceCommand.GetPlatformTable, null, nameof(GetPlatformTableAsync)).ConfigureAwait(false);
+                await ForceDevice.SendCommandAsync(DeviceCommand.ReqPlatformTable, null, nameof(GetPlatformTableAsync)).ConfigureAwait(false);
                 var packet = await ForceDevice.ReadPacketAsync(DeviceCommand.AnsPlatformTable, -1, nameof(GetPlatformTableAsync)).ConfigureAwait(false);
                 return PlatformTable.ToPlatformTable(packet.Data, ForceDevice.DeviceInfo.Version);
             }
@@ -112,7 +112,7 @@ namespace Prirarel.ForceDevice.Sdk
         {
             using (await ForceDevice.LockCommandAsync().ConfigureAwait(false))
             {
-                await ForceDevice.SendCommandAsync(DeviceCommand.FlashPowerLED, plateIndex, new byte[] { data }, nameof(FlashPowerLEDAsync)).ConfigureAwait(false);
+                await ForceDevice.SendCommandAsync(DeviceCommand.FlashPwrLED, plateIndex, new byte[] { data }, nameof(FlashPowerLEDAsync)).ConfigureAwait(false);
                 await ForceDevice.ReadPacketAsync(DeviceCommand.Ack, -1, nameof(FlashPowerLEDAsync)).ConfigureAwait(false);
             }
         }
@@ -130,7 +130,7 @@ namespace Prirarel.ForceDevice.Sdk
         {
             using (await ForceDevice.LockCommandAsync().ConfigureAwait(false))
             {
-                await ForceDevice.SendCommandAsync(DeviceCommand.StopMeasuring, false, 0, null, nameof(StopMeasuringAsync)).ConfigureAwait(false);
+                await ForceDevice.SendCommandAsync(DeviceCommand.Stop, false, 0, null, nameof(StopMeasuringAsync)).ConfigureAwait(false);
             }
         }
 
@@ -153,7 +153,7 @@ namespace Prirarel.ForceDevice.Sdk
             {
                 // The connection is closed straight after sending because the device drops off
                 // while it restarts. No reply is awaited.
-                await ForceDevice.SendCommandAsync(DeviceCommand.RestartNoBootMode, null, nameof(RestartDeviceAsync)).ConfigureAwait(false);
+                await ForceDevice.SendCommandAsync(DeviceCommand.RestartDevice, null, nameof(RestartDeviceAsync)).ConfigureAwait(false);
                 await ForceDevice.CloseAsync().ConfigureAwait(false);
             }
         }

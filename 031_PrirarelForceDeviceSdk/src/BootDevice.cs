@@ -107,7 +107,7 @@ namespace Prirarel.ForceDevice.Sdk
 				await Task.Delay(10);
 				deviceIO.SetDtrEnable(false);
 				await Task.Delay(10);
-                deviceMonitor?.MonitorAction(caller, "ToggleDtr");
+                deviceMonitor?.MonitorAction(caller, "ToggleDtr", null);
             }
             catch (Exception ex) when (MonitorException(ex, caller)) { throw; }
         }

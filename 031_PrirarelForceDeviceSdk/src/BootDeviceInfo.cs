@@ -52,7 +52,7 @@ namespace Prirarel.ForceDevice.Sdk
             BootDeviceInfo bootDeviceInfo = new BootDeviceInfo()
             {
                 ChipIdString = chipIdString,
-                DeviceType = (num_components > 0 && DeviceTypeLookup.TryGetValue(components[0].ToUpperInvariant(), out DeviceType deviceType) ? deviceType : DeviceType.Uknown),
+                DeviceType = (num_components > 0 && DeviceTypeLookup.TryGetValue(components[0].ToUpperInvariant(), out DeviceType deviceType) ? deviceType : DeviceType.Unknown),
                 HardwareVersion = VersionNumber.Parse((num_components > 1) ? components[1] : ""),
                 BootloaderVersion = VersionNumber.Parse((num_components > 2) ? components[2] : ""),
                 BootloaderDate = (num_components > 3 && indexChipID != 3) ? components[3].Trim() : ""

@@ -145,7 +145,7 @@ namespace Prirarel.ForceDevice.Sdk
     class MeasurementDecoderIMUMagnetometer : MeasurementDecoderShort
     {
         public MeasurementDecoderIMUMagnetometer()
-            : base(MeasurementType.IMUAcceleration, 3)
+            : base(MeasurementType.IMUMagnetometer, 3)
         {
         }
 
@@ -172,7 +172,7 @@ namespace Prirarel.ForceDevice.Sdk
     class MeasurementDecoderIMUGyro : MeasurementDecoderShort
     {
         public MeasurementDecoderIMUGyro()
-            : base(MeasurementType.IMUAcceleration, 3)
+            : base(MeasurementType.IMUGyro, 3)
         {
         }
 
@@ -185,7 +185,7 @@ namespace Prirarel.ForceDevice.Sdk
     class MeasurementDecoderIMUAccuracy : MeasurementDecoderShort
     {
         public MeasurementDecoderIMUAccuracy()
-            : base(MeasurementType.IMUAcceleration, 3)
+            : base(MeasurementType.IMUAccuracy, 3)
         {
         }
 

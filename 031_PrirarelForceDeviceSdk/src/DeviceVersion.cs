@@ -19,13 +19,13 @@ namespace Prirarel.ForceDevice.Sdk
             { "FDM1", (DeviceType.LorreTra, DeviceMode.Normal) },
             { "FDWA", (DeviceType.LorreTraWireless, DeviceMode.Normal) },
             { "DYNO", (DeviceType.DynaMo, DeviceMode.Normal) },
-            { "DYBL", (DeviceType.DynaMo, DeviceMode.Boot) },
+            { "DYBL", (DeviceType.DynaMo, DeviceMode.Bootloader) },
             { "DYNL", (DeviceType.DynaMoLite, DeviceMode.Normal) },
-            { "DLBL", (DeviceType.DynaMoLite, DeviceMode.Boot) },
+            { "DLBL", (DeviceType.DynaMoLite, DeviceMode.Bootloader) },
             { "DYNH", (DeviceType.DynaMoHome, DeviceMode.Normal) },
-            { "DHBL", (DeviceType.DynaMoHome, DeviceMode.Boot) },
+            { "DHBL", (DeviceType.DynaMoHome, DeviceMode.Bootloader) },
             { "SSPL", (DeviceType.SmartSpeedPlus, DeviceMode.Normal) },
-            { "SSBL", (DeviceType.SmartSpeedPlus, DeviceMode.Boot) },
+            { "SSBL", (DeviceType.SmartSpeedPlus, DeviceMode.Bootloader) },
         };
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace Prirarel.ForceDevice.Sdk
             { "FDV2", PlateType.Standard },
             { "FDL2", PlateType.Legacy },
             { "FD42", PlateType.Standard },
-            { "FDM1", PlateType.Mini },
+            { "FDM1", PlateType.FDMini },
             { "FDWA", PlateType.Wireless },
             { "DYNO", PlateType.DynaMo },
             { "DYBL", PlateType.DynaMo },
@@ -47,8 +47,8 @@ namespace Prirarel.ForceDevice.Sdk
             { "DLBL", PlateType.DynaMoLite },
             { "DYNH", PlateType.DynaMoHome },
             { "DHBL", PlateType.DynaMoHome },
-            { "SSPL", PlateType.SmartSpeed },
-            { "SSBL", PlateType.SmartSpeed },
+            { "SSPL", PlateType.SmartSpeedPlus },
+            { "SSBL", PlateType.SmartSpeedPlus },
         };
 
         public string VersionString { get; private set; }

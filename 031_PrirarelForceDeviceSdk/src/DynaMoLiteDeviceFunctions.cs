@@ -4,14 +4,14 @@ namespace Prirarel.ForceDevice.Sdk
 {
     /// <summary>
     /// Like DynaMo, but features are reported only when the device runs normal firmware
-    /// (DeviceMode.FW). In any other mode, such as boot, no feature is supported.
+    /// (DeviceMode.Normal). In any other mode, such as boot, no feature is supported.
     /// </summary>
     internal class DynaMoLiteDeviceFunctions : BaseDeviceFunctions
     {
         public override bool SupportsFeature(DeviceFeature feature)
         {
             return
-                (ForceDevice.DeviceInfo.Version.DeviceMode == DeviceMode.FW) &&
+                (ForceDevice.DeviceInfo.Version.DeviceMode == DeviceMode.Normal) &&
                 _minFeatureVersions.TryGetValue(feature, out VersionNumber minVersion) &&
                 (ForceDevice.DeviceInfo.Version.FirmwareVersion >= minVersion);
         }

@@ -12,6 +12,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Timers;
 using Prirarel.ForceDevice.Core;
+using Prirarel.ForceDevice.Sdk.Exceptions;
 
 ///<summary>
 /// SDK for force devices
@@ -171,7 +172,7 @@ public class ForceDevice : IForceDevice, IDisposable
             {
                 using (await commandActiveSemaphore.UseWaitAsync())
                 {
-                    await SendCommandAsync(DeviceCommand.StopMeasuring).ConfigureAwait(false);
+                    await SendCommandAsync(DeviceCommand.Stop).ConfigureAwait(false);
                     var packet = await ReadPacketTimeoutAsync(DeviceCommand.Any, STOP_MEASURING_TIMEOUT).ConfigureAwait(false);
                     // Ack is accepted as well as Stopped as the end of stopping.
                     if (packet.DataType != DeviceCommand.Stopped && packet.DataType != DeviceCommand.Ack)
@@ -201,7 +202,7 @@ public class ForceDevice : IForceDevice, IDisposable
 
             // Identify device type from version string
             var deviceInfo = new DeviceInfo(versionString);
-            if (deviceInfo.DeviceType == DeviceType.Unrecognised || deviceInfo.DeviceType == DeviceType.Unknown)
+            if (deviceInfo.DeviceType == DeviceType.None || deviceInfo.DeviceType == DeviceType.Unknown)
                 throw new UnknownDeviceException($"Unrecognised device type in version string {versionString}");
             logger = Log.ForContext<ForceDevice>().ForContext("DeviceVersion", deviceInfo.VersionString);
             // deviceFunctions must match the identified type before the platform table and feature
@@ -262,8 +263,8 @@ public class ForceDevice : IForceDevice, IDisposable
     {
         using (await commandActiveSemaphore.UseWaitAsync())
         {
-            await SendCommandAsync(DeviceCommand.GetVersion, plateIndex).ConfigureAwait(false);
-            var packet = await ReadPacketAsync(DeviceCommand.GetVersionResult).ConfigureAwait(false);
+            await SendCommandAsync(DeviceCommand.ReqVersion, plateIndex).ConfigureAwait(false);
+            var packet = await ReadPacketAsync(DeviceCommand.AnsVersion).ConfigureAwait(false);
             return Encoding.ASCII.GetString(packet.Data);
         }
     }
@@ -309,7 +310,7 @@ public class ForceDevice : IForceDevice, IDisposable
         using (await commandActiveSemaphore.UseWaitAsync())
         {
             // The channel index is truncated to one byte.
-            await SendCommandAsync(DeviceCommand.GetCalTable, new[] { (byte)channelIndex }).ConfigureAwait(false);
+            await SendCommandAsync(DeviceCommand.ReqCalTable, new[] { (byte)channelIndex }).ConfigureAwait(false);
             var packet = await ReadPacketAsync(DeviceCommand.AnsCalTable).ConfigureAwait(false);
             return packet.Data.ToCalibrationTable();
         }
@@ -319,7 +320,7 @@ public class ForceDevice : IForceDevice, IDisposable
     {
         using (await commandActiveSemaphore.UseWaitAsync())
         {
-            await SendCommandAsync(DeviceCommand.ClearCalTable, new[] { (byte)channelIndex }).ConfigureAwait(false);
+            await SendCommandAsync(DeviceCommand.ClrCalTable, new[] { (byte)channelIndex }).ConfigureAwait(false);
             await ReadPacketTimeoutAsync(DeviceCommand.Ack, deviceFunctions.CalibrateClearTimeoutMS).ConfigureAwait(false);
         }
     }
@@ -331,7 +332,7 @@ public class ForceDevice : IForceDevice, IDisposable
         data.AddRange(BitConverter.GetBytes(forceValue));
         using (await commandActiveSemaphore.UseWaitAsync())
         {
-            await SendCommandAsync(DeviceCommand.SetCalPoint, data.ToArray()).ConfigureAwait(false);
+            await SendCommandAsync(DeviceCommand.AddCalPoint, data.ToArray()).ConfigureAwait(false);
             await ReadPacketTimeoutAsync(DeviceCommand.Ack, deviceFunctions.CalibratePointTimeoutMS).ConfigureAwait(false);
         }
     }
@@ -344,7 +345,7 @@ public class ForceDevice : IForceDevice, IDisposable
         data.AddRange(BitConverter.GetBytes(forceValue));
         using (await commandActiveSemaphore.UseWaitAsync())
         {
-            await SendCommandAsync(DeviceCommand.DirectSetCalPoint, data.ToArray()).ConfigureAwait(false);
+            await SendCommandAsync(DeviceCommand.AddCalPointDirect, data.ToArray()).ConfigureAwait(false);
             await ReadPacketAsync(DeviceCommand.Ack).ConfigureAwait(false);
         }
     }
@@ -364,7 +365,7 @@ public class ForceDevice : IForceDevice, IDisposable
         using (await commandActiveSemaphore.UseWaitAsync())
         {
             // The ADC type byte follows the plate index.
-            await SendCommandAsync(DeviceCommand.GetADC, plateIndex, new[] { adcType }).ConfigureAwait(false);
+            await SendCommandAsync(DeviceCommand.ReqADC, plateIndex, new[] { adcType }).ConfigureAwait(false);
             var packet = await ReadPacketExpectedLengthAsync(DeviceCommand.AnsADC, 2).ConfigureAwait(false);
             return BitConverter.ToInt16(packet.Data, 0);
         }
@@ -440,7 +441,7 @@ public class ForceDevice : IForceDevice, IDisposable
         data.AddRange(BitConverter.GetBytes(plateWidth));
         using (await commandActiveSemaphore.UseWaitAsync())
         {
-            await SendCommandAsync(DeviceCommand.SetPlateType, data.ToArray()).ConfigureAwait(false);
+            await SendCommandAsync(DeviceCommand.SetPlateHWDetails, data.ToArray()).ConfigureAwait(false);
             await ReadPacketAsync(DeviceCommand.Ack).ConfigureAwait(false);
         }
     }
@@ -454,7 +455,7 @@ public class ForceDevice : IForceDevice, IDisposable
             throw new NotImplementedException($"Sampling frequency {frequency}Hz is not supported");
         using (await commandActiveSemaphore.UseWaitAsync())
         {
-            await SendCommandAsync(DeviceCommand.SetSyncSettings, new[] { (byte)frequencySetting }).ConfigureAwait(false);
+            await SendCommandAsync(DeviceCommand.SetSampFreq, new[] { (byte)frequencySetting }).ConfigureAwait(false);
             await ReadPacketAsync(DeviceCommand.Ack).ConfigureAwait(false);
         }
     }
@@ -593,7 +594,7 @@ public class ForceDevice : IForceDevice, IDisposable
             EnsureSupportsFeature(DeviceFeature.MultiPlateBootloader);
         using (await commandActiveSemaphore.UseWaitAsync())
         {
-            await SendCommandAsync(DeviceCommand.RegressBoot, plateIndex).ConfigureAwait(false);
+            await SendCommandAsync(DeviceCommand.StartBootMode, plateIndex).ConfigureAwait(false);
         }
         // Runs after the lock is released because SetSerialBridgeAsync takes the same lock.
         if (plateIndex > 0)
@@ -619,7 +620,7 @@ public class ForceDevice : IForceDevice, IDisposable
     {
         using (await commandActiveSemaphore.UseWaitAsync())
         {
-            await SendCommandAsync(DeviceCommand.UpdateEmbeddedFW, plateIndex, new[] { (byte)firmwareType }).ConfigureAwait(false);
+            await SendCommandAsync(DeviceCommand.StartFWUpdate, plateIndex, new[] { (byte)firmwareType }).ConfigureAwait(false);
             try
             {
                 double progressTotal = 0;
@@ -953,12 +954,12 @@ public class ForceDevice : IForceDevice, IDisposable
             {
                 EnsureSupportsFeature(DeviceFeature.StartMeasuringExt);
                 // Only the extended start translates tare offsets.
-                measureSampleDecoder = new SampleStreamDecoder(measureMode, DeviceInfo, translateTareOffsets: true);
+                measureSampleDecoder = new SampleStreamDecoder(measureMode, DeviceInfo, isStartMeasuringExt: true);
                 await SendCommandAsync(measureCommand, measureMode.ToDataPacket()).ConfigureAwait(false);
             }
             else
             {
-                measureSampleDecoder = new SampleStreamDecoder(measureMode, DeviceInfo, translateTareOffsets: false);
+                measureSampleDecoder = new SampleStreamDecoder(measureMode, DeviceInfo, isStartMeasuringExt: false);
                 await SendCommandAsync(measureCommand).ConfigureAwait(false);
             }
             await ReadPacketAsync(DeviceCommand.Ack).ConfigureAwait(false);
@@ -1373,7 +1374,7 @@ public class ForceDevice : IForceDevice, IDisposable
         {
             // flushBuffers is false so the stop goes out without a prior read. FlushAsync then
             // discards what is left.
-            await SendCommandAsync(DeviceCommand.StopMeasuring, false, 0).ConfigureAwait(false);
+            await SendCommandAsync(DeviceCommand.Stop, false, 0).ConfigureAwait(false);
             await FlushAsync().ConfigureAwait(false);
         }
         catch (Exception e)

@@ -66,6 +66,16 @@ namespace Prirarel.ForceDevice.Sdk
         FDLiteV1 = 0x04,
 
         /// <summary>
+        /// LorreTra standard (V2) device
+        /// </summary>
+        Standard = 0x05,
+
+        /// <summary>
+        /// LorreTra wireless adapter
+        /// </summary>
+        Wireless = 0x06,
+
+        /// <summary>
         /// Dynamo (clean room) device
         /// </summary>
         DynaMo = 0x10,
@@ -84,6 +94,11 @@ namespace Prirarel.ForceDevice.Sdk
         /// Smart Speed Plus device
         /// </summary>
         SmartSpeedPlus = 0x20,
+
+        /// <summary>
+        /// Device whose plate type is not known (NordBord, ForceFrame)
+        /// </summary>
+        Unknown = 0xFE,
 
         /// <summary>
         /// Sits at the top of the byte range, outside the grouped values. The groups are Force

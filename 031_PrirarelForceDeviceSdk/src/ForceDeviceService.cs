@@ -165,7 +165,7 @@ namespace Prirarel.ForceDevice.Sdk
             IForceDevice forceDevice = new ForceDevice(device, DeviceMonitorFactory?.CreateDeviceMonitor("Force", ++_deviceMonitorInstance));
             // Unknown device types are always initialised. Other types are initialised only when
             // InitialiseOnConnect is set and the device is not in standby.
-            if (forceDevice.DeviceInfo.DeviceType == DeviceType.UNKNOWN
+            if (forceDevice.DeviceInfo.DeviceType == DeviceType.Unknown
                     || (InitialiseOnConnect && (forceDevice.DeviceInfo.Version.DeviceMode != DeviceMode.Standby)))
             {
                 await forceDevice.InitialiseAsync().ConfigureAwait(false);

@@ -38,7 +38,7 @@ namespace Prirarel.ForceDevice.Sdk
         {
             using (await ForceDevice.LockCommandAsync().ConfigureAwait(false))
             {
-                await ForceDevice.SendCommandAsync(DeviceCommand.ReqDeviceType, null, nameof(GetForceFrameDeviceTypeAsync)).ConfigureAwait(false);
+                await ForceDevice.SendCommandAsync(DeviceCommand.GetDeviceType, null, nameof(GetForceFrameDeviceTypeAsync)).ConfigureAwait(false);
                 // The answer must be exactly one byte long, which makes Data[0] valid.
                 var packet = await ForceDevice.ReadPacketExpectedLengthAsync(DeviceCommand.AnsDeviceType, 1, nameof(GetForceFrameDeviceTypeAsync)).ConfigureAwait(false);
                 return packet.Data[0];

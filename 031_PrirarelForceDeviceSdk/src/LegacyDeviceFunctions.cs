@@ -108,10 +108,10 @@ namespace Prirarel.ForceDevice.Sdk
 
         public async Task FlashPowerLEDAsync(int plateIndex, byte data)
         {
-            // Legacy devices don't send ACK in response to DeviceCommand.FlashPowerLED.
+            // Legacy devices don't send ACK in response to DeviceCommand.FlashPwrLED.
             using (await ForceDevice.LockCommandAsync().ConfigureAwait(false))
             {
-                await ForceDevice.SendCommandAsync(DeviceCommand.FlashPowerLED, plateIndex, new byte[] { data }, nameof(FlashPowerLEDAsync)).ConfigureAwait(false);
+                await ForceDevice.SendCommandAsync(DeviceCommand.FlashPwrLED, plateIndex, new byte[] { data }, nameof(FlashPowerLEDAsync)).ConfigureAwait(false);
             }
         }
 
@@ -141,7 +141,7 @@ namespace Prirarel.ForceDevice.Sdk
 
             using (await ForceDevice.LockCommandAsync().ConfigureAwait(false))
             {
-                await ForceDevice.SendCommandAsync(DeviceCommand.StopMeasuring, false, 0, null, nameof(StopMeasuringAsync)).ConfigureAwait(false);
+                await ForceDevice.SendCommandAsync(DeviceCommand.Stop, false, 0, null, nameof(StopMeasuringAsync)).ConfigureAwait(false);
             }
         }
 

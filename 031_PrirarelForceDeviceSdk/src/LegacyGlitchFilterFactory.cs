@@ -8,12 +8,12 @@ namespace Prirarel.ForceDevice.Sdk
         /// <inheritdoc />
         public IDeviceSampleFilter CreateFilter(IDeviceSampleFilter source, DeviceType deviceType)
         {
-            // Only PF1 and PF2 get a removing glitch filter; every other model passes the source
+            // Only NordBord and ForceFrame get a removing glitch filter; every other model passes the source
             // through unchanged.
             switch (deviceType)
             {
-                case DeviceType.PF1:
-                case DeviceType.PF2:
+                case DeviceType.NordBord:
+                case DeviceType.ForceFrame:
                     return new GlitchFilter(source, true);
                 default:
                     return source;

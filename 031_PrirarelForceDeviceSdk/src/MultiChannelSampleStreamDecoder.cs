@@ -40,7 +40,7 @@ namespace Prirarel.ForceDevice.Sdk
         {
             switch (response.DataType)
             {
-                case Device.DeviceCommand.DataStreamCheck:
+                case DeviceCommand.DataStreamCheck:
                     var dataStreamCheck = response.Data.ToDataStreamCheck();
                     // The check packet must match the timestamp of the last RawData packet, which
                     // catches lost or reordered packets.
@@ -53,7 +53,7 @@ namespace Prirarel.ForceDevice.Sdk
                     crc16 = CRC16_INIT;
                     return null;
 
-                case Device.DeviceCommand.RawData: // This packet type emits a DeviceSample.
+                case DeviceCommand.RawData: // This packet type emits a DeviceSample.
                     var sequenceCount = nextDecodeSequenceCount;
                     // The timestamp is the sequence count times the base interval, truncated to 32
                     // bits.

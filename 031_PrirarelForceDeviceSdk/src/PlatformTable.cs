@@ -150,7 +150,7 @@ namespace Prirarel.ForceDevice.Sdk
             // A Primary plate stands alone. A PrimaryWithSecondaries table is complete only when
             // its last entry is FinalSecondary.
             return table?.Count > 0
-                && (table[0].PlateMode == PlateMode.Primary || (table[0].PlateMode == PlateMode.PrimaryWithSecondaries && table[table.Count - 1].PlateMode == PlateMode.FinalSecondary));
+                && (table[0].PlateMode == PlateMode.PrimaryOnly || (table[0].PlateMode == PlateMode.PrimaryWithSecondaries && table[table.Count - 1].PlateMode == PlateMode.FinalSecondary));
         }
 
         /// <summary>

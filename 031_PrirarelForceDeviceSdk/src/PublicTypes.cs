@@ -112,6 +112,9 @@ namespace Prirarel.ForceDevice.Sdk
         DynaMoLite = 0x06,
         DynaMoHome = 0x07,
         SmartSpeedPlus = 0x08,
+        PRIRARELForce = 0x09,
+        PRIRARELGrip = 0x0A,
+        PRIRARELKinetic = 0x0B,
         /// <summary>
         /// Resource lookups use the member names, e.g. DeviceType_Unknown, so names must stay in
         /// step with the resource keys.

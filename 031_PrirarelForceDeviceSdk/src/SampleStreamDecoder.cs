@@ -72,12 +72,12 @@ namespace Prirarel.ForceDevice.Sdk
             bool isDeltaSample;
             switch (response.DataType)
             {
-                case Device.DeviceCommand.Stream:
-                case Device.DeviceCommand.StreamWCounter:
-                case Device.DeviceCommand.StreamDataExt:
+                case DeviceCommand.Stream:
+                case DeviceCommand.StreamWCounter:
+                case DeviceCommand.StreamDataExt:
                     isDeltaSample = false;
                     break;
-                case Device.DeviceCommand.StreamDataExtDelta:
+                case DeviceCommand.StreamDataExtDelta:
                     isDeltaSample = true;
                     break;
                 default:

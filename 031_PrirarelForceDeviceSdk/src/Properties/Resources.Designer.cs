@@ -243,6 +243,33 @@ namespace Prirarel.ForceDevice.Sdk.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to LorreTra Standard.
+        /// </summary>
+        internal static string DeviceName_PlateType_Standard {
+            get {
+                return ResourceManager.GetString("DeviceName_PlateType_Standard", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Unknown.
+        /// </summary>
+        internal static string DeviceName_PlateType_Unknown {
+            get {
+                return ResourceManager.GetString("DeviceName_PlateType_Unknown", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to LorreTra Wireless.
+        /// </summary>
+        internal static string DeviceName_PlateType_Wireless {
+            get {
+                return ResourceManager.GetString("DeviceName_PlateType_Wireless", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to DynaMo.
         /// </summary>
         internal static string DeviceType_DynaMo {

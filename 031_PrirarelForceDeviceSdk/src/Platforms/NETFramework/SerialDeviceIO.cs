@@ -8,6 +8,7 @@ using System.IO.Ports;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Prirarel.ForceDevice.Sdk.Exceptions;
 
 #endregion
 
