@@ -95,7 +95,7 @@ namespace ELTENOR.Model
 
         public override string ToString()
         {
-            return this.EntityToString(full: true);
+            return this.EntityToString(incId: true);
         }
 
 

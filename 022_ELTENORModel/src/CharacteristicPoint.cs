@@ -54,5 +54,8 @@ namespace ELTENOR.Model
         EIS_PEAK_TAKEOFF_FORCE,
         EIS_TAKEOFF,
         EIS_LANDING,
+        PEAK_ECCENTRIC_FORCE,
+        PEAK_ECCENTRIC_VELOCITY,
+        PEAK_CONCENTRIC_VELOCITY,
     }
 }

@@ -17,7 +17,7 @@ namespace ELTENOR.Model {
             => entity.CopyEntity(part: part) as T;
 
         public static bool CopyFromRecord<T>(this T entity, T from, EntityPart part = EntityPart.Members | EntityPart.Attributes | EntityPart.Embedded | EntityPart.Data) where T : class, IEntity
-            => entity.CopyFromEntity(from: from, part: part);
+            => entity.CopyFromEntity(entity: from, part: part);
         #endregion
 
         #region multiple - source

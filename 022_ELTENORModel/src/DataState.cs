@@ -5,7 +5,7 @@ namespace ELTENOR.Model
 {
     #region EntityState Enum
     /// <summary>
-    /// Bit 1 is not used. Basic is bit 0 and AvailableLocal is bit 2.
+    /// Basic is bit 0, PartFullSource bit 1 and AvailableLocal bit 2.
     /// </summary>
     [Flags]
     public enum DataState
@@ -14,16 +14,24 @@ namespace ELTENOR.Model
         /// Zero, so HasFlag(NotPresent) is always true and cannot be used to test for it.
         /// </summary>
         NotPresent = 0,
+        None = NotPresent,
         Basic = 1 << 0,
+        /// <summary>
+        /// Stored with the data update of a non-basic entity: set by a full sync, cleared when the
+        /// sync removes it.
+        /// </summary>
+        PartFullSource = 1 << 1,
         AvailableLocal = 1 << 2,
         AvailableMaster = 1 << 3,
+        Available = AvailableLocal | AvailableMaster,
         Locked = 1 << 4,
         Loading = 1 << 5,
         LoadingQueued = 1 << 6,
         Loaded = 1 << 7,
         LoadingFailed = 1 << 8,
         Offline = 1 << 9,
-        Primary = 1 << 10
+        Primary = 1 << 10,
+        Generated = 1 << 11
     }
 
     public static class DataStateExtensions

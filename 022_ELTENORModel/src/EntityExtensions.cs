@@ -38,7 +38,7 @@ namespace ELTENOR.Model {
 
         public static EntitySourceType SourceType(this IEntity entity) => entity.Access?.SourceType ?? EntitySourceType.None;
 
-        public static bool IsRegistered(this IEntity entity) => entity.RegisterType != EntityRegisterType.None;
+        public static bool IsRegistered(this IEntity entity) => entity.RegisterType != RegisterType.No;
 
         public static bool IsLoaded(this IEntity entity) => entity.DataState.IsLoaded();
         public static bool IsLoadingFailed(this ILoadableEntity entity) => entity.DataState.IsLoadingFailed();

@@ -176,9 +176,9 @@ namespace ELTENOR.Model
             get
             {
                 EntitySourceType sourceType = this.SourceType();
-                // The source type adds Stored or Local; any other source adds nothing.
-                DataState dataState = sourceType == EntitySourceType.Offline ? DataState.Stored :
-                    sourceType == EntitySourceType.Primary ? DataState.Local : default(DataState);
+                // The source type adds Offline or Primary; any other source adds nothing.
+                DataState dataState = sourceType == EntitySourceType.Offline ? DataState.Offline :
+                    sourceType == EntitySourceType.Primary ? DataState.Primary : default(DataState);
 
                 if (ResultContainer != null)
                 {
@@ -198,7 +198,7 @@ namespace ELTENOR.Model
             get { return _dataState | TransitionalDataState; }
             set
             {
-                // Only persistent flags are kept, so derived flags such as Loaded or Stored cannot
+                // Only persistent flags are kept, so derived flags such as Loaded or Offline cannot
                 // be written through this setter.
                 SetProperty(ref _dataState, value & (DataState.Basic | DataState.AvailableLocal | DataState.AvailableMaster | DataState.Loading | DataState.LoadingFailed));
             }

@@ -39,7 +39,9 @@ namespace ELTENOR.Model
         /// <summary>
         /// Explicit 16 leaves 14 and 15 unassigned.
         /// </summary>
-        RecordingMedia = 16
+        RecordingMedia = 16,
+
+        Injury = 17
     }
 
     /// <summary>
@@ -74,6 +76,8 @@ namespace ELTENOR.Model
         /// 0x2000 and 0x4000 are left unassigned, as is 0x40.
         /// </summary>
         RecordingMedia = 0x8000,
+
+        Injury = 0x10000,
     }
 
     public static class EntityTypeFlags

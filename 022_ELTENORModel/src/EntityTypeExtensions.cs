@@ -310,6 +310,7 @@ namespace ELTENOR.Model
             EntityTypeFlag.None,               
             EntityTypeFlag.None,               
             EntityTypeFlag.RecordingMedia,               
+            EntityTypeFlag.Injury,
         };
 
         /// <summary>

@@ -22,6 +22,7 @@ namespace ELTENOR.Model
         Hidden = 13,
         Unhidden = 14,
         DataRemoved = 15,
+        Updated = 17,
     }
     /// <summary>
     /// Numbers run 0 to 12 with no gaps, so Landing is also the default value. NotDetected is the
@@ -97,6 +98,9 @@ namespace ELTENOR.Model
         Range = 6,
         Duration = 7,
         Days = 8,
+        ThisWeek = 9,
+        ThisMonth = 10,
+        ThisYear = 11,
     }
     public enum TrendDirection
     {

@@ -73,13 +73,13 @@ namespace ELTENOR.Model
         /// Creates a combined evaluation result.
         /// </summary>
         public static EvaluationResult CombinedResult(Result result, double value, double time, int? resultRepeat = null)
-            => new EvaluationResult(result, ResultLimb.Combined, value, time, resultRepeat);
+            => new EvaluationResult(result, ResultLimb.Both, value, time, resultRepeat);
 
         /// <summary>
         /// Creates a combined evaluation result from a datapoint.
         /// </summary>
         public static EvaluationResult CombinedResult(Result result, DataPoint point, int? resultRepeat = null)
-            => new EvaluationResult(result, ResultLimb.Combined, point.Z, point.Time, resultRepeat);
+            => new EvaluationResult(result, ResultLimb.Both, point.Z, point.Time, resultRepeat);
 
         /// <summary>
         /// Creates a left evaluation result.

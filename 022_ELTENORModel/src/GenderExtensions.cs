@@ -9,7 +9,7 @@ namespace ELTENOR.Model
         /// </summary>
         public static Boolean IsValidGender(this Gender gender)
         {
-            return gender == Gender.None
+            return gender == Gender.NotKnown
                 || gender == Gender.Male
                 || gender == Gender.Female
                 || gender == Gender.NotApplicable;

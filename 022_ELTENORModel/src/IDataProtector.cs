@@ -3,7 +3,6 @@ using System.Security;
 using System.Windows;
 using System.Threading.Tasks;
 
-using ELTENOR.Logs;
 using ELTENOR.Library;
 
 namespace ELTENOR.Model

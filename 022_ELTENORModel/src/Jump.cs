@@ -853,7 +853,7 @@ namespace ELTENOR.Model
             int rightCount = 1;
             foreach (Trial trial in Trials)
             {
-                if (JumpType.PossibleLimb == PossibleLimbs.None && trial.Limb != ResultLimb.Both)
+                if (JumpType.PossibleLimb == PossibleLimbs.Both && trial.Limb != ResultLimb.Both)
                     trial.Limb = ResultLimb.Both;
                 else if (JumpType.PossibleLimb == PossibleLimbs.LeftRight && trial.Limb == ResultLimb.Both)
                     trial.Limb = ResultLimb.Left;
@@ -1018,8 +1018,8 @@ namespace ELTENOR.Model
                 var ds = DataState.None;
                 switch (this.SourceType())
                 {
-                    case EntitySourceType.Offline: ds = DataState.TransitionalOffline; break;
-                    case EntitySourceType.Primary: ds = DataState.TransitionalOnline; break;
+                    case EntitySourceType.Offline: ds = DataState.Offline; break;
+                    case EntitySourceType.Primary: ds = DataState.Primary; break;
                 }
                 if (Trials.Count == 0)
                     return ds;

@@ -227,7 +227,7 @@ namespace ELTENOR.Model
 			// Keys are enum names, so a parameter saved under a name no longer in Result is never
 			// found here.
 			return _extParams.TryGetValue(paramId.ToString(), out val)
-				? new ResultValue(paramId, ResultLimb.Bilateral, val)
+				? new ResultValue(paramId, ResultLimb.Both, val)
 				: null;
 		}
 
@@ -237,8 +237,8 @@ namespace ELTENOR.Model
 		/// <returns></returns>
 		public ResultValue[] GetExtParams()
 		{
-			// N.B. Unlike TestMetadata use Bilateral to typecheck JumpMetadata is in graph/expected sense
-			return (from param in _extParams select new ResultValue ( EnumUtils.ParseEnum<Result>(param.Key, Result.NONE), ResultLimb.Bilateral, param.Value ) ).ToArray();
+			// N.B. Unlike TestMetadata use Both to typecheck JumpMetadata is in graph/expected sense
+			return (from param in _extParams select new ResultValue ( EnumUtils.ParseEnum<Result>(param.Key, Result.NONE), ResultLimb.Both, param.Value ) ).ToArray();
 		}
 
 		/// <summary>

@@ -119,19 +119,19 @@ public abstract class JumpType
 	/// <summary>Is this test limb supported by the test</summary>
 	public bool IsLimbSupported(ResultLimb trialLimb)
 	{
-		// Both and Asymmetry need a combined result (None or BothLeftRight); Left and Right need
+		// Both and Asymmetry need a combined result (Both or BothLeftRight); Left and Right need
 		// per-side results (LeftRight or BothLeftRight). With LeftRight, for example, Left is
 		// supported but Both is not.
 		switch (trialLimb)
 		{
 			case ResultLimb.Both:
-				return PossibleLimb == PossibleLimbs.None || PossibleLimb == PossibleLimbs.BothLeftRight;
+				return PossibleLimb == PossibleLimbs.Both || PossibleLimb == PossibleLimbs.BothLeftRight;
 			case ResultLimb.Left:
 				return PossibleLimb == PossibleLimbs.LeftRight || PossibleLimb == PossibleLimbs.BothLeftRight;
 			case ResultLimb.Right:
 				return PossibleLimb == PossibleLimbs.LeftRight || PossibleLimb == PossibleLimbs.BothLeftRight;
 			case ResultLimb.Asymmetry:
-				return PossibleLimb == PossibleLimbs.None || PossibleLimb == PossibleLimbs.BothLeftRight;
+				return PossibleLimb == PossibleLimbs.Both || PossibleLimb == PossibleLimbs.BothLeftRight;
 			// Any other limb value is never supported.
 			default:
 				return false;
@@ -155,7 +155,7 @@ public abstract class JumpType
 	public abstract IEnumerable<Result> SupportedResults { get; }
 
 	/// <summary>Must return the minimum recording output required to successfully complete this test</summary>
-	public virtual RecordingOutput MinimumRequiredRecordingOutput => RecordingOutput.One_N;
+	public virtual RecordingOutput MinimumRequiredRecordingOutput => RecordingOutput.ForceZ;
 
 	/// <summary>Returns true if the test is a treated the same as a Jump Test by the device </summary>
 	public virtual bool IsJumpTest => false;

@@ -48,7 +48,7 @@ namespace ELTENOR.Model
         /// <summary>
         /// Gets a value indicating whether this <see cref="JumpTypeParam"/> has a limb set.
         /// </summary>
-        public bool HasLimb => Limb != ResultLimb.NoResultLimb;
+        public bool HasLimb => Limb != ResultLimb.None;
 
         /// <summary>
         /// Gets the jump standard mass as an external parameter, or null if no standard mass has been configured.
@@ -72,7 +72,7 @@ namespace ELTENOR.Model
                 // value is then appended, e.g. "Name [20kg]".
                 if (JumpType.HasJumpParam && HasJumpParamValue
                     && JumpParamValue > 0.0 && JumpParamValue != JumpType.JumpParamDefaultValue)
-                    result += @" [" + JumpType.FormatJumpParam(JumpParamValue, includeUnits: true) + @"]";
+                    result += @" [" + JumpType.FormatJumpParam(JumpParamValue, withUnits: true) + @"]";
                 return result;
             }
         }

@@ -73,7 +73,7 @@ namespace ELTENOR.Model
         /// A recording must give at least centre-of-pressure output, or the balance results cannot
         /// be computed.
         /// </summary>
-        public override RecordingOutput MinimumRequiredRecordingOutput { get { return RecordingOutput.BalanceCoP; } }
+        public override RecordingOutput MinimumRequiredRecordingOutput { get { return RecordingOutput.ForceZ | RecordingOutput.CentreOfPressureX | RecordingOutput.CentreOfPressureY; } }
 
         public override IEnumerable<Result> SupportedResults => SUPPORTED_RESULTS;
     }

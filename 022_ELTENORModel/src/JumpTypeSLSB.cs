@@ -97,7 +97,7 @@ namespace ELTENOR.Model
         /// </summary>
         /// <value>The device recording output.</value>
         public override RecordingOutput MinimumRequiredRecordingOutput => 
-            RecordingOutput.RawForceWithComOffset | RecordingOutput.TriggerTimes | RecordingOutput.TestDataTable;
+            RecordingOutput.ForceZ | RecordingOutput.CentreOfPressureX | RecordingOutput.CentreOfPressureY;
         #endregion
 
         #region Static Fields

@@ -31,5 +31,6 @@ namespace ELTENOR.Model
 		TrialThumbnail = 3,
 		SessionPhoto = 4,
 		SessionVideo = 5,
+		Other = 6,
 	}
 }

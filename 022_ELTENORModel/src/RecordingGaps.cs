@@ -54,7 +54,7 @@ namespace ELTENOR.Model {
 			var count = points.Count;
 			var lastIndex = count - 1;
 			for (int i = 0; i < count; i++) {
-				var si = points.SplitIndex(ctx, i, lastIndex, prevTime);
+				var si = points.SplitIndex(ctx, i, lastIndex, prevTime, -1);
 				if (si == null) {
 					break;
 				}

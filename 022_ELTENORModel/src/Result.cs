@@ -1140,6 +1140,18 @@ namespace ELTENOR.Model
         /// </summary>
         BAL_UNBALANCED_COUNT,
         BAL_MEAN_FORCE,
+        /// <summary>
+        /// Platform X Coordinate
+        /// </summary>
+        BAL_PLATFORM_COORD_X,
+        /// <summary>
+        /// Platform Y Coordinate
+        /// </summary>
+        BAL_PLATFORM_COORD_Y,
+        /// <summary>
+        /// Platform Z Coordinate
+        /// </summary>
+        BAL_PLATFORM_COORD_Z,
 
         #endregion
 
@@ -1258,7 +1270,128 @@ namespace ELTENOR.Model
         /// As the last member, this can be followed by new members without renumbering any existing
         /// code.
         /// </summary>
-        EIS_AVE_BREAKING_RFD
+        EIS_AVE_BREAKING_RFD,
+
+        #endregion
+
+        #region Evaluation results added with no earlier code (14680064)
+
+        /// <summary>
+        /// Eccentric Peak Acceleration
+        /// </summary>
+        ECCENTRIC_PEAK_ACCELERATION = 14680065,
+        /// <summary>
+        /// Eccentric Mean Acceleration
+        /// </summary>
+        ECCENTRIC_MEAN_ACCELERATION,
+        /// <summary>
+        /// Eccentric Mean Velocity
+        /// </summary>
+        ECCENTRIC_MEAN_VELOCITY,
+        /// <summary>
+        /// Peak Eccentric Force Time
+        /// </summary>
+        PEAK_ECCENTRIC_FORCE_TIME,
+        /// <summary>
+        /// Time to Peak Velocity
+        /// </summary>
+        TIME_TO_PEAK_VELOCITY,
+        /// <summary>
+        /// Eccentric / Contraction Duration Ratio
+        /// </summary>
+        ECCENTRIC_CONTRACTION_DURATION_RATIO,
+        /// <summary>
+        /// Start to Peak Eccentric Force Time
+        /// </summary>
+        START_TO_PEAK_ECCENTRIC_FORCE_TIME,
+        /// <summary>
+        /// Peak Eccentric Force to Concentric Time
+        /// </summary>
+        PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_TIME,
+        /// <summary>
+        /// Mean Force from Peak Eccentric Force to Concentric
+        /// </summary>
+        PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_MEAN_FORCE,
+        /// <summary>
+        /// Peak Eccentric Force to Concentric (% of Total Time)
+        /// </summary>
+        PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_TOTAL_PERCENT,
+        /// <summary>
+        /// Peak Eccentric Force to Concentric (% of Contraction Time)
+        /// </summary>
+        PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_CONTRACTION_PERCENT,
+        /// <summary>
+        /// Eccentric Impulse from Peak Force
+        /// </summary>
+        ECCENTRIC_IMPULSE_FROM_PEAK_FORCE,
+        /// <summary>
+        /// BM Relative Peak Net Take-off Force
+        /// </summary>
+        BODYMASS_RELATIVE_PEAK_NET_TAKEOFF_FORCE,
+        /// <summary>
+        /// BM Relative Peak Net Landing Force
+        /// </summary>
+        BODYMASS_RELATIVE_PEAK_NET_LANDING_FORCE,
+        /// <summary>
+        /// BM Relative Minimum Eccentric Force
+        /// </summary>
+        BODYMASS_RELATIVE_MIN_ECCENTRIC_FORCE,
+        /// <summary>
+        /// CMRJ Take-off Eccentric Mean Force
+        /// </summary>
+        CMRJ_TAKEOFF_ECC_MEAN_FORCE,
+        /// <summary>
+        /// CMRJ Take-off BM Relative Eccentric Mean Force
+        /// </summary>
+        CMRJ_TAKEOFF_BM_REL_ECC_MEAN_FORCE,
+        /// <summary>
+        /// CMRJ Take-off Eccentric Total Impulse
+        /// </summary>
+        CMRJ_TAKEOFF_ECC_TOTAL_IMPULSE,
+        /// <summary>
+        /// CMRJ Rebound Displacement at Start of Unweighting
+        /// </summary>
+        CMRJ_REBOUND_UNWEIGHTING_DISPLACEMENT,
+        /// <summary>
+        /// CMRJ Rebound Downward Excursion
+        /// </summary>
+        CMRJ_REBOUND_DOWNWARD_EXCURSION,
+        /// <summary>
+        /// CMRJ Rebound BM Relative Peak Drop Landing Force
+        /// </summary>
+        CMRJ_REBOUND_BM_REL_PEAK_DROP_LANDING_FORCE,
+        /// <summary>
+        /// CMRJ Rebound BM Relative Peak Drive-off Force
+        /// </summary>
+        CMRJ_REBOUND_BM_REL_PEAK_DRIVEOFF_FORCE,
+        /// <summary>
+        /// CMRJ Rebound BM Relative Contact Trough
+        /// </summary>
+        CMRJ_REBOUND_BM_REL_CONTACT_TROUGH,
+        /// <summary>
+        /// CMRJ Rebound Flight / Contact Time Ratio
+        /// </summary>
+        CMRJ_REBOUND_FLIGHT_CONTACT_TIME_RATIO,
+        /// <summary>
+        /// CMRJ Rebound Peak Visible Drive-off Force
+        /// </summary>
+        CMRJ_REBOUND_PEAK_VISIBLE_DRIVEOFF_FORCE,
+        /// <summary>
+        /// CMRJ Rebound BM Relative Peak Visible Drive-off Force
+        /// </summary>
+        CMRJ_REBOUND_BM_REL_PEAK_VISIBLE_DRIVEOFF_FORCE,
+        /// <summary>
+        /// CMRJ Rebound Drive-off RFD
+        /// </summary>
+        CMRJ_REBOUND_DRIVEOFF_RFD,
+        /// <summary>
+        /// Repeat End of Concentric Phase
+        /// </summary>
+        REPEAT_END_CONCENTRIC_PHASE,
+        /// <summary>
+        /// Repeat Concentric Duration
+        /// </summary>
+        REPEAT_CONCENTRIC_DURATION
 
         #endregion
     }
@@ -1310,7 +1443,11 @@ namespace ELTENOR.Model
         /// <summary>
         /// Asymmetry calculation
         /// </summary>
-        Asymmetry
+        Asymmetry,
+        /// <summary>
+        /// No limb set
+        /// </summary>
+        None = 255
     }
 
     /// <summary>

@@ -489,6 +489,9 @@ namespace ELTENOR.Model
 			new ResultDefinition(Result.BAL_BALANCE_DURATION, UnitType.Second, false, ResultGroup.BALANCE, 1),
 			new ResultDefinition(Result.BAL_UNBALANCED_COUNT, UnitType.NoUnit, false, ResultGroup.BALANCE),
 			new ResultDefinition(Result.BAL_MEAN_FORCE, UnitType.Newton, true, ResultGroup.BALANCE, 0),
+			new ResultDefinition(Result.BAL_PLATFORM_COORD_X, UnitType.Millimeter, false, ResultGroup.NONE, 0),
+			new ResultDefinition(Result.BAL_PLATFORM_COORD_Y, UnitType.Millimeter, false, ResultGroup.NONE, 0),
+			new ResultDefinition(Result.BAL_PLATFORM_COORD_Z, UnitType.Millimeter, false, ResultGroup.NONE, 0),
 
 			// STS Functional Results
 
@@ -511,6 +514,37 @@ namespace ELTENOR.Model
 			new ResultDefinition(Result.STS_BM_REL_PEAK_SITTING_FORCE, UnitType.NewtonPerKilo, false, ResultGroup.FUNCTIONAL, TrendDirection.Positive, 1),
 			new ResultDefinition(Result.STS_MEAN_SITTING_FORCE, UnitType.Newton, true, ResultGroup.FUNCTIONAL, TrendDirection.Positive, 0),
 			new ResultDefinition(Result.STS_BM_REL_MEAN_SITTING_FORCE, UnitType.NewtonPerKilo, false, ResultGroup.FUNCTIONAL, TrendDirection.Positive, 1),
+
+			// Evaluation results added with no earlier code
+			new ResultDefinition(Result.ECCENTRIC_PEAK_ACCELERATION, UnitType.MeterPerSecondPerSecond, false, ResultGroup.TAKEOFF, 2),
+			new ResultDefinition(Result.ECCENTRIC_MEAN_ACCELERATION, UnitType.MeterPerSecondPerSecond, false, ResultGroup.TAKEOFF, 2),
+			new ResultDefinition(Result.ECCENTRIC_MEAN_VELOCITY, UnitType.MeterPerSecond, false, ResultGroup.TAKEOFF, 2),
+			new ResultDefinition(Result.PEAK_ECCENTRIC_FORCE_TIME, UnitType.Second, false, ResultGroup.TAKEOFF, 3),
+			new ResultDefinition(Result.TIME_TO_PEAK_VELOCITY, UnitType.Second, false, ResultGroup.TAKEOFF, TrendDirection.Negative, 3),
+			new ResultDefinition(Result.ECCENTRIC_CONTRACTION_DURATION_RATIO, UnitType.Percent, false, ResultGroup.TAKEOFF, 1),
+			new ResultDefinition(Result.START_TO_PEAK_ECCENTRIC_FORCE_TIME, UnitType.Second, false, ResultGroup.TAKEOFF, 3),
+			new ResultDefinition(Result.PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_TIME, UnitType.Second, false, ResultGroup.TAKEOFF, 3),
+			new ResultDefinition(Result.PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_MEAN_FORCE, UnitType.Newton, false, ResultGroup.TAKEOFF, 0),
+			new ResultDefinition(Result.PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_TOTAL_PERCENT, UnitType.Percent, false, ResultGroup.TAKEOFF, 1),
+			new ResultDefinition(Result.PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_CONTRACTION_PERCENT, UnitType.Percent, false, ResultGroup.TAKEOFF, 1),
+			new ResultDefinition(Result.ECCENTRIC_IMPULSE_FROM_PEAK_FORCE, UnitType.NewtonSecond, true, ResultGroup.TAKEOFF, TrendDirection.Positive, 1),
+			new ResultDefinition(Result.BODYMASS_RELATIVE_PEAK_NET_TAKEOFF_FORCE, UnitType.NewtonPerKilo, false, ResultGroup.TAKEOFF, TrendDirection.Positive, 2),
+			new ResultDefinition(Result.BODYMASS_RELATIVE_PEAK_NET_LANDING_FORCE, UnitType.NewtonPerKilo, false, ResultGroup.LANDING, 2),
+			new ResultDefinition(Result.BODYMASS_RELATIVE_MIN_ECCENTRIC_FORCE, UnitType.NewtonPerKilo, false, ResultGroup.TAKEOFF, 2),
+			new ResultDefinition(Result.CMRJ_TAKEOFF_ECC_MEAN_FORCE, UnitType.Newton, true, ResultGroup.TAKEOFF, 0),
+			new ResultDefinition(Result.CMRJ_TAKEOFF_BM_REL_ECC_MEAN_FORCE, UnitType.NewtonPerKilo, false, ResultGroup.TAKEOFF, 2),
+			new ResultDefinition(Result.CMRJ_TAKEOFF_ECC_TOTAL_IMPULSE, UnitType.NewtonSecond, true, ResultGroup.TAKEOFF, 1),
+			new ResultDefinition(Result.CMRJ_REBOUND_UNWEIGHTING_DISPLACEMENT, UnitType.CentimeterSI, false, ResultGroup.REBOUND, 1),
+			new ResultDefinition(Result.CMRJ_REBOUND_DOWNWARD_EXCURSION, UnitType.Centimeter, false, ResultGroup.REBOUND, 1),
+			new ResultDefinition(Result.CMRJ_REBOUND_BM_REL_PEAK_DROP_LANDING_FORCE, UnitType.NewtonPerKilo, false, ResultGroup.REBOUND, 2),
+			new ResultDefinition(Result.CMRJ_REBOUND_BM_REL_PEAK_DRIVEOFF_FORCE, UnitType.NewtonPerKilo, false, ResultGroup.REBOUND, TrendDirection.Positive, 2),
+			new ResultDefinition(Result.CMRJ_REBOUND_BM_REL_CONTACT_TROUGH, UnitType.NewtonPerKilo, false, ResultGroup.REBOUND, 2),
+			new ResultDefinition(Result.CMRJ_REBOUND_FLIGHT_CONTACT_TIME_RATIO, UnitType.NoUnit, false, ResultGroup.REBOUND, TrendDirection.Positive, 2),
+			new ResultDefinition(Result.CMRJ_REBOUND_PEAK_VISIBLE_DRIVEOFF_FORCE, UnitType.Newton, true, ResultGroup.REBOUND, TrendDirection.Positive, 0),
+			new ResultDefinition(Result.CMRJ_REBOUND_BM_REL_PEAK_VISIBLE_DRIVEOFF_FORCE, UnitType.NewtonPerKilo, false, ResultGroup.REBOUND, TrendDirection.Positive, 2),
+			new ResultDefinition(Result.CMRJ_REBOUND_DRIVEOFF_RFD, UnitType.NewtonPerSecond, true, ResultGroup.REBOUND, TrendDirection.Positive, 0),
+			new ResultDefinition(Result.REPEAT_END_CONCENTRIC_PHASE, UnitType.Second, false, true, ResultGroup.TAKEOFF, 3),
+			new ResultDefinition(Result.REPEAT_CONCENTRIC_DURATION, UnitType.Second, false, true, ResultGroup.TAKEOFF, 3),
         };
 
 		/// <summary>

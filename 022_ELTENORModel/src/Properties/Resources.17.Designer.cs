@@ -636,5 +636,575 @@ namespace ELTENOR.Model.Properties {
                 return ResourceManager.GetString("WeightResultTypeEnum_Measuring", resourceCulture);
             }
         }
+        
+        public static string RESULT_ECCENTRIC_PEAK_ACCELERATION {
+            get {
+                return ResourceManager.GetString("RESULT_ECCENTRIC_PEAK_ACCELERATION", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_ECCENTRIC_PEAK_ACCELERATION_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_ECCENTRIC_PEAK_ACCELERATION_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_ECCENTRIC_MEAN_ACCELERATION {
+            get {
+                return ResourceManager.GetString("RESULT_ECCENTRIC_MEAN_ACCELERATION", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_ECCENTRIC_MEAN_ACCELERATION_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_ECCENTRIC_MEAN_ACCELERATION_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_ECCENTRIC_MEAN_VELOCITY {
+            get {
+                return ResourceManager.GetString("RESULT_ECCENTRIC_MEAN_VELOCITY", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_ECCENTRIC_MEAN_VELOCITY_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_ECCENTRIC_MEAN_VELOCITY_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_PEAK_ECCENTRIC_FORCE_TIME {
+            get {
+                return ResourceManager.GetString("RESULT_PEAK_ECCENTRIC_FORCE_TIME", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_PEAK_ECCENTRIC_FORCE_TIME_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_PEAK_ECCENTRIC_FORCE_TIME_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_TIME_TO_PEAK_VELOCITY {
+            get {
+                return ResourceManager.GetString("RESULT_TIME_TO_PEAK_VELOCITY", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_TIME_TO_PEAK_VELOCITY_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_TIME_TO_PEAK_VELOCITY_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_ECCENTRIC_CONTRACTION_DURATION_RATIO {
+            get {
+                return ResourceManager.GetString("RESULT_ECCENTRIC_CONTRACTION_DURATION_RATIO", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_ECCENTRIC_CONTRACTION_DURATION_RATIO_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_ECCENTRIC_CONTRACTION_DURATION_RATIO_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_START_TO_PEAK_ECCENTRIC_FORCE_TIME {
+            get {
+                return ResourceManager.GetString("RESULT_START_TO_PEAK_ECCENTRIC_FORCE_TIME", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_START_TO_PEAK_ECCENTRIC_FORCE_TIME_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_START_TO_PEAK_ECCENTRIC_FORCE_TIME_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_TIME {
+            get {
+                return ResourceManager.GetString("RESULT_PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_TIME", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_TIME_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_TIME_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_MEAN_FORCE {
+            get {
+                return ResourceManager.GetString("RESULT_PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_MEAN_FORCE", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_MEAN_FORCE_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_MEAN_FORCE_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_TOTAL_PERCENT {
+            get {
+                return ResourceManager.GetString("RESULT_PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_TOTAL_PERCENT", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_TOTAL_PERCENT_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_TOTAL_PERCENT_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_CONTRACTION_PERCENT {
+            get {
+                return ResourceManager.GetString("RESULT_PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_CONTRACTION_PERCENT", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_CONTRACTION_PERCENT_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_CONTRACTION_PERCENT_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_ECCENTRIC_IMPULSE_FROM_PEAK_FORCE {
+            get {
+                return ResourceManager.GetString("RESULT_ECCENTRIC_IMPULSE_FROM_PEAK_FORCE", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_ECCENTRIC_IMPULSE_FROM_PEAK_FORCE_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_ECCENTRIC_IMPULSE_FROM_PEAK_FORCE_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_ECCENTRIC_IMPULSE_FROM_PEAK_FORCE_LEFT {
+            get {
+                return ResourceManager.GetString("RESULT_ECCENTRIC_IMPULSE_FROM_PEAK_FORCE_LEFT", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_ECCENTRIC_IMPULSE_FROM_PEAK_FORCE_LEFT_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_ECCENTRIC_IMPULSE_FROM_PEAK_FORCE_LEFT_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_ECCENTRIC_IMPULSE_FROM_PEAK_FORCE_RIGHT {
+            get {
+                return ResourceManager.GetString("RESULT_ECCENTRIC_IMPULSE_FROM_PEAK_FORCE_RIGHT", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_ECCENTRIC_IMPULSE_FROM_PEAK_FORCE_RIGHT_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_ECCENTRIC_IMPULSE_FROM_PEAK_FORCE_RIGHT_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_ECCENTRIC_IMPULSE_FROM_PEAK_FORCE_ASYMMETRY {
+            get {
+                return ResourceManager.GetString("RESULT_ECCENTRIC_IMPULSE_FROM_PEAK_FORCE_ASYMMETRY", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_ECCENTRIC_IMPULSE_FROM_PEAK_FORCE_ASYMMETRY_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_ECCENTRIC_IMPULSE_FROM_PEAK_FORCE_ASYMMETRY_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_BODYMASS_RELATIVE_PEAK_NET_TAKEOFF_FORCE {
+            get {
+                return ResourceManager.GetString("RESULT_BODYMASS_RELATIVE_PEAK_NET_TAKEOFF_FORCE", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_BODYMASS_RELATIVE_PEAK_NET_TAKEOFF_FORCE_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_BODYMASS_RELATIVE_PEAK_NET_TAKEOFF_FORCE_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_BODYMASS_RELATIVE_PEAK_NET_LANDING_FORCE {
+            get {
+                return ResourceManager.GetString("RESULT_BODYMASS_RELATIVE_PEAK_NET_LANDING_FORCE", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_BODYMASS_RELATIVE_PEAK_NET_LANDING_FORCE_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_BODYMASS_RELATIVE_PEAK_NET_LANDING_FORCE_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_BODYMASS_RELATIVE_MIN_ECCENTRIC_FORCE {
+            get {
+                return ResourceManager.GetString("RESULT_BODYMASS_RELATIVE_MIN_ECCENTRIC_FORCE", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_BODYMASS_RELATIVE_MIN_ECCENTRIC_FORCE_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_BODYMASS_RELATIVE_MIN_ECCENTRIC_FORCE_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_TAKEOFF_ECC_MEAN_FORCE {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_TAKEOFF_ECC_MEAN_FORCE", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_TAKEOFF_ECC_MEAN_FORCE_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_TAKEOFF_ECC_MEAN_FORCE_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_TAKEOFF_ECC_MEAN_FORCE_LEFT {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_TAKEOFF_ECC_MEAN_FORCE_LEFT", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_TAKEOFF_ECC_MEAN_FORCE_LEFT_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_TAKEOFF_ECC_MEAN_FORCE_LEFT_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_TAKEOFF_ECC_MEAN_FORCE_RIGHT {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_TAKEOFF_ECC_MEAN_FORCE_RIGHT", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_TAKEOFF_ECC_MEAN_FORCE_RIGHT_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_TAKEOFF_ECC_MEAN_FORCE_RIGHT_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_TAKEOFF_ECC_MEAN_FORCE_ASYMMETRY {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_TAKEOFF_ECC_MEAN_FORCE_ASYMMETRY", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_TAKEOFF_ECC_MEAN_FORCE_ASYMMETRY_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_TAKEOFF_ECC_MEAN_FORCE_ASYMMETRY_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_TAKEOFF_BM_REL_ECC_MEAN_FORCE {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_TAKEOFF_BM_REL_ECC_MEAN_FORCE", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_TAKEOFF_BM_REL_ECC_MEAN_FORCE_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_TAKEOFF_BM_REL_ECC_MEAN_FORCE_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_TAKEOFF_ECC_TOTAL_IMPULSE {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_TAKEOFF_ECC_TOTAL_IMPULSE", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_TAKEOFF_ECC_TOTAL_IMPULSE_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_TAKEOFF_ECC_TOTAL_IMPULSE_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_TAKEOFF_ECC_TOTAL_IMPULSE_LEFT {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_TAKEOFF_ECC_TOTAL_IMPULSE_LEFT", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_TAKEOFF_ECC_TOTAL_IMPULSE_LEFT_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_TAKEOFF_ECC_TOTAL_IMPULSE_LEFT_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_TAKEOFF_ECC_TOTAL_IMPULSE_RIGHT {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_TAKEOFF_ECC_TOTAL_IMPULSE_RIGHT", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_TAKEOFF_ECC_TOTAL_IMPULSE_RIGHT_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_TAKEOFF_ECC_TOTAL_IMPULSE_RIGHT_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_TAKEOFF_ECC_TOTAL_IMPULSE_ASYMMETRY {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_TAKEOFF_ECC_TOTAL_IMPULSE_ASYMMETRY", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_TAKEOFF_ECC_TOTAL_IMPULSE_ASYMMETRY_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_TAKEOFF_ECC_TOTAL_IMPULSE_ASYMMETRY_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_UNWEIGHTING_DISPLACEMENT {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_UNWEIGHTING_DISPLACEMENT", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_UNWEIGHTING_DISPLACEMENT_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_UNWEIGHTING_DISPLACEMENT_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_DOWNWARD_EXCURSION {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_DOWNWARD_EXCURSION", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_DOWNWARD_EXCURSION_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_DOWNWARD_EXCURSION_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_BM_REL_PEAK_DROP_LANDING_FORCE {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_BM_REL_PEAK_DROP_LANDING_FORCE", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_BM_REL_PEAK_DROP_LANDING_FORCE_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_BM_REL_PEAK_DROP_LANDING_FORCE_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_BM_REL_PEAK_DRIVEOFF_FORCE {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_BM_REL_PEAK_DRIVEOFF_FORCE", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_BM_REL_PEAK_DRIVEOFF_FORCE_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_BM_REL_PEAK_DRIVEOFF_FORCE_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_BM_REL_CONTACT_TROUGH {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_BM_REL_CONTACT_TROUGH", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_BM_REL_CONTACT_TROUGH_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_BM_REL_CONTACT_TROUGH_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_FLIGHT_CONTACT_TIME_RATIO {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_FLIGHT_CONTACT_TIME_RATIO", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_FLIGHT_CONTACT_TIME_RATIO_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_FLIGHT_CONTACT_TIME_RATIO_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_PEAK_VISIBLE_DRIVEOFF_FORCE {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_PEAK_VISIBLE_DRIVEOFF_FORCE", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_PEAK_VISIBLE_DRIVEOFF_FORCE_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_PEAK_VISIBLE_DRIVEOFF_FORCE_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_PEAK_VISIBLE_DRIVEOFF_FORCE_LEFT {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_PEAK_VISIBLE_DRIVEOFF_FORCE_LEFT", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_PEAK_VISIBLE_DRIVEOFF_FORCE_LEFT_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_PEAK_VISIBLE_DRIVEOFF_FORCE_LEFT_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_PEAK_VISIBLE_DRIVEOFF_FORCE_RIGHT {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_PEAK_VISIBLE_DRIVEOFF_FORCE_RIGHT", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_PEAK_VISIBLE_DRIVEOFF_FORCE_RIGHT_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_PEAK_VISIBLE_DRIVEOFF_FORCE_RIGHT_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_PEAK_VISIBLE_DRIVEOFF_FORCE_ASYMMETRY {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_PEAK_VISIBLE_DRIVEOFF_FORCE_ASYMMETRY", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_PEAK_VISIBLE_DRIVEOFF_FORCE_ASYMMETRY_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_PEAK_VISIBLE_DRIVEOFF_FORCE_ASYMMETRY_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_BM_REL_PEAK_VISIBLE_DRIVEOFF_FORCE {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_BM_REL_PEAK_VISIBLE_DRIVEOFF_FORCE", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_BM_REL_PEAK_VISIBLE_DRIVEOFF_FORCE_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_BM_REL_PEAK_VISIBLE_DRIVEOFF_FORCE_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_DRIVEOFF_RFD {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_DRIVEOFF_RFD", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_DRIVEOFF_RFD_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_DRIVEOFF_RFD_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_DRIVEOFF_RFD_LEFT {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_DRIVEOFF_RFD_LEFT", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_DRIVEOFF_RFD_LEFT_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_DRIVEOFF_RFD_LEFT_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_DRIVEOFF_RFD_RIGHT {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_DRIVEOFF_RFD_RIGHT", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_DRIVEOFF_RFD_RIGHT_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_DRIVEOFF_RFD_RIGHT_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_DRIVEOFF_RFD_ASYMMETRY {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_DRIVEOFF_RFD_ASYMMETRY", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_CMRJ_REBOUND_DRIVEOFF_RFD_ASYMMETRY_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_CMRJ_REBOUND_DRIVEOFF_RFD_ASYMMETRY_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_REPEAT_END_CONCENTRIC_PHASE {
+            get {
+                return ResourceManager.GetString("RESULT_REPEAT_END_CONCENTRIC_PHASE", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_REPEAT_END_CONCENTRIC_PHASE_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_REPEAT_END_CONCENTRIC_PHASE_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_REPEAT_CONCENTRIC_DURATION {
+            get {
+                return ResourceManager.GetString("RESULT_REPEAT_CONCENTRIC_DURATION", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_REPEAT_CONCENTRIC_DURATION_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_REPEAT_CONCENTRIC_DURATION_DESC", resourceCulture);
+            }
+        }
+        
+        public static string CHARACTERISTIC_POINT_PEAK_ECCENTRIC_FORCE {
+            get {
+                return ResourceManager.GetString("CHARACTERISTIC_POINT_PEAK_ECCENTRIC_FORCE", resourceCulture);
+            }
+        }
+        
+        public static string CHARACTERISTIC_POINT_PEAK_ECCENTRIC_VELOCITY {
+            get {
+                return ResourceManager.GetString("CHARACTERISTIC_POINT_PEAK_ECCENTRIC_VELOCITY", resourceCulture);
+            }
+        }
+        
+        public static string CHARACTERISTIC_POINT_PEAK_CONCENTRIC_VELOCITY {
+            get {
+                return ResourceManager.GetString("CHARACTERISTIC_POINT_PEAK_CONCENTRIC_VELOCITY", resourceCulture);
+            }
+        }
+        
+        public static string ResultLimb_None {
+            get {
+                return ResourceManager.GetString("ResultLimb_None", resourceCulture);
+            }
+        }
+        
+        public static string TimeFilterType_ThisWeek {
+            get {
+                return ResourceManager.GetString("TimeFilterType_ThisWeek", resourceCulture);
+            }
+        }
+        
+        public static string TimeFilterType_ThisMonth {
+            get {
+                return ResourceManager.GetString("TimeFilterType_ThisMonth", resourceCulture);
+            }
+        }
+        
+        public static string TimeFilterType_ThisYear {
+            get {
+                return ResourceManager.GetString("TimeFilterType_ThisYear", resourceCulture);
+            }
+        }
     }
 }

@@ -217,6 +217,42 @@ namespace ELTENOR.Model.Properties {
             }
         }
         
+        public static string RESULT_BAL_PLATFORM_COORD_X {
+            get {
+                return ResourceManager.GetString("RESULT_BAL_PLATFORM_COORD_X", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_BAL_PLATFORM_COORD_X_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_BAL_PLATFORM_COORD_X_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_BAL_PLATFORM_COORD_Y {
+            get {
+                return ResourceManager.GetString("RESULT_BAL_PLATFORM_COORD_Y", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_BAL_PLATFORM_COORD_Y_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_BAL_PLATFORM_COORD_Y_DESC", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_BAL_PLATFORM_COORD_Z {
+            get {
+                return ResourceManager.GetString("RESULT_BAL_PLATFORM_COORD_Z", resourceCulture);
+            }
+        }
+        
+        public static string RESULT_BAL_PLATFORM_COORD_Z_DESC {
+            get {
+                return ResourceManager.GetString("RESULT_BAL_PLATFORM_COORD_Z_DESC", resourceCulture);
+            }
+        }
+        
         public static string RESULT_BAL_UNBALANCED_COUNT {
             get {
                 return ResourceManager.GetString("RESULT_BAL_UNBALANCED_COUNT", resourceCulture);
