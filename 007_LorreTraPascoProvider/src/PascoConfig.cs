@@ -15,7 +15,7 @@ namespace LorreTra.PascoProvider
     /// <summary>
     /// The recording type for the Pasco configuration target platform
     /// </summary>
-    public RecordingType TargetPlatformType { get; set; } = RecordingType.DualPlate;
+    public RecordingType TargetPlatformType { get; set; } = RecordingType.Dual;
 
     #endregion
 

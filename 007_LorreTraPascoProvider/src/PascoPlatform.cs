@@ -40,10 +40,10 @@ namespace LorreTra.PascoProvider
     {
       get
       {
-        // The two parts are OR-ed together: Dual or Single for the primary plates, plus Quad when
-        // AuxB is set, or Auxiliary when only AuxA is set.
-        return (PlateRight != null ? RecordingType.DualPlate : RecordingType.SinglePlate) |
-          (PlateAuxB != null ? RecordingType.QuadPlate : PlateAuxA != null ? RecordingType.Auxiliary : RecordingType.None);
+        // The two parts are OR-ed together: Dual or Single for the primary plates, plus AuxDual when
+        // AuxB is set, or AuxSingle when only AuxA is set.
+        return (PlateRight != null ? RecordingType.Dual : RecordingType.Single) |
+          (PlateAuxB != null ? RecordingType.AuxDual : PlateAuxA != null ? RecordingType.AuxSingle : RecordingType.None);
       }
     }
 
@@ -54,10 +54,9 @@ namespace LorreTra.PascoProvider
     {
       get
       {
-        return RecordingOutput.Forces |
-               RecordingOutput.Moments |
-               RecordingOutput.COPs |
-               RecordingOutput.ComponentForces;
+        return RecordingOutput.ForceZ |
+               RecordingOutput.CentreOfPressureX | RecordingOutput.CentreOfPressureY |
+               RecordingOutput.ForceComponents;
       }
     }
 
@@ -145,7 +144,7 @@ namespace LorreTra.PascoProvider
     /// <param name="auxBPlate">The auxiliary B plate</param>
     public PascoPlatform(PascoPlate leftPlate, PascoPlate rightPlate, PascoPlate auxAPlate, PascoPlate auxBPlate)
     {
-      if (auxBPlate == null && auxBPlate != null)
+      if (auxAPlate == null && auxBPlate != null)
       {
         throw new PascoException("An Auxiliary A plate must be specified in addition to a B plate");
       }

@@ -400,7 +400,7 @@ namespace LorreTra.PascoProvider
         PascoPlate auxBPlate = null;
 
         // Firstly setup the primary pairing or singleton
-        if (rows.HasFlag(RecordingType.DualPlate))
+        if (rows.HasFlag(RecordingType.Dual))
         {
           // We need a pair of plates to satisfy the Platform config
           (leftPlate, rightPlate) = this._PopPlatePair();
@@ -419,12 +419,12 @@ namespace LorreTra.PascoProvider
         }
 
         // Setup the auxiliary pairing or singleton
-        if (rows.HasFlag(RecordingType.QuadPlate))
+        if (rows.HasFlag(RecordingType.AuxDual))
         {
           // The auxiliary plates are taken as a pair
           (auxAPlate, auxBPlate) = this._PopPlatePair();
         }
-        else if (rows.HasFlag(RecordingType.Auxiliary))
+        else if (rows.HasFlag(RecordingType.AuxSingle))
         {
           // A single plate is used for the aux plate
           auxAPlate = this._PopSinglePlate();
@@ -445,7 +445,7 @@ namespace LorreTra.PascoProvider
           Resources.PROVIDER_NAME_PASCO,
           platform.PlatformType,
           platform.PlatformOutput,
-          Enumerable.Repeat<IPlateInfo>(PascoPlateInfo.Instance, pascoPlateCount).ToArray()));
+          Enumerable.Repeat<IPlateInfo>(PascoPlateInfo.Instance, platform.PlatformType.PlateCount()).ToArray()));
       }
     }
 
@@ -603,7 +603,7 @@ namespace LorreTra.PascoProvider
     /// True if successful, false otherwise
     /// </returns>
     public override bool StartSampling(int sampleFrequency,
-      RecordingOutput outputs, RecordingOutput minimumRequiredOutputs = RecordingOutput.Forces)
+      RecordingOutput outputs, RecordingOutput minimumRequiredOutputs = RecordingOutput.ForceZ)
     {
       if (this.IsSampling)
       {
@@ -627,7 +627,7 @@ namespace LorreTra.PascoProvider
           sampleFrequency));
       }
 
-      _includeComponentsOutput = outputs.HasFlag(RecordingOutput.ComponentForces);
+      _includeComponentsOutput = outputs.HasFlag(RecordingOutput.ForceComponents);
 
       try
       {
@@ -734,7 +734,7 @@ namespace LorreTra.PascoProvider
       }
 
       // Tare with every output apart from the individual force components
-      StartSampling(TARE_FREQUENCY, RecordingOutput.ComponentForces - 1, RecordingOutput.Forces);
+      StartSampling(TARE_FREQUENCY, RecordingOutput.ForceComponents - 1, RecordingOutput.ForceZ);
       // The flag is set only after StartSampling, so ticks before this point are decoded as normal
       // data.
       _autoZeroActive = true;

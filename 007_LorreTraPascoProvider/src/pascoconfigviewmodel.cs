@@ -42,13 +42,13 @@ namespace LorreTra.PascoProvider
             AuxPlateAssignments = EnumUtils.GetEnumDataItems(typeof(AuxPlateAssignment));
 
             // Derive the primary/aux plate assignments from the target platform type.
-            _primaryAssignment = (_config.TargetPlatformType.HasFlag(RecordingType.Primary_Single)
+            _primaryAssignment = (_config.TargetPlatformType.HasFlag(RecordingType.Single)
                 ? PrimaryPlateAssignment.Single : PrimaryPlateAssignment.Dual);
             // Aux_Single wins over Aux_Dual if both flags are set; with neither, the aux plates
             // show as None.
-            _auxAssignment = (_config.TargetPlatformType.HasFlag(RecordingType.Aux_Single)
+            _auxAssignment = (_config.TargetPlatformType.HasFlag(RecordingType.AuxSingle)
                 ? AuxPlateAssignment.Single 
-                : _config.TargetPlatformType.HasFlag(RecordingType.Aux_Dual) ? AuxPlateAssignment.Dual
+                : _config.TargetPlatformType.HasFlag(RecordingType.AuxDual) ? AuxPlateAssignment.Dual
                 : AuxPlateAssignment.None) ;
         }
 
@@ -173,13 +173,13 @@ namespace LorreTra.PascoProvider
         {
             // Use primary/aux assignment to update target device types
             _config.TargetPlatformType = (PrimaryAssignment == PrimaryPlateAssignment.Single) 
-                ? RecordingType.Primary_Single : RecordingType.Primary_Dual;
+                ? RecordingType.Single : RecordingType.Dual;
 
             // With None, no aux flag is added, so the type holds only the primary flag.
             if (AuxAssignment != AuxPlateAssignment.None)
             {
                 _config.TargetPlatformType |= (AuxAssignment == AuxPlateAssignment.Single) 
-                    ? RecordingType.Aux_Single : RecordingType.Aux_Dual; 
+                    ? RecordingType.AuxSingle : RecordingType.AuxDual; 
             }
 
             // Re-initialise with the new configuration

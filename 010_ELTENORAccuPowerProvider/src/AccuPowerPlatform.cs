@@ -182,7 +182,7 @@ namespace ELTENOR.AccuPowerProvider
 
         public ELTENOR.Sample.RecordingOutput PlatformOutput
         {
-            get { return ELTENOR.Sample.RecordingOutput.Forces6 | ELTENOR.Sample.RecordingOutput.CalibratedIndex | ELTENOR.Sample.RecordingOutput.CenterOfPressure; }
+            get { return ELTENOR.Sample.RecordingOutputs.AllForces | ELTENOR.Sample.RecordingOutput.CustomComponents | ELTENOR.Sample.RecordingOutput.CentreOfPressureX | ELTENOR.Sample.RecordingOutput.CentreOfPressureY; }
         }
 
         public async Task<bool> Initialize(String portName, AccuPowerLeftRightEnum assignment, String calibrationFilePath, String secondCalibrationFilePath = null)
@@ -1004,7 +1004,7 @@ namespace ELTENOR.AccuPowerProvider
             if (point.IsDual)
             {
                 // With the RightLeft assignment, plate 1 is reported as left and plate 0 as right.
-                return Assignment == AccuPowerLeftRightEnum.LeftRight ?
+                return Assignment == AccuPowerLeftRightEnum.MasterLeftSlaveRight ?
                     DecodeSamplePoint(point, extractValues(point, 0), extractValues(point, 1), IsIncludeCustomOutput) :
                     DecodeSamplePoint(point, extractValues(point, 1), extractValues(point, 0), IsIncludeCustomOutput);
             }

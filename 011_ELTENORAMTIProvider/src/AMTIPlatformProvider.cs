@@ -228,7 +228,7 @@ namespace ELTENOR.AMTIProvider
 		/// <returns>True if the provider was in a valid state and sampling is now started, otherwise false</returns>
 		/// <exception cref="InvalidOperationException">The provider platforms or sampling state prevent starting the provider</exception>
 		/// <exception cref="AMTIException">An error occurred during sampling starting</exception>
-		public override bool StartSampling(int sampleFrequency, RecordingOutput outputs, RecordingOutput minimumRequiredOutputs = RecordingOutput.Force)
+		public override bool StartSampling(int sampleFrequency, RecordingOutput outputs, RecordingOutput minimumRequiredOutputs = RecordingOutput.ForceZ)
 		{
 			// Check if already sampling - allows Zeroing to trigger sampling start without the need for knowledge whether sampling is already active
 			if (IsSampling)
@@ -252,7 +252,7 @@ namespace ELTENOR.AMTIProvider
 				AMTIAccess.SetSampleFrequency(sampleFrequency);
 
 				// Check whether custom components required
-				_includeCustomOutput = outputs.HasFlag(RecordingOutput.Custom);
+				_includeCustomOutput = outputs.HasFlag(RecordingOutput.CustomComponents);
 
 				// Reset timebase state
 				lock (_sampleLocker)
@@ -380,7 +380,7 @@ namespace ELTENOR.AMTIProvider
 				var _tareFrequency = TARE_FREQUENCY;
 
 				// Start sampling (only if required)
-				if (!StartSampling(_tareFrequency, RecordingOutput.Force | RecordingOutput.Moments | RecordingOutput.CoP | RecordingOutput.Torque | RecordingOutput.Components))
+				if (!StartSampling(_tareFrequency, RecordingOutput.ForceZ | RecordingOutput.CustomComponents | RecordingOutput.CentreOfPressureX | RecordingOutput.CentreOfPressureY | RecordingOutput.ForceComponents))
 				{
 					return false;
 				}
@@ -683,7 +683,7 @@ namespace ELTENOR.AMTIProvider
 			// Create plate
 			var _plate = new AMTIPlate(deviceIdx, _deviceCount, _sn, device, _config);
 			// A plate without force output is skipped, but it has already used its device index.
-			if (!_plate.PlatformOutput.HasFlag(RecordingOutput.Force))
+			if (!_plate.PlatformOutput.HasFlag(RecordingOutput.ForceZ))
 			{
 				// SKip this plate since it doesn't have force output
 				return null;

@@ -13,7 +13,7 @@ namespace ELTENOR.KistlerProvider
       // tracing
       public static TraceSource Trace => PlatformTrace.Source;
 
-      public Type PlatformProviderType => typeof( KistlerConfig );
+      public Type PlatformProviderType => typeof( KistlerPlatformProvider );
 
       public bool EditProviderConfig( IPlatformProvider provider, object parent )
       {

@@ -120,3 +120,20 @@ namespace ELTENOR.KistlerProvider
    }
 
 }
+
+namespace ELTENOR.KistlerProvider
+{
+   /// <summary>
+   /// A force plate as a Device of the data server's DeviceConfiguration.xml: the name the server
+   /// knows it by, its type and serial number, its first DAQ (amplifier) channel and its internal
+   /// amplifier settings.
+   /// </summary>
+   public class KistlerDevice
+   {
+      public string Name { get; set; }
+      public string Type { get; set; }
+      public string SerialNumber { get; set; }
+      public int AmpChannel { get; set; }
+      public KistlerInternalAmp InternalAmp { get; set; } = new KistlerInternalAmp();
+   }
+}

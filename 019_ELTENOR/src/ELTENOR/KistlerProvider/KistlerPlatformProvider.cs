@@ -259,10 +259,10 @@ namespace ELTENOR.KistlerProvider
 
                 // Create IDaqControl object - we don't currently use IDaqControlEvents
                 // to notifiy receipt of samples - we poll instead...
-                IDaqControl dataServerDaqControl = _dataServer.CreateDaqObject(configFile,
+                IDaqControl dataServerDaqControl = (IDaqControl)_dataServer.CreateDaqObject(configFile,
                                                 (BoardType)KistlerConfig.BoardType, KistlerConfig.BoardNo);
 
-                IDeviceCollection devices = dataServerDaqControl.GetDeviceCollection();
+                IDeviceCollection devices = (IDeviceCollection)dataServerDaqControl.GetDeviceCollection();
 
                 // The device collection is read first, then the acquisition is stopped so the
                 // device starts out idle. Sampling is started later through _StartSampling.
@@ -300,7 +300,7 @@ namespace ELTENOR.KistlerProvider
         public override bool StartSampling(
             int sampleFrequency,
             RecordingOutput outputs,
-            RecordingOutput minimumRequiredOutputs = RecordingOutput.Raw)
+            RecordingOutput minimumRequiredOutputs = RecordingOutput.ForceZ)
         {
             return _StartSampling(sampleFrequency, outputs, false);
         }
@@ -334,7 +334,7 @@ namespace ELTENOR.KistlerProvider
 
             // Sampling for the tare starts with offsets read (readOffsets true) and with all
             // outputs, at the fixed TARE_FREQUENCY.
-            if (!_StartSampling(TARE_FREQUENCY, RecordingOutput.All, true))
+            if (!_StartSampling(TARE_FREQUENCY, RecordingOutputs.All, true))
                 return false;
 
             // Auto zero activity can start now
@@ -491,8 +491,8 @@ namespace ELTENOR.KistlerProvider
                     string.IsNullOrWhiteSpace(platContig.Name) ? string.Format("Kistler-{0}", _kistlerPlatforms.Count) : platContig.Name,
                     kistlerPlatform.SerialNumber,
                     ProviderName + ";" + KistlerConfig.BoardType.ToString() + ";" + kistlerPlatform.DataSource,
-                    platContig.IsSingle ? RecordingType.SinglePlatform : RecordingType.DualPlatform,
-                    RecordingOutput.ForceAll, 
+                    platContig.IsSingle ? RecordingType.Single : RecordingType.Dual,
+                    RecordingOutputs.All, 
                     null);
 
                 _platforms.Add(platform);
@@ -527,8 +527,8 @@ namespace ELTENOR.KistlerProvider
                 // Now start the daqControl object
                 _daqControl.Start(sampleFrequency, 0, TriggerType.trigImmediate, (RangeType)KistlerConfig.RangeType);
 
-                _includeComponentOutput = outputs.HasFlag(RecordingOutput.Component);
-                _includeCustomOutput = outputs.HasFlag(RecordingOutput.Custom);
+                _includeComponentOutput = outputs.HasFlag(RecordingOutput.ForceComponents);
+                _includeCustomOutput = outputs.HasFlag(RecordingOutput.CustomComponents);
 
                 // Any timer left from an earlier run is disposed before the new one is created, so
                 // only one polling timer ever exists.
