@@ -26,7 +26,7 @@ namespace LorreTra.ClientModel
         public bool IsRemoved { get => Update.IsRemoved(); }
         public bool IsHidden { get => Update.IsHidden(); }
         public bool IsRemovedOrHidden { get => Update.IsRemovedOrHidden(); }
-        public bool IsNoChange { get => (Update == UpdateType.Keep); }
+        public bool IsNoChange { get => (Update == UpdateType.Existed); }
         public EntityPart Part { get; }
         private IEntity _Value = null;
         public IEntity Value
@@ -94,7 +94,7 @@ namespace LorreTra.ClientModel
             // print.
             if (((flags.HasFlag(ClientActionInfoFlag.Id))
                     || (doValue && (Value == null) && IsRemoved))
-                && ((Update != UpdateType.Add) || (EntityId != null)))
+                && ((Update != UpdateType.Created) || (EntityId != null)))
                 info.Append((EntityId == null) ? $"{((info.Length == 0) ? "" : joiner)}<NOID>"
                     : $"{((info.Length == 0) ? "" : joiner)}{EntityId.Id}");
 

@@ -9,15 +9,15 @@ namespace LorreTra.ClientModel
     {
         public override bool IsInput { get => true; }
         public bool IsReload { get; set; }
-        public UpdateType MergeType { get; set; } = UpdateType.Keep;
+        public UpdateType MergeType { get; set; } = UpdateType.Existed;
         /// <summary>
         /// Keep, the default, is not a merge; only the listed update kinds are.
         /// </summary>
-        public bool IsMerge { get => ((MergeType == UpdateType.Add) || (MergeType == UpdateType.Amend)
-                    || (MergeType == UpdateType.Remove) || (MergeType == UpdateType.Hide) || (MergeType == UpdateType.LocalOnly)); }
+        public bool IsMerge { get => ((MergeType == UpdateType.Created) || (MergeType == UpdateType.Modified)
+                    || (MergeType == UpdateType.Removed) || (MergeType == UpdateType.Hidden) || (MergeType == UpdateType.LocalOnly)); }
 
         public ClientActionInput(EntityId entityId, UpdateType update, IEntity value, ISync sync,
-                EntityPart part = EntityPart.All, IClientActionContext context = null, bool isQuiet = false)
+                EntityPart part = EntityParts.All, IClientActionContext context = null, bool isQuiet = false)
             : base(entityId, update, value, sync, part, context, isQuiet)
         {
 

@@ -19,7 +19,7 @@ namespace LorreTra.ClientModel
         public EntityId LegacyId { get; }
         public ISync BuildSync(SyncType type)
         {
-            return _FillSync(Sync.Build(type, EntityId, Tag, ModifiedDate, LegacyId));
+            return _FillSync(ELTENOR.Model.Sync.Build(type, EntityId, Tag, ModifiedDate ?? DateTime.MinValue, LegacyId));
         }
 
         /// <summary>
@@ -50,19 +50,18 @@ namespace LorreTra.ClientModel
             // edited values rebuild it from the existing sync; any other source keeps it.
             switch (sourceType)
             {
-                case EntitySourceType.Syncd:
-                case EntitySourceType.Cached:
+                case EntitySourceType.Master:
+                case EntitySourceType.Offline:
                     // Embedded items are only flagged new for synced values, never for cached
                     // ones.
-                    return _FillSync(Sync.Build((import ? SyncType.Import : SyncType.Cached), EntityId, Tag, ModifiedDate, LegacyId),
-                        (sourceType == EntitySourceType.Syncd) ? newValueForEmbedded : null);
+                    return _FillSync(ELTENOR.Model.Sync.Build((import ? SyncType.Import : SyncType.Keep), EntityId, Tag, ModifiedDate ?? DateTime.MinValue, LegacyId),
+                        (sourceType == EntitySourceType.Master) ? newValueForEmbedded : null);
 
-                case EntitySourceType.New:
-                case EntitySourceType.Edit:
-                    return _FillSync(Sync.Build((import ? SyncType.Import : SyncType.Cached), Sync));
+                case EntitySourceType.Local:
+                    return _FillSync(ELTENOR.Model.Sync.Build((import ? SyncType.Import : SyncType.Keep), Sync));
 
                 default:
-                    return Sync.Keep;
+                    return ELTENOR.Model.Sync.Keep;
             }
         }
 
@@ -102,7 +101,7 @@ namespace LorreTra.ClientModel
                 bool fettle, ClientResult result = null, IClientActionContext context = null, bool isQuiet = false,
                 IEnumerable<ClientActionResult> affected = null)
             : base(entityId, (fettle && update.IsModified() && modifiedDate.HasValue && createdDate.HasValue && (createdDate.Value >= modifiedDate.Value))
-                  ? UpdateType.Add : update, value, sync, part, context, isQuiet)
+                  ? UpdateType.Created : update, value, sync, part, context, isQuiet)
         {
             Tag = tag;
 
@@ -212,7 +211,7 @@ namespace LorreTra.ClientModel
             {
                 if (Tag != null)
                     info.Append($"{((info.Length == 0) ? "": joiner)}Tag={Tag}");
-                else if ((Update != UpdateType.PullModify) && !IsRemoved)
+                else if ((Update != UpdateType.Modified) && !IsRemoved)
                     info.Append($"{((info.Length == 0) ? "" : joiner)}<NOTAG>");
             }
 
@@ -278,8 +277,8 @@ namespace LorreTra.ClientModel
         {
             switch (Update)
             {
-                case UpdateType.Add:
-                    if (input.Update != UpdateType.Add)
+                case UpdateType.Created:
+                    if (input.Update != UpdateType.Created)
                         return false;
                     if (Entity == EntityType.None)
                         return false;
@@ -287,20 +286,20 @@ namespace LorreTra.ClientModel
                         return false;
                     return true;
 
-                case UpdateType.Keep:
-                case UpdateType.Amend:
-                    if (input.Update != UpdateType.Amend)
+                case UpdateType.Existed:
+                case UpdateType.Modified:
+                    if (input.Update != UpdateType.Modified)
                         return false;
                     break;
 
-                case UpdateType.Remove:
-                // A pull-skip result answers a removal input.
-                case UpdateType.PullSkip:
+                case UpdateType.Removed:
+                // A removal made by a sync (pull) also answers a removal input.
+                case UpdateType.SyncRemoved:
                     if (!input.IsRemoved)
                         return false;
                     break;
 
-                case UpdateType.Hide:
+                case UpdateType.Hidden:
                     if (!input.IsHidden)
                         return false;
                     break;

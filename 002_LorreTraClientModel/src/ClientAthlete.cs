@@ -28,14 +28,14 @@ namespace LorreTra.ClientModel
         /// This class deep copies everything and is suitable for ToClient.
         /// </summary>
         /// <returns>A deep copy of this athlete.</returns>
-        public override IEntity CopyEntity(EntityPart part = EntityPart.All)
+        public override IEntity CopyEntity(EntityPart part = EntityParts.All)
         {
             return CopyToEntity(new ClientAthlete(Id), part);
         }
 
         protected override IEntity CopyToEntity(
             IEntity entity,
-            EntityPart part = EntityPart.All)
+            EntityPart part = EntityParts.All)
         {
             // Ids are appended, so copying into an entity that already holds ids adds to them.
             if (part.HasFlag(EntityPart.Attributes))

@@ -25,14 +25,14 @@ namespace LorreTra.ClientModel
         /// This class deep copies everything and is suitable for ToClient.
         /// </summary>
         /// <returns>A deep copy of this jump.</returns>
-        public override IEntity CopyEntity(EntityPart part = EntityPart.All)
+        public override IEntity CopyEntity(EntityPart part = EntityParts.All)
         {
             return CopyToEntity(new ClientJump(Id), part);
         }
 
         protected override IEntity CopyToEntity(
             IEntity entity,
-            EntityPart part = EntityPart.All)
+            EntityPart part = EntityParts.All)
         {
             // Ids are appended, not replaced, on the target jump.
             if (part.HasFlag(EntityPart.Attributes))
@@ -48,7 +48,7 @@ namespace LorreTra.ClientModel
         /// <param name="entity">The jump.</param>
         public override bool CopyFromEntity(
             IEntity entity,
-            EntityPart part = EntityPart.All)
+            EntityPart part = EntityParts.All)
         {
             // A client jump copies its own ids onto this one, then its base data; false only if
             // that copy returns null.

@@ -29,10 +29,10 @@ namespace LorreTra.ClientModel
 
         public static bool IsOffline(this ClientLocationType type) => (type == ClientLocationType.Offline || type == ClientLocationType.OfflineLogin);
         /// <summary>
-        /// Unknown and both offline types are unshared; every other type, local files included, is
+        /// None and both offline types are unshared; every other type, local files included, is
         /// shared.
         /// </summary>
-        public static bool IsShared(this ClientLocationType type) => (type != ClientLocationType.Unknown && !type.IsOffline());
+        public static bool IsShared(this ClientLocationType type) => (type != ClientLocationType.None && !type.IsOffline());
         public static bool IsSync(this ClientLocationType type) => (type == ClientLocationType.WebService || type == ClientLocationType.CustomerWebService || type == ClientLocationType.StagingWebService || type == ClientLocationType.DevelopmentWebService || type == ClientLocationType.TestService);
         /// <summary>
         /// Dummy reports sync as available without being a sync type.
@@ -51,7 +51,7 @@ namespace LorreTra.ClientModel
         public static bool IsAutoCreate(this ClientLocationType type) => (type == ClientLocationType.MelvoZoDatabase || type == ClientLocationType.UserDatabaseFile || type==ClientLocationType.Offline || type==ClientLocationType.OfflineLogin || type==ClientLocationType.DatabaseService);
         public static bool IsAttributeOverviewAvailable(this ClientLocationType type) => (type == ClientLocationType.MelvoZoDatabase || type == ClientLocationType.UserDatabaseFile || type == ClientLocationType.LoadDatabaseFile || type==ClientLocationType.DatabaseService);
         /// <summary>
-        /// Exactly the four local database types skip permission filtering; all others, Unknown
+        /// Exactly the four local database types skip permission filtering; all others, None
         /// included, are filtered.
         /// </summary>
         public static bool IsPermissionFiltered(this ClientLocationType type) => (type != ClientLocationType.UserDatabaseFile && type != ClientLocationType.LoadDatabaseFile && type != ClientLocationType.MelvoZoDatabase && type != ClientLocationType.PreClientDatabase);

@@ -6,7 +6,7 @@ namespace LorreTra.ClientModel
    {
       /// <summary>
       /// Ok maps to the caller's state, null by default, so a success can leave progress unchanged;
-      /// any other value, Error included, becomes Failed.
+      /// any other value, Error included, becomes Error.
       /// </summary>
       public static ProgressState? ToProgressState( this ClientResultType self,
                                                     ProgressState?        okState = null )
@@ -20,13 +20,13 @@ namespace LorreTra.ClientModel
                return ProgressState.Warning;
 
             default:
-               return ProgressState.Failed;
+               return ProgressState.Error;
          }
       }
 
       /// <summary>
       /// Unlike ToProgressState, Ok always yields Success; any non-Ok, non-Warning value counts as
-      /// Failed.
+      /// Error.
       /// </summary>
       public static ProgressState ToState( this ClientResultType self )
       {
@@ -39,7 +39,7 @@ namespace LorreTra.ClientModel
                return ProgressState.Warning;
 
             default:
-               return ProgressState.Failed;
+               return ProgressState.Error;
          }
       }
    }

@@ -27,10 +27,10 @@ namespace LorreTra.ClientModel
             // Only an input Create may arrive without an id, since the record does not exist yet;
             // any other id-less action is dropped unless it is an error, so errors are always
             // tallied whatever they lack.
-            if (!idPresent && (!action.IsInput || ut != UpdateType.Create) && !action.IsError)
+            if (!idPresent && (!action.IsInput || ut != UpdateType.Created) && !action.IsError)
                 return false;
 
-            if (IsInput && (ut == UpdateType.NoChange))
+            if (IsInput && (ut == UpdateType.Existed))
                 return false;
 
             if ((!IsIncludeErrors) && action.IsError)
@@ -74,39 +74,39 @@ namespace LorreTra.ClientModel
             EntityType et = action.Entity;
             // NoChange leaves the Changes flags untouched; every other update, Query and Load
             // included, marks the record type as changed.
-            if (ut != UpdateType.NoChange)
+            if (ut != UpdateType.Existed)
                 Changes |= et.ToFlag();
 
             switch (ut)
             {
-            case UpdateType.Query:
+            case UpdateType.Queried:
                 QueriedCount++;
                 break;
-            case UpdateType.Load:
+            case UpdateType.Loaded:
                 LoadedCount++;
                 break;
-            case UpdateType.Embed:
+            case UpdateType.Embedded:
                 EmbeddedCount++;
                 break;
-            case UpdateType.Generate:
+            case UpdateType.Generated:
                 GeneratedCount++;
                 break;
-            case UpdateType.Create:
+            case UpdateType.Created:
                 CreatedCount++;
                 break;
             // Both removal kinds share one total; the per-type split below relies on IsRemoved
             // instead of this switch.
-            case UpdateType.Remove:
-            case UpdateType.RemoveInChild:
+            case UpdateType.Removed:
+            case UpdateType.SyncRemoved:
                 RemovedCount++;
                 break;
-            case UpdateType.Hide:
+            case UpdateType.Hidden:
                 HiddenCount++;
                 break;
-            case UpdateType.Reinstate:
+            case UpdateType.Unhidden:
                 UnhiddenCount++;
                 break;
-            case UpdateType.NoChange:
+            case UpdateType.Existed:
                 NoChangeCount++;
                 break;
             // Any update not listed above, Modify included, falls into the general changed total.
@@ -132,31 +132,31 @@ namespace LorreTra.ClientModel
                     _TypeHidden = new Dictionary<EntityType, int>();
                 _TypeHidden[et] = _TypeHidden.FindValue(et, 0) + 1;
             }
-            else if (ut == UpdateType.Query)
+            else if (ut == UpdateType.Queried)
             {
                 if (_TypeQueried == null)
                     _TypeQueried = new Dictionary<EntityType, int>();
                 _TypeQueried[et] = _TypeQueried.FindValue(et, 0) + 1;
             }
-            else if (ut == UpdateType.Create)
+            else if (ut == UpdateType.Created)
             {
                 if (_TypeCreated == null)
                     _TypeCreated = new Dictionary<EntityType, int>();
                 _TypeCreated[et] = _TypeCreated.FindValue(et, 0) + 1;
             }
-            else if (ut == UpdateType.Modify)
+            else if (ut == UpdateType.Modified)
             {
                 if (_TypeModified == null)
                     _TypeModified = new Dictionary<EntityType, int>();
                 _TypeModified[et] = _TypeModified.FindValue(et, 0) + 1;
             }
-            else if (ut == UpdateType.Reinstate)
+            else if (ut == UpdateType.Unhidden)
             {
                 if (_TypeUnhidden == null)
                     _TypeUnhidden = new Dictionary<EntityType, int>();
                 _TypeUnhidden[et] = _TypeUnhidden.FindValue(et, 0) + 1;
             }
-            else if (ut != UpdateType.NoChange)
+            else if (ut != UpdateType.Existed)
             {
                 if (_TypeOther == null)
                     _TypeOther = new Dictionary<EntityType, int>();
@@ -567,7 +567,7 @@ namespace LorreTra.ClientModel
                     return false;
                 if (value.IsLoaded())
                     return false;
-                if (!action.Part.HasFlag(EntityPart.EmbeddedItem) && !action.Part.HasFlag(EntityPart.ReferenceItem))
+                if (!action.Part.HasFlag(EntityPart.Embedded))
                     return false;
                 if ((extraFilter != null) && !extraFilter(action))
                     return false;

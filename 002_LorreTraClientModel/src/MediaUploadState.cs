@@ -1,5 +1,4 @@
 using LorreTra.ClientModel.Interfaces;
-using ELTENOR.Commons;
 using ELTENOR.Library;
 using ELTENOR.Model;
 

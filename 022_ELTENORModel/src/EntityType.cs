@@ -78,6 +78,11 @@ namespace ELTENOR.Model
         RecordingMedia = 0x8000,
 
         Injury = 0x10000,
+
+        /// <summary>
+        /// The sync change log changed (no EntityType counterpart).
+        /// </summary>
+        SyncLog = 0x20000,
     }
 
     public static class EntityTypeFlags

@@ -23,6 +23,10 @@ namespace ELTENOR.Model
         Unhidden = 14,
         DataRemoved = 15,
         Updated = 17,
+        /// <summary>
+        /// A change kept in the local store only (not sent to the server).
+        /// </summary>
+        LocalOnly = 18,
     }
     /// <summary>
     /// Numbers run 0 to 12 with no gaps, so Landing is also the default value. NotDetected is the

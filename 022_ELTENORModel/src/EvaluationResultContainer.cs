@@ -24,6 +24,14 @@ namespace ELTENOR.Model
 
         public int ErrorMessageCount => Messages.Count(m => m.Type == EvaluationMessageType.Error);
 
+        /// <summary>
+        /// An empty container for both limbs (used when results are read back from JSON).
+        /// </summary>
+        public EvaluationResultContainer()
+            : this(null, null, ResultLimb.Both, Guid.Empty)
+        {
+        }
+
         public EvaluationResultContainer(JumpMetadata metadata, JumpType jumpType, ResultLimb limb, Guid trialId)
         {
             Metadata = metadata;

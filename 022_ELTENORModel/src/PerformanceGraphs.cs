@@ -19,6 +19,17 @@ namespace ELTENOR.Model
         /// </summary>
         public bool IsCalculated => VelocityGraph?.Count > 0;
 
+        /// <summary>
+        /// Empty graphs, filled point by point by the caller.
+        /// </summary>
+        public PerformanceGraphs() : this(new SampleList<DataPoint>(), new SampleList<DataPoint>(), new SampleList<DataPoint>(), new SampleList<DataPoint>(), new SampleList<DataPoint>()) { }
+
+        /// <summary>
+        /// Net impulse between two sample indices, read from the cumulative impulse graph and
+        /// stamped with the time of iTo.
+        /// </summary>
+        public DataPoint Impulse(int iFrom, int iTo) => new DataPoint(ImpulseGraph[iTo].Time, 0, 0, ImpulseGraph[iTo].Z - ImpulseGraph[iFrom].Z);
+
         public PerformanceGraphs(SampleList<DataPoint> accelerationGraph, SampleList<DataPoint> velocityGraph, SampleList<DataPoint> powerGraph,
             SampleList<DataPoint> impulseGraph, SampleList<DataPoint> displacementGraph)
         {

@@ -48,7 +48,7 @@ namespace LorreTra.ClientModel.Requests
 			{
 				// With no updater the snapshot and the error report are skipped, but the failed
 				// result is still returned.
-				using var p = this.Updater?.SnapshotCount(null, 1, null, ProgressLogged.OnError);
+				using var p = this.Updater?.SnapshotCount(null, 1, null, ProgressLogged.Default);
 
 				p?.Error(this.Message, 1);
 
