@@ -36,7 +36,7 @@ namespace ELTENOR.Evaluation
                 return null;
             }
             Jump jump = new Jump(Guid.NewGuid()) { JumpType = jumpType };
-            double minLength = jumpParams?.FindValue(Result.BodyWeight)?.Value ?? 0;
+            double minLength = jumpParams?.FindValue(Result.EXERCISE_LENGTH)?.Value ?? 0;
 
             // The loop ends once no further trial fits, or if the index becomes negative.
             while (startIdx >= 0)
@@ -95,7 +95,7 @@ namespace ELTENOR.Evaluation
             {
                 // The baseline is the mean load over the first 0.25 s of the trial.
                 double baseLine = points.Average(startTime, startTime + .25, limbs);
-                int endIdx = points.BackToWithinWindow(baseLine, 10, -1, limbsToCheck: limbs);
+                int endIdx = points.BackToWithinWindow(baseLine, 10, -1, coord: limbs);
                 // An end closer than MIN_TRIAL_DURATION to the start rejects the trial.
                 if (endIdx < 0 || points[endIdx].Time - startTime < MIN_TRIAL_DURATION)
                 {

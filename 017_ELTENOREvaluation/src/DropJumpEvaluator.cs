@@ -19,9 +19,9 @@ namespace ELTENOR.Evaluation
         {
             Trial trial = input.Trial;
             ISampleList<DataPoint> sampleData = input.TrialPoints;
-            DataPoint pTakeoff = FindResultPoint(sampleData, trial, Result.ContactTime);
-            DataPoint pLand = FindResultPoint(sampleData, trial, Result.FlightTime);
-            EvaluationResult dropHeightResult = trial.ResultContainer.FindResult(Result.DropHeight, ResultLimb.Total);
+            DataPoint pTakeoff = FindResultPoint(sampleData, trial, Result.CONTACT_TIME);
+            DataPoint pLand = FindResultPoint(sampleData, trial, Result.FLIGHT_TIME);
+            EvaluationResult dropHeightResult = trial.ResultContainer.FindResult(Result.DROP_HEIGHT, ResultLimb.Both);
             // The stored drop height is in cm and is turned into metres here, e.g. 40 → 0.40. A
             // missing result gives 0, and the graphs then start without an impact velocity.
             double dropHeight = dropHeightResult is null ? 0d : dropHeightResult.ResultValue / 100d;
@@ -35,8 +35,8 @@ namespace ELTENOR.Evaluation
                 }
             }
 
-            DataPoint pDropLanding = FindResultPoint(sampleData, trial, Result.DropLandingTime);
-            EvaluationResult bodyMassResult = trial.ResultContainer.FindResult(Result.BodyMass, ResultLimb.Total);
+            DataPoint pDropLanding = FindResultPoint(sampleData, trial, Result.DROP_LANDING);
+            EvaluationResult bodyMassResult = trial.ResultContainer.FindResult(Result.BODY_MASS, ResultLimb.Both);
             if (!(bodyMassResult is null))
             {
                 BodyMass = bodyMassResult.ResultValue;
@@ -46,19 +46,19 @@ namespace ELTENOR.Evaluation
             // the graphs are integrated from force over mass.
             GeneratePerformanceGraphs(input, dropHeight, pDropLanding?.Time ?? 0d, pTakeoff.Time, pLand.Time, trial.ResultContainer);
 
-            AddCharPoint(sampleData, trial, CharacteristicPoint.DropLanding, Result.DropLandingTime, Result.DropLandingVelocity);
-            trial.ResultContainer.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.TakeOff, pTakeoff));
-            trial.ResultContainer.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.Landing, pLand));
-            AddCharPoint(sampleData, trial, CharacteristicPoint.PeakLandingForce, Result.PeakLandingForce);
-            AddCharPoint(sampleData, trial, CharacteristicPoint.ConcentricStart, Result.ConcentricStartTime, 0d);
+            AddCharPoint(sampleData, trial, CharacteristicPoint.DROP_LANDING, Result.DROP_LANDING, Result.CONTACT_VELOCITY);
+            trial.ResultContainer.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.TAKEOFF, pTakeoff));
+            trial.ResultContainer.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.LANDING, pLand));
+            AddCharPoint(sampleData, trial, CharacteristicPoint.PEAK_LANDING_FORCE, Result.PEAK_LANDING_FORCE);
+            AddCharPoint(sampleData, trial, CharacteristicPoint.START_OF_CONCENTRIC_PHASE, Result.BEGIN_CONCENTRIC_PHASE, 0d);
             // The braking peak is added only when the trial stored one. Otherwise the overall
             // contact peak marks the force peak, so the graph shows one of the two and never both.
-            bool hasPeakBrakingForce = !(AddCharPoint(sampleData, trial, CharacteristicPoint.PeakBrakingForce, Result.PeakBrakingForce) is null);
-            AddCharPoint(sampleData, trial, CharacteristicPoint.MinimumForce, Result.MinimumForce);
-            AddCharPoint(sampleData, trial, CharacteristicPoint.PeakPropulsiveForce, Result.PeakPropulsiveForce);
+            bool hasPeakBrakingForce = !(AddCharPoint(sampleData, trial, CharacteristicPoint.PEAK_DROP_FORCE, Result.PEAK_IMPACT_FORCE) is null);
+            AddCharPoint(sampleData, trial, CharacteristicPoint.MIN_FORCE, Result.CONTACT_TROUGH);
+            AddCharPoint(sampleData, trial, CharacteristicPoint.PEAK_DRIVEOFF_FORCE, Result.PEAK_DRIVEOFF_FORCE);
             if (!hasPeakBrakingForce)
             {
-                AddCharPoint(sampleData, trial, CharacteristicPoint.PeakForce, Result.PeakContactForce);
+                AddCharPoint(sampleData, trial, CharacteristicPoint.PEAK_FORCE, Result.PEAK_DROP_FORCE);
             }
         }
 
@@ -99,8 +99,8 @@ namespace ELTENOR.Evaluation
                 return;
             }
             DataPoint pDropLanding = points[iDropLanding];
-            results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.DropLanding, pDropLanding));
-            results.AddTimeResult(Result.DropLandingTime, pDropLanding.Time);
+            results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.DROP_LANDING, pDropLanding));
+            results.AddTimeResult(Result.DROP_LANDING, pDropLanding.Time);
 
             // Take-off
             int iTakeoff = ForwardToTakeoff(sampleData, iDropLanding + PointsInPeriodMS(50), trial.Limb);
@@ -110,7 +110,7 @@ namespace ELTENOR.Evaluation
                 return;
             }
             DataPoint pTakeoff = points[iTakeoff];
-            results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.TakeOff, pTakeoff));
+            results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.TAKEOFF, pTakeoff));
 
             // Landing after the jump
             int iLand = ForwardToLanding(sampleData, iTakeoff + PointsInPeriodMS(50));
@@ -120,10 +120,10 @@ namespace ELTENOR.Evaluation
                 return;
             }
             DataPoint pLand = points[iLand];
-            results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.Landing, pLand));
+            results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.LANDING, pLand));
 
             // Peak forces during contact
-            DataPoint pFzPeakContact = FindExtremumInRange(sampleData, pDropLanding.Time, pTakeoff.Time, TypeOfPoint.Maximum, ResultLimb.Total);
+            DataPoint pFzPeakContact = FindExtremumInRange(sampleData, pDropLanding.Time, pTakeoff.Time, TypeOfPoint.Maximum, ResultLimb.Both);
             if (pFzPeakContact.IsInvalid)
             {
                 results.AddMessage(trial, pTakeoff.Time, Properties.Resources.TRIAL_VALIDATION_PEAK_LANDING_FORCE_NOT_FOUND);
@@ -131,16 +131,16 @@ namespace ELTENOR.Evaluation
             }
             DataPoint pFzContactLeft = FindExtremumInRange(sampleData, pDropLanding.Time, pTakeoff.Time, TypeOfPoint.Maximum, ResultLimb.Left);
             DataPoint pFzContactRight = FindExtremumInRange(sampleData, pDropLanding.Time, pTakeoff.Time, TypeOfPoint.Maximum, ResultLimb.Right);
-            _AddResultSet(Result.PeakContactForce, pFzPeakContact, pFzContactLeft, pFzContactRight, results);
+            _AddResultSet(Result.PEAK_DROP_FORCE, pFzPeakContact, pFzContactLeft, pFzContactRight, results);
 
             // Peak forces after landing
-            DataPoint pFzPeakLanding = FindExtremumInRange(sampleData, pLand.Time, lastPoint.Time, TypeOfPoint.Maximum, ResultLimb.Total);
+            DataPoint pFzPeakLanding = FindExtremumInRange(sampleData, pLand.Time, lastPoint.Time, TypeOfPoint.Maximum, ResultLimb.Both);
             if (pFzPeakLanding.IsInvalid)
             {
                 results.AddMessage(trial, lastPoint.Time, Properties.Resources.TRIAL_VALIDATION_PEAK_LANDING_FORCE_NOT_FOUND);
                 return;
             }
-            results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.PeakLandingForce, pFzPeakLanding));
+            results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.PEAK_LANDING_FORCE, pFzPeakLanding));
             DataPoint pFzLandingLeft = FindExtremumInRange(sampleData, pLand.Time, lastPoint.Time, TypeOfPoint.Maximum, ResultLimb.Left);
             DataPoint pFzLandingRight = FindExtremumInRange(sampleData, pLand.Time, lastPoint.Time, TypeOfPoint.Maximum, ResultLimb.Right);
 
@@ -148,35 +148,35 @@ namespace ELTENOR.Evaluation
             double contactTime = pTakeoff.Time - pDropLanding.Time;
             double flightTime = pLand.Time - pTakeoff.Time;
             double jumpHeight = MathHelper.JumpHeight(flightTime);
-            results.AddResult(EvaluationResult.CombinedResult(Result.ContactTime, Math.Round(contactTime, 3), pTakeoff.Time), true);
-            results.AddResult(EvaluationResult.CombinedResult(Result.FlightTime, Math.Round(flightTime, 3), pLand.Time), true);
-            results.AddResult(EvaluationResult.CombinedResult(Result.JumpHeight, Math.Round(jumpHeight, 3), pLand.Time), true);
-            results.AddResult(EvaluationResult.CombinedResult(Result.JumpHeightInches, MathHelper.Cms2Inches(jumpHeight), pLand.Time), true);
+            results.AddResult(EvaluationResult.CombinedResult(Result.CONTACT_TIME, Math.Round(contactTime, 3), pTakeoff.Time), true);
+            results.AddResult(EvaluationResult.CombinedResult(Result.FLIGHT_TIME, Math.Round(flightTime, 3), pLand.Time), true);
+            results.AddResult(EvaluationResult.CombinedResult(Result.JUMP_HEIGHT, Math.Round(jumpHeight, 3), pLand.Time), true);
+            results.AddResult(EvaluationResult.CombinedResult(Result.JUMP_HEIGHT_INCHES, MathHelper.Cms2Inches(jumpHeight), pLand.Time), true);
             // The reactive strength index and the flight/contact ratio divide by contact time.
             // This is positive here, because the take-off search starts after the drop landing.
-            results.AddResult(EvaluationResult.CombinedResult(Result.ReactiveStrengthIndex, jumpHeight / contactTime, pLand.Time), true);
-            results.AddResult(EvaluationResult.CombinedResult(Result.FlightContactRatio, flightTime / contactTime, pLand.Time), true);
+            results.AddResult(EvaluationResult.CombinedResult(Result.REACTIVE_STRENGTH_INDEX, jumpHeight / contactTime, pLand.Time), true);
+            results.AddResult(EvaluationResult.CombinedResult(Result.FLIGHT_CONTRACTION_TIME_RATIO, flightTime / contactTime, pLand.Time), true);
 
-            _AddResultSet(Result.PeakLandingForce, pFzPeakLanding, pFzLandingLeft, pFzLandingRight, results);
+            _AddResultSet(Result.PEAK_LANDING_FORCE, pFzPeakLanding, pFzLandingLeft, pFzLandingRight, results);
             // The landing acceleration is the net force over mass, a = (Fpeak − body force)/m;
             // 3000 N peak, 700 N body force and 70 kg give ≈ 32.9 m/s².
             double landingAcceleration = (pFzPeakLanding.Z - BodyForce) / BodyMass;
-            results.AddResult(EvaluationResult.CombinedResult(Result.PeakLandingAcceleration, Math.Round(landingAcceleration, 3), pFzPeakLanding.Time), true);
+            results.AddResult(EvaluationResult.CombinedResult(Result.PEAK_LANDING_ACCELERATION, Math.Round(landingAcceleration, 3), pFzPeakLanding.Time), true);
             // The ratio divides by the jump height in the units MathHelper.JumpHeight returns. A
             // zero flight time makes it infinite.
-            results.AddResult(EvaluationResult.CombinedResult(Result.PeakLandingForceToJumpHeight, Math.Round(pFzPeakLanding.Z / jumpHeight, 3), pFzPeakLanding.Time), true);
+            results.AddResult(EvaluationResult.CombinedResult(Result.JUMP_HEIGHT_RELATIVE_PEAK_LANDING_FORCE, Math.Round(pFzPeakLanding.Z / jumpHeight, 3), pFzPeakLanding.Time), true);
 
             // Rate of force development
             RFD landingRfd = new RFD(pFzPeakLanding, pLand);
             RFD landingRfdLeft = new RFD(pFzLandingLeft, pLand);
             RFD landingRfdRight = new RFD(pFzLandingRight, pLand);
-            _AddResultSet(Result.LandingRfd, landingRfd.Rfd, landingRfdLeft.Rfd, landingRfdRight.Rfd, results);
-            results.AddResult(EvaluationResult.CombinedResult(Result.LandingRfdToJumpHeight, Math.Round(landingRfd.Rfd.Z / jumpHeight, 3), pFzPeakLanding.Time), true);
+            _AddResultSet(Result.LANDING_RFD, landingRfd.Rfd, landingRfdLeft.Rfd, landingRfdRight.Rfd, results);
+            results.AddResult(EvaluationResult.CombinedResult(Result.JUMP_HEIGHT_RELATIVE_LANDING_RFD, Math.Round(landingRfd.Rfd.Z / jumpHeight, 3), pFzPeakLanding.Time), true);
 
             RFD contactRfd = new RFD(pDropLanding, pFzPeakContact);
             RFD contactRfdLeft = new RFD(pDropLanding, pFzContactLeft);
             RFD contactRfdRight = new RFD(pDropLanding, pFzContactRight);
-            _AddResultSet(Result.ContactRfd, contactRfd.Rfd, contactRfdLeft.Rfd, contactRfdRight.Rfd, results);
+            _AddResultSet(Result.DROP_LANDING_RFD, contactRfd.Rfd, contactRfdLeft.Rfd, contactRfdRight.Rfd, results);
 
             // Velocity and displacement
             DataPoint pDropLandingVelocity = GeneratePerformanceGraphs(input, dropHeight, pDropLanding.Time, pTakeoff.Time, pLand.Time, results);
@@ -186,7 +186,7 @@ namespace ELTENOR.Evaluation
             double velocityChangeHeight = 0d;
             if (!(pDropLandingVelocity is null))
             {
-                results.AddResult(EvaluationResult.CombinedResult(Result.DropLandingVelocity, pDropLandingVelocity), true);
+                results.AddResult(EvaluationResult.CombinedResult(Result.CONTACT_VELOCITY, pDropLandingVelocity), true);
                 int iMidFlight = graphs.VelocityGraph.IndexByTime((pTakeoff.Time + pLand.Time) / 2d);
                 if (iMidFlight >= 0)
                 {
@@ -195,68 +195,68 @@ namespace ELTENOR.Evaluation
                     // ≈ 0.459 m. The result stays 0 when no mid-flight index is found, which
                     // zeroes both normalised stiffness values below.
                     velocityChangeHeight = MathHelper.Square(pDropLandingVelocity.Z - velocity[iMidFlight].Z) / 19.6133;
-                    results.AddResult(EvaluationResult.CombinedResult(Result.VelocityChangeHeightCm, 100d * velocityChangeHeight, pDropLandingVelocity.Time), true);
+                    results.AddResult(EvaluationResult.CombinedResult(Result.IMPULSE_JUMP_HEIGHT, 100d * velocityChangeHeight, pDropLandingVelocity.Time), true);
                 }
                 // Without an entered drop height, the height is rebuilt from the landing velocity,
                 // e.g. 2.43 m/s gives ≈ 0.30 m; the result is stored in cm.
                 double actualDropHeight = dropHeight > 0d ? dropHeight : MathHelper.Square(pDropLandingVelocity.Z) / 19.6133;
-                results.AddResult(EvaluationResult.CombinedResult(Result.DropHeight, 100d * actualDropHeight, pDropLandingVelocity.Time), true);
+                results.AddResult(EvaluationResult.CombinedResult(Result.DROP_HEIGHT, 100d * actualDropHeight, pDropLandingVelocity.Time), true);
             }
             // velocity and displacement are indexed with trial sample indices, so the graphs must
             // hold one point per sample of sampleData.
-            results.AddCombinedResult(Result.TakeoffVelocity, velocity[iTakeoff]);
-            results.AddCombinedResult(Result.TakeoffDisplacementCm, displacement[iTakeoff].Z * 100d, pTakeoff.Time);
+            results.AddCombinedResult(Result.TAKEOFF_VELOCITY, velocity[iTakeoff]);
+            results.AddCombinedResult(Result.DISPLACEMENT_AT_TAKEOFF, displacement[iTakeoff].Z * 100d, pTakeoff.Time);
 
             // Impulses above body weight
             int iPeakLanding = sampleData.IndexByTime(pFzPeakLanding.Time);
-            int iFirstAboveWeight = DataPointExtensions.ForwardToAboveThreshold(sampleData, BodyForce, iDropLanding, -1, ResultLimb.Total);
-            int iLastAboveWeight = DataPointExtensions.BackToAboveThreshold(sampleData, BodyForce, iTakeoff, 0, ResultLimb.Total);
+            int iFirstAboveWeight = DataPointExtensions.ForwardToAboveThreshold(sampleData, BodyForce, iDropLanding, -1, ResultLimb.Both);
+            int iLastAboveWeight = DataPointExtensions.BackToAboveThreshold(sampleData, BodyForce, iTakeoff, 0, ResultLimb.Both);
             // The contact impulse runs from one sample before the first crossing above body weight
             // to one sample after the last crossing. Normalise then keeps that range within the
             // drop landing and the take-off.
             IndexRange contactRange = new IndexRange(iFirstAboveWeight - 1, iLastAboveWeight + 1).Normalise(iDropLanding, iTakeoff);
             // The landing impulse runs from the landing peak back to where force drops below body
             // weight, kept between the landing and the last sample.
-            IndexRange landingRange = DataPointExtensions.RangeToBelowThreshold(sampleData, BodyForce, iPeakLanding, iLand, -1, ResultLimb.Total).Normalise(iLand, points.Count - 1);
+            IndexRange landingRange = DataPointExtensions.RangeToBelowThreshold(sampleData, BodyForce, iPeakLanding, iLand, -1, ResultLimb.Both).Normalise(iLand, points.Count - 1);
             DataPoint contactImpulse = DataPointExtensions.PositiveImpulse(sampleData, BodyForce, contactRange.Start, contactRange.End);
             DataPoint landingImpulse = DataPointExtensions.PositiveImpulse(sampleData, BodyForce, landingRange.Start, landingRange.End);
-            _AddResultSet(Result.TotalPositiveImpulse, contactImpulse + landingImpulse, results);
-            _AddResultSet(Result.ContactPositiveImpulse, contactImpulse, results);
+            _AddResultSet(Result.POSITIVE_IMPULSE, contactImpulse + landingImpulse, results);
+            _AddResultSet(Result.POSITIVE_TAKEOFF_IMPULSE, contactImpulse, results);
 
             // Lowest position marks the begin of the concentric phase
-            DataPoint pLowest = FindExtremumInRange(graphs.DisplacementGraph, pDropLanding.Time, pTakeoff.Time, TypeOfPoint.Minimum, ResultLimb.Total);
+            DataPoint pLowest = FindExtremumInRange(graphs.DisplacementGraph, pDropLanding.Time, pTakeoff.Time, TypeOfPoint.Minimum, ResultLimb.Both);
             if (pLowest.IsInvalid)
             {
                 results.AddMessage(trial, lastPoint.Time, Properties.Resources.TRIAL_VALIDATION_CONCENTRIC_PHASE_BEGIN_NOT_FOUND);
                 return;
             }
             int iLowest = sampleData.IndexByTime(pLowest.Time);
-            results.AddCharacteristicPoint(CharacteristicPoint.ConcentricStart, pLowest.Time, 0d);
-            results.AddTimeResult(Result.ConcentricStartTime, pLowest.Time);
-            results.AddResult(EvaluationResult.CombinedResult(Result.LowestDisplacementCm, pLowest.Z * 100d, pLowest.Time), true);
-            _AddResultSet(Result.ForceAtLowestPosition, points[iLowest], results);
-            results.AddCombinedResult(Result.RelativeForceAtLowestPosition, points[iLowest].Z / BodyMass, pLowest.Time);
+            results.AddCharacteristicPoint(CharacteristicPoint.START_OF_CONCENTRIC_PHASE, pLowest.Time, 0d);
+            results.AddTimeResult(Result.BEGIN_CONCENTRIC_PHASE, pLowest.Time);
+            results.AddResult(EvaluationResult.CombinedResult(Result.COUNTERMOVEMENT_DEPTH, pLowest.Z * 100d, pLowest.Time), true);
+            _AddResultSet(Result.FORCE_AT_ZERO_VELOCITY, points[iLowest], results);
+            results.AddCombinedResult(Result.BM_REL_FORCE_AT_ZERO_VELOCITY, points[iLowest].Z / BodyMass, pLowest.Time);
 
             DataPoint averageEccentricForce = DataPointExtensions.Average(sampleData, pDropLanding.Time, pLowest.Time);
-            _AddResultSet(Result.AverageEccentricForce, averageEccentricForce, results);
+            _AddResultSet(Result.MEAN_ECCENTRIC_FORCE, averageEccentricForce, results);
             DataPoint averageConcentricForce = DataPointExtensions.Average(sampleData, pLowest.Time, pTakeoff.Time);
-            _AddResultSet(Result.AverageConcentricForce, averageConcentricForce, results);
+            _AddResultSet(Result.MEAN_TAKEOFF_FORCE, averageConcentricForce, results);
             // The ratio is eccentric over concentric average force in percent; 1400 N over 1750 N
             // gives 80.
             DataPoint forceRatio = averageEccentricForce / averageConcentricForce * 100d;
-            _AddResultSet(Result.EccentricConcentricForceRatio, forceRatio, results);
+            _AddResultSet(Result.MEAN_ECC_CON_RATIO, forceRatio, results);
 
             DataPoint propulsiveImpulse = DataPointExtensions.Impulse(sampleData, BodyForce, iLowest, iTakeoff);
-            _AddResultSet(Result.PropulsiveImpulse, propulsiveImpulse, results);
+            _AddResultSet(Result.CONCENTRIC_IMPULSE, propulsiveImpulse, results);
             DataPoint brakingImpulse = DataPointExtensions.Impulse(sampleData, BodyForce, iDropLanding, iLowest);
-            _AddResultSet(Result.BrakingImpulse, brakingImpulse, results);
+            _AddResultSet(Result.ECCENTRIC_IMPULSE, brakingImpulse, results);
             DataPoint absolutePropulsiveImpulse = DataPointExtensions.AbsoluteImpulse(sampleData, iLowest, iTakeoff);
-            results.AddCombinedResult(Result.RelativeAbsolutePropulsiveImpulse, absolutePropulsiveImpulse.Z / BodyMass, absolutePropulsiveImpulse.Time);
+            results.AddCombinedResult(Result.BM_REL_ABS_CON_IMPULSE, absolutePropulsiveImpulse.Z / BodyMass, absolutePropulsiveImpulse.Time);
 
             double eccentricDuration = pLowest.Time - pDropLanding.Time;
-            results.AddResult(EvaluationResult.CombinedResult(Result.EccentricDuration, eccentricDuration, pLowest.Time), true);
+            results.AddResult(EvaluationResult.CombinedResult(Result.ECCENTRIC_TIME, eccentricDuration, pLowest.Time), true);
             double concentricDuration = pTakeoff.Time - pLowest.Time;
-            results.AddResult(EvaluationResult.CombinedResult(Result.ConcentricDuration, concentricDuration, pTakeoff.Time), true);
+            results.AddResult(EvaluationResult.CombinedResult(Result.CONCENTRIC_DURATION, concentricDuration, pTakeoff.Time), true);
 
             // This dereferences pDropLandingVelocity outside the null check above. The ratio is
             // skipped when the landing velocity is exactly zero, so the division never runs on
@@ -264,7 +264,7 @@ namespace ELTENOR.Evaluation
             if (pDropLandingVelocity.Z != 0d)
             {
                 double velocityRatio = Math.Abs(velocity[iTakeoff].Z / pDropLandingVelocity.Z);
-                results.AddCombinedResult(Result.TakeoffLandingVelocityRatio, velocityRatio, pTakeoff.Time);
+                results.AddCombinedResult(Result.COEFFICIENT_OF_RESTITUTION, velocityRatio, pTakeoff.Time);
             }
 
             // Minimum force between the braking and the propulsive peak
@@ -272,17 +272,17 @@ namespace ELTENOR.Evaluation
             // The minimum force is searched in the minimum region found going back from the lowest
             // point toward the drop landing. If no region is found, the lowest-position sample
             // stands in.
-            int iMinimumForce = minimumRange is null ? iLowest : DataPointExtensions.MinPointIndex(sampleData, minimumRange.Start, minimumRange.End, ResultLimb.Total);
+            int iMinimumForce = minimumRange is null ? iLowest : DataPointExtensions.MinPointIndex(sampleData, minimumRange.Start, minimumRange.End, ResultLimb.Both);
             DataPoint pMinimumForce = points[iMinimumForce];
-            results.AddCombinedResult(Result.MinimumForce, pMinimumForce);
-            results.AddCharacteristicPoint(CharacteristicPoint.MinimumForce, pMinimumForce);
+            results.AddCombinedResult(Result.CONTACT_TROUGH, pMinimumForce);
+            results.AddCharacteristicPoint(CharacteristicPoint.MIN_FORCE, pMinimumForce);
 
             // Braking peak and stiffness
-            DataPoint pFzPeakBraking = DataPointExtensions.MaxPoint(sampleData, iDropLanding, iMinimumForce, ResultLimb.Total);
-            results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.PeakBrakingForce, pFzPeakBraking));
+            DataPoint pFzPeakBraking = DataPointExtensions.MaxPoint(sampleData, iDropLanding, iMinimumForce, ResultLimb.Both);
+            results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.PEAK_DROP_FORCE, pFzPeakBraking));
             DataPoint pFzBrakingLeft = DataPointExtensions.MaxPoint(sampleData, iDropLanding, iMinimumForce, ResultLimb.Left);
             DataPoint pFzBrakingRight = DataPointExtensions.MaxPoint(sampleData, iDropLanding, iMinimumForce, ResultLimb.Right);
-            _AddResultSet(Result.PeakBrakingForce, pFzPeakBraking, pFzBrakingLeft, pFzBrakingRight, results);
+            _AddResultSet(Result.PEAK_IMPACT_FORCE, pFzPeakBraking, pFzBrakingLeft, pFzBrakingRight, results);
 
             // The stiffness is force per metre of downward displacement; 3500 N at 0.25 m gives
             // 14000 N/m. Zero displacement skips all stiffness results.
@@ -292,29 +292,29 @@ namespace ELTENOR.Evaluation
                 double brakingStiffness = pFzPeakBraking.Z / lowestDisplacement;
                 double brakingStiffnessLeft = pFzBrakingLeft.Z / lowestDisplacement;
                 double brakingStiffnessRight = pFzBrakingRight.Z / lowestDisplacement;
-                _AddResultSet(Result.BrakingStiffness, brakingStiffness, pFzPeakBraking.Time, brakingStiffnessLeft, pFzBrakingLeft.Time, brakingStiffnessRight, pFzBrakingRight.Time, results);
+                _AddResultSet(Result.PASSIVE_STIFFNESS, brakingStiffness, pFzPeakBraking.Time, brakingStiffnessLeft, pFzBrakingLeft.Time, brakingStiffnessRight, pFzBrakingRight.Time, results);
                 // The normalised stiffness scales by the velocity-change height over body force,
                 // making it dimensionless. It is 0 when that height could not be derived.
                 brakingStiffness *= velocityChangeHeight / BodyForce;
-                results.AddCombinedResult(Result.NormalisedBrakingStiffness, brakingStiffness, pFzPeakBraking.Time);
+                results.AddCombinedResult(Result.PASSIVE_STIFFNESS_INDEX, brakingStiffness, pFzPeakBraking.Time);
             }
 
             // Propulsive peak and stiffness
-            DataPoint pFzPeakPropulsive = DataPointExtensions.MaxPoint(sampleData, iMinimumForce, iTakeoff, ResultLimb.Total);
+            DataPoint pFzPeakPropulsive = DataPointExtensions.MaxPoint(sampleData, iMinimumForce, iTakeoff, ResultLimb.Both);
             if (pFzPeakPropulsive.IsValid)
             {
                 DataPoint pFzPropulsiveLeft = DataPointExtensions.MaxPoint(sampleData, iMinimumForce, iTakeoff, ResultLimb.Left);
                 DataPoint pFzPropulsiveRight = DataPointExtensions.MaxPoint(sampleData, iMinimumForce, iTakeoff, ResultLimb.Right);
-                results.AddCharacteristicPoint(CharacteristicPoint.PeakPropulsiveForce, pFzPeakPropulsive);
-                _AddResultSet(Result.PeakPropulsiveForce, pFzPeakPropulsive, pFzPropulsiveLeft, pFzPropulsiveRight, results);
+                results.AddCharacteristicPoint(CharacteristicPoint.PEAK_DRIVEOFF_FORCE, pFzPeakPropulsive);
+                _AddResultSet(Result.PEAK_DRIVEOFF_FORCE, pFzPeakPropulsive, pFzPropulsiveLeft, pFzPropulsiveRight, results);
                 if (lowestDisplacement > 0d)
                 {
                     double propulsiveStiffness = pFzPeakPropulsive.Z / lowestDisplacement;
                     double propulsiveStiffnessLeft = pFzPropulsiveLeft.Z / lowestDisplacement;
                     double propulsiveStiffnessRight = pFzPropulsiveRight.Z / lowestDisplacement;
-                    _AddResultSet(Result.PropulsiveStiffness, propulsiveStiffness, pFzPeakPropulsive.Time, propulsiveStiffnessLeft, pFzPropulsiveLeft.Time, propulsiveStiffnessRight, pFzPropulsiveRight.Time, results);
+                    _AddResultSet(Result.ACTIVE_STIFFNESS, propulsiveStiffness, pFzPeakPropulsive.Time, propulsiveStiffnessLeft, pFzPropulsiveLeft.Time, propulsiveStiffnessRight, pFzPropulsiveRight.Time, results);
                     propulsiveStiffness *= velocityChangeHeight / BodyForce;
-                    results.AddCombinedResult(Result.NormalisedPropulsiveStiffness, propulsiveStiffness, pFzPeakPropulsive.Time);
+                    results.AddCombinedResult(Result.ACTIVE_STIFFNESS_INDEX, propulsiveStiffness, pFzPeakPropulsive.Time);
                 }
             }
 

@@ -148,13 +148,13 @@ namespace ELTENOR.Evaluation
             // container is given; the returned weight is the same either way.
             if (results != null)
             {
-                results.AddResultSet(Result.AutoWeight, autoWeight);
-                results.AddResult(Result.AutoWeightStartTime, startTime, startTime);
-                results.AddResult(Result.AutoWeightEndTime, startTime + AutoWeightWindowTime, startTime + AutoWeightWindowTime);
+                results.AddResultSet(Result.BODY_MASS, autoWeight);
+                results.AddResult(Result.AUTO_BODY_MASS_START, startTime, startTime);
+                results.AddResult(Result.AUTO_BODY_MASS_END, startTime + AutoWeightWindowTime, startTime + AutoWeightWindowTime);
 
                 DataPoint std = points.StandardDeviation(startIdx, endIdx) / 9.80665;
 
-                results?.AddMessage(EvaluationMessageType.Normal, input.Trial, input.Trial.StartTime, string.Format("Auto-weight: {0}kg, StdDev: {1}kg.",
+                results?.AddMessage(EvaluationMessageType.Info, input.Trial, input.Trial.StartTime, string.Format("Auto-weight: {0}kg, StdDev: {1}kg.",
                     Math.Round(autoWeight.Z, 3),
                     Math.Round(std.Z, 3)));
             }

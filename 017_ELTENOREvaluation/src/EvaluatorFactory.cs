@@ -197,7 +197,7 @@ namespace ELTENOR.Evaluation
             }
             // Cleared only after evaluation succeeded; an exception above leaves the state
             // unchanged.
-            jump.SetAvailable(DataState.None);
+            jump.SetAvailable(DataState.None, false);
 
             return resultContainers;
         }

@@ -299,8 +299,8 @@ namespace ELTENOR.Evaluation
             double maxF = double.NegativeInfinity, minF = double.PositiveInfinity;
             switch (typeOfPoint)
             {
-                case TypeOfPoint.Min:
-                case TypeOfPoint.UnweightedMin:
+                case TypeOfPoint.Minimum:
+                case TypeOfPoint.LocalMinimum:
                     for (int i = iStart; i <= iEnd; i++)
                     {
                         double curF = F[i].GetLimbForce(limb);
@@ -311,8 +311,8 @@ namespace ELTENOR.Evaluation
                         }
                     }
                     break;
-                case TypeOfPoint.Max:
-                case TypeOfPoint.UnweightedMax:
+                case TypeOfPoint.Maximum:
+                case TypeOfPoint.LocalMaximum:
                     for (int i = iStart; i <= iEnd; i++)
                     {
                         double curF = F[i].GetLimbForce(limb);
@@ -721,29 +721,29 @@ namespace ELTENOR.Evaluation
                     int prevIdx = i - slopeWindow + 1;
                     int nextIdx = i + slopeWindow - 1;
 
-                    curSlopeBefore = smoothedPoints.Slope(prevIdx, i);
-                    curSlopeAfter = smoothedPoints.Slope(i, nextIdx);
+                    curSlopeBefore = smoothedPoints.Slope(prevIdx, i, ResultLimb.Both);
+                    curSlopeAfter = smoothedPoints.Slope(i, nextIdx, ResultLimb.Both);
 
                     // Calculate the slopes based on neater windows also.
                     int prevMedIdx = i - medSlopeWindow + 1;
                     int nextMedIdx = i + medSlopeWindow - 1;
 
-                    curMedSlopeBefore = smoothedPoints.Slope(prevMedIdx, i);
-                    curMedSlopeAfter = smoothedPoints.Slope(i, nextMedIdx);
+                    curMedSlopeBefore = smoothedPoints.Slope(prevMedIdx, i, ResultLimb.Both);
+                    curMedSlopeAfter = smoothedPoints.Slope(i, nextMedIdx, ResultLimb.Both);
 
                     // Calculate the slope between quick
                     int quickPrevIdx = i - shortSlopeWindow + 1;
                     int quickNextIdx = i + shortSlopeWindow - 1;
 
-                    curShortSlopeBefore = smoothedPoints.Slope(quickPrevIdx, i);
-                    curShortSlopeAfter = smoothedPoints.Slope(i, quickNextIdx);
+                    curShortSlopeBefore = smoothedPoints.Slope(quickPrevIdx, i, ResultLimb.Both);
+                    curShortSlopeAfter = smoothedPoints.Slope(i, quickNextIdx, ResultLimb.Both);
 
                     lastUpdatedIdx = i;
                 }
 
                 // Every point from startIdx on is reset to Raw, so any earlier classification of
                 // this range is discarded.
-                smoothedPoints[i].TypeOfPoint = points[i].TypeOfPoint = TypeOfPoint.Raw; // we already have raw
+                smoothedPoints[i].TypeOfPoint = points[i].TypeOfPoint = TypeOfPoint.NotDetected; // we already have raw
                 smoothedPoints[i].LeftAverage = points[i].LeftAverage = curForceWindowBefore;
                 smoothedPoints[i].RightAverage = points[i].RightAverage = curForceWindowAfter;
                 smoothedPoints[i].LeftSlope = points[i].LeftSlope = curSlopeBefore;
@@ -778,13 +778,13 @@ namespace ELTENOR.Evaluation
             }
 
             // Point type detection based on derivative and window slopes
-            TypeOfPoint lastLoggedPointType = TypeOfPoint.Raw;
+            TypeOfPoint lastLoggedPointType = TypeOfPoint.NotDetected;
             // Classification stops before lastUpdatedIdx, so the unfilled tail keeps the Raw type
             // set above.
             for (int i = Math.Max(startIdx, typeOfPointWindow); i < lastUpdatedIdx; i++)
             {
                 DataPoint curPoint = smoothedPoints[i];
-                TypeOfPoint newType = TypeOfPoint.Raw;
+                TypeOfPoint newType = TypeOfPoint.NotDetected;
                 DataPoint prevOnePoint = smoothedPoints[Math.Max(i - 1, 0)];
                 DataPoint nextOnePoint = smoothedPoints[Math.Min(i + 1, nPoints - 1)];
                 DataPoint prevSlopePoint = smoothedPoints[Math.Max(i - slopeWindow, 0)];
@@ -822,7 +822,7 @@ namespace ELTENOR.Evaluation
                     && Math.Abs(curPoint.LeftMedSlope) < SETUP_POINT_TYPES_STEADY_SLOPE
                     && EqualsWithThresh(curPoint.LeftAverage, 0, equalWithThresh))
                 {
-                    newType = TypeOfPoint.SteadyForce;
+                    newType = TypeOfPoint.Zero;
                 }
 
                 // = valleys
@@ -831,7 +831,7 @@ namespace ELTENOR.Evaluation
                 else if (curPoint.LeftSlope < -SETUP_POINT_TYPES_STEADY_SLOPE && curPoint.RightSlope > SETUP_POINT_TYPES_STEADY_SLOPE
                     && curPoint.LeftAverage > curPoint.Z && curPoint.RightAverage > curPoint.Z)
                 {
-                    newType = TypeOfPoint.Min;
+                    newType = TypeOfPoint.Minimum;
                 }
 
                 // = peaks
@@ -840,7 +840,7 @@ namespace ELTENOR.Evaluation
                 else if (curPoint.LeftSlope > SETUP_POINT_TYPES_STEADY_SLOPE && curPoint.RightSlope < -SETUP_POINT_TYPES_STEADY_SLOPE
                     && curPoint.LeftAverage < curPoint.Z && curPoint.RightAverage < curPoint.Z)
                 {
-                    newType = TypeOfPoint.Max;
+                    newType = TypeOfPoint.Maximum;
                 }
 
                 // short valleys
@@ -849,7 +849,7 @@ namespace ELTENOR.Evaluation
                 else if (curPoint.LeftShortSlope < -SETUP_POINT_TYPES_SHORT_SWITCHOVER_SLOPE
                     && curPoint.RightShortSlope > SETUP_POINT_TYPES_SHORT_SWITCHOVER_SLOPE)
                 {
-                    newType = TypeOfPoint.UnweightedMin;
+                    newType = TypeOfPoint.LocalMinimum;
                 }
 
                 // short peaks
@@ -858,7 +858,7 @@ namespace ELTENOR.Evaluation
                 else if (curPoint.LeftShortSlope > SETUP_POINT_TYPES_SHORT_SWITCHOVER_SLOPE
                     && curPoint.RightShortSlope < -SETUP_POINT_TYPES_SHORT_SWITCHOVER_SLOPE)
                 {
-                    newType = TypeOfPoint.UnweightedMax;
+                    newType = TypeOfPoint.LocalMaximum;
                 }
 
                 // = constant in both slopes => steady
@@ -874,11 +874,11 @@ namespace ELTENOR.Evaluation
                     if (curPoint.RightSlope > SETUP_POINT_TYPES_FAST_SLOPE)
                     {
                         //fast rise covers maximum impulse rise too!
-                        newType = TypeOfPoint.RateOfForceRise;
+                        newType = TypeOfPoint.FastIncrease;
                     }
                     else
                     {
-                        newType = TypeOfPoint.ForceRise;
+                        newType = TypeOfPoint.Increase;
                     }
                 }
 
@@ -887,11 +887,11 @@ namespace ELTENOR.Evaluation
                 {
                     if (curPoint.RightSlope < -SETUP_POINT_TYPES_FAST_SLOPE)
                     {
-                        newType = TypeOfPoint.RateOfForceDecay;
+                        newType = TypeOfPoint.FastDecrease;
                     }
                     else
                     {
-                        newType = TypeOfPoint.ForceDecay;
+                        newType = TypeOfPoint.Decrease;
                     }
                 }
 
@@ -1109,7 +1109,7 @@ namespace ELTENOR.Evaluation
             {
                 var curVal = points[i].Z;
                 totalVal += curVal;
-                totalValSquared += curVal.Square();
+                totalValSquared += MathHelper.Square(curVal);
             }
             int indexFound = -1;
             double minDetrendedTotalValSquared = double.MaxValue;
@@ -1124,10 +1124,10 @@ namespace ELTENOR.Evaluation
                     // Running sums are updated in O(1) per step. Cancellation in totalValSquared
                     // can leave a tiny negative variance on flat data.
                     totalVal += nextPoint - lastPoint;
-                    totalValSquared += nextPoint.Square() - lastPoint.Square();
+                    totalValSquared += MathHelper.Square(nextPoint) - MathHelper.Square(lastPoint);
                 }
 
-                double detrendNum = totalVal.Square();
+                double detrendNum = MathHelper.Square(totalVal);
                 // Detrend value by subtractingInt[0...t]f(t)dt/(t1-t0)
                 double detrend = detrendNum / count;
 
@@ -1168,7 +1168,7 @@ namespace ELTENOR.Evaluation
             {
                 var curVal = points[i].Z;
                 totalVal += curVal;
-                totalValSquared += curVal.Square();
+                totalValSquared += MathHelper.Square(curVal);
             }
             int halfWindow = stdWindow / 2;
             var pointList = new SampleList<StdDevPoint>();
@@ -1181,11 +1181,11 @@ namespace ELTENOR.Evaluation
                     var lastPoint = points[i - 1].Z;
                     var nextPoint = points[i + stdWindow].Z;
                     totalVal += nextPoint - lastPoint;
-                    totalValSquared += nextPoint.Square() - lastPoint.Square();
+                    totalValSquared += MathHelper.Square(nextPoint) - MathHelper.Square(lastPoint);
                 }
 
                 var curTotal = totalVal / count; // curTotal is mean!
-                double detrendNum = totalVal.Square();
+                double detrendNum = MathHelper.Square(totalVal);
                 // Detrend value by subtractingInt[0...t]f(t)dt/(t1-t0)
                 double detrend = detrendNum / count;
 

@@ -25,12 +25,12 @@ namespace ELTENOR.Evaluation
         {
             var trial = input.Trial;
             var points = input.TrialPoints;
-            var resultTopN = trial.ResultContainer.FindResult(Result.JUMP_PARAM, ResultLimb.None);
+            var resultTopN = trial.ResultContainer.FindResult(Result.REPEAT_TOP_N, ResultLimb.Both);
             int topN = (int)(resultTopN?.ResultValue ?? 0);
 
-            var landings = trial.ResultContainer.FindRepeatResults(Result.LANDING, ResultLimb.None);
-            var takeoffs = trial.ResultContainer.FindRepeatResults(Result.TAKEOFF, ResultLimb.None);
-            var peaks = trial.ResultContainer.FindRepeatResults(Result.PEAK_FORCE, ResultLimb.None);
+            var landings = trial.ResultContainer.FindRepeatResults(Result.REPEAT_START, ResultLimb.Both);
+            var takeoffs = trial.ResultContainer.FindRepeatResults(Result.HOP_REPEAT_TAKEOFF, ResultLimb.Both);
+            var peaks = trial.ResultContainer.FindRepeatResults(Result.REPEAT_END, ResultLimb.Both);
 
             var hops = new List<TimeRange>();
             // Graph ranges are rebuilt only when the stored repeat results line up with the stored
@@ -47,22 +47,22 @@ namespace ELTENOR.Evaluation
                     hops.Add(new TimeRange(takeoffs[i].ResultTime, peaks[i].ResultTime));
             }
 
-            var resultBodyMass = trial.ResultContainer.FindResult(Result.BODY_MASS, ResultLimb.None);
+            var resultBodyMass = trial.ResultContainer.FindResult(Result.BODY_MASS, ResultLimb.Both);
             // Body mass falls back in order: stored BODY_MASS, then stored BODY_WEIGHT, then the
             // evaluator's current BodyMass.
-            var bodyMass = resultBodyMass?.ResultValue ?? trial.ResultContainer.FindResult(Result.BODY_WEIGHT, ResultLimb.None)?.ResultValue ?? BodyMass;
-            var resultSOM = FindResultPoint(points, trial, Result.START_MOVEMENT);
+            var bodyMass = resultBodyMass?.ResultValue ?? trial.ResultContainer.FindResult(Result.BODY_MASS, ResultLimb.Both)?.ResultValue ?? BodyMass;
+            var resultSOM = FindResultPoint(points, trial, Result.START_OF_MOVEMENT);
             // Without a stored start of movement there is no integration start, so graph
             // generation is skipped. The characteristic points below are still added.
             if (resultSOM != null)
                 GeneratePerformanceGraphs(input, bodyMass, resultSOM.Time, hops, trial.ResultContainer);
 
-            AddCharPoint(points, trial, CharacteristicPoint.START_MOVEMENT, Result.START_MOVEMENT);
+            AddCharPoint(points, trial, CharacteristicPoint.START_OF_MOVEMENT, Result.START_OF_MOVEMENT);
             // The single landing, takeoff and peak points come from the CMJ_* results, which hold
             // the indexed (highest RSI) hop rather than the first hop.
-            AddCharPoint(points, trial, CharacteristicPoint.LANDING, Result.CMJ_LANDING);
-            AddCharPoint(points, trial, CharacteristicPoint.TAKEOFF, Result.CMJ_TAKEOFF);
-            AddCharPoint(points, trial, CharacteristicPoint.PEAK_FORCE, Result.CMJ_PEAK_FORCE);
+            AddCharPoint(points, trial, CharacteristicPoint.LANDING, Result.HOP_BEST_LANDING);
+            AddCharPoint(points, trial, CharacteristicPoint.TAKEOFF, Result.HOP_REPEAT_TAKEOFF);
+            AddCharPoint(points, trial, CharacteristicPoint.PEAK_FORCE, Result.HOP_BEST_PEAK_FORCE);
         }
 
         protected override void EvaluateTrial(EvaluatorInput input, EvaluationResultContainer results)
@@ -103,7 +103,7 @@ namespace ELTENOR.Evaluation
 
             // Start of movement is searched backward from the first takeoff against BodyForce.
             // BodyForce must therefore already be set, which is why SetupTrialBodyMass runs first.
-            var iSOM = BackToCMJStartOfMovement(trialPoints, iTakeoff, BodyForce, noiseThreashold: 20, mergin: 0);
+            var iSOM = BackToCMJStartOfMovement(trialPoints, iTakeoff, BodyForce, standingThreshold: 20, somMargin: 0);
             if (iSOM < 0)
             {
                 results.AddMessage(trial, trialPoints[iTakeoff].Time, Properties.Resources.TRIAL_VALIDATION_CMJ_SOM_NOT_FOUND);
@@ -148,64 +148,64 @@ namespace ELTENOR.Evaluation
             // Order the hops for indexed
             var hopsOrdered = hops.OrderByDescending(h => h.RSI).ToList();
 
-            results.AddCombinedResult(Result.START_MOVEMENT, trialPoints[iSOM].Time, trialPoints[iSOM].Time);
+            results.AddCombinedResult(Result.START_OF_MOVEMENT, trialPoints[iSOM].Time, trialPoints[iSOM].Time);
 
             // Amortization relative to bodyweight
-            results.AddResult(EvaluationResult.CombinedResult(Result.AMORTISATION, Math.Abs(BodyForce - trialPoints[iSOM].Z), trialPoints[iSOM].Time), true);
+            results.AddResult(EvaluationResult.CombinedResult(Result.START_OF_MOVEMENT_THRESHOLD, Math.Abs(BodyForce - trialPoints[iSOM].Z), trialPoints[iSOM].Time), true);
 
-            results.AddResult(EvaluationResult.CombinedResult(Result.JUMP_COUNT, hops.Count, trialPoints[iTakeoff].Time), true);
+            results.AddResult(EvaluationResult.CombinedResult(Result.REPEAT_COUNT, hops.Count, trialPoints[iTakeoff].Time), true);
             for (int i = 0; i < hops.Count; i++)
             {
                 var v = hops[i];
-                results.AddCombinedResult(Result.LANDING, trialPoints[v.LandingIdx].Time, trialPoints[v.LandingIdx].Time, i);
-                results.AddCombinedResult(Result.TAKEOFF, trialPoints[v.TakeoffIdx].Time, trialPoints[v.TakeoffIdx].Time, i);
-                results.AddCombinedResult(Result.PEAK_FORCE, trialPoints[v.EndIdx].Time, trialPoints[v.EndIdx].Time, i);
+                results.AddCombinedResult(Result.REPEAT_START, trialPoints[v.LandingIdx].Time, trialPoints[v.LandingIdx].Time, i);
+                results.AddCombinedResult(Result.HOP_REPEAT_TAKEOFF, trialPoints[v.TakeoffIdx].Time, trialPoints[v.TakeoffIdx].Time, i);
+                results.AddCombinedResult(Result.REPEAT_END, trialPoints[v.EndIdx].Time, trialPoints[v.EndIdx].Time, i);
                 // Repeat time for a hop runs from its landing to the next landing, covering
                 // contact plus flight.
-                results.AddCombinedResult(Result.JUMP_REPEAT_TIME, trialPoints[v.EndIdx].Time - trialPoints[v.LandingIdx].Time, trialPoints[v.EndIdx].Time, i);
+                results.AddCombinedResult(Result.REPEAT_DURATION, trialPoints[v.EndIdx].Time - trialPoints[v.LandingIdx].Time, trialPoints[v.EndIdx].Time, i);
 
-                _AddResultSet(Result.AVE_FORCE_REPEAT, v.AveForce, trialPoints[v.TakeoffIdx].Time, v.AveForceLeft, trialPoints[v.TakeoffIdx].Time, v.AveForceRight, trialPoints[v.TakeoffIdx].Time, results, i);
-                _AddResultSet(Result.RFD_REPEAT, v.RFD, trialPoints[v.PeakForceIdx].Time, v.RFDLeft, trialPoints[v.PeakForceLeftIdx].Time, v.RFDRight, trialPoints[v.PeakForceRightIdx].Time, results, i);
+                _AddResultSet(Result.HOP_AVERAGE_FORCE, v.AveForce, trialPoints[v.TakeoffIdx].Time, v.AveForceLeft, trialPoints[v.TakeoffIdx].Time, v.AveForceRight, trialPoints[v.TakeoffIdx].Time, results, i);
+                _AddResultSet(Result.HOP_LANDING_RFD, v.RFD, trialPoints[v.PeakForceIdx].Time, v.RFDLeft, trialPoints[v.PeakForceLeftIdx].Time, v.RFDRight, trialPoints[v.PeakForceRightIdx].Time, results, i);
 
-                _AddResultSet(Result.TIME_TO_PEAK_FORCE_REPEAT, v.TimeToPeakForce, trialPoints[v.PeakForceIdx].Time, v.TimeToPeakForceLeft, trialPoints[v.PeakForceLeftIdx].Time, v.TimeToPeakForceRight, trialPoints[v.PeakForceRightIdx].Time, results, i);
-                results.AddCombinedResult(Result.CONTACT_TIME_REPEAT, v.ContactTime, trialPoints[v.TakeoffIdx].Time, i);
-                results.AddCombinedResult(Result.FLIGHT_TIME_REPEAT, v.FlightTime, trialPoints[v.EndIdx].Time, i);
-                results.AddCombinedResult(Result.JUMP_HEIGHT_REPEAT, v.JumpHeight, trialPoints[v.EndIdx].Time, i);
-                _AddResultSet(Result.OVERALL_IMPULSE_REPEAT, v.Impulse, results, i);
-                _AddResultSet(Result.PEAK_FORCE_REPEAT, v.PeakForceIdx, v.PeakForceLeftIdx, v.PeakForceRightIdx, trialPoints, results, i);
+                _AddResultSet(Result.HOP_TIME_TO_PEAK_FORCE, v.TimeToPeakForce, trialPoints[v.PeakForceIdx].Time, v.TimeToPeakForceLeft, trialPoints[v.PeakForceLeftIdx].Time, v.TimeToPeakForceRight, trialPoints[v.PeakForceRightIdx].Time, results, i);
+                results.AddCombinedResult(Result.HOP_CONTACT_TIME, v.ContactTime, trialPoints[v.TakeoffIdx].Time, i);
+                results.AddCombinedResult(Result.HOP_FLIGHT_TIME, v.FlightTime, trialPoints[v.EndIdx].Time, i);
+                results.AddCombinedResult(Result.HOP_JUMP_HEIGHT, v.JumpHeight, trialPoints[v.EndIdx].Time, i);
+                _AddResultSet(Result.HOP_IMPULSE, v.Impulse, results, i);
+                _AddResultSet(Result.HOP_PEAK_FORCE, v.PeakForceIdx, v.PeakForceLeftIdx, v.PeakForceRightIdx, trialPoints, results, i);
 
-                results.AddCombinedResult(Result.RSI_REPEAT, v.RSI, trialPoints[v.TakeoffIdx].Time, i);
-                results.AddCombinedResult(Result.RSI_JH_REPEAT, v.RSI_JH, trialPoints[v.TakeoffIdx].Time, i);
-                _AddResultSet(Result.LEG_STIFFNESS_REPEAT, v.Stiffness, trialPoints[v.PeakForceIdx].Time, v.StiffnessLeft, trialPoints[v.PeakForceLeftIdx].Time, v.StiffnessRight, trialPoints[v.PeakForceRightIdx].Time, results, i);
-                results.AddCombinedResult(Result.PEAK_POWER_RELATIVE_REPEAT, v.PeakPower, trialPoints[v.TakeoffIdx].Time, i);
-                results.AddCombinedResult(Result.AVE_POWER_RELATIVE_REPEAT, v.AvePower, trialPoints[v.TakeoffIdx].Time, i);
+                results.AddCombinedResult(Result.HOP_RSI, v.RSI, trialPoints[v.TakeoffIdx].Time, i);
+                results.AddCombinedResult(Result.HOP_RSI_JH, v.RSI_JH, trialPoints[v.TakeoffIdx].Time, i);
+                _AddResultSet(Result.HOP_STIFFNESS, v.Stiffness, trialPoints[v.PeakForceIdx].Time, v.StiffnessLeft, trialPoints[v.PeakForceLeftIdx].Time, v.StiffnessRight, trialPoints[v.PeakForceRightIdx].Time, results, i);
+                results.AddCombinedResult(Result.HOP_PEAK_POWER, v.PeakPower, trialPoints[v.TakeoffIdx].Time, i);
+                results.AddCombinedResult(Result.HOP_AVERAGE_POWER, v.AvePower, trialPoints[v.TakeoffIdx].Time, i);
             }
 
             // REPEAT_INDEX lists hop numbers from the highest RSI to the lowest, each paired with
             // that hop's landing time.
-            results.AddResult(Result.REPEAT_INDEX, ResultLimb.None, hopsOrdered.Select(o => Tuple.Create((double)o.HopNo, trialPoints[o.LandingIdx].Time)).ToList());
+            results.AddResult(Result.REPEAT_NUMBER_ORDER, ResultLimb.None, hopsOrdered.Select(o => Tuple.Create((double)o.HopNo, trialPoints[o.LandingIdx].Time)).ToList());
 
             // The indexed hop is the one with the highest RSI. First() never throws here, because
             // a trial with no hops has already returned.
             var indexedHop = hopsOrdered.First();
 
-            results.AddCombinedResult(Result.CMJ_LANDING, trialPoints[indexedHop.LandingIdx].Time, trialPoints[indexedHop.LandingIdx].Time);
-            _AddResultSet(Result.AVE_FORCE, indexedHop.AveForce, trialPoints[indexedHop.TakeoffIdx].Time, indexedHop.AveForceLeft, trialPoints[indexedHop.TakeoffIdx].Time, indexedHop.AveForceRight, trialPoints[indexedHop.TakeoffIdx].Time, results);
-            _AddResultSet(Result.RFD, indexedHop.RFD, trialPoints[indexedHop.PeakForceIdx].Time, indexedHop.RFDLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, indexedHop.RFDRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
+            results.AddCombinedResult(Result.HOP_BEST_LANDING, trialPoints[indexedHop.LandingIdx].Time, trialPoints[indexedHop.LandingIdx].Time);
+            _AddResultSet(Result.HOP_BEST_AVERAGE_FORCE, indexedHop.AveForce, trialPoints[indexedHop.TakeoffIdx].Time, indexedHop.AveForceLeft, trialPoints[indexedHop.TakeoffIdx].Time, indexedHop.AveForceRight, trialPoints[indexedHop.TakeoffIdx].Time, results);
+            _AddResultSet(Result.HOP_BEST_LANDING_RFD, indexedHop.RFD, trialPoints[indexedHop.PeakForceIdx].Time, indexedHop.RFDLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, indexedHop.RFDRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
 
             _AddResultSet(Result.TIME_TO_PEAK_FORCE, indexedHop.TimeToPeakForce, trialPoints[indexedHop.PeakForceIdx].Time, indexedHop.TimeToPeakForceLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, indexedHop.TimeToPeakForceRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
             results.AddCombinedResult(Result.CONTACT_TIME, indexedHop.ContactTime, trialPoints[indexedHop.TakeoffIdx].Time);
             results.AddCombinedResult(Result.FLIGHT_TIME, indexedHop.FlightTime, trialPoints[indexedHop.EndIdx].Time);
             results.AddCombinedResult(Result.JUMP_HEIGHT, indexedHop.JumpHeight, trialPoints[indexedHop.EndIdx].Time);
-            _AddResultSet(Result.OVERALL_IMPULSE, indexedHop.Impulse, results);
-            _AddResultSet(Result.CMJ_PEAK_FORCE, indexedHop.PeakForceIdx, indexedHop.PeakForceLeftIdx, indexedHop.PeakForceRightIdx, trialPoints, results);
+            _AddResultSet(Result.HOP_BEST_IMPULSE, indexedHop.Impulse, results);
+            _AddResultSet(Result.HOP_BEST_PEAK_FORCE, indexedHop.PeakForceIdx, indexedHop.PeakForceLeftIdx, indexedHop.PeakForceRightIdx, trialPoints, results);
 
             results.AddCombinedResult(Result.RSI, indexedHop.RSI, trialPoints[indexedHop.TakeoffIdx].Time);
-            results.AddCombinedResult(Result.RSI_JH, indexedHop.RSI_JH, trialPoints[indexedHop.TakeoffIdx].Time);
-            _AddResultSet(Result.LEG_STIFFNESS, indexedHop.Stiffness, trialPoints[indexedHop.PeakForceIdx].Time, indexedHop.StiffnessLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, indexedHop.StiffnessRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
+            results.AddCombinedResult(Result.HOP_BEST_RSI_JH, indexedHop.RSI_JH, trialPoints[indexedHop.TakeoffIdx].Time);
+            _AddResultSet(Result.HOP_BEST_STIFFNESS, indexedHop.Stiffness, trialPoints[indexedHop.PeakForceIdx].Time, indexedHop.StiffnessLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, indexedHop.StiffnessRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
 
-            results.AddCombinedResult(Result.PEAK_POWER_RELATIVE, indexedHop.PeakPower, trialPoints[indexedHop.TakeoffIdx].Time);
-            results.AddCombinedResult(Result.AVE_POWER_RELATIVE, indexedHop.AvePower, trialPoints[indexedHop.TakeoffIdx].Time);
+            results.AddCombinedResult(Result.HOP_BEST_PEAK_POWER, indexedHop.PeakPower, trialPoints[indexedHop.TakeoffIdx].Time);
+            results.AddCombinedResult(Result.HOP_BEST_AVERAGE_POWER, indexedHop.AvePower, trialPoints[indexedHop.TakeoffIdx].Time);
 
 
             // Averages the topN hops with the highest RSI, not the first topN recorded. GetRange
@@ -213,22 +213,22 @@ namespace ELTENOR.Evaluation
             // already returned.
             var ave = AggregateHops(hopsOrdered.GetRange(0, topN));
 
-            _AddResultSet(Result.AVE_FORCE_MEAN, ave.AveForce, trialPoints[indexedHop.TakeoffIdx].Time, ave.AveForceLeft, trialPoints[indexedHop.TakeoffIdx].Time, ave.AveForceRight, trialPoints[indexedHop.TakeoffIdx].Time, results);
-            _AddResultSet(Result.RFD_MEAN, ave.RFD, trialPoints[indexedHop.PeakForceIdx].Time, ave.RFDLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, ave.RFDRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
+            _AddResultSet(Result.HOP_MEAN_AVERAGE_FORCE, ave.AveForce, trialPoints[indexedHop.TakeoffIdx].Time, ave.AveForceLeft, trialPoints[indexedHop.TakeoffIdx].Time, ave.AveForceRight, trialPoints[indexedHop.TakeoffIdx].Time, results);
+            _AddResultSet(Result.HOP_MEAN_LANDING_RFD, ave.RFD, trialPoints[indexedHop.PeakForceIdx].Time, ave.RFDLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, ave.RFDRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
 
-            _AddResultSet(Result.TIME_TO_PEAK_FORCE_MEAN, ave.TimeToPeakForce, trialPoints[indexedHop.PeakForceIdx].Time, ave.TimeToPeakForceLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, ave.TimeToPeakForceRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
-            results.AddCombinedResult(Result.CONTACT_TIME_MEAN, ave.ContactTime, trialPoints[indexedHop.TakeoffIdx].Time);
-            results.AddCombinedResult(Result.FLIGHT_TIME_MEAN, ave.FlightTime, trialPoints[indexedHop.EndIdx].Time);
-            results.AddCombinedResult(Result.JUMP_HEIGHT_MEAN, ave.JumpHeight, trialPoints[indexedHop.EndIdx].Time);
-            _AddResultSet(Result.OVERALL_IMPULSE_MEAN, ave.Impulse, results);
-            _AddResultSet(Result.PEAK_FORCE_MEAN, ave.PeakForce, trialPoints[indexedHop.PeakForceIdx].Time, ave.PeakForceLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, ave.PeakForceRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
+            _AddResultSet(Result.HOP_MEAN_TIME_TO_PEAK_FORCE, ave.TimeToPeakForce, trialPoints[indexedHop.PeakForceIdx].Time, ave.TimeToPeakForceLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, ave.TimeToPeakForceRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
+            results.AddCombinedResult(Result.HOP_MEAN_CONTACT_TIME, ave.ContactTime, trialPoints[indexedHop.TakeoffIdx].Time);
+            results.AddCombinedResult(Result.HOP_MEAN_FLIGHT_TIME, ave.FlightTime, trialPoints[indexedHop.EndIdx].Time);
+            results.AddCombinedResult(Result.HOP_MEAN_JUMP_HEIGHT, ave.JumpHeight, trialPoints[indexedHop.EndIdx].Time);
+            _AddResultSet(Result.HOP_MEAN_IMPULSE, ave.Impulse, results);
+            _AddResultSet(Result.HOP_MEAN_PEAK_FORCE, ave.PeakForce, trialPoints[indexedHop.PeakForceIdx].Time, ave.PeakForceLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, ave.PeakForceRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
 
-            results.AddCombinedResult(Result.RSI_MEAN, ave.RSI, trialPoints[indexedHop.TakeoffIdx].Time);
-            results.AddCombinedResult(Result.RSI_JH_MEAN, ave.RSI_JH, trialPoints[indexedHop.TakeoffIdx].Time);
-            _AddResultSet(Result.LEG_STIFFNESS_MEAN, ave.Stiffness, trialPoints[indexedHop.PeakForceIdx].Time, ave.StiffnessLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, ave.StiffnessRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
+            results.AddCombinedResult(Result.HOP_MEAN_RSI, ave.RSI, trialPoints[indexedHop.TakeoffIdx].Time);
+            results.AddCombinedResult(Result.HOP_MEAN_RSI_JH, ave.RSI_JH, trialPoints[indexedHop.TakeoffIdx].Time);
+            _AddResultSet(Result.HOP_MEAN_STIFFNESS, ave.Stiffness, trialPoints[indexedHop.PeakForceIdx].Time, ave.StiffnessLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, ave.StiffnessRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
 
-            results.AddCombinedResult(Result.PEAK_POWER_RELATIVE_MEAN, ave.PeakPower, trialPoints[indexedHop.TakeoffIdx].Time);
-            results.AddCombinedResult(Result.AVE_POWER_RELATIVE_MEAN, ave.AvePower, trialPoints[indexedHop.TakeoffIdx].Time);
+            results.AddCombinedResult(Result.HOP_MEAN_PEAK_POWER, ave.PeakPower, trialPoints[indexedHop.TakeoffIdx].Time);
+            results.AddCombinedResult(Result.HOP_MEAN_AVERAGE_POWER, ave.AvePower, trialPoints[indexedHop.TakeoffIdx].Time);
 
             var window = Properties.Settings.Default.FatigueWindow;
             // Fatigue compares the mean of the first window hops with the mean of the last window
@@ -237,27 +237,27 @@ namespace ELTENOR.Evaluation
             if (hops.Count >= window * 2)
             {
                 var worst = HopsFatigue(hops, window);
-                results.AddCombinedResult(Result.JUMP_COUNT_FATIGUE, window, trialPoints[iTakeoff].Time);
+                results.AddCombinedResult(Result.REPEAT_FATIGUE_WINDOW, window, trialPoints[iTakeoff].Time);
 
-                _AddResultSet(Result.AVE_FORCE_FATIGUE, worst.AveForce, trialPoints[indexedHop.TakeoffIdx].Time, worst.AveForceLeft, trialPoints[indexedHop.TakeoffIdx].Time, worst.AveForceRight, trialPoints[indexedHop.TakeoffIdx].Time, results);
-                _AddResultSet(Result.RFD_FATIGUE, worst.RFD, trialPoints[indexedHop.PeakForceIdx].Time, worst.RFDLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, worst.RFDRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
+                _AddResultSet(Result.HOP_FATIGUE_AVERAGE_FORCE, worst.AveForce, trialPoints[indexedHop.TakeoffIdx].Time, worst.AveForceLeft, trialPoints[indexedHop.TakeoffIdx].Time, worst.AveForceRight, trialPoints[indexedHop.TakeoffIdx].Time, results);
+                _AddResultSet(Result.HOP_FATIGUE_LANDING_RFD, worst.RFD, trialPoints[indexedHop.PeakForceIdx].Time, worst.RFDLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, worst.RFDRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
 
-                _AddResultSet(Result.TIME_TO_PEAK_FORCE_FATIGUE, worst.TimeToPeakForce, trialPoints[indexedHop.PeakForceIdx].Time, worst.TimeToPeakForceLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, worst.TimeToPeakForceRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
-                results.AddCombinedResult(Result.CONTACT_TIME_FATIGUE, worst.ContactTime, trialPoints[indexedHop.TakeoffIdx].Time);
-                results.AddCombinedResult(Result.FLIGHT_TIME_FATIGUE, worst.FlightTime, trialPoints[indexedHop.EndIdx].Time);
-                results.AddCombinedResult(Result.JUMP_HEIGHT_FATIGUE, worst.JumpHeight, trialPoints[indexedHop.EndIdx].Time);
-                _AddResultSet(Result.OVERALL_IMPULSE_FATIGUE, worst.Impulse, results);
-                _AddResultSet(Result.PEAK_FORCE_FATIGUE, worst.PeakForce, trialPoints[indexedHop.PeakForceIdx].Time, worst.PeakForceLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, worst.PeakForceRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
+                _AddResultSet(Result.HOP_FATIGUE_TIME_TO_PEAK_FORCE, worst.TimeToPeakForce, trialPoints[indexedHop.PeakForceIdx].Time, worst.TimeToPeakForceLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, worst.TimeToPeakForceRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
+                results.AddCombinedResult(Result.HOP_FATIGUE_CONTACT_TIME, worst.ContactTime, trialPoints[indexedHop.TakeoffIdx].Time);
+                results.AddCombinedResult(Result.HOP_FATIGUE_FLIGHT_TIME, worst.FlightTime, trialPoints[indexedHop.EndIdx].Time);
+                results.AddCombinedResult(Result.HOP_FATIGUE_JUMP_HEIGHT, worst.JumpHeight, trialPoints[indexedHop.EndIdx].Time);
+                _AddResultSet(Result.HOP_FATIGUE_IMPULSE, worst.Impulse, results);
+                _AddResultSet(Result.HOP_FATIGUE_PEAK_FORCE, worst.PeakForce, trialPoints[indexedHop.PeakForceIdx].Time, worst.PeakForceLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, worst.PeakForceRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
 
-                results.AddCombinedResult(Result.RSI_FATIGUE, worst.RSI, trialPoints[indexedHop.TakeoffIdx].Time);
-                results.AddCombinedResult(Result.RSI_JH_FATIGUE, worst.RSI_JH, trialPoints[indexedHop.TakeoffIdx].Time);
-                _AddResultSet(Result.LEG_STIFFNESS_FATIGUE, worst.Stiffness, trialPoints[indexedHop.PeakForceIdx].Time, worst.StiffnessLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, worst.StiffnessRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
+                results.AddCombinedResult(Result.HOP_FATIGUE_RSI, worst.RSI, trialPoints[indexedHop.TakeoffIdx].Time);
+                results.AddCombinedResult(Result.HOP_FATIGUE_RSI_JH, worst.RSI_JH, trialPoints[indexedHop.TakeoffIdx].Time);
+                _AddResultSet(Result.HOP_FATIGUE_STIFFNESS, worst.Stiffness, trialPoints[indexedHop.PeakForceIdx].Time, worst.StiffnessLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, worst.StiffnessRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
 
-                results.AddCombinedResult(Result.PEAK_POWER_RELATIVE_FATIGUE, worst.PeakPower, trialPoints[indexedHop.TakeoffIdx].Time);
-                results.AddCombinedResult(Result.AVE_POWER_RELATIVE_FATIGUE, worst.AvePower, trialPoints[indexedHop.TakeoffIdx].Time);
+                results.AddCombinedResult(Result.HOP_FATIGUE_PEAK_POWER, worst.PeakPower, trialPoints[indexedHop.TakeoffIdx].Time);
+                results.AddCombinedResult(Result.HOP_FATIGUE_AVERAGE_POWER, worst.AvePower, trialPoints[indexedHop.TakeoffIdx].Time);
             }
 
-            results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.START_MOVEMENT, trialPoints[iSOM]));
+            results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.START_OF_MOVEMENT, trialPoints[iSOM]));
             results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.LANDING, trialPoints[indexedHop.LandingIdx]));
             results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.TAKEOFF, trialPoints[indexedHop.TakeoffIdx]));
             results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.PEAK_FORCE, trialPoints[indexedHop.PeakForceIdx]));

@@ -37,9 +37,9 @@ namespace ELTENOR.Evaluation
 			Trial trial = input.Trial;
 			ISampleList<DataPoint> samples = input.TrialPoints;
 
-			this.AddCharPoint(samples, trial, CharacteristicPoint.IMTSoMJ, Result.IMTSoMJTime);
+			this.AddCharPoint(samples, trial, CharacteristicPoint.START_OF_MOVEMENT, Result.START_OF_MOVEMENT);
 
-			this.AddCharPoint(samples, trial, CharacteristicPoint.IMTMF, Result.IMTMax);
+			this.AddCharPoint(samples, trial, CharacteristicPoint.PEAK_VERTICAL_FORCE, Result.PEAK_VERTICAL_FORCE);
 		}
 
 		protected override void EvaluateTrial(EvaluatorInput input, EvaluationResultContainer results) {
@@ -85,10 +85,10 @@ namespace ELTENOR.Evaluation
 			Int32 window200ms = this.PointsInPeriodMS(200);
 			Int32 windowStiffness = this.PointsInPeriodMS(250);
 
-			results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.IMTSoMJ, trialPoints[startOfMovement]));
+			results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.START_OF_MOVEMENT, trialPoints[startOfMovement]));
 
 			this._AddResultTimeSet(
-				Result.IMTSoMJTime,
+				Result.START_OF_MOVEMENT,
 				startOfMovement,
 				startOfMovementLeft,
 				startOfMovementRight,
@@ -96,13 +96,13 @@ namespace ELTENOR.Evaluation
 				results);
 
 			DataPoint highPointAtMovement = trialPoints[startOfMovement];
-			this._AddResultSet(Result.IMTForceAtMovementJ, highPointAtMovement, results);
+			this._AddResultSet(Result.BASELINE_FORCE, highPointAtMovement, results);
 
-			results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.IMTMF, trialPoints[maxIndex]));
-			this._AddResultSet(Result.IMTMax, maxIndex, maxIndexLeft, maxIndexRight, trialPoints, results);
+			results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.PEAK_VERTICAL_FORCE, trialPoints[maxIndex]));
+			this._AddResultSet(Result.PEAK_VERTICAL_FORCE, maxIndex, maxIndexLeft, maxIndexRight, trialPoints, results);
 
 			this._AddResultDeltaTimeSet(
-				Result.IMTMaxTime,
+				Result.START_TO_PEAK_FORCE,
 				startOfMovement,
 				startOfMovementLeft,
 				startOfMovementRight,
@@ -115,17 +115,17 @@ namespace ELTENOR.Evaluation
 			// The percentage result divides by body mass, while the next result divides by body
 			// weight force.
 			results.AddResult(EvaluationResult.CombinedResult(
-				Result.IMTMaxAsPercentageOfWeight,
+				Result.ISO_BM_REL_FORCE_PEAK,
 				trialPoints[maxIndex].Z/BodyMass,
 				trialPoints[maxIndex].Time), true);
 
 			results.AddResult(EvaluationResult.CombinedResult(
-				Result.IMTMaxAsXBodyweight,
+				Result.ISO_BW_REL_FORCE_PEAK,
 				trialPoints[maxIndex].Z/BodyForce,
 				trialPoints[maxIndex].Time), true);
 
 			this._AddResultSet(
-				Result.IMTMaxBelowMovement,
+				Result.NET_PEAK_VERTICAL_FORCE,
 				trialPoints[maxIndex].Z - highPointAtMovement.Z,
 				trialPoints[maxIndex].Time,
 				trialPoints[maxIndexLeft].ZLeft - highPointAtMovement.ZLeft,
@@ -147,7 +147,7 @@ namespace ELTENOR.Evaluation
 			Int32 startIndexMaxRight = trialPoints.ForwardToAboveThreshold(thresholdForceMaxRight, 0, -1, ResultLimb.Right);
 
 			this._AddResultDeltaTimeSet(
-				Result.IMTMaxTimeRelativeTo20MaxPlus80Movement,
+				Result.START_TO_80PC_PEAK_FORCE,
 				startOfMovement,
 				startOfMovementLeft,
 				startOfMovementRight,
@@ -158,7 +158,7 @@ namespace ELTENOR.Evaluation
 				results);
 
 			this._AddResultDeltaSet(
-				Result.IMTForceAtMovementPlus50ms,
+				Result.FORCE_AT_50MS,
 				startOfMovement,
 				startOfMovementLeft,
 				startOfMovementRight,
@@ -167,7 +167,7 @@ namespace ELTENOR.Evaluation
 				results);
 
 			this._AddResultRFDSet(
-				Result.IMTRFDFirst50ms,
+				Result.RFD_AT_50MS,
 				startOfMovement,
 				startOfMovementLeft,
 				startOfMovementRight,
@@ -176,18 +176,18 @@ namespace ELTENOR.Evaluation
 				results);
 
 			results.AddResult(EvaluationResult.CombinedResult(
-				Result.IMTForceAsPercentageOfWeightAtMovementPlus50ms,
+				Result.ISO_BM_REL_FORCE_50,
 				trialPoints[startOfMovement + window50ms].Z/BodyMass,
 				trialPoints[startOfMovement + window50ms].Time), true);
 
-			this._AddResultSet(Result.IMTForceAtMovement50ms,
+			this._AddResultSet(Result.NET_FORCE_AT_50MS,
 				trialPoints[startOfMovement + window50ms] - highPointAtMovement,
 				trialPoints[startOfMovementLeft + window50ms] - highPointAtMovement,
 				trialPoints[startOfMovementRight + window50ms] - highPointAtMovement,
 				results);
 
 			this._AddResultDeltaSet(
-				Result.IMTForceAtMovementPlus100ms,
+				Result.FORCE_AT_100MS,
 				startOfMovement,
 				startOfMovementLeft,
 				startOfMovementRight,
@@ -196,7 +196,7 @@ namespace ELTENOR.Evaluation
 				results);
 
 			this._AddResultRFDSet(
-				Result.IMTRFDFirst100ms,
+				Result.RFD_AT_100MS,
 				startOfMovement,
 				startOfMovementLeft,
 				startOfMovementRight,
@@ -205,18 +205,18 @@ namespace ELTENOR.Evaluation
 				results);
 
 			results.AddResult(EvaluationResult.CombinedResult(
-				Result.IMTForceAsPercentageOfWeightAtMovementPlus100ms,
+				Result.ISO_BM_REL_FORCE_100,
 				trialPoints[startOfMovement + window100ms].Z/BodyMass,
 				trialPoints[startOfMovement + window100ms].Time), true);
 
-			this._AddResultSet(Result.IMTForceAtMovement100ms,
+			this._AddResultSet(Result.NET_FORCE_AT_100MS,
 				trialPoints[startOfMovement + window100ms] - highPointAtMovement,
 				trialPoints[startOfMovementLeft + window100ms] - highPointAtMovement,
 				trialPoints[startOfMovementRight + window100ms] - highPointAtMovement,
 				results);
 
 			this._AddResultDeltaSet(
-				Result.IMTForceAtMovementPlus150ms,
+				Result.FORCE_AT_150MS,
 				startOfMovement,
 				startOfMovementLeft,
 				startOfMovementRight,
@@ -225,7 +225,7 @@ namespace ELTENOR.Evaluation
 				results);
 
 			this._AddResultRFDSet(
-				Result.IMTRFDFirst150ms,
+				Result.RFD_AT_150MS,
 				startOfMovement,
 				startOfMovementLeft,
 				startOfMovementRight,
@@ -234,18 +234,18 @@ namespace ELTENOR.Evaluation
 				results);
 
 			results.AddResult(EvaluationResult.CombinedResult(
-				Result.IMTForceAsPercentageOfWeightAtMovementPlus150ms,
+				Result.ISO_BM_REL_FORCE_150,
 				trialPoints[startOfMovement + window150ms].Z/BodyMass,
 				trialPoints[startOfMovement + window150ms].Time), true);
 
-			this._AddResultSet(Result.IMTForceAtMovement150ms,
+			this._AddResultSet(Result.NET_FORCE_AT_150MS,
 				trialPoints[startOfMovement + window150ms] - highPointAtMovement,
 				trialPoints[startOfMovementLeft + window150ms] - highPointAtMovement,
 				trialPoints[startOfMovementRight + window150ms] - highPointAtMovement,
 				results);
 
 			this._AddResultDeltaSet(
-				Result.IMTForceAtMovementPlus200ms,
+				Result.FORCE_AT_200MS,
 				startOfMovement,
 				startOfMovementLeft,
 				startOfMovementRight,
@@ -254,7 +254,7 @@ namespace ELTENOR.Evaluation
 				results);
 
 			this._AddResultRFDSet(
-				Result.IMTRFDFirst200ms,
+				Result.RFD_AT_200MS,
 				startOfMovement,
 				startOfMovementLeft,
 				startOfMovementRight,
@@ -263,18 +263,18 @@ namespace ELTENOR.Evaluation
 				results);
 
 			results.AddResult(EvaluationResult.CombinedResult(
-				Result.IMTForceAsPercentageOfWeightAtMovementPlus200ms,
+				Result.ISO_BM_REL_FORCE_200,
 				trialPoints[startOfMovement + window200ms].Z/BodyMass,
 				trialPoints[startOfMovement + window200ms].Time), true);
 
-			this._AddResultSet(Result.IMTForceAtMovement200ms,
+			this._AddResultSet(Result.NET_FORCE_AT_200MS,
 				trialPoints[startOfMovement + window200ms] - highPointAtMovement,
 				trialPoints[startOfMovementLeft + window200ms] - highPointAtMovement,
 				trialPoints[startOfMovementRight + window200ms] - highPointAtMovement,
 				results);
 
 			this._AddResultRFDSet(
-				Result.IMTRFDFirst30ms,
+				Result.RFD_AT_30MS,
 				startOfMovement,
 				startOfMovementLeft,
 				startOfMovementRight,
@@ -283,7 +283,7 @@ namespace ELTENOR.Evaluation
 				results);
 
 			this._AddResultRFDSet(
-				Result.IMTRFDFirst75ms,
+				Result.RFD_AT_75MS,
 				startOfMovement,
 				startOfMovementLeft,
 				startOfMovementRight,
@@ -292,7 +292,7 @@ namespace ELTENOR.Evaluation
 				results);
 
 			this._AddResultRFDSet(
-				Result.IMTRFDFirst250ms,
+				Result.RFD_AT_250MS,
 				startOfMovement,
 				startOfMovementLeft,
 				startOfMovementRight,
@@ -303,7 +303,7 @@ namespace ELTENOR.Evaluation
 			// Each interval starts at the offset onset and spans the last argument, so 50 to 100
 			// ms starts at +50 and spans 50 ms.
 			this._AddResultRFDSet(
-				Result.IMTRFD50To100MsAfterMovement,
+				Result.RFD_50_100MS,
 				startOfMovement + window50ms,
 				startOfMovementLeft + window50ms,
 				startOfMovementRight + window50ms,
@@ -312,7 +312,7 @@ namespace ELTENOR.Evaluation
 				results);
 
 			this._AddResultRFDSet(
-				Result.IMTRFD100To150MsAfterMovement,
+				Result.RFD_100_150MS,
 				startOfMovement + window100ms,
 				startOfMovementLeft + window100ms,
 				startOfMovementRight + window100ms,
@@ -321,7 +321,7 @@ namespace ELTENOR.Evaluation
 				results);
 
 			this._AddResultRFDSet(
-				Result.IMTRFD100To200MsAfterMovement,
+				Result.RFD_100_200MS,
 				startOfMovement + window100ms,
 				startOfMovementLeft + window100ms,
 				startOfMovementRight + window100ms,
@@ -330,7 +330,7 @@ namespace ELTENOR.Evaluation
 				results);
 
 			this._AddResultRFDSet(
-				Result.IMTRFD150To200MsAfterMovement,
+				Result.RFD_150_200MS,
 				startOfMovement + window150ms,
 				startOfMovementLeft + window150ms,
 				startOfMovementRight + window150ms,
@@ -338,62 +338,62 @@ namespace ELTENOR.Evaluation
 				trialPoints,
 				results);
 
-			this._AddResultSet(Result.IMTImpulse0To50Ms,
+			this._AddResultSet(Result.ISO_ABS_IMPULSE_50,
 				trialPoints.AbsoluteImpulse(startOfMovement, startOfMovement + window50ms),
 				results);
 
-			this._AddResultSet(Result.IMTImpulse0To75Ms,
+			this._AddResultSet(Result.ISO_ABS_IMPULSE_75,
 				trialPoints.AbsoluteImpulse(startOfMovement, startOfMovement + window75ms),
 				results);
 
-			this._AddResultSet(Result.IMTImpulse0To100Ms,
+			this._AddResultSet(Result.ISO_ABS_IMPULSE_100,
 				trialPoints.AbsoluteImpulse(startOfMovement, startOfMovement + window100ms),
 				results);
 
-			this._AddResultSet(Result.IMTImpulse0To150Ms,
+			this._AddResultSet(Result.ISO_ABS_IMPULSE_150,
 				trialPoints.AbsoluteImpulse(startOfMovement, startOfMovement + window150ms),
 				results);
 
-			this._AddResultSet(Result.IMTImpulse0To200Ms,
+			this._AddResultSet(Result.ISO_ABS_IMPULSE_200,
 				trialPoints.AbsoluteImpulse(startOfMovement, startOfMovement + window200ms),
 				results);
 
 			// Relative values subtract body weight force. They are reported only when the body
 			// mass reaches the minimum.
 			if(this.BodyMass >= MIN_BODYMASS_FOR_RELATIVE_METRICS) {
-				results.AddCombinedResult(Result.IMTRelativeForceAtMovement50ms,
+				results.AddCombinedResult(Result.BW_NET_FORCE_AT_50MS,
 					trialPoints[startOfMovement + window50ms].Z - this.BodyForce,
 					trialPoints[startOfMovement + window50ms].Time);
 
-				results.AddCombinedResult(Result.IMTRelativeForceAtMovement100ms,
+				results.AddCombinedResult(Result.BW_NET_FORCE_AT_100MS,
 					trialPoints[startOfMovement + window100ms].Z - this.BodyForce,
 					trialPoints[startOfMovement + window100ms].Time);
 
-				results.AddCombinedResult(Result.IMTRelativeForceAtMovement150ms,
+				results.AddCombinedResult(Result.BW_NET_FORCE_AT_150MS,
 					trialPoints[startOfMovement + window150ms].Z - this.BodyForce,
 					trialPoints[startOfMovement + window150ms].Time);
 
-				results.AddCombinedResult(Result.IMTRelativeForceAtMovement200ms,
+				results.AddCombinedResult(Result.BW_NET_FORCE_AT_200MS,
 					trialPoints[startOfMovement + window200ms].Z - this.BodyForce,
 					trialPoints[startOfMovement + window200ms].Time);
 
-				results.AddCombinedResult(Result.IMTRelativeMax,
+				results.AddCombinedResult(Result.BW_NET_FORCE_PEAK,
 					trialPoints[maxIndex].Z - this.BodyForce,
 					trialPoints[maxIndex].Time);
 
-				results.AddCombinedResult(Result.IMTRelativeImpulse0To50Ms,
+				results.AddCombinedResult(Result.ISO_NET_IMPULSE_50,
 					trialPoints.Impulse(this.BodyForce, startOfMovement, startOfMovement + window50ms));
 
-				results.AddCombinedResult(Result.IMTRelativeImpulse0To75Ms,
+				results.AddCombinedResult(Result.ISO_NET_IMPULSE_75,
 					trialPoints.Impulse(this.BodyForce, startOfMovement, startOfMovement + window75ms));
 
-				results.AddCombinedResult(Result.IMTRelativeImpulse0To100Ms,
+				results.AddCombinedResult(Result.ISO_NET_IMPULSE_100,
 					trialPoints.Impulse(this.BodyForce, startOfMovement, startOfMovement + window100ms));
 
-				results.AddCombinedResult(Result.IMTRelativeImpulse0To150Ms,
+				results.AddCombinedResult(Result.ISO_NET_IMPULSE_150,
 					trialPoints.Impulse(this.BodyForce, startOfMovement, startOfMovement + window150ms));
 
-				results.AddCombinedResult(Result.IMTRelativeImpulse0To200Ms,
+				results.AddCombinedResult(Result.ISO_NET_IMPULSE_200,
 					trialPoints.Impulse(this.BodyForce, startOfMovement, startOfMovement + window200ms));
 			}
 		}
@@ -415,7 +415,7 @@ namespace ELTENOR.Evaluation
 				if(soMIdxOld < 0) {
 					results.AddMessage(EvaluationMessageType.Warning, input.Trial, input.TrialPoints[0].Time, "Unable to locate SoM using the original ISO method");
 				} else {
-					results.AddCharacteristicPoint(CharacteristicPoint.IMTDebugSoMJOld, input.TrialPoints[soMIdxOld]);
+					results.AddCharacteristicPoint(CharacteristicPoint.ISOSOM_OLD_SOM, input.TrialPoints[soMIdxOld]);
 				}
 			}
 			return this.FindStartOfMovementNew(input, results, peakForceIdx);
@@ -442,7 +442,7 @@ namespace ELTENOR.Evaluation
 				depthFlagThreshold,
 				iDepth,
 				0,
-				ResultLimb.BothLimbs,
+				ResultLimb.Both,
 				false);
 
 			if(depthPointIdx < 0) {
@@ -484,7 +484,7 @@ namespace ELTENOR.Evaluation
 			// Apply low pass filter
 			ISampleList<DataPoint> filteredPoints = Smoother.LowPassFilter(
 				allPoints,
-				ResultLimb.BothLimbs,
+				ResultLimb.Both,
 				this.SamplingFrequency,
 				fcCutOff);
 
@@ -492,7 +492,7 @@ namespace ELTENOR.Evaluation
 			var rfdPoints = GenerateRFDCurve(filteredPoints, this.SamplingFrequency, EvaluatorOptions.MovementMaxRFDWindowMS, 0);
 			// Maximum RFD is searched only up to the force peak, so it belongs to the rise before
 			// the peak.
-			int movementMaxRFDIdx = rfdPoints.MaxPointIndex(0, peakForceIdx, ResultLimb.BothLimbs);
+			int movementMaxRFDIdx = rfdPoints.MaxPointIndex(0, peakForceIdx, ResultLimb.Both);
 			if(movementMaxRFDIdx < 0) {
 				results.AddMessage(EvaluationMessageType.Error, input.Trial, allPoints[0].Time, "Unable to locate point of maximum RFD 200 for locating start of movement");
 				return -1;
@@ -500,10 +500,10 @@ namespace ELTENOR.Evaluation
 
 			// For comparison with existing studies
 			if(EvaluatorServices.DebugLogEnabled) {
-				results.AddCharacteristicPoint(CharacteristicPoint.IMTDebugSoMJMaxRFD, filteredPoints[movementMaxRFDIdx]);
-				int maxRfd250RFDIdx = GenerateRFDCurve(filteredPoints, this.SamplingFrequency, 250, 0).MaxPointIndex(0, peakForceIdx, ResultLimb.BothLimbs);
+				results.AddCharacteristicPoint(CharacteristicPoint.ISOSOM_250RFD, filteredPoints[movementMaxRFDIdx]);
+				int maxRfd250RFDIdx = GenerateRFDCurve(filteredPoints, this.SamplingFrequency, 250, 0).MaxPointIndex(0, peakForceIdx, ResultLimb.Both);
 				if(maxRfd250RFDIdx >= 0) {
-					results.AddCharacteristicPoint(CharacteristicPoint.IMTDebugSoMJMaxRFD200, filteredPoints[maxRfd250RFDIdx]);
+					results.AddCharacteristicPoint(CharacteristicPoint.ISOSOM_200RFD, filteredPoints[maxRfd250RFDIdx]);
 				}
 			}
 			// Yanker from max RFD
@@ -514,7 +514,7 @@ namespace ELTENOR.Evaluation
 			if(points == null) return null;
 
 			ISampleList<DataPoint> inPoints = cutOff > 0.1
-				? Smoother.LowPassFilter(points, ResultLimb.BothLimbs, samplingFrequency, cutOff)
+				? Smoother.LowPassFilter(points, ResultLimb.Both, samplingFrequency, cutOff)
 				: points;
 
 			// The RFD window is converted from milliseconds to a sample count. Each output point
@@ -545,7 +545,7 @@ namespace ELTENOR.Evaluation
 				points,
 				(int)this.SamplingFrequency,
 				cutOff,
-				includeAsymmetries: false);
+				rectified: false);
 
 			// If the startBackSearchIdx is already at or below the target then search forward instead.
 			// The regular back search was designed for a search point in the "yank" phase.
@@ -563,7 +563,7 @@ namespace ELTENOR.Evaluation
 				yankDropsBelow,
 				startBackSearchIdx,
 				0,
-				ResultLimb.BothLimbs,
+				ResultLimb.Both,
 				false);
 			return target;
 		}

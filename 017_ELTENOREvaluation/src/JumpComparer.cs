@@ -35,7 +35,7 @@ namespace ELTENOR.Evaluation
 
 				foreach (var goldResult in goldJump.Trials[trialNumber].ResultContainer.Results)
 				{
-					var testResult = testJump.Trials[trialNumber].ResultContainer.FindResult(goldResult.ResultTerm, goldResult.ResultRepeat);
+					var testResult = testJump.Trials[trialNumber].ResultContainer.FindResult(goldResult.Result, goldResult.ResultLimb, goldResult.ResultRepeat);
 
 					// A gold result with no matching test result is skipped, not reported.
 					if (testResult != null)

@@ -162,8 +162,8 @@ namespace ELTENOR.Evaluation
                     int c = Math.Max(idx - minDjDropLandingPeriod, startIdx);
                     // A drop landing only counts when the lead-in is all unloaded or in flight,
                     // i.e. the athlete was not already standing on the plate.
-                    int r = points.BackToNotTypeOfPoint(TypeOfPoint.Unloaded, idx - dropLandingMargin, c);
-                    if (r < 0 || points[r].TypeOfPoint == TypeOfPoint.InFlight)
+                    int r = points.BackToNotTypeOfPoint(TypeOfPoint.Zero, idx - dropLandingMargin, c);
+                    if (r < 0 || points[r].TypeOfPoint == TypeOfPoint.Zero)
                     {
                         // Okay, so assume a jump has been detected when landing on drop landing, but may need to be changed to SLDJ if takeoff on the opposite leg.
                         landingLimbChangePosition = Math.Min(idx + dropLandingLimbPeriod, points.Count - 1);
@@ -183,18 +183,18 @@ namespace ELTENOR.Evaluation
                     }
                 }
                 //Check for load being lifted, i.e. Not landed or been in flight, but this isn't to do with jumping
-                else if (_state == JumpState.Unloaded && !(pointType == TypeOfPoint.InFlight || pointType == TypeOfPoint.Unloaded))
+                else if (_state == JumpState.Unloaded && !(pointType == TypeOfPoint.Zero || pointType == TypeOfPoint.Zero))
                 {
                     _state = JumpState.Loaded;
                     TraceInfo(time, "Unloaded non-0 -> Loaded");
                 }
-                else if (_state == JumpState.InFlight && pointType == TypeOfPoint.Unloaded && idx - lastOnMatIdx > afterZeroPeriod)
+                else if (_state == JumpState.InFlight && pointType == TypeOfPoint.Zero && idx - lastOnMatIdx > afterZeroPeriod)
                 {
                     //Only move if within jump margin- there is sometimes a takeoff shortly after landing that causes problems with limb detection.
                     _state = JumpState.Unloaded;
                     TraceInfo(time, "Zero after unload margin within jump -> Unloaded");
                 }
-                else if (_state != JumpState.Unloaded && pointType == TypeOfPoint.Unloaded && idx - lastOnMatIdx > afterLandingPeriod)
+                else if (_state != JumpState.Unloaded && pointType == TypeOfPoint.Zero && idx - lastOnMatIdx > afterLandingPeriod)
                 {
                     //Only move if within jump margin- there is sometimes a takeoff shortly after landing that causes problems with limb detection.
                     _state = JumpState.Unloaded;
@@ -216,7 +216,7 @@ namespace ELTENOR.Evaluation
                         // The search for the start never reaches back past the previous trial's
                         // end, so consecutive trials cannot overlap.
                         jumpStartIdx = Math.Max(idx - maxJumpLeadInPeriod, prevJumpEnd);
-                        int newJumpStart = points.BackToTypeOfPointAboveThreshold(TypeOfPoint.Loading,
+                        int newJumpStart = points.BackToTypeOfPointAboveThreshold(TypeOfPoint.Increase,
                             points[jumpStartIdx].Z - 20, jumpStartIdx,
                             Math.Max(prevJumpEnd, jumpStartIdx - launchMargin));
                         if (newJumpStart >= 0)
@@ -448,7 +448,7 @@ namespace ELTENOR.Evaluation
                 }
 
                 //Isot checks
-                if (_state == JumpState.Loaded && isotTime >= 0 && (pointType == TypeOfPoint.Adjusting || pointType == TypeOfPoint.Propulsion))
+                if (_state == JumpState.Loaded && isotTime >= 0 && (pointType == TypeOfPoint.Steady || pointType == TypeOfPoint.FastIncrease))
                 {
                     //If we've gone back to loading with a possible isot started, forget the impossible isot threshold and go back
                     //To the situation where we are in a jump
@@ -502,13 +502,13 @@ namespace ELTENOR.Evaluation
 
                 switch (pointType)
                 {
-                    case TypeOfPoint.Loading:
+                    case TypeOfPoint.Increase:
                         maxLoadedIdx = idx;
                         break;
                     case TypeOfPoint.Takeoff:
                         takeOffIdx = idx;
                         break;
-                    case TypeOfPoint.IrregularLanding:
+                    case TypeOfPoint.Minimum:
                         // Only dips below 90% of the slow average count, so brief single-leg
                         // flight during a hop is not mistaken for a countermovement.
                         if (_state != JumpState.InFlight && points[idx].Z / points[idx].LeftSlowAverage < 0.9)
@@ -518,15 +518,15 @@ namespace ELTENOR.Evaluation
                         }
 
                         break;
-                    case TypeOfPoint.Adjusting:
+                    case TypeOfPoint.Steady:
                         maxUnloadedIdx = idx;
                         break;
-                    case TypeOfPoint.Propulsion:
+                    case TypeOfPoint.FastIncrease:
                         propulsionIdx = idx;
                         break;
                 }
 
-                if (pointType != TypeOfPoint.InFlight && pointType != TypeOfPoint.Unloaded)
+                if (pointType != TypeOfPoint.Zero && pointType != TypeOfPoint.Zero)
                 {
                     lastOnMatIdx = idx;
                 }
@@ -574,7 +574,7 @@ namespace ELTENOR.Evaluation
                 if (jumpEndIdx > 0)
                 {
                     //When required to be single, check all used limbs are correct
-                    var useLimb = _jumpType?.PossibleLimb != PossibleLimbs.Single || _jumpLimb == ResultLimb.Both || _jumpLimb == jumpLimb;
+                    var useLimb = _jumpType?.PossibleLimb != PossibleLimbs.LeftRight || _jumpLimb == ResultLimb.Both || _jumpLimb == jumpLimb;
                     // An unknown jump type still records no trials.
                     var keepJump = jumpEndIdx < points.Count && !_currentJump.JumpType.IsUnknown && useLimb;
 
@@ -595,7 +595,7 @@ namespace ELTENOR.Evaluation
                     // unloaded point or the same hold would be detected again.
                     if (lahJump) // Ending with unloaded period for LAH, but MUST move forwards
                     {
-                        int unloading = points.ForwardToTypeOfPoint(TypeOfPoint.Unloaded, idx);
+                        int unloading = points.ForwardToTypeOfPoint(TypeOfPoint.Zero, idx);
                         if (unloading > 0)
                         {
                             idx = unloading;
@@ -682,7 +682,7 @@ namespace ELTENOR.Evaluation
         {
             // Single leg testing uses number of the mat for limb, but porta-pad jumps
             // are still identified with left, right or both
-            if (point.IsSinglePlateSource && _jumpType?.PossibleLimb == PossibleLimbs.Single)
+            if (point.IsSinglePlateSource && _jumpType?.PossibleLimb == PossibleLimbs.LeftRight)
             {
                 // On single plates the limb comes from the configured limb; anything but Right
                 // means Left.
@@ -729,7 +729,7 @@ namespace ELTENOR.Evaluation
         /// </summary>
         private int AdjustSquatJumpTrialStart(ISampleList<DataPoint> points, int jumpStartIdx, int lastJumpEndIdx)
         {
-            if (_squatJumpOptions?.StartOfMovementType == SquatJumpSoMType.FootForce)
+            if (_squatJumpOptions?.StartOfMovementType == SquatJumpSoMType.WithinThresholdBeforeCountermovement)
             {
                 int limitStart = Math.Max(lastJumpEndIdx, jumpStartIdx - PointsInPeriod(_squatJumpOptions.StartOfTrialStablePeriod));
                 int movementStart = points.BackTo(

@@ -103,7 +103,7 @@ namespace ELTENOR.Evaluation
                 // add jump height to results
                 jumpHeight = (PeakDisplacement.Z - TakeoffDisplacement.Z) * 100.0;
 
-                results.AddCombinedResult(Result._PERF_JUMP_HEIGHT_CM, jumpHeight, PeakDisplacement.Time);
+                results.AddCombinedResult(Result.JUMP_HEIGHT, jumpHeight, PeakDisplacement.Time);
 
                 // estimate jump height from takeoff velocity
                 TakeoffVelocity = velocityGraph.AtTime(takeOffTime);
@@ -115,39 +115,39 @@ namespace ELTENOR.Evaluation
                     var implied = 100 * TakeoffVelocity.Z * TakeoffVelocity.Z/(2 * 9.80665);
 
                     // results that can be calculated from takeoff velocity
-                    results.AddCombinedResult(Result._PERF_JUMP_HEIGHT_CM_IMP, implied, takeOffTime);
-                    results.AddCombinedResult(Result._PERF_JUMP_HEIGHT_IN_IMP, MathHelper.Cms2Inches(implied), takeOffTime);
+                    results.AddCombinedResult(Result.JUMP_HEIGHT_IMP_MOM, implied, takeOffTime);
+                    results.AddCombinedResult(Result.JUMP_HEIGHT_INCHES_IMP_MOM, MathHelper.Cms2Inches(implied), takeOffTime);
                 }
             }
 
             // These values are dereferenced without a null check, unlike the displacement values
             // above, so MaxPoint and Average must return a point for the given windows.
-            results.AddCombinedResult(Result._PERF_CMJ_ACCEL_MAX_CON, System.Math.Round(MaxTakeOffAccel.Z, 3), MaxTakeOffAccel.Time);
-            results.AddCombinedResult(Result._PERF_CMJ_ACCEL_MEAN_CON, System.Math.Round(MeanTakeOffAccel.Z, 3), MeanTakeOffAccel.Time);
+            results.AddCombinedResult(Result.PEAK_TAKEOFF_ACCELERATION, System.Math.Round(MaxTakeOffAccel.Z, 3), MaxTakeOffAccel.Time);
+            results.AddCombinedResult(Result.MEAN_TAKEOFF_ACCELERATION, System.Math.Round(MeanTakeOffAccel.Z, 3), MeanTakeOffAccel.Time);
 
-            results.AddCombinedResult(Result._PERF_CMJ_ACCEL_MAX_ECC, System.Math.Round(MaxLandingAccel.Z, 3), MaxLandingAccel.Time);
-            results.AddCombinedResult(Result._PERF_CMJ_ACCEL_MEAN_ECC, System.Math.Round(MeanLandingAccel.Z, 3), MeanLandingAccel.Time);
+            results.AddCombinedResult(Result.ECCENTRIC_PEAK_ACCELERATION, System.Math.Round(MaxLandingAccel.Z, 3), MaxLandingAccel.Time);
+            results.AddCombinedResult(Result.ECCENTRIC_MEAN_ACCELERATION, System.Math.Round(MeanLandingAccel.Z, 3), MeanLandingAccel.Time);
 
-            results.AddCombinedResult(Result._PERF_CMJ_VELOCITY_MAX_CON, System.Math.Round(MaxTakeOffVelocity.Z, 3), MaxTakeOffVelocity.Time);
-            results.AddCombinedResult(Result._PERF_CMJ_VELOCITY_MEAN_CON, System.Math.Round(MeanTakeOffVelocity.Z, 3), MeanTakeOffVelocity.Time);
+            results.AddCombinedResult(Result.PEAK_TAKEOFF_VELOCITY, System.Math.Round(MaxTakeOffVelocity.Z, 3), MaxTakeOffVelocity.Time);
+            results.AddCombinedResult(Result.MEAN_TAKEOFF_VELOCITY, System.Math.Round(MeanTakeOffVelocity.Z, 3), MeanTakeOffVelocity.Time);
 
-            results.AddCombinedResult(Result._PERF_CMJ_VELOCITY_MAX_ECC, System.Math.Round(MaxLandingVelocity.Z, 3), MaxLandingVelocity.Time);
-            results.AddCombinedResult(Result._PERF_CMJ_VELOCITY_MEAN_ECC, System.Math.Round(MeanLandingVelocity.Z, 3), MeanLandingVelocity.Time);
+            results.AddCombinedResult(Result.ECCENTRIC_PEAK_VELOCITY, System.Math.Round(MaxLandingVelocity.Z, 3), MaxLandingVelocity.Time);
+            results.AddCombinedResult(Result.ECCENTRIC_MEAN_VELOCITY, System.Math.Round(MeanLandingVelocity.Z, 3), MeanLandingVelocity.Time);
 
-            results.AddCombinedResult(Result._PERF_CMJ_POWER_MAX_CON, System.Math.Round(MaxTakeOffPower.Z, 3), MaxTakeOffPower.Time);
+            results.AddCombinedResult(Result.PEAK_TAKEOFF_POWER, System.Math.Round(MaxTakeOffPower.Z, 3), MaxTakeOffPower.Time);
             // Relative power is divided by bodyMass, so a bodyMass of zero gives an infinite or
             // NaN result here.
-            results.AddCombinedResult(Result._PERF_CMJ_POWER_REL_MAX_CON, System.Math.Round(MaxTakeOffPower.Z / bodyMass, 3), MaxTakeOffPower.Time);
+            results.AddCombinedResult(Result.BODYMASS_RELATIVE_TAKEOFF_POWER, System.Math.Round(MaxTakeOffPower.Z / bodyMass, 3), MaxTakeOffPower.Time);
 
-            results.AddCombinedResult(Result._PERF_CMJ_POWER_MEAN_CON, System.Math.Round(MeanConPower.Z, 3), MeanConPower.Time);
-            results.AddCombinedResult(Result._PERF_CMJ_POWER_REL_MEAN_CON, System.Math.Round(MeanConPower.Z / bodyMass, 3), MeanConPower.Time);
+            results.AddCombinedResult(Result.MEAN_CONCENTRIC_POWER, System.Math.Round(MeanConPower.Z, 3), MeanConPower.Time);
+            results.AddCombinedResult(Result.BODYMASS_RELATIVE_MEAN_CONCENTRIC_POWER, System.Math.Round(MeanConPower.Z / bodyMass, 3), MeanConPower.Time);
 
-            results.AddCombinedResult(Result._PERF_CMJ_POWER_MAX_ECC, System.Math.Round(MaxLandingPower.Z, 3), MaxLandingPower.Time);
-            results.AddCombinedResult(Result._PERF_CMJ_POWER_MEAN_ECC, System.Math.Round(MeanLandingPower.Z, 3), MeanLandingPower.Time);
+            results.AddCombinedResult(Result.ECCENTRIC_PEAK_POWER, System.Math.Round(MaxLandingPower.Z, 3), MaxLandingPower.Time);
+            results.AddCombinedResult(Result.MEAN_ECCENTRIC_POWER, System.Math.Round(MeanLandingPower.Z, 3), MeanLandingPower.Time);
 
             // add time to max power from movement start
             double timeFromMovementStart = MaxTakeOffPower.Time - startOfMovementTime;
-            results.AddCombinedResult(Result._PERF_CMJ_TIME_TO_MAX_POWER_CON, System.Math.Round(timeFromMovementStart, 3), MaxTakeOffPower.Time);
+            results.AddCombinedResult(Result.START_TO_PEAK_POWER_TIME, System.Math.Round(timeFromMovementStart, 3), MaxTakeOffPower.Time);
         }
     }
 }

@@ -21,9 +21,9 @@ namespace ELTENOR.Evaluation
             var trial = input.Trial;
             var list = input.TrialPoints;
 
-            AddCharPoint(list, trial, CharacteristicPoint.V, Result.ResultA_RS2_Peak_Force, null);
-            AddCharPoint(list, trial, CharacteristicPoint.E, Result.ResultA_LAH_Peak_Force, null);
-            AddCharPoint(list, trial, CharacteristicPoint.G, Result.ResultA_Time_To_Stabilisation_From_RS2_Peak_Force, null);
+            AddCharPoint(list, trial, CharacteristicPoint.DROP_LANDING, Result.DROP_LANDING, null);
+            AddCharPoint(list, trial, CharacteristicPoint.PEAK_DROP_FORCE, Result.PEAK_DROP_FORCE, null);
+            AddCharPoint(list, trial, CharacteristicPoint.STABILISED, Result.TIME_TO_STABILISATION, null);
         }
 
         protected override void EvaluateTrial(EvaluatorInput input, EvaluationResultContainer results)
@@ -36,8 +36,8 @@ namespace ELTENOR.Evaluation
 
             // The first half second must average zero force before landing; otherwise the trial is
             // rejected with a validation message and no points are added.
-            double averageFzMVC = list.Average(0, PointsInPeriod(0.5));
-            if (!averageFzMVC.EqualsWithThresh(0.0))
+            double averageFzMVC = list.Average(0, PointsInPeriod(0.5)).Z;
+            if (!EqualsWithThresh(averageFzMVC, 0.0))
             {
                 results.AddMessage(trial, list[0].Time, Properties.Resources.TRIAL_VALIDATION_DROP_JUMP_FZ_NOT_ZERO);
                 return;
@@ -55,13 +55,13 @@ namespace ELTENOR.Evaluation
                 // The landing index is the last sample before the force leaves zero, so a trial
                 // that is non-zero from the very first sample yields -1 and is reported as no
                 // landing.
-                if (indexIC < 0 && !list[i].Z.EqualsWithThresh(0.0))
+                if (indexIC < 0 && !EqualsWithThresh(list[i].Z, 0.0))
                     indexIC = i - 1;
 
-                if (indexICL < 0 && !list[i].ZLeft.EqualsWithThresh(0.0))
+                if (indexICL < 0 && !EqualsWithThresh(list[i].ZLeft, 0.0))
                     indexICL = i - 1;
 
-                if (indexICR < 0 && !list[i].ZRight.EqualsWithThresh(0.0))
+                if (indexICR < 0 && !EqualsWithThresh(list[i].ZRight, 0.0))
                     indexICR = i - 1;
             }
 
@@ -81,8 +81,8 @@ namespace ELTENOR.Evaluation
                 return;
             }
 
-            results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.V, list[indexIC]));
-            results.AddTimeResult(Result.ResultA_RS2_Peak_Force, list[indexIC].Time);
+            results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.DROP_LANDING, list[indexIC]));
+            results.AddTimeResult(Result.DROP_LANDING, list[indexIC].Time);
 
 
             // E point (LAH Peak Force).
@@ -122,8 +122,8 @@ namespace ELTENOR.Evaluation
                     indexLimR = i;
             }
 
-            results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.E, list[indexLH]));
-            _AddResultSet(Result.ResultA_LAH_Peak_Force, indexLH, indexLHL, indexLHR, list, results);
+            results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.PEAK_DROP_FORCE, list[indexLH]));
+            _AddResultSet(Result.PEAK_DROP_FORCE, indexLH, indexLHL, indexLHR, list, results);
 
             // G point (LAH Duration).
             if (indexLim < 0)
@@ -142,8 +142,8 @@ namespace ELTENOR.Evaluation
                 return;
             }
 
-            results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.G, list[indexLim]));
-            _AddResultDeltaTimeSet(Result.ResultA_Time_To_Stabilisation_From_RS2_Peak_Force, indexIC, indexICL, indexICR, indexLim, indexLimL, indexLimR, list, results);
+            results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.STABILISED, list[indexLim]));
+            _AddResultDeltaTimeSet(Result.TIME_TO_STABILISATION, indexIC, indexICL, indexICR, indexLim, indexLimL, indexLimR, list, results);
         }
     }
 }

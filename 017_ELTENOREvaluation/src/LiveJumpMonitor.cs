@@ -174,7 +174,7 @@ namespace ELTENOR.Evaluation {
          // A manual weight uses fixed values for the other fields. If weighing was active and
          // still wanted, the setter has already notified listeners, so a second notification is
          // skipped.
-         AcceptedWeightResult = new WeightResult( WeightResultTypeEnum.Manual, null, null, weight, 0, 100, 0 );
+         AcceptedWeightResult = new WeightResult( WeightResultTypeEnum.Accepted, null, null, weight, 0, 100, 0 );
 
          var notifyRunning = true;
          if (IsWeightActive) {
@@ -481,10 +481,10 @@ namespace ELTENOR.Evaluation {
             _accumulator.RemoveRange( 0, _accumulator.Count - _detectUnloadPoints );
 
          if (!IsLoadActive) {
-            if (_accumulator.Minimum( _accumulator.Count - _detectLoadPoints, _accumulator.Count - 1 ) > LoadThreshold)
+            if (_accumulator.Minimum( _accumulator.Count - _detectLoadPoints, _accumulator.Count - 1, ResultLimb.Both ) > LoadThreshold)
                _SetJumpState( JumpState.Loaded );
          } else if (_accumulator.Count >= _detectUnloadPoints) {
-            if (_accumulator.Maximum( 0, _accumulator.Count - 1 ) < LoadThreshold)
+            if (_accumulator.Maximum( 0, _accumulator.Count - 1, ResultLimb.Both ) < LoadThreshold)
                _SetJumpState( JumpState.Unloaded );
          }
       }
@@ -574,7 +574,7 @@ namespace ELTENOR.Evaluation {
             // A null result is turned into a None result so listeners are still told there is no
             // current weight.
             if (weightResult == null) // if we leave trial window, we still must send the NULL!
-               weightResult = new WeightResult( WeightResultTypeEnum.None, null, null, 0, 0, 0, 0 );
+               weightResult = new WeightResult( WeightResultTypeEnum.Active, null, null, 0, 0, 0, 0 );
 
             // An accepted weight ends weighing. The IsWeightActive setter then raises WeightUpdate
             // with it.

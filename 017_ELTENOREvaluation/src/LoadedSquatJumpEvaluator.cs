@@ -65,7 +65,7 @@ namespace ELTENOR.Evaluation
                 BodyMass = standingWeight.Z;
 
                 // Add this weighting result for info
-                results.AddCombinedResult(Result._PERF_PARAM_LOAD, athLoad, standingWeight.Time);
+                results.AddCombinedResult(Result.EFFECTIVE_BAR_MASS, athLoad, standingWeight.Time);
 
                 // check load calculated from standing weight is within range of user entred
                 if (input.Jump.Metadata.Param != null && input.Jump.Metadata.Param > 0)

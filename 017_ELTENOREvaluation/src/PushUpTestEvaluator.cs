@@ -28,7 +28,7 @@ namespace ELTENOR.Evaluation
            IEnumerable<ResultValue>? jumpParams, int startIdx = 0, DetectTrialOptions options = DetectTrialOptions.None)
         {
             // ---------- user mass & thresholds ----------
-            double? extraMass = jumpParams?.FindValue(Result.PUSHUPT_ExtraMass)?.Value; // kg (may be null)
+            double? extraMass = jumpParams?.FindValue(Result.BAR_MASS)?.Value; // kg (may be null)
             // Extra load counts toward the reference weight, so the 60–75% band moves with the
             // plate load. With no extra-mass value the user's body mass alone is used.
             double fallWeight = MathHelper.Kilo2Newton(BodyMass + (extraMass ?? 0.0));  // full body weight (N)

@@ -129,7 +129,7 @@ namespace ELTENOR.Evaluation
 			ISampleList<DataPoint> samples = input.TrialPoints;
 
 			// search for the local maximum within the hop boundaries
-			this.PeakForceIdx = samples.MaxPointIndex(this.LandingIdx, this.TakeoffIdx, ResultLimb.BothLimbs);
+			this.PeakForceIdx = samples.MaxPointIndex(this.LandingIdx, this.TakeoffIdx, ResultLimb.Both);
 			this.PeakForceLeftIdx = samples.MaxPointIndex(this.LandingIdx, this.TakeoffIdx, ResultLimb.Left);
 			this.PeakForceRightIdx = samples.MaxPointIndex(this.LandingIdx, this.TakeoffIdx, ResultLimb.Right);
 
@@ -143,13 +143,13 @@ namespace ELTENOR.Evaluation
 			this.TimeToPeakForceLeft = period * (this.PeakForceLeftIdx - this.LandingIdx);
 			this.TimeToPeakForceRight = period * (this.PeakForceRightIdx - this.LandingIdx);
 
-			this.AveForce = samples.Average(this.LandingIdx, this.TakeoffIdx, ResultLimb.BothLimbs);
+			this.AveForce = samples.Average(this.LandingIdx, this.TakeoffIdx, ResultLimb.Both);
 			this.AveForceLeft = samples.Average(this.LandingIdx, this.TakeoffIdx, ResultLimb.Left);
 			this.AveForceRight = samples.Average(this.LandingIdx, this.TakeoffIdx, ResultLimb.Right);
 
 			// All three slopes run from landing to the combined peak index. The per-limb RFD
 			// therefore ends at the combined peak, not at that limb's own peak.
-			this.RFD = samples.Slope(this.LandingIdx, this.PeakForceIdx, ResultLimb.BothLimbs);
+			this.RFD = samples.Slope(this.LandingIdx, this.PeakForceIdx, ResultLimb.Both);
 			this.RFDLeft = samples.Slope(this.LandingIdx, this.PeakForceIdx, ResultLimb.Left);
 			this.RFDRight = samples.Slope(this.LandingIdx, this.PeakForceIdx, ResultLimb.Right);
 
@@ -168,10 +168,10 @@ namespace ELTENOR.Evaluation
 
 			// The power and displacement graphs are indexed with trial sample indices, so they
 			// must line up point for point with the trial points.
-			this.PeakPower = graphs.PowerGraph.Maximum(this.LandingIdx, this.TakeoffIdx, ResultLimb.BothLimbs);
-			this.AvePower = graphs.PowerGraph.Average(this.LandingIdx, this.TakeoffIdx, ResultLimb.BothLimbs);
+			this.PeakPower = graphs.PowerGraph.Maximum(this.LandingIdx, this.TakeoffIdx, ResultLimb.Both);
+			this.AvePower = graphs.PowerGraph.Average(this.LandingIdx, this.TakeoffIdx, ResultLimb.Both);
 
-			Double minDispl = graphs.DisplacementGraph.Minimum(this.LandingIdx, this.TakeoffIdx, ResultLimb.BothLimbs);
+			Double minDispl = graphs.DisplacementGraph.Minimum(this.LandingIdx, this.TakeoffIdx, ResultLimb.Both);
 			// This is the drop from the displacement at landing to the lowest point during
 			// contact. Stiffness is peak force over this drop, so 2000 N over 0.1 gives 20000.
 			// Left and right stiffness share the combined drop.

@@ -75,7 +75,7 @@ namespace ELTENOR.Evaluation
             double duration = trial.EndTime - trial.StartTime;
 
             results.AddCombinedResult(
-                CombinedResultIds.SingleLegStandPathLength,
+                Result.BAL_COP_TOTAL_EXCURSION,
                 last.GetLimbCOP(limb).ExcursionLength / SETUP_POINT_TYPES_FAST_SLOPE,
                 last.Time
             );
@@ -83,7 +83,7 @@ namespace ELTENOR.Evaluation
             // Path length per second of trial: for example, an excursion that scales to 300 over a
             // 30 s trial gives 10.
             results.AddCombinedResult(
-                CombinedResultIds.SingleLegStandPathLengthNormal,
+                Result.BAL_COP_MEAN_VELOCITY,
                 last.GetLimbCOP(limb).ExcursionLength / SETUP_POINT_TYPES_FAST_SLOPE / duration,
                 last.Time
             );
@@ -91,25 +91,25 @@ namespace ELTENOR.Evaluation
             // The X and Y excursions are divided by duration as well, so they are rates, unlike
             // the X and Y ranges that follow.
             results.AddCombinedResult(
-                CombinedResultIds.SingleLegStandXExcursionRange,
+                Result.BAL_COP_MEAN_VELOCITY_MEDLAT,
                 last.GetLimbCOP(limb).ExcursionX / SETUP_POINT_TYPES_FAST_SLOPE / duration,
                 last.Time
             );
 
             results.AddCombinedResult(
-                CombinedResultIds.SingleLegStandYExcursionRange,
+                Result.BAL_COP_MEAN_VELOCITY_ANTPOST,
                 last.GetLimbCOP(limb).ExcursionY / SETUP_POINT_TYPES_FAST_SLOPE / duration,
                 last.Time
             );
 
             results.AddCombinedResult(
-                CombinedResultIds.SingleLegStandXRange,
+                Result.BAL_COP_RANGE_MEDLAT,
                 last.GetLimbCOP(limb).RangeX.Range / SETUP_POINT_TYPES_FAST_SLOPE,
                 last.Time
             );
 
             results.AddCombinedResult(
-                CombinedResultIds.SingleLegStandYRange,
+                Result.BAL_COP_RANGE_ANTPOST,
                 last.GetLimbCOP(limb).RangeY.Range / SETUP_POINT_TYPES_FAST_SLOPE,
                 last.Time
             );
@@ -118,7 +118,7 @@ namespace ELTENOR.Evaluation
             // so it is reported a million times smaller than computed.
             double ellipseArea = COPAlgorithms.Calculate95EllipseArea(copPoints, limb);
             results.AddCombinedResult(
-                CombinedResultIds.SingleLegStand95Ellipse,
+                Result.BAL_COP_ELLIPSE_AREA,
                 ellipseArea / 1e6,
                 last.Time
             );

@@ -119,9 +119,9 @@ namespace ELTENOR.Evaluation
             Trial trial = input.Trial;
             ISampleList<DataPoint> points = input.TrialPoints;
 
-            AddCharPoint(points, trial, CharacteristicPoint.MoveOffStart, CharacteristicPointIds.MoveOffStart);
-            AddCharPoint(points, trial, CharacteristicPoint.PushOffStart, CharacteristicPointIds.PushOffStart);
-            AddCharPoint(points, trial, CharacteristicPoint.PushOffEnd, CharacteristicPointIds.PushOffEnd);
+            AddCharPoint(points, trial, CharacteristicPoint.START_OF_MOVEMENT, Result.STS_START_OF_MOVEMENT);
+            AddCharPoint(points, trial, CharacteristicPoint.END_OF_MOVEMENT, Result.STS_END_OF_MOVEMENT);
+            AddCharPoint(points, trial, CharacteristicPoint.STABILISED, Result.STS_STABILISED);
         }
 
         /// <summary>
@@ -134,27 +134,27 @@ namespace ELTENOR.Evaluation
             // because the canvas is reversed and the positive force (transition between negative and positive peaks)
             // is in between two sitting area, it has to be identified (as opposed to just the start point)
 
-            double smooth = input.Jump.GetParam(ParameterIds.OnsetSmoothingFrequency)?.Value ?? 5;
-            double movementForceThreshold = input.Jump.GetParam(ParameterIds.MovementForceThreshold)?.Value ?? 20.00;
-            bool useFilteredSignals = (input.Jump.GetParam(ParameterIds.UseSmoothedSignals)?.Value ?? 1) == 1;
+            double smooth = input.Jump.GetParam(Result.EVALOPT_MVT_STDEV_THRESHOLD)?.Value ?? 5;
+            double movementForceThreshold = input.Jump.GetParam(Result.EVALOPT_MVT_FORCE_THRESHOLD)?.Value ?? 20.00;
+            bool useFilteredSignals = (input.Jump.GetParam(Result.EVALOPT_FILTER_5HZ)?.Value ?? 1) == 1;
 
             Trial trial = input.Trial;
             ISampleList<DataPoint> points = input.TrialPoints;
             // The filter is applied to L1 only; every index search uses the processed series,
             // while the force values reported are read from the raw points.
-            ISampleList<DataPoint> processed = useFilteredSignals ? Smoother.LowPassFilter(points, ResultLimb.L1, SamplingFrequency, 5) : points;
+            ISampleList<DataPoint> processed = useFilteredSignals ? Smoother.LowPassFilter(points, ResultLimb.Both, SamplingFrequency, 5) : points;
 
             int pointsInStabilizePeriod = PointsInPeriod(MOVEMENT_STABILIZE_WINDOW);
 
             // The first 0.25 s of the trial is taken as the seated baseline; movement starts when
             // L1 first leaves that level by more than the threshold.
-            double lastRestingWeight = processed.Average(0, RESTING_WEIGHT_WINDOW_SECS, ResultLimb.L1);
-            int movementStartIdx = processed.ForwardToOutsideWindow(lastRestingWeight, movementForceThreshold, 0, -1, ResultLimb.L1);
+            double lastRestingWeight = processed.Average(0, RESTING_WEIGHT_WINDOW_SECS, ResultLimb.Both);
+            int movementStartIdx = processed.ForwardToOutsideWindow(lastRestingWeight, movementForceThreshold, 0, -1, ResultLimb.Both);
 
             if (movementStartIdx < 0)
             {
                 results.AddMessage(
-                    EvaluationMessageType.BadTrial,
+                    EvaluationMessageType.Error,
                     trial,
                     trial.StartTime,
                     "Unable to locate start of movement");
@@ -169,12 +169,12 @@ namespace ELTENOR.Evaluation
                 RESTING_WEIGHT_WINDOW_SECS,
                 movementStartIdx,
                 -1,
-                ResultLimb.L1);
+                ResultLimb.Both);
 
             if (movementEndIdx < 0)
             {
                 results.AddMessage(
-                    EvaluationMessageType.BadTrial,
+                    EvaluationMessageType.Error,
                     trial,
                     trial.StartTime,
                     "Unable to locate standing based on body-weight");
@@ -186,12 +186,12 @@ namespace ELTENOR.Evaluation
                 BodyForce / 2,
                 movementEndIdx,
                 -1,
-                ResultLimb.L1);
+                ResultLimb.Both);
 
             if (secondBottomIdx < 0)
             {
                 results.AddMessage(
-                    EvaluationMessageType.BadTrial,
+                    EvaluationMessageType.Error,
                     trial,
                     trial.StartTime,
                     "Unable to locate sitting phase");
@@ -209,7 +209,7 @@ namespace ELTENOR.Evaluation
 
             if (movementTransitionStartIdx < 0)
             {
-                movementTransitionStartIdx = processed.MinPointIndex(secondBottomIdx, points.Count - 1, ResultLimb.L1);
+                movementTransitionStartIdx = processed.MinPointIndex(secondBottomIdx, points.Count - 1, ResultLimb.Both);
             }
 
             // Stable standing is searched only between reaching body weight and the seated
@@ -232,23 +232,23 @@ namespace ELTENOR.Evaluation
             // Point where force drops below standing level, searched after the stable standing
             // window if one was found, otherwise from first reaching body weight.
             int lastBottomIdx = movementTransitionEndIdx > 0
-                ? processed.ForwardToBelowThreshold(BodyForce - movementForceThreshold, movementTransitionEndIdx + pointsInStabilizePeriod, movementTransitionStartIdx, ResultLimb.L1)
-                : processed.ForwardToBelowThreshold(BodyForce - movementForceThreshold, movementEndIdx, movementTransitionStartIdx, ResultLimb.L1);
+                ? processed.ForwardToBelowThreshold(BodyForce - movementForceThreshold, movementTransitionEndIdx + pointsInStabilizePeriod, movementTransitionStartIdx, ResultLimb.Both)
+                : processed.ForwardToBelowThreshold(BodyForce - movementForceThreshold, movementEndIdx, movementTransitionStartIdx, ResultLimb.Both);
 
-            results.AddTimeResult(TimeResultIds.MoveOffStart, points[movementStartIdx].Time);
-            results.AddCharacteristicPoint(CharacteristicPoint.MoveOffStart, points[movementStartIdx]);
+            results.AddTimeResult(Result.STS_START_OF_MOVEMENT, points[movementStartIdx].Time);
+            results.AddCharacteristicPoint(CharacteristicPoint.START_OF_MOVEMENT, points[movementStartIdx]);
 
             // The checks use > 0 rather than >= 0, so a point found at index 0 is never reported.
             if (movementTransitionStartIdx > 0)
             {
-                results.AddTimeResult(TimeResultIds.PushOffStart, points[movementTransitionStartIdx].Time);
-                results.AddCharacteristicPoint(CharacteristicPoint.PushOffStart, points[movementTransitionStartIdx]);
+                results.AddTimeResult(Result.STS_END_OF_MOVEMENT, points[movementTransitionStartIdx].Time);
+                results.AddCharacteristicPoint(CharacteristicPoint.END_OF_MOVEMENT, points[movementTransitionStartIdx]);
             }
 
             if (movementTransitionEndIdx > 0)
             {
-                results.AddTimeResult(TimeResultIds.PushOffEnd, points[movementTransitionEndIdx].Time);
-                results.AddCharacteristicPoint(CharacteristicPoint.PushOffEnd, points[movementTransitionEndIdx]);
+                results.AddTimeResult(Result.STS_STABILISED, points[movementTransitionEndIdx].Time);
+                results.AddCharacteristicPoint(CharacteristicPoint.STABILISED, points[movementTransitionEndIdx]);
             }
 
             // Without stable standing, the movement window ends where the descent begins; if that
@@ -258,16 +258,16 @@ namespace ELTENOR.Evaluation
                 movementTransitionEndIdx = lastBottomIdx;
             }
 
-            results.AddCombinedResult(CombinedResultIds.MovementDuration, points[movementTransitionEndIdx].Time - points[movementStartIdx].Time, points[movementTransitionEndIdx].Time);
+            results.AddCombinedResult(Result.STS_TIME_TO_STAND, points[movementTransitionEndIdx].Time - points[movementStartIdx].Time, points[movementTransitionEndIdx].Time);
 
             // peak force
 
-            int maxPointIdx = points.MaxPointIndex(movementStartIdx, movementTransitionEndIdx, ResultLimb.L1);
+            int maxPointIdx = points.MaxPointIndex(movementStartIdx, movementTransitionEndIdx, ResultLimb.Both);
             int maxPointIdxLeft = points.MaxPointIndex(movementStartIdx, movementTransitionEndIdx, ResultLimb.Left);
             int maxPointIdxRight = points.MaxPointIndex(movementStartIdx, movementTransitionEndIdx, ResultLimb.Right);
 
             _AddResultSet(
-                ResultIds.PeakForce,
+                Result.STS_PEAK_STANDING_FORCE,
                 maxPointIdx,
                 maxPointIdxLeft,
                 maxPointIdxRight,
@@ -275,18 +275,18 @@ namespace ELTENOR.Evaluation
                 results);
 
             // Dividing force by body mass gives N/kg, so results compare across subjects.
-            results.AddCombinedResult(CombinedResultIds.Force, points[maxPointIdx].Z / BodyMass, points[maxPointIdx].Time);
+            results.AddCombinedResult(Result.STS_BM_REL_PEAK_STANDING_FORCE, points[maxPointIdx].Z / BodyMass, points[maxPointIdx].Time);
 
             // average force
 
             var avgForce = points.Average(movementStartIdx, movementTransitionEndIdx);
-            _AddResultSet(ResultIds.AverageForce, avgForce, results);
-            results.AddCombinedResult(CombinedResultIds.AverageForce, avgForce.Z / BodyMass, avgForce.Time);
+            _AddResultSet(Result.STS_MEAN_STANDING_FORCE, avgForce, results);
+            results.AddCombinedResult(Result.STS_BM_REL_MEAN_STANDING_FORCE, avgForce.Z / BodyMass, avgForce.Time);
 
             // timings of reaching max force
 
             _AddResultDeltaTimeSet(
-                ResultIds.ReachForceTime,
+                Result.STS_TIME_TO_PEAK_STANDING_FORCE,
                 movementStartIdx,
                 movementStartIdx,
                 movementStartIdx,
@@ -298,7 +298,7 @@ namespace ELTENOR.Evaluation
 
             // peak rfd in first 10 ms
 
-            SingleRFD rfdAt10Ms = FindMaxRFD(points, movementStartIdx, movementTransitionEndIdx, 10, ResultLimb.L1);
+            SingleRFD rfdAt10Ms = FindMaxRFD(points, movementStartIdx, movementTransitionEndIdx, 10, ResultLimb.Both);
             // All three limb RFDs must exist before any of them is stored, which keeps the set
             // complete.
             SingleRFD rfdAt10MsLeft = FindMaxRFD(points, movementStartIdx, movementTransitionEndIdx, 10, ResultLimb.Left);
@@ -307,55 +307,55 @@ namespace ELTENOR.Evaluation
             if (rfdAt10Ms != null && rfdAt10MsLeft != null && rfdAt10MsRight != null)
             {
                 _AddResultRFDSet(
-                    ResultIds.RFD10Ms,
+                    Result.STS_PEAK_STANDING_RFD_10MS,
                     rfdAt10Ms,
                     rfdAt10MsLeft,
                     rfdAt10MsRight,
                     results);
 
-                results.AddCombinedResult(CombinedResultIds.PeakRFD10Ms, rfdAt10Ms.Rfd / BodyMass, rfdAt10Ms.EndPoint.Time);
+                results.AddCombinedResult(Result.STS_BM_REL_PEAK_STANDING_RFD_10MS, rfdAt10Ms.Rfd / BodyMass, rfdAt10Ms.EndPoint.Time);
             }
 
-            SingleRFD rfdAt100Ms = FindMaxRFD(points, movementStartIdx, movementTransitionEndIdx, 100, ResultLimb.L1);
+            SingleRFD rfdAt100Ms = FindMaxRFD(points, movementStartIdx, movementTransitionEndIdx, 100, ResultLimb.Both);
             SingleRFD rfdAt100MsLeft = FindMaxRFD(points, movementStartIdx, movementTransitionEndIdx, 100, ResultLimb.Left);
             SingleRFD rfdAt100MsRight = FindMaxRFD(points, movementStartIdx, movementTransitionEndIdx, 100, ResultLimb.Right);
 
             if (rfdAt100Ms != null && rfdAt100MsLeft != null && rfdAt100MsRight != null)
             {
                 _AddResultRFDSet(
-                    ResultIds.RFD100Ms,
+                    Result.STS_PEAK_STANDING_RFD_100MS,
                     rfdAt100Ms,
                     rfdAt100MsLeft,
                     rfdAt100MsRight,
                     results);
 
-                results.AddCombinedResult(CombinedResultIds.PeakRFD100Ms, rfdAt100Ms.Rfd / BodyMass, rfdAt100Ms.EndPoint.Time);
+                results.AddCombinedResult(Result.STS_BM_REL_PEAK_STANDING_RFD_100MS, rfdAt100Ms.Rfd / BodyMass, rfdAt100Ms.EndPoint.Time);
             }
 
             // The transition covers the span from the descent point to the settled seat, with its
             // own peak and average force.
             if (lastBottomIdx > 0 && movementTransitionStartIdx > 0)
             {
-                results.AddCombinedResult(CombinedResultIds.TransitionStart, points[lastBottomIdx].Time, points[lastBottomIdx].Time);
-                results.AddCombinedResult(CombinedResultIds.TransitionDuration, points[movementTransitionStartIdx].Time - points[lastBottomIdx].Time, points[movementTransitionStartIdx].Time);
+                results.AddCombinedResult(Result.STS_START_OF_STAND_TO_SIT, points[lastBottomIdx].Time, points[lastBottomIdx].Time);
+                results.AddCombinedResult(Result.STS_TIME_TO_SIT, points[movementTransitionStartIdx].Time - points[lastBottomIdx].Time, points[movementTransitionStartIdx].Time);
 
-                int maxPointIdx2 = points.MaxPointIndex(lastBottomIdx, movementTransitionStartIdx, ResultLimb.L1);
+                int maxPointIdx2 = points.MaxPointIndex(lastBottomIdx, movementTransitionStartIdx, ResultLimb.Both);
                 int maxPointIdxLeft2 = points.MaxPointIndex(lastBottomIdx, movementTransitionStartIdx, ResultLimb.Left);
                 int maxPointIdxRight2 = points.MaxPointIndex(lastBottomIdx, movementTransitionStartIdx, ResultLimb.Right);
 
                 _AddResultSet(
-                    ResultIds.TransitionForce,
+                    Result.STS_PEAK_SITTING_FORCE,
                     maxPointIdx2,
                     maxPointIdxLeft2,
                     maxPointIdxRight2,
                     points,
                     results);
 
-                results.AddCombinedResult(CombinedResultIds.TransitionForce, points[maxPointIdx2].Z / BodyMass, points[maxPointIdx2].Time);
+                results.AddCombinedResult(Result.STS_BM_REL_PEAK_SITTING_FORCE, points[maxPointIdx2].Z / BodyMass, points[maxPointIdx2].Time);
 
                 var avgForce2 = points.Average(lastBottomIdx, movementTransitionStartIdx);
-                _AddResultSet(ResultIds.TransitionAverageForce, avgForce2, results);
-                results.AddCombinedResult(CombinedResultIds.TransitionAverageForce, avgForce2.Z / BodyMass, avgForce2.Time);
+                _AddResultSet(Result.STS_MEAN_SITTING_FORCE, avgForce2, results);
+                results.AddCombinedResult(Result.STS_BM_REL_MEAN_SITTING_FORCE, avgForce2.Z / BodyMass, avgForce2.Time);
             }
         }
         #endregion
@@ -375,11 +375,11 @@ namespace ELTENOR.Evaluation
         {
             // These defaults must match the ones in EvaluateTrial, so that detection and
             // evaluation find the same phase edges.
-            double smooth = jumpParams?.FindValue(ParameterIds.OnsetSmoothingFrequency)?.Value ?? 5;
-            double thresLower = jumpParams?.FindValue(ParameterIds.MovementForceThreshold)?.Value ?? 20.00;
-            bool useFilteredSignals = (jumpParams?.FindValue(ParameterIds.UseSmoothedSignals)?.Value ?? 1) == 1;
+            double smooth = jumpParams?.FindValue(Result.EVALOPT_MVT_STDEV_THRESHOLD)?.Value ?? 5;
+            double thresLower = jumpParams?.FindValue(Result.EVALOPT_MVT_FORCE_THRESHOLD)?.Value ?? 20.00;
+            bool useFilteredSignals = (jumpParams?.FindValue(Result.EVALOPT_FILTER_5HZ)?.Value ?? 1) == 1;
 
-            ISampleList<DataPoint> processed = useFilteredSignals ? Smoother.LowPassFilter(points, ResultLimb.L1, SamplingFrequency, 5) : points;
+            ISampleList<DataPoint> processed = useFilteredSignals ? Smoother.LowPassFilter(points, ResultLimb.Both, SamplingFrequency, 5) : points;
 
             // Both counts come from TRIAL_START_MARGIN_SECS, so the resting and stabilise windows
             // are always equal in length.
@@ -390,7 +390,7 @@ namespace ELTENOR.Evaluation
             {
                 // locate a window of certain length (RESTING_WEIGHT_WINDOW_SECS) of body weight starting from startIdx
 
-                int restingWeightWindowTo = processed.ForwardToWithinWindow(BodyForce - thresLower, BodyForce + thresLower, RESTING_WEIGHT_WINDOW_SECS, startIdx, -1, ResultLimb.L1);
+                int restingWeightWindowTo = processed.ForwardToWithinWindow(BodyForce - thresLower, BodyForce + thresLower, RESTING_WEIGHT_WINDOW_SECS, startIdx, -1, ResultLimb.Both);
 
                 // No window at standing weight remains after startIdx, so there are no more trials
                 // in the recording.
@@ -401,18 +401,18 @@ namespace ELTENOR.Evaluation
 
                 // check backwards if there was a window BEFORE restingWeightWindowTo whose points are mostly below body weight
 
-                int lastBottomIdx = processed.BackToBelowThreshold(BodyForce / 2, restingWeightWindowTo, startIdx, ResultLimb.L1);
+                int lastBottomIdx = processed.BackToBelowThreshold(BodyForce / 2, restingWeightWindowTo, startIdx, ResultLimb.Both);
 
                 if (lastBottomIdx < 0)
                 {
                     // unlikely, there should always be at least (1) window of body weight that was performed prior
-                    startIdx = processed.ForwardToBelowThreshold(BodyForce - thresLower, restingWeightWindowTo, -1, ResultLimb.L1);
+                    startIdx = processed.ForwardToBelowThreshold(BodyForce - thresLower, restingWeightWindowTo, -1, ResultLimb.Both);
                     continue; // fail try a some other window
                 }
 
                 // look ahead backwards from last bottom idx to see first "profile" of weight maintained bellow 'half of body weight'.
 
-                int pStart = Math.Max(processed.BackToAboveThreshold(BodyForce / 2 + thresLower, lastBottomIdx, startIdx, ResultLimb.L1), startIdx);
+                int pStart = Math.Max(processed.BackToAboveThreshold(BodyForce / 2 + thresLower, lastBottomIdx, startIdx, ResultLimb.Both), startIdx);
 
                 int trialStartIdx = processed.BackToStdDevBelowThreshold(
                     pointsInStabilizeWindow,
@@ -431,7 +431,7 @@ namespace ELTENOR.Evaluation
                 }
                 else
                 {
-                    trialStartIdx = processed.MinPointIndex(pStart, lastBottomIdx, ResultLimb.L1);
+                    trialStartIdx = processed.MinPointIndex(pStart, lastBottomIdx, ResultLimb.Both);
                     potentialProcessStartIdx = trialStartIdx;
                 }
 
@@ -439,20 +439,20 @@ namespace ELTENOR.Evaluation
                 // occupied, so the candidate is skipped.
                 if (processed[trialStartIdx].Z < MIN_SITTING_FORCE)
                 {
-                    startIdx = processed.ForwardToBelowThreshold(BodyForce - thresLower, restingWeightWindowTo, -1, ResultLimb.L1);
+                    startIdx = processed.ForwardToBelowThreshold(BodyForce - thresLower, restingWeightWindowTo, -1, ResultLimb.Both);
                     continue;
                 }
 
                 // The end mirrors the start: searching forward, find the next drop below half of
                 // body weight, then a quiet seated window.
-                int firstBottomIdx = processed.ForwardToBelowThreshold(BodyForce / 2, restingWeightWindowTo, -1, ResultLimb.L1);
+                int firstBottomIdx = processed.ForwardToBelowThreshold(BodyForce / 2, restingWeightWindowTo, -1, ResultLimb.Both);
 
                 if (firstBottomIdx < 0)
                 {
                     return null; // fail - not all the points in the data file should be evaluated
                 }
 
-                int firstPositiveAlmostIdx = processed.ForwardToAboveThreshold(BodyForce / 2 + thresLower, firstBottomIdx, -1, ResultLimb.L1);
+                int firstPositiveAlmostIdx = processed.ForwardToAboveThreshold(BodyForce / 2 + thresLower, firstBottomIdx, -1, ResultLimb.Both);
 
                 int trialEndIdx = processed.ForwardToStdDevBelowThreshold(
                     pointsInStabilizeWindow,
@@ -470,7 +470,7 @@ namespace ELTENOR.Evaluation
                 }
                 else
                 {
-                    trialEndIdx = processed.MinPointIndex(firstBottomIdx, firstPositiveAlmostIdx, ResultLimb.L1);
+                    trialEndIdx = processed.MinPointIndex(firstBottomIdx, firstPositiveAlmostIdx, ResultLimb.Both);
                     potentialProcessEndIdx = trialEndIdx;
                 }
 
@@ -478,7 +478,7 @@ namespace ELTENOR.Evaluation
                 // only the points within them.
                 return new Trial(jump.GetEntityLink(), Guid.NewGuid())
                 {
-                    Limb = ResultLimb.L1,
+                    Limb = ResultLimb.Both,
                     StartTime = processed[potentialProcessStartIdx].Time,
                     EndTime = processed[potentialProcessEndIdx].Time,
                 };

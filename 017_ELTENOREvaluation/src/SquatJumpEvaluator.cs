@@ -50,9 +50,9 @@ namespace ELTENOR.Evaluation
             // searches below depend on them.
             SetupPointTypes(trialPoints, 0, false);
             
-            double? systemMass = trial.ResultContainer.FindResult(Result.SQUAT_SYSTEM_MASS)?.ResultValue;
-            var peakTakeoffForceResult = trial.ResultContainer.FindResult(Result.JUMP_PERF_PEAK_FORCE);
-            var startOfIntegrationResult = trial.ResultContainer.FindResult(Result.SQUAT_SoI_TIME);
+            double? systemMass = trial.ResultContainer.FindResult(Result.BODY_MASS)?.ResultValue;
+            var peakTakeoffForceResult = trial.ResultContainer.FindResult(Result.PEAK_TAKEOFF_FORCE);
+            var startOfIntegrationResult = trial.ResultContainer.FindResult(Result.START_OF_INTEGRATION);
 
             // A stored start of integration takes priority. Results that hold only a peak takeoff
             // force fall back to the legacy estimate, and with neither one the integration starts
@@ -67,18 +67,18 @@ namespace ELTENOR.Evaluation
             // with the same mass that produced the stored results.
             GeneratePerformanceGraphs(input, systemMass ?? input.Jump.Weight, integrationStart, trial.ResultContainer);
 
-            AddCharPoint(trialPoints, trial, CharacteristicPoint.TAKEOFF, Result.JUMP_PERF_TIME_TO_PEAK_TAKEOFF_FORCE);
-            AddCharPoint(trialPoints, trial, CharacteristicPoint.PEAK_TAKEOFF_FORCE, Result.JUMP_PERF_PEAK_FORCE);
-            AddCharPoint(trialPoints, trial, CharacteristicPoint.START_OF_MOVEMENT, Result.SQUAT_SoM_ABS);
+            AddCharPoint(trialPoints, trial, CharacteristicPoint.TAKEOFF, Result.START_TO_PEAK_FORCE_TIME);
+            AddCharPoint(trialPoints, trial, CharacteristicPoint.PEAK_TAKEOFF_FORCE, Result.PEAK_TAKEOFF_FORCE);
+            AddCharPoint(trialPoints, trial, CharacteristicPoint.START_OF_MOVEMENT, Result.START_OF_MOVEMENT);
             // The trailing 0 is passed for results whose value is a time rather than a force; the
             // same applies to peak eccentric velocity below.
-            AddCharPoint(trialPoints, trial, CharacteristicPoint.START_OF_CONCENTRIC_PHASE, Result.SQUAT_FLEX_ABS_CPRI, 0);
-            AddCharPoint(trialPoints, trial, CharacteristicPoint.PEAK_ECCENTRIC_FORCE, Result.SQUAT_PEAK_ECC_FCE_ABS);
-            AddCharPoint(trialPoints, trial, CharacteristicPoint.PEAK_ECCENTRIC_VELOCITY, Result.SQUAT_PEAK_ECC_VELOCITY_PRES, 0);
-            AddCharPoint(trialPoints, trial, CharacteristicPoint.LANDING, Result.SQUAT_FLIGHT_TIME);
-            AddCharPoint(trialPoints, trial, CharacteristicPoint.PEAK_LANDING_FORCE, Result.JUMP_PERF_LANDING_FORCE_PEAK);
+            AddCharPoint(trialPoints, trial, CharacteristicPoint.START_OF_CONCENTRIC_PHASE, Result.BEGIN_CONCENTRIC_PHASE, 0);
+            AddCharPoint(trialPoints, trial, CharacteristicPoint.PEAK_ECCENTRIC_FORCE, Result.PEAK_ECCENTRIC_FORCE);
+            AddCharPoint(trialPoints, trial, CharacteristicPoint.PEAK_ECCENTRIC_VELOCITY, Result.BEGIN_ECC_DECEL_PHASE, 0);
+            AddCharPoint(trialPoints, trial, CharacteristicPoint.LANDING, Result.FLIGHT_TIME);
+            AddCharPoint(trialPoints, trial, CharacteristicPoint.PEAK_LANDING_FORCE, Result.PEAK_LANDING_FORCE);
             
-            var maxRfdEndPoint = AddCharPoint(trialPoints, trial, CharacteristicPoint.MAX_RFD_50MS_END, Result.JUMP_PERF_RFD_50MS);
+            var maxRfdEndPoint = AddCharPoint(trialPoints, trial, CharacteristicPoint.END_MAX_RFD, Result.CONCENTRIC_RFD_MAX);
             if (maxRfdEndPoint != null)
             {
                 // The start point sits 50 ms before the stored end point, matching the 50 ms
@@ -86,7 +86,7 @@ namespace ELTENOR.Evaluation
                 // added.
                 var maxRfdStartPoint = trialPoints.AtTime(maxRfdEndPoint.Time - 0.05);
                 if (maxRfdStartPoint != null)
-                    trial.ResultContainer.AddCharacteristicPoint(CharacteristicPoint.MAX_RFD_50MS_START, maxRfdStartPoint);
+                    trial.ResultContainer.AddCharacteristicPoint(CharacteristicPoint.START_MAX_RFD, maxRfdStartPoint);
             }
 
             #endregion
@@ -130,7 +130,7 @@ namespace ELTENOR.Evaluation
 
             //peak takeoff
             var peakTakeoffForce = FindExtremumInRange(trialPoints, trialPoints[0].Time, takeoffPoint.Time,
-                TypeOfPoint.HumpPoint);
+                TypeOfPoint.Maximum);
             if (peakTakeoffForce.IsInvalid)
             {
                 results.AddMessage(trial, endPoint.Time,
@@ -138,8 +138,8 @@ namespace ELTENOR.Evaluation
                 return;
             }
             results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.PEAK_TAKEOFF_FORCE, peakTakeoffForce));
-            results.AddCombinedResult(Result.JUMP_PERF_PEAK_FORCE, peakTakeoffForce);
-            results.AddCombinedResult(Result.JUMP_PERF_PREC_FORCE, peakTakeoffForce/bodyMass);
+            results.AddCombinedResult(Result.PEAK_TAKEOFF_FORCE, peakTakeoffForce);
+            results.AddCombinedResult(Result.RELATIVE_PEAK_TAKEOFF_FORCE, peakTakeoffForce/bodyMass);
 
             //start of movement
             var startOfMovement = FindStartOfMovement(input, peakTakeoffForce, results);
@@ -153,7 +153,7 @@ namespace ELTENOR.Evaluation
             // This call passes BodyMass, but the regenerate path passes the stored system mass or
             // the jump weight, so the two paths can integrate with different masses.
             GeneratePerformanceGraphs(input, BodyMass, integrationStart, results);
-            results.AddCombinedResult(Result.SQUAT_SoI_TIME, integrationStart, integrationStart);
+            results.AddCombinedResult(Result.START_OF_INTEGRATION, integrationStart, integrationStart);
 
             var performanceGraphs = results.PerformanceGraphs;
 
@@ -169,30 +169,30 @@ namespace ELTENOR.Evaluation
 
             int concIndex = trialPoints.IndexByTime(startOfConcentricPhase.Time);
             results.AddCharacteristicPoint(CharacteristicPoint.START_OF_CONCENTRIC_PHASE, startOfConcentricPhase.Time);
-            results.AddCombinedResult(Result.SQUAT_FLEX_ABS_CPRI, startOfConcentricPhase.Time, startOfConcentricPhase.Time);
+            results.AddCombinedResult(Result.BEGIN_CONCENTRIC_PHASE, startOfConcentricPhase.Time, startOfConcentricPhase.Time);
             // Displacement at the start of the concentric phase is the squat depth, read in metres
             // and reported ×100 as centimetres. For example, -0.32 m becomes -32.
             double squatDist = performanceGraphs.DisplacementGraph[concIndex].Z;
-            results.AddResult(EvaluationResult.CombinedResult(Result.SQUAT_DIST_FLEX, 100*squatDist, startOfConcentricPhase.Time));
+            results.AddResult(EvaluationResult.CombinedResult(Result.COUNTERMOVEMENT_DEPTH, 100*squatDist, startOfConcentricPhase.Time));
 
             DataPoint peakEccForce, peakEccForcePoint;
             if (ExpectEccentricPhase)
             {
                 //eccentric phase characteristic points; peak force and peak velocity
                 peakEccForce = FindExtremumInRange(trialPoints, startOfMovement.Time, startOfConcentricPhase.Time,
-                    TypeOfPoint.MinimumPoint);
+                    TypeOfPoint.Minimum);
                 // The lowest point of the velocity graph marks peak eccentric velocity. The
                 // variable is named as a force point but holds a velocity sample.
                 peakEccForcePoint = FindExtremumInRange(performanceGraphs.VelocityGraph, startOfMovement.Time,
-                    startOfConcentricPhase.Time, TypeOfPoint.BasePoint);
+                    startOfConcentricPhase.Time, TypeOfPoint.Minimum);
                 
-                _AddResultSet(Result.JUMP_PERF_ECC_END_VALUE, trialPoints[concIndex], results);
-                results.AddCombinedResult(Result.JUMP_PERF_ECC_END_VALUE_nWDT, trialPoints[concIndex].Z/bodyMass, startOfConcentricPhase.Time);
-                results.AddCombinedResult(Result.SQUAT_PEAK_ECC_FCE_ABS, peakEccForce);
+                _AddResultSet(Result.FORCE_AT_ZERO_VELOCITY, trialPoints[concIndex], results);
+                results.AddCombinedResult(Result.BM_REL_FORCE_AT_ZERO_VELOCITY, trialPoints[concIndex].Z/bodyMass, startOfConcentricPhase.Time);
+                results.AddCombinedResult(Result.PEAK_ECCENTRIC_FORCE, peakEccForce);
                 results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.PEAK_ECCENTRIC_FORCE, peakEccForce));
-                results.AddResult(EvaluationResult.CombinedResult(Result.SQUAT_PEAK_ECC_FCE_PRES, peakEccForce.Time, peakEccForce.Time));
+                results.AddResult(EvaluationResult.CombinedResult(Result.PEAK_ECCENTRIC_FORCE_TIME, peakEccForce.Time, peakEccForce.Time));
                 results.AddCharacteristicPoint(CharacteristicPoint.PEAK_ECCENTRIC_VELOCITY, peakEccForcePoint.Time);
-                results.AddResult(EvaluationResult.CombinedResult(Result.SQUAT_PEAK_ECC_VELOCITY_PRES, peakEccForcePoint.Time, peakEccForcePoint.Time));
+                results.AddResult(EvaluationResult.CombinedResult(Result.BEGIN_ECC_DECEL_PHASE, peakEccForcePoint.Time, peakEccForcePoint.Time));
             }
             else
             {
@@ -203,11 +203,11 @@ namespace ELTENOR.Evaluation
             }
 
             results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.START_OF_MOVEMENT, startOfMovement));
-            results.AddResult(EvaluationResult.CombinedResult(Result.SQUAT_SoM_ABS, startOfMovement.Time, startOfMovement.Time));
+            results.AddResult(EvaluationResult.CombinedResult(Result.START_OF_MOVEMENT, startOfMovement.Time, startOfMovement.Time));
 
             // Force difference from body weight at the start of movement, taken as an absolute
             // value so it is positive whether the force dipped or rose.
-            results.AddResult(EvaluationResult.CombinedResult(Result.SQUAT_SoM_FCE_ABS,Math.Abs(BodyForce - startOfMovement.Z), startOfMovement.Time));
+            results.AddResult(EvaluationResult.CombinedResult(Result.START_OF_MOVEMENT_THRESHOLD,Math.Abs(BodyForce - startOfMovement.Z), startOfMovement.Time));
 
             // landing
             int landing = ForwardToLanding(trialPoints, takeoff + pointsIn50Ms);
@@ -223,7 +223,7 @@ namespace ELTENOR.Evaluation
 
             // peak landing force
             var peakLandingForce = FindExtremumInRange(trialPoints, landingPoint.Time, endPoint.Time,
-                TypeOfPoint.HumpPoint);
+                TypeOfPoint.Maximum);
             if (peakLandingForce.IsInvalid)
             {
                 results.AddMessage(trial, endPoint.Time,
@@ -231,126 +231,126 @@ namespace ELTENOR.Evaluation
                 return;
             }
             results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.PEAK_LANDING_FORCE, peakLandingForce));
-            results.AddCombinedResult(Result.JUMP_PERF_LANDING_FORCE_PEAK, peakLandingForce);
-            results.AddCombinedResult(Result.JUMP_PERF_LANDFORCE_nWDT, peakLandingForce/bodyMass);
+            results.AddCombinedResult(Result.PEAK_LANDING_FORCE, peakLandingForce);
+            results.AddCombinedResult(Result.RELATIVE_PEAK_LANDING_FORCE, peakLandingForce/bodyMass);
             
             var jumpPerformance = JumpPerformanceResults.Evaluate(trial, startOfMovement.Time, startOfConcentricPhase.Time, takeoffPoint.Time, landingPoint.Time, bodyMass, results);
             
             // Despite its name, this runs from the start of movement to takeoff, not to the peak
             // force. The RSI values and the phase ratios divide by it.
             double timeToPeakTakeoffForce = takeoffPoint.Time - startOfMovement.Time;
-            results.AddResult(EvaluationResult.CombinedResult(Result.JUMP_PERF_TIME_TO_PEAK_TAKEOFF_FORCE, timeToPeakTakeoffForce, takeoffPoint.Time));
+            results.AddResult(EvaluationResult.CombinedResult(Result.START_TO_PEAK_FORCE_TIME, timeToPeakTakeoffForce, takeoffPoint.Time));
             double timeToPeakEccentricForce = startOfConcentricPhase.Time - startOfMovement.Time;
-            results.AddResult(EvaluationResult.CombinedResult(Result.SQUAT_TIME_TO_PEAK_ECC_FCE, timeToPeakEccentricForce, startOfConcentricPhase.Time));
+            results.AddResult(EvaluationResult.CombinedResult(Result.ECCENTRIC_TIME, timeToPeakEccentricForce, startOfConcentricPhase.Time));
             // This is measured up to the peak takeoff force sample, even though the name says
             // velocity.
             double timeToPeakVelocity = peakTakeoffForce.Time - startOfMovement.Time;
-            results.AddResult(EvaluationResult.CombinedResult(Result.SQUAT_TIME_TO_PEAK_VELOCITY, timeToPeakVelocity, peakTakeoffForce.Time));
+            results.AddResult(EvaluationResult.CombinedResult(Result.TIME_TO_PEAK_VELOCITY, timeToPeakVelocity, peakTakeoffForce.Time));
             double flightTime = landingPoint.Time - takeoffPoint.Time;
-            results.AddResult(EvaluationResult.CombinedResult(Result.SQUAT_FLIGHT_TIME, flightTime, landingPoint.Time));
+            results.AddResult(EvaluationResult.CombinedResult(Result.FLIGHT_TIME, flightTime, landingPoint.Time));
 
             //jump height
             double jumpHeight = MathHelper.JumpHeight(flightTime); // In centimetres.
-            results.AddResult(EvaluationResult.CombinedResult(Result.JUMP_PERF_JUMP_HEIGHT_COM_cm, jumpHeight, landingPoint.Time));
-            results.AddResult(EvaluationResult.CombinedResult(Result.JUMP_PERF_JUMP_HEIGHT_COM_in, MathHelper.Cms2Inches(jumpHeight), landingPoint.Time));
+            results.AddResult(EvaluationResult.CombinedResult(Result.JUMP_HEIGHT, jumpHeight, landingPoint.Time));
+            results.AddResult(EvaluationResult.CombinedResult(Result.JUMP_HEIGHT_INCHES, MathHelper.Cms2Inches(jumpHeight), landingPoint.Time));
 
             // jump height from takeoff velocity, in centimetres
             double jumpHeightFromVelocity = 100*performanceGraphs.VelocityGraph[takeoff].Z*performanceGraphs.VelocityGraph[takeoff].Z/19.6133;
             
             // avg force during concentric phase
             DataPoint averageConcentricForce = trialPoints.Average(startOfConcentricPhase.Time, takeoffPoint.Time);
-            results.AddResult(EvaluationResult.CombinedResult(Result.SQUAT_AVG_CONC_FCE_ABS, Math.Round(averageConcentricForce.Z,3), takeoffPoint.Time));
-            results.AddResult(EvaluationResult.CombinedResult(Result.SQUAT_AVG_CONC_FCE_PRES, averageConcentricForce.Z / bodyMass, takeoffPoint.Time));
+            results.AddResult(EvaluationResult.CombinedResult(Result.MEAN_TAKEOFF_FORCE, Math.Round(averageConcentricForce.Z,3), takeoffPoint.Time));
+            results.AddResult(EvaluationResult.CombinedResult(Result.BODYMASS_RELATIVE_MEAN_TAKEOFF_FORCE, averageConcentricForce.Z / bodyMass, takeoffPoint.Time));
 
             int startOfMovementIndex = trialPoints.IndexByTime(startOfMovement.Time);
             int peakEccForceIndex = trialPoints.IndexByTime(peakEccForce.Time);
             int peakTakeoffForceIndex = trialPoints.IndexByTime(peakTakeoffForce.Time);
             int peakLandingForceIndex = trialPoints.IndexByTime(peakLandingForce.Time);
             int peakEccVelocityIndex = trialPoints.IndexByTime(peakEccForcePoint.Time);
-            int maxConcentricPowerTotalIndex = performanceGraphs.PowerGraph.MaxPointIndex(startOfMovementIndex, takeoff, ResultLimb.Combined);
+            int maxConcentricPowerTotalIndex = performanceGraphs.PowerGraph.MaxPointIndex(startOfMovementIndex, takeoff, ResultLimb.Both);
 
             // positive impulses around takeoff and landing
             var takeoffIndexRange = trialPoints.RangeToBelowThreshold(BodyForce, peakTakeoffForceIndex, startOfMovementIndex,
-                takeoff, ResultLimb.Combined).Normalise(startOfMovementIndex, takeoff);
+                takeoff, ResultLimb.Both).Normalise(startOfMovementIndex, takeoff);
             // Here -1 leaves the search open to the end of the trial; Normalise then keeps the
             // range between landing and the last sample.
             var landingIndexRange = trialPoints.RangeToBelowThreshold(BodyForce, peakLandingForceIndex, landing, -1,
-                ResultLimb.Combined).Normalise(landing, trialPoints.Count - 1);
+                ResultLimb.Both).Normalise(landing, trialPoints.Count - 1);
 
             var positiveTakeoffImpulse = trialPoints.PositiveImpulse(BodyForce, takeoffIndexRange.Start, takeoffIndexRange.End);
             var positiveLandingImpulse = trialPoints.PositiveImpulse(BodyForce, landingIndexRange.Start, landingIndexRange.End);
 
-            _AddResultSet(Result.JUMP_PERF_TO_INTI, positiveTakeoffImpulse + positiveLandingImpulse, results);
-            _AddResultSet(Result.JUMP_PERF_TO_INTI_CONC, positiveTakeoffImpulse, results);
-            _AddResultSet(Result.JUMP_PERF_MAX_POS_ACC_ABS, trialPoints[maxConcentricPowerTotalIndex], results);
+            _AddResultSet(Result.POSITIVE_IMPULSE, positiveTakeoffImpulse + positiveLandingImpulse, results);
+            _AddResultSet(Result.POSITIVE_TAKEOFF_IMPULSE, positiveTakeoffImpulse, results);
+            _AddResultSet(Result.FORCE_AT_PEAK_POWER, trialPoints[maxConcentricPowerTotalIndex], results);
 
             // maximum concentric force
-            var maxConcentricForce = trialPoints.MaxPoint(concIndex, takeoff, ResultLimb.Combined);
+            var maxConcentricForce = trialPoints.MaxPoint(concIndex, takeoff, ResultLimb.Both);
             if (maxConcentricForce != null)
             {
                 var maxConcentricForceLeft = trialPoints.MaxPoint(concIndex, takeoff, ResultLimb.Left);
                 var maxConcentricForceRight = trialPoints.MaxPoint(concIndex, takeoff, ResultLimb.Right);
-                _AddResultSet(Result.JUMP_PERF_MAX_CONC_FORCE, maxConcentricForce.Z, maxConcentricForce.Time,
+                _AddResultSet(Result.PEAK_CONCENTRIC_FORCE, maxConcentricForce.Z, maxConcentricForce.Time,
                     maxConcentricForceLeft.ZLeft, maxConcentricForceLeft.Time,
                     maxConcentricForceRight.ZRight, maxConcentricForceRight.Time, results);
-                results.AddCombinedResult(Result.JUMP_PERF_MAX_CONC_FORCE_nWDT, maxConcentricForce / bodyMass);
+                results.AddCombinedResult(Result.RELATIVE_PEAK_CONCENTRIC_FORCE, maxConcentricForce / bodyMass);
             }
 
             // concentric impulses
             var concentricImpulse = trialPoints.Impulse(BodyForce, concIndex, takeoff);
-            _AddResultSet(Result.JUMP_PERF_CONC_IMPULSE, concentricImpulse, results);
+            _AddResultSet(Result.CONCENTRIC_IMPULSE, concentricImpulse, results);
             // The window end is capped at takeoff, so a concentric phase shorter than 50 ms or 100
             // ms integrates only up to takeoff.
             var concentricImpulse50Ms = trialPoints.Impulse(BodyForce, concIndex, Math.Min(concIndex + pointsIn50Ms, takeoff));
-            _AddResultSet(Result.JUMP_PERF_CONC_IMPULSE_50MS, concentricImpulse50Ms, results);
+            _AddResultSet(Result.CONCENTRIC_IMPULSE_50MS, concentricImpulse50Ms, results);
             var concentricImpulse100Ms = trialPoints.Impulse(BodyForce, concIndex, Math.Min(concIndex + pointsInDeciSec, takeoff));
-            _AddResultSet(Result.JUMP_PERF_CONC_IMPULSE_100MS, concentricImpulse100Ms, results);
+            _AddResultSet(Result.CONCENTRIC_IMPULSE_100MS, concentricImpulse100Ms, results);
             var absoluteConcentricImpulse = trialPoints.AbsoluteImpulse(concIndex, takeoff);
-            results.AddCombinedResult(Result.JUMP_PERF_CONC_ABS_IMPULSE_nWDT, absoluteConcentricImpulse.Z / bodyMass, absoluteConcentricImpulse.Time);
+            results.AddCombinedResult(Result.BM_REL_ABS_CON_IMPULSE, absoluteConcentricImpulse.Z / bodyMass, absoluteConcentricImpulse.Time);
 
             // Integer midpoint. For example, concIndex 400 and takeoff 701 give 550.
             int midConcentricIndex = (concIndex + takeoff) / 2;
             var impulseFirstHalf = trialPoints.Impulse(BodyForce, concIndex, midConcentricIndex);
-            _AddResultSet(Result.JUMP_PERF_CONC_IMPULSE_FIRST_HALF, impulseFirstHalf, results);
+            _AddResultSet(Result.CONCENTRIC_IMPULSE_P1, impulseFirstHalf, results);
             var impulseSecondHalf = trialPoints.Impulse(BodyForce, midConcentricIndex, takeoff);
-            _AddResultSet(Result.JUMP_PERF_CONC_IMPULSE_SECOND_HALF, impulseSecondHalf, results);
+            _AddResultSet(Result.CONCENTRIC_IMPULSE_P2, impulseSecondHalf, results);
 
             // rate of power development
             if (concIndex <= maxConcentricPowerTotalIndex)
             {
                 var rateOfPowerDev2 = performanceGraphs.PowerGraph.Slope(concIndex,
-                    maxConcentricPowerTotalIndex, ResultLimb.Combined);
-                results.AddResult(Result.JUMP_PERF_ROPD2_TAKEOFF, ResultLimb.Combined, rateOfPowerDev2, takeoffPoint.Time);
-                results.AddResult(Result.JUMP_PERF_ROPD2_TAKEOFF_CWK, ResultLimb.Combined, rateOfPowerDev2 / bodyMass, takeoffPoint.Time);
+                    maxConcentricPowerTotalIndex, ResultLimb.Both);
+                results.AddResult(Result.CONCENTRIC_RPD, ResultLimb.Both, rateOfPowerDev2, takeoffPoint.Time);
+                results.AddResult(Result.RELATIVE_CONCENTRIC_RPD, ResultLimb.Both, rateOfPowerDev2 / bodyMass, takeoffPoint.Time);
             }
 
             var rateOfPowerDev50Ms = performanceGraphs.PowerGraph.Slope(concIndex,
-                Math.Min(concIndex + pointsIn50Ms, takeoff), ResultLimb.Combined);
+                Math.Min(concIndex + pointsIn50Ms, takeoff), ResultLimb.Both);
             // The reported time is a nominal +50 ms, even when the window was shortened at
             // takeoff.
-            results.AddResult(Result.JUMP_PERF_ROPD_50MS, ResultLimb.Combined, rateOfPowerDev50Ms, startOfConcentricPhase.Time + 0.05);
-            results.AddResult(Result.JUMP_PERF_ROPD_50MS_nWDT, ResultLimb.Combined, rateOfPowerDev50Ms / bodyMass, startOfConcentricPhase.Time + 0.05);
+            results.AddResult(Result.CONCENTRIC_RPD_50MS, ResultLimb.Both, rateOfPowerDev50Ms, startOfConcentricPhase.Time + 0.05);
+            results.AddResult(Result.RELATIVE_CONCENTRIC_RPD_50MS, ResultLimb.Both, rateOfPowerDev50Ms / bodyMass, startOfConcentricPhase.Time + 0.05);
             var rateOfPowerDev100Ms = performanceGraphs.PowerGraph.Slope(concIndex,
-                Math.Min(concIndex + pointsInDeciSec, takeoff), ResultLimb.Combined);
-            results.AddResult(Result.JUMP_PERF_ROPD_100MS, ResultLimb.Combined, rateOfPowerDev100Ms, startOfConcentricPhase.Time + 0.1);
-            results.AddResult(Result.JUMP_PERF_ROPD_100MS_nWDT, ResultLimb.Combined, rateOfPowerDev100Ms / bodyMass, startOfConcentricPhase.Time + 0.1);
+                Math.Min(concIndex + pointsInDeciSec, takeoff), ResultLimb.Both);
+            results.AddResult(Result.CONCENTRIC_RPD_100MS, ResultLimb.Both, rateOfPowerDev100Ms, startOfConcentricPhase.Time + 0.1);
+            results.AddResult(Result.RELATIVE_CONCENTRIC_RPD_100MS, ResultLimb.Both, rateOfPowerDev100Ms / bodyMass, startOfConcentricPhase.Time + 0.1);
 
             // jump height relative to time to takeoff
-            results.AddResult(Result.JUMP_PERF_RSI_MOD, jumpHeight / timeToPeakTakeoffForce, landingPoint.Time);
-            results.AddResult(Result.JUMP_PERF_RSI_MOD_VELOCITY, jumpHeightFromVelocity / timeToPeakTakeoffForce, landingPoint.Time);
+            results.AddResult(Result.RSI_MODIFIED, jumpHeight / timeToPeakTakeoffForce, landingPoint.Time);
+            results.AddResult(Result.RSI_MODIFIED_IMP_MOM, jumpHeightFromVelocity / timeToPeakTakeoffForce, landingPoint.Time);
 
             // overall power & velocity
-            double powerIntegral = performanceGraphs.PowerGraph.Integral(0, takeoff, ResultLimb.Combined, 0);
-            results.AddResult(Result.JUMP_PERF_POWER_INTEGRAL, powerIntegral, takeoffPoint.Time);
-            results.AddCombinedResult(Result.JUMP_PERF_VELOCITY_AT_PEAK_POWER, performanceGraphs.VelocityGraph[maxConcentricPowerTotalIndex]);
-            results.AddCombinedResult(Result.SQUAT_TO_VELOCITY, performanceGraphs.VelocityGraph[takeoff]);
-            results.AddCombinedResult(Result.JUMP_PERF_MAX_DISP_FLIGHT_PHASE, performanceGraphs.DisplacementGraph[takeoff].Z*100,
+            double powerIntegral = performanceGraphs.PowerGraph.Integral(0, takeoff, ResultLimb.Both, 0);
+            results.AddResult(Result.TOTAL_WORK, powerIntegral, takeoffPoint.Time);
+            results.AddCombinedResult(Result.VELOCITY_AT_PEAK_POWER, performanceGraphs.VelocityGraph[maxConcentricPowerTotalIndex]);
+            results.AddCombinedResult(Result.TAKEOFF_VELOCITY, performanceGraphs.VelocityGraph[takeoff]);
+            results.AddCombinedResult(Result.DISPLACEMENT_AT_TAKEOFF, performanceGraphs.DisplacementGraph[takeoff].Z*100,
                 startOfConcentricPhase.Time);
 
             // impulse ratios
-            _AddResultSet(Result.JUMP_PERF_FV_RATIO_TAKEOFF, impulseSecondHalf / impulseFirstHalf, results);
+            _AddResultSet(Result.CON_P2_CON_P1_IMPULSE_RATIO, impulseSecondHalf / impulseFirstHalf, results);
             // This ratio uses the 100 ms impulse although the result name says 150 ms.
-            _AddResultSet(Result.JUMP_PERF_FV_RATIO_150MS, concentricImpulse100Ms / concentricImpulse, results);
+            _AddResultSet(Result.CON_100MS_CON_IMPULSE_RATIO, concentricImpulse100Ms / concentricImpulse, results);
 
             if (ExpectEccentricPhase)
             {
@@ -358,63 +358,63 @@ namespace ELTENOR.Evaluation
                 
                 // avg force during the eccentric phase
                 var avgEccentricForce = trialPoints.Average(startOfMovement.Time, startOfConcentricPhase.Time);
-                _AddResultSet(Result.JUMP_PERF_ECC_FORCE, avgEccentricForce, results);
+                _AddResultSet(Result.MEAN_ECCENTRIC_FORCE, avgEccentricForce, results);
                 // Expressed as a percentage of the average concentric force. For example, 700 N
                 // against 1400 N gives 50.
                 var avgEccentricForcePerc = avgEccentricForce / averageConcentricForce * 100;
-                _AddResultSet(Result.JUMP_PERF_ECC_P_AVG_F, avgEccentricForcePerc, results);
+                _AddResultSet(Result.MEAN_ECC_CON_RATIO, avgEccentricForcePerc, results);
 
                 //avg eccentric power
                 var avgEccentricPower = performanceGraphs.PowerGraph.Average(startOfMovement.Time,
                     startOfConcentricPhase.Time);
-                results.AddCombinedResult(Result.JUMP_PERF_AVG_ECCENTRIC_POWER, avgEccentricPower);
-                results.AddCombinedResult(Result.JUMP_PERF_ECC_POWER_PN, avgEccentricPower / bodyMass);
+                results.AddCombinedResult(Result.MEAN_ECCENTRIC_POWER, avgEccentricPower);
+                results.AddCombinedResult(Result.BODYMASS_RELATIVE_MEAN_ECCENTRIC_POWER, avgEccentricPower / bodyMass);
 
                 // proportion of flex-cpi & cpi-takeoff phases
                 double ccPhase = timeToPeakTakeoffForce - timeToPeakEccentricForce;
-                results.AddResult(EvaluationResult.CombinedResult(Result.SQUAT_CCPHASE_TIME, ccPhase, takeoffPoint.Time));
+                results.AddResult(EvaluationResult.CombinedResult(Result.CONTRACTION_TIME, ccPhase, takeoffPoint.Time));
                 // Both durations must be positive, since each divides one of the ratios below.
                 if (ccPhase > 0 && timeToPeakEccentricForce > 0)
                 {
-                    results.AddCombinedResult(Result.SQUAT_ECCENTRIC_PHASE_PRES, 100*timeToPeakTakeoffForce/timeToPeakEccentricForce, takeoffPoint.Time);
-                    results.AddCombinedResult(Result.SQUAT_CONCENTRIC_PHASE_PRES, 100*timeToPeakEccentricForce/ccPhase, takeoffPoint.Time);
-                    results.AddCombinedResult(Result.JUMP_PERF_ECC_P_FLIGHT, flightTime/timeToPeakTakeoffForce, takeoffPoint.Time);
-                    results.AddCombinedResult(Result.JUMP_PERF_CON_P_ECC_FLIGHT, flightTime/timeToPeakEccentricForce, takeoffPoint.Time);
+                    results.AddCombinedResult(Result.CONCENTRIC_ECCENTRIC_DURATION_RATIO, 100*timeToPeakTakeoffForce/timeToPeakEccentricForce, takeoffPoint.Time);
+                    results.AddCombinedResult(Result.ECCENTRIC_CONTRACTION_DURATION_RATIO, 100*timeToPeakEccentricForce/ccPhase, takeoffPoint.Time);
+                    results.AddCombinedResult(Result.FLIGHT_CONTRACTION_TIME_RATIO, flightTime/timeToPeakTakeoffForce, takeoffPoint.Time);
+                    results.AddCombinedResult(Result.FLIGHT_ECCENTRIC_TIME_RATIO, flightTime/timeToPeakEccentricForce, takeoffPoint.Time);
                 }
 
                 // ECC: max force 
-                var maxEccentricForce = trialPoints.MaxPoint(startOfMovementIndex, concIndex, ResultLimb.Combined);
+                var maxEccentricForce = trialPoints.MaxPoint(startOfMovementIndex, concIndex, ResultLimb.Both);
 
                 if (maxEccentricForce != null)
                 {
                     var maxEccentricForceLeft = trialPoints.MaxPoint(startOfMovementIndex, concIndex, ResultLimb.Left);
                     var maxEccentricForceRight = trialPoints.MaxPoint(startOfMovementIndex, concIndex, ResultLimb.Right);
-                    _AddResultSet(Result.SQUAT_MAX_ECC_FCE_ABS, maxEccentricForce.Z, maxEccentricForce.Time,
+                    _AddResultSet(Result.PEAK_ECCENTRIC_FORCE, maxEccentricForce.Z, maxEccentricForce.Time,
                         maxEccentricForceLeft.ZLeft, maxEccentricForceLeft.Time,
                         maxEccentricForceRight.ZRight, maxEccentricForceRight.Time, results);
-                    results.AddCombinedResult(Result.SQUAT_MAX_ECC_FCE_PRES, maxEccentricForce / bodyMass);
+                    results.AddCombinedResult(Result.RELATIVE_PEAK_ECCENTRIC_FORCE, maxEccentricForce / bodyMass);
                 }
 
                 // Durations
                 double peakEccForceToConcentric = startOfConcentricPhase.Time - peakEccForce.Time;
-                results.AddResult(Result.SQUAT_TIME_PEAK_ECC_FCE_TO_CONC, ResultLimb.Combined, peakEccForceToConcentric, startOfConcentricPhase.Time);
+                results.AddResult(Result.PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_TIME, ResultLimb.Both, peakEccForceToConcentric, startOfConcentricPhase.Time);
                 double startOfMovementToPeakEccForce = peakEccForce.Time - startOfMovement.Time;
-                results.AddResult(Result.SQUAT_TIME_SOM_TO_PEAK_ECC_FCE, ResultLimb.Combined, startOfMovementToPeakEccForce, peakEccForce.Time);
+                results.AddResult(Result.START_TO_PEAK_ECCENTRIC_FORCE_TIME, ResultLimb.Both, startOfMovementToPeakEccForce, peakEccForce.Time);
                 double startOfMovementToPeakEccVelocity = peakEccForcePoint.Time - startOfMovement.Time;
-                results.AddResult(Result.SQUAT_TIME_SOM_TO_PEAK_ECC_VELOCITY, ResultLimb.Combined, startOfMovementToPeakEccVelocity, peakEccForcePoint.Time);
+                results.AddResult(Result.ECCENTRIC_ACCEL_PHASE_DURATION, ResultLimb.Both, startOfMovementToPeakEccVelocity, peakEccForcePoint.Time);
                 double peakEccVelocityToConcentric = startOfConcentricPhase.Time - peakEccForcePoint.Time;
-                results.AddResult(Result.SQUAT_TIME_PEAK_ECC_VELOCITY_TO_CONC, ResultLimb.Combined, peakEccVelocityToConcentric, startOfConcentricPhase.Time);
+                results.AddResult(Result.ECCENTRIC_DECEL_PHASE_DURATION, ResultLimb.Both, peakEccVelocityToConcentric, startOfConcentricPhase.Time);
 
                 // avg forces leading up to the start of the concentric phase
-                double avgForcePeakEccForceToConc = trialPoints.Average(peakEccForce.Time, startOfConcentricPhase.Time, ResultLimb.Combined);
-                results.AddResult(Result.SQUAT_AVG_FCE_PEAK_ECC_FCE_TO_CONC, ResultLimb.Combined, avgForcePeakEccForceToConc, startOfConcentricPhase.Time);
-                double avgForcePeakEccVelocityToConc = trialPoints.Average(peakEccForcePoint.Time, startOfConcentricPhase.Time, ResultLimb.Combined);
-                results.AddResult(Result.SQUAT_AVG_FCE_PEAK_ECC_VELOCITY_TO_CONC, ResultLimb.Combined, avgForcePeakEccVelocityToConc, startOfConcentricPhase.Time);
+                double avgForcePeakEccForceToConc = trialPoints.Average(peakEccForce.Time, startOfConcentricPhase.Time, ResultLimb.Both);
+                results.AddResult(Result.PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_MEAN_FORCE, ResultLimb.Both, avgForcePeakEccForceToConc, startOfConcentricPhase.Time);
+                double avgForcePeakEccVelocityToConc = trialPoints.Average(peakEccForcePoint.Time, startOfConcentricPhase.Time, ResultLimb.Both);
+                results.AddResult(Result.MEAN_ECCENTRIC_DECELERATION_FORCE, ResultLimb.Both, avgForcePeakEccVelocityToConc, startOfConcentricPhase.Time);
 
                 if (timeToPeakTakeoffForce > 0 && ccPhase > 0)
                 {
-                    results.AddResult(Result.SQUAT_PEAK_ECC_FCE_TO_CONC_PCT_TOTAL, ResultLimb.Combined, 100*peakEccForceToConcentric/timeToPeakTakeoffForce, startOfConcentricPhase.Time);
-                    results.AddResult(Result.SQUAT_PEAK_ECC_FCE_TO_CONC_PCT_CONC, ResultLimb.Combined, 100*peakEccForceToConcentric/ccPhase, startOfConcentricPhase.Time);
+                    results.AddResult(Result.PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_TOTAL_PERCENT, ResultLimb.Both, 100*peakEccForceToConcentric/timeToPeakTakeoffForce, startOfConcentricPhase.Time);
+                    results.AddResult(Result.PEAK_ECCENTRIC_FORCE_TO_CONCENTRIC_CONTRACTION_PERCENT, ResultLimb.Both, 100*peakEccForceToConcentric/ccPhase, startOfConcentricPhase.Time);
                 }
 
                 // RFD
@@ -423,24 +423,24 @@ namespace ELTENOR.Evaluation
                 var eccRfdAll = SingleRFD.CombinedRFD(peakEccForce, startOfConcentricPhase);
                 var eccRfdLeft = SingleRFD.LeftRFD(minEccentricForceLeft, startOfConcentricPhase);
                 var eccRfdRight = SingleRFD.RightRFD(minEccentricForceRight, startOfConcentricPhase);
-                _AddResultSet(Result.JUMP_PERF_ECC_RFD, eccRfdAll.Rfd, eccRfdAll.EndPoint.Time,
+                _AddResultSet(Result.ECCENTRIC_BRAKING_RFD, eccRfdAll.Rfd, eccRfdAll.EndPoint.Time,
                     eccRfdLeft.Rfd, eccRfdLeft.EndPoint.Time,
                     eccRfdRight.Rfd, eccRfdRight.EndPoint.Time, results);
                 var fmRfdAll = SingleRFD.CombinedRFD(peakEccForce, trialPoints.AtTime(peakEccForce.Time + 0.1));
                 var fmRfdLeft = SingleRFD.LeftRFD(minEccentricForceLeft, trialPoints.AtTime(minEccentricForceLeft.Time + 0.1));
                 var fmRfdRight = SingleRFD.RightRFD(minEccentricForceRight, trialPoints.AtTime(minEccentricForceRight.Time + 0.1));
-                _AddResultSet(Result.SQUAT_RFD_ECC_FIRST_100, fmRfdAll.Rfd, fmRfdAll.EndPoint.Time,
+                _AddResultSet(Result.ECCENTRIC_BRAKING_RFD_100MS, fmRfdAll.Rfd, fmRfdAll.EndPoint.Time,
                     fmRfdLeft.Rfd, fmRfdLeft.EndPoint.Time,
                     fmRfdRight.Rfd, fmRfdRight.EndPoint.Time, results);
-                results.AddResult(Result.JUMP_PERF_ECC_RFD_nWDT, ResultLimb.Combined, eccRfdAll.Rfd / bodyMass, eccRfdAll.EndPoint.Time);
-                results.AddResult(Result.SQUAT_RFD_ECC_FIRST_100_nWDT, ResultLimb.Combined, fmRfdAll.Rfd / bodyMass, fmRfdAll.EndPoint.Time);
+                results.AddResult(Result.RELATIVE_ECCENTRIC_BRAKING_RFD, ResultLimb.Both, eccRfdAll.Rfd / bodyMass, eccRfdAll.EndPoint.Time);
+                results.AddResult(Result.RELATIVE_ECCENTRIC_BRAKING_RFD_100MS, ResultLimb.Both, fmRfdAll.Rfd / bodyMass, fmRfdAll.EndPoint.Time);
                 var squatDistRfd = new RFD(trialPoints.AtTime(peakEccForcePoint.Time), startOfConcentricPhase);
-                _AddResultSet(Result.JUMP_PERF_PRESQUAT_RFD_PW, squatDistRfd.Rfd, results);
-                results.AddResult(Result.JUMP_PERF_PRESQUAT_RFD_PW_nWDT, ResultLimb.Combined, squatDistRfd.Rfd.Z / bodyMass, squatDistRfd.Rfd.Time);
+                _AddResultSet(Result.ECCENTRIC_DECEL_RFD, squatDistRfd.Rfd, results);
+                results.AddResult(Result.RELATIVE_ECCENTRIC_DECEL_RFD, ResultLimb.Both, squatDistRfd.Rfd.Z / bodyMass, squatDistRfd.Rfd.Time);
 
                 // average power over the whole movement per time to takeoff
                 var avgPowerPerTime = performanceGraphs.PowerGraph.Average(startOfMovementIndex, takeoff) / timeToPeakTakeoffForce;
-                results.AddCombinedResult(Result.JUMP_PERF_AVG_POWER_PER_TIME, avgPowerPerTime);
+                results.AddCombinedResult(Result.MEAN_ECC_CON_POWER_TIME, avgPowerPerTime);
 
                 if (squatDist != 0)
                 {
@@ -448,55 +448,55 @@ namespace ELTENOR.Evaluation
                     // relies on maxEccentricForce not being null, since the check above only
                     // guards the set.
                     double eccForceRangePerDepth = (maxEccentricForce.Z - peakEccForce.Z) / Math.Abs(squatDist);
-                    results.AddResult(Result.JUMP_PERF_ECC_FORCE_RANGE_PER_DEPTH, eccForceRangePerDepth, startOfConcentricPhase.Time);
-                    results.AddCombinedResult(Result.JUMP_PERF_PEAK_FORCE_PER_DEPTH, peakTakeoffForce / Math.Abs(squatDist));
+                    results.AddResult(Result.CMJ_STIFFNESS, eccForceRangePerDepth, startOfConcentricPhase.Time);
+                    results.AddCombinedResult(Result.LOWER_LIMB_STIFFNESS, peakTakeoffForce / Math.Abs(squatDist));
                 }
 
-                results.AddCombinedResult(Result.JUMP_PERF_PEAK_ECC_VELOCITY, peakEccForcePoint);
-                var maxEccentricPower = performanceGraphs.PowerGraph.MaxPoint(startOfMovementIndex, concIndex, ResultLimb.Combined);
-                results.AddCombinedResult(Result.JUMP_PERF_PEAK_ECC_POWER, maxEccentricPower);
+                results.AddCombinedResult(Result.ECCENTRIC_PEAK_VELOCITY, peakEccForcePoint);
+                var maxEccentricPower = performanceGraphs.PowerGraph.MaxPoint(startOfMovementIndex, concIndex, ResultLimb.Both);
+                results.AddCombinedResult(Result.ECCENTRIC_PEAK_POWER, maxEccentricPower);
 
                 // eccentric impulses
                 var impulsePeakEccForceToConc = trialPoints.Impulse(BodyForce, peakEccForceIndex, concIndex);
-                _AddResultSet(Result.JUMP_PERF_ECC_IMPULSE_FROM_PEAK_FORCE, impulsePeakEccForceToConc, results);
+                _AddResultSet(Result.ECCENTRIC_IMPULSE_FROM_PEAK_FORCE, impulsePeakEccForceToConc, results);
                 var impulsePeakEccVelocityToConc = trialPoints.Impulse(BodyForce, peakEccVelocityIndex, concIndex);
-                _AddResultSet(Result.JUMP_PERF_ECC_IMPULSE_FROM_PEAK_VELOCITY, impulsePeakEccVelocityToConc, results);
-                results.AddResult(Result.JUMP_PERF_ECC_IMPULSE_FROM_PEAK_VELOCITY_nWDT, ResultLimb.Combined, impulsePeakEccVelocityToConc.Z / bodyMass, impulsePeakEccVelocityToConc.Time);
+                _AddResultSet(Result.ECCENTRIC_DECEL_IMPULSE, impulsePeakEccVelocityToConc, results);
+                results.AddResult(Result.BODYMASS_RELATIVE_ECC_DECEL_IMPULSE, ResultLimb.Both, impulsePeakEccVelocityToConc.Z / bodyMass, impulsePeakEccVelocityToConc.Time);
                 var unweightingImpulse = trialPoints.Impulse(BodyForce, startOfMovementIndex, peakEccVelocityIndex);
-                _AddResultSet(Result.JUMP_PERF_UNWEIGHTING_IMPULSE, unweightingImpulse, results);
+                _AddResultSet(Result.ECCENTRIC_UNLOADING_IMPULSE, unweightingImpulse, results);
 
-                results.AddCombinedResult(Result.JUMP_PERF_PEAK_ECC_POWER_nWDT, maxEccentricPower / bodyMass);
+                results.AddCombinedResult(Result.BODYMASS_RELATIVE_ECCENTRIC_PEAK_POWER, maxEccentricPower / bodyMass);
                 // The denominator is the takeoff power from JumpPerformanceResults.
-                results.AddCombinedResult(Result.JUMP_PERF_ECC_CONC_POWER_RATIO, maxEccentricPower / jumpPerformance.MaxTakeOffPower);
+                results.AddCombinedResult(Result.ECC_CON_PEAK_POWER_RATIO, maxEccentricPower / jumpPerformance.MaxTakeOffPower);
             }
 
             // net peak takeoff force per kg
             double peakTakeoffNetForce = (peakTakeoffForce.Z - BodyForce) / bodyMass;
-            results.AddResult(EvaluationResult.CombinedResult(Result.JUMP_PERF_TAKEOFF_NET_FORCE_nWDT, Math.Round(peakTakeoffNetForce, 3), peakTakeoffForce.Time));
+            results.AddResult(EvaluationResult.CombinedResult(Result.BODYMASS_RELATIVE_PEAK_NET_TAKEOFF_FORCE, Math.Round(peakTakeoffNetForce, 3), peakTakeoffForce.Time));
 
             // net peak landing force per kg
             double fz = (peakLandingForce.Z - BodyForce) /
                         bodyMass;
-            results.AddResult(EvaluationResult.CombinedResult(Result.JUMP_PERF_PRELAND_PE, Math.Round(fz, 3), peakLandingForce.Time));
+            results.AddResult(EvaluationResult.CombinedResult(Result.BODYMASS_RELATIVE_PEAK_NET_LANDING_FORCE, Math.Round(fz, 3), peakLandingForce.Time));
 
             //landing
-            results.AddResult(EvaluationResult.CombinedResult(Result.JUMP_PERF_NORM_LAND_FORCE_PEAK, Math.Round(peakLandingForce.Z/jumpHeight, 3), peakLandingForce.Time));
+            results.AddResult(EvaluationResult.CombinedResult(Result.JUMP_HEIGHT_RELATIVE_PEAK_LANDING_FORCE, Math.Round(peakLandingForce.Z/jumpHeight, 3), peakLandingForce.Time));
 
             // Force divided by the time from landing to the peak; it is not a force difference. A
             // peak at the landing sample gives infinity.
             var rate = peakLandingForce.Z / (peakLandingForce.Time - landingPoint.Time);
-            results.AddCombinedResult(Result.JUMP_LANDFORCE_RATE, Math.Round(rate, 3), peakLandingForce.Time);
-            results.AddCombinedResult(Result.JUMP_LAND_RELATIVE_FORCE, rate/jumpHeight, peakLandingForce.Time);
+            results.AddCombinedResult(Result.LANDING_RFD, Math.Round(rate, 3), peakLandingForce.Time);
+            results.AddCombinedResult(Result.JUMP_HEIGHT_RELATIVE_LANDING_RFD, rate/jumpHeight, peakLandingForce.Time);
 
             var rfd = SingleRFD.CombinedRFD(landingPoint, trialPoints.AtTime(landingPoint.Time + 0.05)); // rate force development
-            results.AddCombinedResult(Result.SQUAT_LANDING_RFD, rfd.Rfd, landingPoint.Time);
+            results.AddCombinedResult(Result.LANDING_RFD_50, rfd.Rfd, landingPoint.Time);
 
             // left/right values
-            if (trial.Limb == ResultLimb.Combined)
+            if (trial.Limb == ResultLimb.Both)
             {
-                results.AddResult(EvaluationResult.LeftResult(Result.SQUAT_AVG_CONC_FCE_ABS, Math.Round(averageConcentricForce.ZLeft, 3), takeoffPoint.Time));
-                results.AddResult(EvaluationResult.RightResult(Result.SQUAT_AVG_CONC_FCE_ABS, Math.Round(averageConcentricForce.ZRight, 3), takeoffPoint.Time));
-                results.AddResult(EvaluationResult.AsymmetryResult(Result.SQUAT_AVG_CONC_FCE_ABS, Math.Round(averageConcentricForce.Asymmetry, 1), takeoffPoint.Time));
+                results.AddResult(EvaluationResult.LeftResult(Result.MEAN_TAKEOFF_FORCE, Math.Round(averageConcentricForce.ZLeft, 3), takeoffPoint.Time));
+                results.AddResult(EvaluationResult.RightResult(Result.MEAN_TAKEOFF_FORCE, Math.Round(averageConcentricForce.ZRight, 3), takeoffPoint.Time));
+                results.AddResult(EvaluationResult.AsymmetryResult(Result.MEAN_TAKEOFF_FORCE, Math.Round(averageConcentricForce.Asymmetry, 1), takeoffPoint.Time));
                 // Each limb's own peak is searched separately, so the left and right peak times
                 // may differ from the combined peak.
                 var maxIndexL_Peak = trialPoints.MaxPointIndex(0, takeoff, ResultLimb.Left);
@@ -508,44 +508,44 @@ namespace ELTENOR.Evaluation
                 var max_R_Peak = trialPoints[maxIndexR_Peak];
                 var max_L_Landing = trialPoints[maxIndexL_Landing];
                 var max_R_Landing = trialPoints[maxIndexR_Landing];
-                results.AddResult(EvaluationResult.LeftResult(Result.JUMP_PERF_PEAK_FORCE, Math.Round(max_L_Peak.ZLeft, 3), max_L_Peak.Time));
-                results.AddResult(EvaluationResult.RightResult(Result.JUMP_PERF_PEAK_FORCE, Math.Round(max_R_Peak.ZRight, 3), max_R_Peak.Time));
+                results.AddResult(EvaluationResult.LeftResult(Result.PEAK_TAKEOFF_FORCE, Math.Round(max_L_Peak.ZLeft, 3), max_L_Peak.Time));
+                results.AddResult(EvaluationResult.RightResult(Result.PEAK_TAKEOFF_FORCE, Math.Round(max_R_Peak.ZRight, 3), max_R_Peak.Time));
 
                 double asym_F_Peak = MathHelper.Asymmetry(max_L_Peak.ZLeft, max_R_Peak.ZRight);
                 results.AddResult(EvaluationResult.AsymmetryResult(
-                    Result.JUMP_PERF_PEAK_FORCE, Math.Round(asym_F_Peak, 1), peakTakeoffForce.Time));
+                    Result.PEAK_TAKEOFF_FORCE, Math.Round(asym_F_Peak, 1), peakTakeoffForce.Time));
 
-                results.AddResult(EvaluationResult.LeftResult(Result.JUMP_PERF_LANDING_FORCE_PEAK, Math.Round(max_L_Landing.ZLeft, 3), max_L_Landing.Time));
-                results.AddResult(EvaluationResult.RightResult(Result.JUMP_PERF_LANDING_FORCE_PEAK, Math.Round(max_R_Landing.ZRight, 3), max_R_Landing.Time));
+                results.AddResult(EvaluationResult.LeftResult(Result.PEAK_LANDING_FORCE, Math.Round(max_L_Landing.ZLeft, 3), max_L_Landing.Time));
+                results.AddResult(EvaluationResult.RightResult(Result.PEAK_LANDING_FORCE, Math.Round(max_R_Landing.ZRight, 3), max_R_Landing.Time));
 
                 double asym_F_Landing = MathHelper.Asymmetry(max_L_Landing.ZLeft, max_R_Landing.ZRight);
                 results.AddResult(EvaluationResult.AsymmetryResult(
-                    Result.JUMP_PERF_LANDING_FORCE_PEAK, Math.Round(asym_F_Landing, 1), peakLandingForce.Time));
+                    Result.PEAK_LANDING_FORCE, Math.Round(asym_F_Landing, 1), peakLandingForce.Time));
 
                 double landRate_l = (max_L_Landing.ZLeft) / (max_L_Landing.Time - landingPoint.Time);
                 double landRate_r = (max_R_Landing.ZRight) / (max_R_Landing.Time - landingPoint.Time);
                 double asym_Rate_Landing = MathHelper.Asymmetry(landRate_l, landRate_r);
-                results.AddLeftResult(Result.JUMP_LANDFORCE_RATE, Math.Round(landRate_l, 3), peakLandingForce.Time);
-                results.AddRightResult(Result.JUMP_LANDFORCE_RATE, Math.Round(landRate_r, 3), peakLandingForce.Time);
-                results.AddAsymmetryResult(Result.JUMP_LANDFORCE_RATE, Math.Round(asym_Rate_Landing, 1), peakLandingForce.Time);
+                results.AddLeftResult(Result.LANDING_RFD, Math.Round(landRate_l, 3), peakLandingForce.Time);
+                results.AddRightResult(Result.LANDING_RFD, Math.Round(landRate_r, 3), peakLandingForce.Time);
+                results.AddAsymmetryResult(Result.LANDING_RFD, Math.Round(asym_Rate_Landing, 1), peakLandingForce.Time);
 
                 if (squatDist != 0)
                 {
-                    results.AddLeftResult(Result.JUMP_PERF_PEAK_FORCE_PER_DEPTH, max_L_Peak.ZLeft / Math.Abs(squatDist), max_L_Peak.Time);
-                    results.AddRightResult(Result.JUMP_PERF_PEAK_FORCE_PER_DEPTH, max_R_Peak.ZRight / Math.Abs(squatDist), max_R_Peak.Time);
+                    results.AddLeftResult(Result.LOWER_LIMB_STIFFNESS, max_L_Peak.ZLeft / Math.Abs(squatDist), max_L_Peak.Time);
+                    results.AddRightResult(Result.LOWER_LIMB_STIFFNESS, max_R_Peak.ZRight / Math.Abs(squatDist), max_R_Peak.Time);
                     // The asymmetry is taken from the raw peak forces; dividing both by the same
                     // depth leaves the ratio unchanged.
-                    results.AddAsymmetryResult(Result.JUMP_PERF_PEAK_FORCE_PER_DEPTH, max_L_Peak.ZLeft, max_R_Peak.ZRight, peakTakeoffForce.Time);
+                    results.AddAsymmetryResult(Result.LOWER_LIMB_STIFFNESS, max_L_Peak.ZLeft, max_R_Peak.ZRight, peakTakeoffForce.Time);
                 }
 
                 var impulseCombinedL = trialPoints.AbsoluteImpulse(landing, peakLandingForceIndex, landing,
                     maxIndexL_Landing, landing, maxIndexR_Landing);
-                _AddResultSet(Result.SQUAT_LANDING_IMPULSE, impulseCombinedL, results);
+                _AddResultSet(Result.LANDING_IMPULSE, impulseCombinedL, results);
             }
             else
             {
                 var impulseCombined = trialPoints.AbsoluteImpulse(landing, peakLandingForceIndex);
-                results.AddCombinedResult(Result.SQUAT_LANDING_IMPULSE, impulseCombined);
+                results.AddCombinedResult(Result.LANDING_IMPULSE, impulseCombined);
             }
 
             // maxConcentricForce may be null here, and the method reads it without a check.
@@ -564,32 +564,32 @@ namespace ELTENOR.Evaluation
         {
             var trialPoints = input.TrialPoints;
             double timeToPeakConcentricForce = peakConcentricForce.Time - startOfConcentricPhase.Time;
-            results.AddResult(EvaluationResult.CombinedResult(Result.SQUAT_TIME_TO_PEAK_CONC_FCE, timeToPeakConcentricForce,
+            results.AddResult(EvaluationResult.CombinedResult(Result.TIME_TO_PEAK_FORCE, timeToPeakConcentricForce,
                 peakConcentricForce.Time));
 
             var rfdStart = new RFD(startOfConcentricPhase, peakConcentricForce);
-            _AddResultSet(Result.SQUAT_RFD_CONC_FORCE, rfdStart.Rfd, results);
-            results.AddResult(Result.JUMP_PERF_RFD_ACCELERATION_0TO60, ResultLimb.Combined, rfdStart.Rfd.Z/bodyMass, rfdStart.Rfd.Time);
+            _AddResultSet(Result.CONCENTRIC_RFD, rfdStart.Rfd, results);
+            results.AddResult(Result.RELATIVE_CONCENTRIC_RFD, ResultLimb.Both, rfdStart.Rfd.Z/bodyMass, rfdStart.Rfd.Time);
 
             var rfdA = new RFD(startOfConcentricPhase, trialPoints.AtTime(startOfConcentricPhase.Time + 0.05));
-            _AddResultSet(Result.SQUAT_RFD_AVG_CONC_FCE_50, rfdA.Rfd, results);
+            _AddResultSet(Result.CONCENTRIC_RFD_50, rfdA.Rfd, results);
 
             var rfdB = new RFD(startOfConcentricPhase, trialPoints.AtTime(startOfConcentricPhase.Time + 0.1));
-            _AddResultSet(Result.SQUAT_RFD_AVG_CONC_FCE_100, rfdB.Rfd, results);
+            _AddResultSet(Result.CONCENTRIC_RFD_100, rfdB.Rfd, results);
 
             var rfdC = new RFD(startOfConcentricPhase, trialPoints.AtTime(startOfConcentricPhase.Time + 0.2));
-            _AddResultSet(Result.SQUAT_RFD_AVG_CONC_FCE_200, rfdC.Rfd, results);
+            _AddResultSet(Result.CONCENTRIC_RFD_200, rfdC.Rfd, results);
 
             int startOfConcentricPhaseIndex = trialPoints.IndexByTime(startOfConcentricPhase.Time);
             int peakConcentricForceIndex = trialPoints.IndexByTime(peakConcentricForce.Time);
 
             // 50 ms sliding-window maximum RFD, searched between the concentric start and the peak
             // concentric force.
-            SingleRFD maxRFD = FindMaxRFD(trialPoints, startOfConcentricPhaseIndex, peakConcentricForceIndex, 50, ResultLimb.Combined);
+            SingleRFD maxRFD = FindMaxRFD(trialPoints, startOfConcentricPhaseIndex, peakConcentricForceIndex, 50, ResultLimb.Both);
             if (maxRFD != null)
             {
-                results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.MAX_RFD_50MS_START, maxRFD.StartPoint));
-                results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.MAX_RFD_50MS_END, maxRFD.EndPoint));
+                results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.START_MAX_RFD, maxRFD.StartPoint));
+                results.CharacteristicPoints.Add(Tuple.Create(CharacteristicPoint.END_MAX_RFD, maxRFD.EndPoint));
 
                 var maxRFD_L = FindMaxRFD(trialPoints, startOfConcentricPhaseIndex, peakConcentricForceIndex, 50, ResultLimb.Left);
                 var maxRFD_R = FindMaxRFD(trialPoints, startOfConcentricPhaseIndex, peakConcentricForceIndex, 50, ResultLimb.Right);
@@ -598,12 +598,12 @@ namespace ELTENOR.Evaluation
                 // only the combined value is kept.
                 if (maxRFD_L != null && maxRFD_R != null)
                 {
-                    _AddResultSet(Result.JUMP_PERF_RFD_50MS, Math.Round(maxRFD.Rfd, 3), maxRFD.EndPoint.Time,
+                    _AddResultSet(Result.CONCENTRIC_RFD_MAX, Math.Round(maxRFD.Rfd, 3), maxRFD.EndPoint.Time,
                         Math.Round(maxRFD_L.Rfd, 3), maxRFD_L.EndPoint.Time,
                         Math.Round(maxRFD_R.Rfd, 3), maxRFD_R.EndPoint.Time, results);
                 }
                 else
-                    results.AddResult(EvaluationResult.CombinedResult(Result.JUMP_PERF_RFD_50MS, Math.Round(maxRFD.Rfd, 3), maxRFD.EndPoint.Time));
+                    results.AddResult(EvaluationResult.CombinedResult(Result.CONCENTRIC_RFD_MAX, Math.Round(maxRFD.Rfd, 3), maxRFD.EndPoint.Time));
             }
         }
         #region Performance Graphs
@@ -619,7 +619,7 @@ namespace ELTENOR.Evaluation
             // The lowest point of displacement between the start of movement and peak takeoff
             // marks the bottom of the squat, where the concentric phase starts.
             var displacementEnd = FindExtremumInRange(graphs.DisplacementGraph, startOfMovementTime, peakTakeoffTime,
-                TypeOfPoint.MinimumPoint);
+                TypeOfPoint.Minimum);
             if (displacementEnd == null)
                 return null;
             return input.TrialPoints.AtTime(displacementEnd.Time);
@@ -648,23 +648,23 @@ namespace ELTENOR.Evaluation
             {
                 switch (EvaluatorOptions.StartOfMovementType)
                 {
-                    case SquatJumpSoMType.FixedWithBackComparison:
+                    case SquatJumpSoMType.StableWithinThresholdBeforeCountermovement:
                         return SearchBackForStartOfMovement(input, movementThreshold, true, peakTeakeoffIdx);
 
-                    case SquatJumpSoMType.FixedAboveBodyWeight:
+                    case SquatJumpSoMType.OutsideThresholdAfterStartOfTrial:
                         return SearchForwardForStartOfMovement(input, movementThreshold, false, peakTeakeoffIdx);
 
-                    case SquatJumpSoMType.FixedAboveBodyWeightAvg:
+                    case SquatJumpSoMType.StableOutsideThresholdAfterStartOfTrial:
                         return SearchForwardForStartOfMovement(input, movementThreshold, true, peakTeakeoffIdx);
 
-                    case SquatJumpSoMType.StdDevBelowBodyWeight:
+                    case SquatJumpSoMType.WithinStdDevsOfQuietestOneSecond:
                         // 50 is the largest window standard deviation that counts as quiet.
                         return SearchForwardForStartOfMovementStdDev(input,
                             50,
                             EvaluatorOptions.StartOfMovementThresholdStdDevs,
                             peakTeakeoffIdx, results);
 
-                    case SquatJumpSoMType.BackToYankInflection:
+                    case SquatJumpSoMType.RectifiedYankInflection:
                         return SearchBackForYankInflection(input,0.1 * BodyForce, 5.0, peakTeakeoffIdx);
                 }
             }
@@ -689,12 +689,12 @@ namespace ELTENOR.Evaluation
 
             switch (EvaluatorOptions.StartOfIntegrationType)
             {
-                case SquatJumpSoIType.BackToStableAverage:
+                case SquatJumpSoIType.StableWithinThresholdBeforeSoM:
                     // A stable index of 0 or below falls back to the start of movement.
                     int stableIndex = trialPoints.BackToAverageWithinWindow(BodyForce, threshold, startOfMovementIndex, 0);
                     return trialPoints[stableIndex > 0 ? stableIndex : startOfMovementIndex].Time;
 
-                case SquatJumpSoIType.FixedPeriodBeforeSoM:
+                case SquatJumpSoIType.PeriodBeforeStartOfMovement:
                     // Clamped so it never goes earlier than the first sample.
                     return Math.Max(startOfMovement.Time - EvaluatorOptions.StartOfIntegrationPeriodOffset, trialPoints[0].Time);
 
@@ -725,11 +725,11 @@ namespace ELTENOR.Evaluation
             if (minStdDevWindow == null || minStdDevWindow != null && minStdDevWindow.Item3 > maxStdDev)
                 throw new Exception("Unable to locate a stable period to determine StdDev-based SoM threshold");
 
-            results?.AddResult(Result.SQUAT_MIN_STD_SOM,
+            results?.AddResult(Result.SOM_STDEV_PERIOD_START,
                     input.TrialPoints[minStdDevWindow.Item1].Time,
                     input.TrialPoints[minStdDevWindow.Item1].Time);
 
-            results?.AddResult(Result.SQUAT_MAX_STD_SOM,
+            results?.AddResult(Result.SOM_STDEV_PERIOD_END,
                     input.TrialPoints[minStdDevWindow.Item2].Time,
                     input.TrialPoints[minStdDevWindow.Item2].Time);
 
@@ -807,7 +807,7 @@ namespace ELTENOR.Evaluation
             if (pos < 0)
                 pos = trialPoints.BackToWithinWindow(BodyForce, threshold, peakTeakeoffIdx, 0);
             if (pos < 0)
-                pos = trialPoints.BackToTypeOfPoint(TypeOfPoint.MinimumPoint, peakTeakeoffIdx);
+                pos = trialPoints.BackToTypeOfPoint(TypeOfPoint.Minimum, peakTeakeoffIdx);
             
             return trialPoints[pos > 0 ? pos : 0];
         }
@@ -833,7 +833,7 @@ namespace ELTENOR.Evaluation
             {
                 // When forces reach a point where we're about to exit the weight of the body (for jump case)
                 // then the yank must be negative.
-                searchIdx = derivative.BackToBelowThreshold(0.0001, searchIdx, 0, ResultLimb.Combined, true);
+                searchIdx = derivative.BackToBelowThreshold(0.0001, searchIdx, 0, ResultLimb.Both, true);
                 if (searchIdx > 0 && Math.Abs(trialPoints[searchIdx].Z - BodyForce) < threshold)
                     return trialPoints[searchIdx];
             }

@@ -179,12 +179,12 @@ namespace ELTENOR.Evaluation
       // Jump params hold doubles, so the enum values are stored as their numeric value. A value
       // equal to its default is cleared rather than stored, so jumps saved without these params
       // evaluate the same.
-      jump.SetOrClearParamByDefault(SquatJumpKey.StartOfMovementType, (double)StartOfMovementType, (double)defaults.StartOfMovementType);
-      jump.SetOrClearParamByDefault(SquatJumpKey.StartOfMovementThreshold, StartOfMovementThreshold, defaults.StartOfMovementThreshold);
-      jump.SetOrClearParamByDefault(SquatJumpKey.StartOfMovementThresholdStdDevs, StartOfMovementThresholdStdDevs, defaults.StartOfMovementThresholdStdDevs);
-      jump.SetOrClearParamByDefault(SquatJumpKey.StartOfIntegrationType, (double)StartOfIntegrationType, (double)defaults.StartOfIntegrationType);
-      jump.SetOrClearParamByDefault(SquatJumpKey.StartOfIntegrationPeriodOffset, StartOfIntegrationPeriodOffset, defaults.StartOfIntegrationPeriodOffset);
-      jump.SetOrClearParamByDefault(SquatJumpKey.StartOfTrialStablePeriod, StartOfTrialStablePeriod, defaults.StartOfTrialStablePeriod);
+      jump.SetOrClearParamByDefault(Result.EVALOPT_SOM_TYPE, (double)StartOfMovementType, (double)defaults.StartOfMovementType);
+      jump.SetOrClearParamByDefault(Result.EVALOPT_SOM_THRESHOLD, StartOfMovementThreshold, defaults.StartOfMovementThreshold);
+      jump.SetOrClearParamByDefault(Result.EVALOPT_SOM_STDDEVS, StartOfMovementThresholdStdDevs, defaults.StartOfMovementThresholdStdDevs);
+      jump.SetOrClearParamByDefault(Result.EVALOPT_SOI_TYPE, (double)StartOfIntegrationType, (double)defaults.StartOfIntegrationType);
+      jump.SetOrClearParamByDefault(Result.EVALOPT_SOI_OFFSET, StartOfIntegrationPeriodOffset, defaults.StartOfIntegrationPeriodOffset);
+      jump.SetOrClearParamByDefault(Result.EVALOPT_PRETRIAL_STABLE_PERIOD, StartOfTrialStablePeriod, defaults.StartOfTrialStablePeriod);
     }
 
     /// <summary>

@@ -40,12 +40,12 @@ namespace ELTENOR.Evaluation
 			var points = input.TrialPoints;
 			var results = trial.ResultContainer;
 			// reconstruct basic rep data based on stored result values and transient details
-			var repCount = (int?)results.FindResult(Result.TrialNoSquatsPerformed)?.ResultValue ?? 0;
-			var onsets = trial.ResultContainer.FindRepeatResults(Result.SquatOnsetPhaseTime);
-			var ends = trial.ResultContainer.FindRepeatResults(Result.SquatEndTime);
-			var peaks = trial.ResultContainer.FindRepeatResults(Result.PeakGroundReactionForce);
-			var weights = trial.ResultContainer.FindRepeatResults(Result.EffectiveBodyMass);
-			var trailingOnsets = trial.ResultContainer.FindRepeatResults(Result.TrailingOnsetPhaseTime);
+			var repCount = (int?)results.FindResult(Result.REPEAT_COUNT)?.ResultValue ?? 0;
+			var onsets = trial.ResultContainer.FindRepeatResults(Result.REPEAT_START);
+			var ends = trial.ResultContainer.FindRepeatResults(Result.REPEAT_END);
+			var peaks = trial.ResultContainer.FindRepeatResults(Result.REPEAT_PEAK_FORCE);
+			var weights = trial.ResultContainer.FindRepeatResults(Result.REPEAT_EFFECTIVE_SYSTEM_MASS);
+			var trailingOnsets = trial.ResultContainer.FindRepeatResults(Result.REPEAT_END_OF_INTEGRATION);
 
 			var reps = new List<SingleSquatRep>();
 			for (int i = 0; i < repCount; i++)
@@ -64,11 +64,11 @@ namespace ELTENOR.Evaluation
 			_GeneratePerformanceGraphs(points, neutralMass, weights?.Count > 0 ? reps : null, trial.ResultContainer);
 
 			// place in graph
-			AddRepeatCharPoints(points, trial, CharacteristicPoint.OnsetOfEccentricPhase, Result.SquatOnsetPhaseTime);
-			AddRepeatCharPoints(points, trial, CharacteristicPoint.EndOfEccentricPhase, Result.SquatEndTime);
-			AddRepeatCharPoints(points, trial, CharacteristicPoint.AbsoluteMinimumVelocity, Result.SquatPowerMinimumVelocity, 0);
-			AddRepeatCharPoints(points, trial, CharacteristicPoint.AbsoluteMaximumVelocity, Result.SquatPowerMaximumPositiveVelocityTime, 0);
-			AddRepeatCharPoints(points, trial, CharacteristicPoint.PeakVelocity, Result.SquatPowerMinimumVelocityTime, 0);
+			AddRepeatCharPoints(points, trial, CharacteristicPoint.REPEAT_START, Result.REPEAT_START);
+			AddRepeatCharPoints(points, trial, CharacteristicPoint.END_OF_ECCENTRIC_PHASE, Result.REPEAT_END);
+			AddRepeatCharPoints(points, trial, CharacteristicPoint.PEAK_ECCENTRIC_VELOCITY, Result.REPEAT_PEAK_ECCENTRIC_VELOCITY, 0);
+			AddRepeatCharPoints(points, trial, CharacteristicPoint.PEAK_CONCENTRIC_VELOCITY, Result.REPEAT_BEGIN_CONCENTRIC_PHASE, 0);
+			AddRepeatCharPoints(points, trial, CharacteristicPoint.PEAK_CONCENTRIC_VELOCITY, Result.REPEAT_END_CONCENTRIC_PHASE, 0);
 		}
 
 		/// <summary>
@@ -124,94 +124,94 @@ namespace ELTENOR.Evaluation
 			var firstOnset = reps.FirstItem().OnsetIdx;
 			var lastEnd = reps.LastItem().EndIdx;
 
-			results.AddCombinedResult(Result.TrialNoSquatsPerformed, reps.Count, points[firstOnset].Time);
-			results.AddCombinedResult(Result.DurationOfTrialSquats, points[lastEnd].Time - points[firstOnset].Time, points[lastEnd].Time);
+			results.AddCombinedResult(Result.REPEAT_COUNT, reps.Count, points[firstOnset].Time);
+			results.AddCombinedResult(Result.GEN_TRIAL_DURATION, points[lastEnd].Time - points[firstOnset].Time, points[lastEnd].Time);
 		}
 
 		private void _EvaluateRep(int repIdx, SingleSquatRep rep, ISampleList<DataPoint> points, EvaluationResultContainer results)
 		{
-			results.AddCombinedResult(Result.SquatOnsetPhaseTime, points[rep.OnsetIdx].Time, points[rep.OnsetIdx].Time, repIdx);
-			results.AddCombinedResult(Result.SquatEndTime, points[rep.EndIdx].Time, points[rep.EndIdx].Time, repIdx);
-			results.AddCombinedResult(Result.SquatDurationTime, points[rep.EndIdx].Time - points[rep.OnsetIdx].Time, points[rep.EndIdx].Time, repIdx);
-			results.AddCombinedResult(Result.EffectiveBodyMass, rep.EffectiveWeight, points[rep.OnsetIdx].Time, repIdx);
-			results.AddCombinedResult(Result.TrailingOnsetPhaseTime, points[rep.EndOfIntegrationIdx].Time, points[rep.EndOfIntegrationIdx].Time, repIdx);
+			results.AddCombinedResult(Result.REPEAT_START, points[rep.OnsetIdx].Time, points[rep.OnsetIdx].Time, repIdx);
+			results.AddCombinedResult(Result.REPEAT_END, points[rep.EndIdx].Time, points[rep.EndIdx].Time, repIdx);
+			results.AddCombinedResult(Result.REPEAT_DURATION, points[rep.EndIdx].Time - points[rep.OnsetIdx].Time, points[rep.EndIdx].Time, repIdx);
+			results.AddCombinedResult(Result.REPEAT_EFFECTIVE_SYSTEM_MASS, rep.EffectiveWeight, points[rep.OnsetIdx].Time, repIdx);
+			results.AddCombinedResult(Result.REPEAT_END_OF_INTEGRATION, points[rep.EndOfIntegrationIdx].Time, points[rep.EndOfIntegrationIdx].Time, repIdx);
 
-			var bothLimbsZMaxLeft = points.MaxPoint(rep.OnsetIdx, rep.EndIdx, ResultLimb.Based);
-			var bothLimbsZMaxRight = points.MaxPoint(rep.OnsetIdx, rep.EndIdx, ResultLimb.Independent);
+			var bothLimbsZMaxLeft = points.MaxPoint(rep.OnsetIdx, rep.EndIdx, ResultLimb.Left);
+			var bothLimbsZMaxRight = points.MaxPoint(rep.OnsetIdx, rep.EndIdx, ResultLimb.Right);
 
-			_AddResultSet(Result.PeakGroundReactionForce, points[rep.PeakIdx], bothLimbsZMaxLeft, bothLimbsZMaxRight, results, repIdx);
+			_AddResultSet(Result.REPEAT_PEAK_FORCE, points[rep.PeakIdx], bothLimbsZMaxLeft, bothLimbsZMaxRight, results, repIdx);
 
 			// overhead analysis
 			var powerGraph = results.PerformanceGraphs;
 
 			// identify concentric and eccentric phases
 			// concentric phase = when speed is positive AND force results in positive speed in next time step OR last step before dropping below zero speed (bounce start)
-			var concStartIdx = powerGraph.VelocityGraph.ForwardToAboveThreshold(0.0, rep.OnsetIdx, rep.EndIdx, ResultLimb.BothTwinned) - 1; // add point before
+			var concStartIdx = powerGraph.VelocityGraph.ForwardToAboveThreshold(0.0, rep.OnsetIdx, rep.EndIdx, ResultLimb.Both) - 1; // add point before
 			if (concStartIdx < 0)
 			{
 				throw new Exception("Unable to locate concentric phase in one or more reps, please ensure there is sufficient pre-trial steady period for weight estimation");
 			}
-			var concEndIdx = powerGraph.VelocityGraph.BackToBelowThreshold(0.0, rep.EndIdx, rep.OnsetIdx, ResultLimb.BothTwinned, true);
+			var concEndIdx = powerGraph.VelocityGraph.BackToBelowThreshold(0.0, rep.EndIdx, rep.OnsetIdx, ResultLimb.Both, true);
 			if (concEndIdx < 0)
 			{
 				throw new Exception("Unable to locate concentric phase in one or more reps, please ensure there is sufficient pre-trial steady period for weight estimation");
 			}
-			results.AddCombinedResult(Result.SquatPowerMaximumPositiveVelocityTime, powerGraph.DisplacementGraph[concStartIdx].Time, powerGraph.DisplacementGraph[concStartIdx].Time, repIdx);
-			results.AddCombinedResult(Result.SquatPowerMinimumVelocityTime, powerGraph.DisplacementGraph[concEndIdx].Time, powerGraph.DisplacementGraph[concEndIdx].Time, repIdx);
+			results.AddCombinedResult(Result.REPEAT_BEGIN_CONCENTRIC_PHASE, powerGraph.DisplacementGraph[concStartIdx].Time, powerGraph.DisplacementGraph[concStartIdx].Time, repIdx);
+			results.AddCombinedResult(Result.REPEAT_END_CONCENTRIC_PHASE, powerGraph.DisplacementGraph[concEndIdx].Time, powerGraph.DisplacementGraph[concEndIdx].Time, repIdx);
 			var concPhaseTime = (concEndIdx - concStartIdx) * SamplingPeriod;
-			results.AddCombinedResult(Result.SquatPowerConcentricPhaseDuration, concPhaseTime, powerGraph.DisplacementGraph[concEndIdx].Time, repIdx);
+			results.AddCombinedResult(Result.REPEAT_CONCENTRIC_DURATION, concPhaseTime, powerGraph.DisplacementGraph[concEndIdx].Time, repIdx);
 			// This value is stored scaled by 100.
-			results.AddCombinedResult(Result.BreachTimeEccentric, powerGraph.DisplacementGraph.MinPoint(rep.OnsetIdx, rep.EndIdx, ResultLimb.BothTwinned) * 100, repIdx);
+			results.AddCombinedResult(Result.REPEAT_MIN_DISPLACEMENT, powerGraph.DisplacementGraph.MinPoint(rep.OnsetIdx, rep.EndIdx, ResultLimb.Both) * 100, repIdx);
 
-			var leftMax = points.MaxPoint(rep.OnsetIdx, concStartIdx, ResultLimb.BothTwinned);
-			var rightMax = points.MaxPoint(rep.OnsetIdx, concStartIdx, ResultLimb.Based);
-			var leftMaxRight = points.MaxPoint(rep.OnsetIdx, concStartIdx, ResultLimb.Independent);
-			_AddResultSet(Result.PeakGroundReactionForceEccentric, leftMax, rightMax, leftMaxRight, results, repIdx);
-			var leftMin = points.MaxPoint(concEndIdx, rep.EndIdx, ResultLimb.BothTwinned);
-			var rightMin = points.MaxPoint(concEndIdx, rep.EndIdx, ResultLimb.Based);
-			var rightMinRight = points.MaxPoint(concEndIdx, rep.EndIdx, ResultLimb.Independent);
-			_AddResultSet(Result.PeakGroundReactionForceConcentric, leftMin, rightMin, rightMinRight, results, repIdx);
+			var leftMax = points.MaxPoint(rep.OnsetIdx, concStartIdx, ResultLimb.Both);
+			var rightMax = points.MaxPoint(rep.OnsetIdx, concStartIdx, ResultLimb.Left);
+			var leftMaxRight = points.MaxPoint(rep.OnsetIdx, concStartIdx, ResultLimb.Right);
+			_AddResultSet(Result.REPEAT_PEAK_ECCENTRIC_FORCE, leftMax, rightMax, leftMaxRight, results, repIdx);
+			var leftMin = points.MaxPoint(concEndIdx, rep.EndIdx, ResultLimb.Both);
+			var rightMin = points.MaxPoint(concEndIdx, rep.EndIdx, ResultLimb.Left);
+			var rightMinRight = points.MaxPoint(concEndIdx, rep.EndIdx, ResultLimb.Right);
+			_AddResultSet(Result.REPEAT_PEAK_CONCENTRIC_FORCE, leftMin, rightMin, rightMinRight, results, repIdx);
 
 			var averageEccentric = points.Average(rep.OnsetIdx, concStartIdx);
 			var averageConcentric = points.Average(concEndIdx, rep.EndIdx);
-			_AddResultSet(Result.AverageGRFDuringEccentricPhase, averageEccentric, results, repIdx);
-			_AddResultSet(Result.AverageGRFDuringConcentricPhase, averageConcentric, results, repIdx);
+			_AddResultSet(Result.REPEAT_MEAN_ECCENTRIC_FORCE, averageEccentric, results, repIdx);
+			_AddResultSet(Result.REPEAT_MEAN_CONCENTRIC_FORCE, averageConcentric, results, repIdx);
 
-			var eccentricMinIdx = powerGraph.VelocityGraph.MinPointIndex(rep.OnsetIdx, concStartIdx, ResultLimb.BothTwinned);
-			results.AddCombinedResult(Result.SquatPowerMinimumVelocity, powerGraph.VelocityGraph[eccentricMinIdx], repIdx);
-			results.AddCombinedResult(Result.SquatPowerPeakVelocity, powerGraph.VelocityGraph.MaxPoint(concEndIdx, rep.EndIdx, ResultLimb.BothTwinned), repIdx);
-			results.AddCombinedResult(Result.AverageVelocityDuringEccentricPhase, powerGraph.VelocityGraph.Average(rep.OnsetIdx, concStartIdx), repIdx);
-			results.AddCombinedResult(Result.AverageVelocityDuringConcentricPhase, powerGraph.VelocityGraph.Average(concEndIdx, rep.EndIdx), repIdx);
+			var eccentricMinIdx = powerGraph.VelocityGraph.MinPointIndex(rep.OnsetIdx, concStartIdx, ResultLimb.Both);
+			results.AddCombinedResult(Result.REPEAT_PEAK_ECCENTRIC_VELOCITY, powerGraph.VelocityGraph[eccentricMinIdx], repIdx);
+			results.AddCombinedResult(Result.REPEAT_PEAK_CONCENTRIC_VELOCITY, powerGraph.VelocityGraph.MaxPoint(concEndIdx, rep.EndIdx, ResultLimb.Both), repIdx);
+			results.AddCombinedResult(Result.REPEAT_MEAN_ECCENTRIC_VELOCITY, powerGraph.VelocityGraph.Average(rep.OnsetIdx, concStartIdx), repIdx);
+			results.AddCombinedResult(Result.REPEAT_MEAN_CONCENTRIC_VELOCITY, powerGraph.VelocityGraph.Average(concEndIdx, rep.EndIdx), repIdx);
 
-			var eccentricPowerMax = powerGraph.PowerGraph.MaxPoint(rep.OnsetIdx, concStartIdx, ResultLimb.BothTwinned);
-			var concentricPowerMax = powerGraph.PowerGraph.MaxPoint(concEndIdx, rep.EndIdx, ResultLimb.BothTwinned);
+			var eccentricPowerMax = powerGraph.PowerGraph.MaxPoint(rep.OnsetIdx, concStartIdx, ResultLimb.Both);
+			var concentricPowerMax = powerGraph.PowerGraph.MaxPoint(concEndIdx, rep.EndIdx, ResultLimb.Both);
 			var eccentricPowerAverage = powerGraph.PowerGraph.Average(rep.OnsetIdx, concStartIdx);
 			var concentricPowerAverage = powerGraph.PowerGraph.Average(concEndIdx, rep.EndIdx);
-			results.AddCombinedResult(Result.PeakPowerDuringEccentricPhase, eccentricPowerMax, repIdx);
-			results.AddCombinedResult(Result.PeakPowerDuringEccentricPhaseWRTBodyMass, eccentricPowerMax / BodyMass, repIdx);
-			results.AddCombinedResult(Result.PeakPowerDuringConcentricPhase, concentricPowerMax, repIdx);
-			results.AddCombinedResult(Result.PeakPowerDuringConcentricPhaseWRTBodyMass, concentricPowerMax / BodyMass, repIdx);
-			results.AddCombinedResult(Result.MeanPowerDuringEccentricPhase, eccentricPowerAverage, repIdx);
-			results.AddCombinedResult(Result.MeanPowerDuringEccentricPhaseWRTBodyMass, eccentricPowerAverage / BodyMass, repIdx);
-			results.AddCombinedResult(Result.MeanPowerDuringConcentricPhase, concentricPowerAverage, repIdx);
-			results.AddCombinedResult(Result.MeanPowerDuringConcentricPhaseWRTBodyMass, concentricPowerAverage / BodyMass, repIdx);
+			results.AddCombinedResult(Result.REPEAT_PEAK_ECCENTRIC_POWER, eccentricPowerMax, repIdx);
+			results.AddCombinedResult(Result.REPEAT_BM_REL_PEAK_ECCENTRIC_POWER, eccentricPowerMax / BodyMass, repIdx);
+			results.AddCombinedResult(Result.REPEAT_PEAK_CONCENTRIC_POWER, concentricPowerMax, repIdx);
+			results.AddCombinedResult(Result.REPEAT_BM_REL_PEAK_CONCENTRIC_POWER, concentricPowerMax / BodyMass, repIdx);
+			results.AddCombinedResult(Result.REPEAT_MEAN_ECCENTRIC_POWER, eccentricPowerAverage, repIdx);
+			results.AddCombinedResult(Result.REPEAT_BM_REL_MEAN_ECCENTRIC_POWER, eccentricPowerAverage / BodyMass, repIdx);
+			results.AddCombinedResult(Result.REPEAT_MEAN_CONCENTRIC_POWER, concentricPowerAverage, repIdx);
+			results.AddCombinedResult(Result.REPEAT_BM_REL_MEAN_CONCENTRIC_POWER, concentricPowerAverage / BodyMass, repIdx);
 			var returnPoint = points.Impulse(BodyForce, eccentricMinIdx, concStartIdx);
-			_AddResultSet(Result.ImpulseBetweenReturnPoints, returnPoint, results, repIdx);
+			_AddResultSet(Result.REPEAT_ECCENTRIC_DECEL_IMPULSE, returnPoint, results, repIdx);
 
 			var returnPoint2 = new RFD(points[eccentricMinIdx], points[concStartIdx]);
-			_AddResultSet(Result.RFDBetweenReturnPoints, returnPoint2.Rfd, results, repIdx);
-			results.AddCombinedResult(Result.RFBreachSlopeWRTBodyMass, returnPoint2.Rfd.Z / BodyMass, returnPoint2.Rfd.Time, repIdx);
+			_AddResultSet(Result.REPEAT_ECCENTRIC_DECEL_RFD, returnPoint2.Rfd, results, repIdx);
+			results.AddCombinedResult(Result.REPEAT_BM_REL_ECCENTRIC_DECEL_RFD, returnPoint2.Rfd.Z / BodyMass, returnPoint2.Rfd.Time, repIdx);
 
-			results.AddCharacteristicPoint(CharacteristicPoint.OnsetOfEccentricPhase, points[rep.OnsetIdx]);
-			results.AddCharacteristicPoint(CharacteristicPoint.EndOfEccentricPhase, points[rep.EndIdx]);
-			results.AddCharacteristicPoint(CharacteristicPoint.AbsoluteMinimumVelocity, points[eccentricMinIdx].Time, 0);
-			results.AddCharacteristicPoint(CharacteristicPoint.AbsoluteMaximumVelocity, points[concStartIdx].Time, 0);
-			results.AddCharacteristicPoint(CharacteristicPoint.PeakVelocity, points[concEndIdx].Time, 0);
+			results.AddCharacteristicPoint(CharacteristicPoint.REPEAT_START, points[rep.OnsetIdx]);
+			results.AddCharacteristicPoint(CharacteristicPoint.END_OF_ECCENTRIC_PHASE, points[rep.EndIdx]);
+			results.AddCharacteristicPoint(CharacteristicPoint.PEAK_ECCENTRIC_VELOCITY, points[eccentricMinIdx].Time, 0);
+			results.AddCharacteristicPoint(CharacteristicPoint.PEAK_CONCENTRIC_VELOCITY, points[concStartIdx].Time, 0);
+			results.AddCharacteristicPoint(CharacteristicPoint.PEAK_CONCENTRIC_VELOCITY, points[concEndIdx].Time, 0);
 		}
 
 		public override DetectTrialResult DetectTrialsInRecording(ISampleList<DataPoint> points, JumpType jumpType, IEnumerable<ResultValue> jumpParams, int startIdx = 0, DetectTrialOptions options = DetectTrialOptions.None)
 		{
-			var load = jumpParams?.FindValue(Result.ExternalLoadApplied)?.Value;
+			var load = jumpParams?.FindValue(Result.BAR_MASS)?.Value;
 			// note that for squats we add the external load not subtract it
 			var neutralMass = BodyMass + (load ?? 0);
 			var jump = new Jump(Guid.NewGuid());
@@ -348,14 +348,14 @@ namespace ELTENOR.Evaluation
 			var bounceWindowPts = PointsInPeriodMS(BOUNCE_WINDOW_MS);
 			var halfWindowTimeSecs = SamplingPeriod * halfAvgWindowPts;
 
-			var averagedPoints = Smoother.AverageSmoothing(trialPoints, ResultLimb.BothTwinned, SamplingFrequency, AVERAGE_WINDOW_MS);
+			var averagedPoints = Smoother.AverageSmoothing(trialPoints, ResultLimb.Both, SamplingFrequency, AVERAGE_WINDOW_MS);
 
 			// to locate peaks, we want the point to be the highest in (or equal to, if ends in a run) a window of both preceeding and following data at least equal to the maximum rep length
 			// and for that feature to have varied by a specified amount from the bodyweight
 			var peaks = new List<Peak>();
 			var upperWeightThreshold = WEIGHT_THRESHOLD_UPPER * weightNewton;   // to be considered part of the concentric phase
 			var peakWeightThreshold = ONSET_THRESHOLD + weightNewton;             // to be considered part of the eccentric phase
-			var typeOfPoint = TypeOfPoint.Undefined;
+			var typeOfPoint = TypeOfPoint.NotDetected;
 			// don't identify peaks in later trials which overlap
 			for (var pointIdx = Math.Max(halfAvgWindowPts, startIdx); pointIdx < averagedPoints.Count - halfAvgWindowPts; pointIdx++)
 			{
@@ -369,7 +369,7 @@ namespace ELTENOR.Evaluation
 					// we are only interested in peaks above bodyweight or in the eccentric phase and not part of naturalistic movement when stepping back onto the board (when we include SLS, needs to be below bodyweight to not detect stepping back on)
 					if (point.Z > upperWeightThreshold || point.Z < peakWeightThreshold)
 					{
-						var typeOfNewPoint = TypeOfPoint.Undefined;
+						var typeOfNewPoint = TypeOfPoint.NotDetected;
 						// These are slopes over half a smoothing window on either side of the
 						// point, in N/s. Both slopes must exceed 5 N/s in magnitude, with opposite
 						// signs.
@@ -379,23 +379,23 @@ namespace ELTENOR.Evaluation
 																// peak is when we have gradient before velocity with a magnitude of at least graidentThreshold and negative after velocity with a magnitude of at least graidentThreshold
 						if (beforeGradient > graidentThreshold && afterGradient < -graidentThreshold)
 						{
-							typeOfNewPoint = TypeOfPoint.Max;
+							typeOfNewPoint = TypeOfPoint.Maximum;
 						}
 						// trough is as above but reversed
 						else if (beforeGradient < -graidentThreshold && afterGradient > graidentThreshold)
 						{
-							typeOfNewPoint = TypeOfPoint.Min;
+							typeOfNewPoint = TypeOfPoint.Minimum;
 						}
 						// otherwise we are uninterested
 
 						if (typeOfNewPoint != typeOfPoint)
 						{
 							// This is either the start of a new peak (in the eccentric phase) or trough (in the concentric phase)
-							if (point.Z > upperWeightThreshold && typeOfNewPoint == TypeOfPoint.Max)
+							if (point.Z > upperWeightThreshold && typeOfNewPoint == TypeOfPoint.Maximum)
 							{
 								peaks.Add(new Peak(typeOfNewPoint, point, pointIdx));
 							}
-							else if (point.Z < peakWeightThreshold && typeOfNewPoint == TypeOfPoint.Min)  // trough
+							else if (point.Z < peakWeightThreshold && typeOfNewPoint == TypeOfPoint.Minimum)  // trough
 							{
 								peaks.Add(new Peak(typeOfNewPoint, point, pointIdx));
 							}
@@ -416,7 +416,7 @@ namespace ELTENOR.Evaluation
 				// Eccentric phases are where we lower, concentric where we bounce back up - i.e. at the end of the eccentric, look for a sufficiently high
 				// rise back towards standing weight to signify our concentric phase and when we close in on the full bodyweight, treat our current peak as
 				// the maximum of the concentric phase
-				if (peaks[idx].TypeOfPoint == TypeOfPoint.Min) // trough
+				if (peaks[idx].TypeOfPoint == TypeOfPoint.Minimum) // trough
 				{
 					eccentricMinIdx = idx;
 					var eccentricMinPoint = peaks[idx].Point;
@@ -436,7 +436,7 @@ namespace ELTENOR.Evaluation
 
 						windowIdx++;
 					}
-					while (windowIdx < peaks.Count && peaks[windowIdx].TypeOfPoint != TypeOfPoint.Max && peaks[windowIdx].Point.Time < endTimeWindow)
+					while (windowIdx < peaks.Count && peaks[windowIdx].TypeOfPoint != TypeOfPoint.Maximum && peaks[windowIdx].Point.Time < endTimeWindow)
 					{
 						if (peaks[windowIdx].Point.Z < eccentricMinPoint.Z)
 						{
@@ -477,7 +477,7 @@ namespace ELTENOR.Evaluation
 								maxIdx = windowIdx;
 							}
 							// only look for next min in the window if we are past then tax threshold (i.e. provisionally concentric)
-							if (peaks[windowIdx].TypeOfPoint == TypeOfPoint.Min && peaks[windowIdx].Point.Z < lowerWeightThreshold)
+							if (peaks[windowIdx].TypeOfPoint == TypeOfPoint.Minimum && peaks[windowIdx].Point.Z < lowerWeightThreshold)
 							{
 								windowedBounceIndex = windowIdx;
 							}
@@ -494,7 +494,7 @@ namespace ELTENOR.Evaluation
 								// This point is not sharp enough, move to the next trough that is & occurs before the next rep
 								while (windowIdx < peaks.Count && peaks[windowIdx].Point.Time < endTimeWindow)
 								{
-									if (peaks[windowIdx].TypeOfPoint == TypeOfPoint.Min && peaks[windowIdx].Point.Z <= peaks[windowedBounceIndex].Point.Z)
+									if (peaks[windowIdx].TypeOfPoint == TypeOfPoint.Minimum && peaks[windowIdx].Point.Z <= peaks[windowedBounceIndex].Point.Z)
 									{
 										// Look one bounce window ahead on the smoothed curve. If
 										// the force is already back above the concentric threshold
@@ -518,11 +518,11 @@ namespace ELTENOR.Evaluation
 							// the raw minimum or maximum within ±avgWindowPts, clamped to the
 							// array bounds.
 							var onsetIdx = peaks[eccentricMinIdx].PointIdx;
-							var minIdx = trialPoints.MinPointIndex(Math.Max(onsetIdx - avgWindowPts, 0), Math.Min(onsetIdx + avgWindowPts, trialPoints.Count - 1), ResultLimb.BothTwinned);
+							var minIdx = trialPoints.MinPointIndex(Math.Max(onsetIdx - avgWindowPts, 0), Math.Min(onsetIdx + avgWindowPts, trialPoints.Count - 1), ResultLimb.Both);
 							var peakIdx = peaks[maxIdx].PointIdx;
-							var maxIdx2 = trialPoints.MaxPointIndex(Math.Max(peakIdx - avgWindowPts, 0), Math.Min(peakIdx + avgWindowPts, trialPoints.Count - 1), ResultLimb.BothTwinned);
+							var maxIdx2 = trialPoints.MaxPointIndex(Math.Max(peakIdx - avgWindowPts, 0), Math.Min(peakIdx + avgWindowPts, trialPoints.Count - 1), ResultLimb.Both);
 							var bounceNotippIdx = peaks[windowedBounceIndex].PointIdx;
-							var bounceNotip = trialPoints.MinPointIndex(Math.Max(bounceNotippIdx - avgWindowPts, 0), Math.Min(bounceNotippIdx + avgWindowPts, trialPoints.Count - 1), ResultLimb.BothTwinned);
+							var bounceNotip = trialPoints.MinPointIndex(Math.Max(bounceNotippIdx - avgWindowPts, 0), Math.Min(bounceNotippIdx + avgWindowPts, trialPoints.Count - 1), ResultLimb.Both);
 							var newRep = new SingleSquatRep() { OnsetIdx = minIdx, PeakIdx = maxIdx2, EndIdx = bounceNotip };
 
 							// Now go back to make sure we truly capture the onset, which is through the point that we first dropped below BW threshold
@@ -530,7 +530,7 @@ namespace ELTENOR.Evaluation
 							// Search back from the minimum, but not past the previous rep's end,
 							// for where the force first fell below weight minus ONSET_THRESHOLD.
 							// If that point is not found, the smoothed minimum stays as the onset.
-							minIdx = trialPoints.BackToAboveThreshold(onsetThreshold, minIdx, lastRep + 1, ResultLimb.BothTwinned);
+							minIdx = trialPoints.BackToAboveThreshold(onsetThreshold, minIdx, lastRep + 1, ResultLimb.Both);
 
 							if (minIdx >= 0)
 							{
@@ -567,8 +567,8 @@ namespace ELTENOR.Evaluation
 				// last sample.
 				var forwardWindow = repIdx < reps.Count - 1 ? reps[repIdx + 1].OnsetIdx : Math.Min(rep.EndIdx + PointsInPeriod(INTER_TRIAL_MIN_SECS/10), trialPoints.Count - 1);    // max time before the next squat repetition will appear
 				var midPoint = (rep.EndIdx + forwardWindow) / 2;
-				trialPoints.BackToWithinWindow(weightNewton, 20d, midPoint, rep.EndIdx, ResultLimb.BothTwinned);
-				var endTargetOffsetIdx = trialPoints.ForwardToAboveThreshold(weightNewton, rep.EndIdx, forwardWindow, ResultLimb.BothTwinned);
+				trialPoints.BackToWithinWindow(weightNewton, 20d, midPoint, rep.EndIdx, ResultLimb.Both);
+				var endTargetOffsetIdx = trialPoints.ForwardToAboveThreshold(weightNewton, rep.EndIdx, forwardWindow, ResultLimb.Both);
 				// If the force never climbs back to weight inside the window, integration ends at
 				// the window midpoint.
 				rep.EndOfIntegrationIdx = endTargetOffsetIdx > 0 ? endTargetOffsetIdx : midPoint;

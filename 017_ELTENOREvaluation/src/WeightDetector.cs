@@ -193,7 +193,7 @@ namespace ELTENOR.Evaluation
             }
             // Catches a run that was still open when the scan reached firstIndex.
             checkLongestBlock(false);
-            if (stdDevs.Count == 0) return new WeightResult(WeightResultTypeEnum.NoWeight, null, null, 0, 0, 0, 0);
+            if (stdDevs.Count == 0) return new WeightResult(WeightResultTypeEnum.Active, null, null, 0, 0, 0, 0);
             Trace.TraceInformation("Weight detection - " + WeightResult.BODYMASS_DEFINITION.FormatValue(stdDevs[0].Item1));
             if (rangeBlockCount > 0)
             {
@@ -217,16 +217,16 @@ namespace ELTENOR.Evaluation
                 if (!completed && quality >= 100) quality = 99;
                 if (completed && rangeBlockCount >= steadyCount)
                 {
-                    return new WeightResult(WeightResultTypeEnum.StabledWeight, points[rangeStart], points[rangeEnd], wSum, qSum, 100, daSum);
+                    return new WeightResult(WeightResultTypeEnum.Accepted, points[rangeStart], points[rangeEnd], wSum, qSum, 100, daSum);
                 }
                 // Entry 0 comes from the latest block. If that block is below LoadedWeight, no
                 // weight is reported even though a partial run was found.
-                if (stdDevs[0].Item1 < w1) return new WeightResult(WeightResultTypeEnum.UnloadedWeight, points[rangeStart], points[rangeEnd], 0, 0, quality, 0);
-                return new WeightResult(WeightResultTypeEnum.UnloadedWeight, points[rangeStart], points[rangeEnd], stdDevs[0].Item1, stdDevs[0].Item2, quality, stdDevs[0].Item4);
+                if (stdDevs[0].Item1 < w1) return new WeightResult(WeightResultTypeEnum.Measuring, points[rangeStart], points[rangeEnd], 0, 0, quality, 0);
+                return new WeightResult(WeightResultTypeEnum.Measuring, points[rangeStart], points[rangeEnd], stdDevs[0].Item1, stdDevs[0].Item2, quality, stdDevs[0].Item4);
             }
-            if (stdDevs[0].Item1 < w1) return new WeightResult(WeightResultTypeEnum.NoWeight, null, null, 0, 0, 0, 0);
+            if (stdDevs[0].Item1 < w1) return new WeightResult(WeightResultTypeEnum.Active, null, null, 0, 0, 0, 0);
 
-            return new WeightResult(WeightResultTypeEnum.NoWeight, null, null, stdDevs[0].Item1, stdDevs[0].Item2, 0, stdDevs[0].Item4);
+            return new WeightResult(WeightResultTypeEnum.Active, null, null, stdDevs[0].Item1, stdDevs[0].Item2, 0, stdDevs[0].Item4);
         }
         #endregion
 

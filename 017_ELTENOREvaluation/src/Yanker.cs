@@ -18,7 +18,7 @@ namespace ELTENOR.Evaluation
                 return null;
 
             // Filter out the noise.
-            var filteredCurve = cutOff > .1 ? Smoother.LowPassFilter(points, ResultLimb.Combined, samplingFrequency, cutOff) : points;
+            var filteredCurve = cutOff > .1 ? Smoother.LowPassFilter(points, ResultLimb.Both, samplingFrequency, cutOff) : points;
 
             // Use a center difference interval.
             SampleList<DataPoint> filteredYankCurve = new SampleList<DataPoint>();
