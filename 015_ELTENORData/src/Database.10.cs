@@ -141,15 +141,6 @@ namespace ELTENOR.Data
         #endregion
 
         #region Recording Generation
-        class GeneratedRecordingMeta
-        {
-            public RecordingType RecordingType;
-            public RecordingOutput RecordingOutput;
-            public List<FilterConfiguration> FilterConfigurations;
-            public double StartTime;
-            public double EndTime;
-        }
-
         private GeneratedRecordingMeta _GetGeneratedRecordingMeta(Guid jumpId)
         {
             GeneratedRecordingMeta meta;
@@ -209,7 +200,7 @@ namespace ELTENOR.Data
 
             // Generate the recording from each of the trials in the jump
             ISampleList<SamplePoint> samplePoints = null;
-            var computedType = RecordingType.Interval;
+            var computedType = RecordingType.None;
 
             var trialRawDatas = DB.Trials
                     .Join(DB.TrialRawDatas, t => t.Id, tr => tr.TrialId, (t, tr) => new { t, tr })
@@ -299,7 +290,7 @@ namespace ELTENOR.Data
                 if (gotOne)
                 {
                     // records in a jump need to have the same rate
-                    computedType = constantRate ? RecordingType.Raw : RecordingType.Rate;
+                    computedType = constantRate ? RecordingType.Single : RecordingType.Dual;
                 }
             }
 
@@ -440,16 +431,16 @@ namespace ELTENOR.Data
         {
             if (u == null) return null;
             return new ELTENOR.Model.EntityInfo(
-                            action: (isGenerated) ? Model.UpdateType.Generated : (Model.UpdateType)u.Action,
+                            update: (isGenerated) ? Model.UpdateType.Generated : (Model.UpdateType)u.Action,
                             tag: ELTENOR.Model.Tag.FromInt(u.Tag),
                             sync: (wantSync) ? _BuildSync(u) : null,
-                            creationDate: u.DateOfCreation,
-                            lastDate: u.DateOfUpdate,
-                            legacy: null
+                            createdDate: u.DateOfCreation,
+                            modifiedDate: u.DateOfUpdate,
+                            legacyId: null
                         );
         }
 
-        private static ELTENOR.Model.EntityPlaceholder _ConvertDataUpdateToEntityPlaceholder(DataUpdate u, bool wantInfo, bool isGenerated = false)
+        private static ELTENOR.Model.EntityPlaceholder _ConvertDataUpdateToEntityPlaceholder(DataUpdate u, bool wantInfo = true, bool isGenerated = false)
         {
             // check if the record was found
             if (u == null || u.Id == Guid.Empty) return null;
@@ -460,7 +451,7 @@ namespace ELTENOR.Data
                 owner: ELTENOR.Model.EntityLink.FromId((Model.EntityType)u.OwnerTable, u.OwnerId),
                 info: info,
                 dataState: (Model.DataState)u.DataState,
-                swimWaypoint: 0,
+                embeddedCount: 0,
                 isGenerated: isGenerated);
         }
 

@@ -8,8 +8,6 @@ using System.Linq.Expressions;
 using Ionic.Zip;
 using ELTENOR.Library;
 using ELTENOR.Model;
-using DeckUnitSystem = ELTENOR.Model.DeckUnitSystem;
-using DeviceType = ELTENOR.Model.DeviceType;
 
 namespace ELTENOR.Data
 {
@@ -57,7 +55,7 @@ namespace ELTENOR.Data
             {
                 // Jumps are counted only when they have no RecordingId, so jumps that belong to a
                 // recording never add to the total.
-                if (entities.MatchOne(EntityTypeFlag.Jump))
+                if (entities.MatchOne(EntityTypeFlag.Test))
                 {
                     // An order filter takes precedence over id filters. If athlete or recording
                     // ids are also given, no jumps are counted at all.

@@ -111,7 +111,7 @@ namespace ELTENOR.Data
                     result = result == null ? dataUpdateTokens : result.Concat(dataUpdateTokens);
                 }
 
-                if (entities.MatchOne(EntityTypeExtensions.SyncSupporedEntityType) && input.IsSync)
+                if (entities.MatchOne(EntityTypeFlags.All) && input.IsSync)
                 {
                     updater?.Value("Loading removed placeholder " + ModelResources.PluralEntityType.Record.Lower);
                     var dataUpdateRemovedPlaceholders = GetDataUpdateRemovedPlaceholders(input);
@@ -159,22 +159,22 @@ namespace ELTENOR.Data
                 var list = after_order >= 0L
                     ? this.DB.DataUpdates
                         .Where(u =>(u.Action == (byte) UpdateType.Removed
-                                    || u.Action == (byte) UpdateType.Deleted)
+                                    || u.Action == (byte) UpdateType.Removed)
                                    && (u.UpdateOrder > after_order && tables.Contains(u.Table)))
                         .OrderBy(u => u.UpdateOrder).ThenBy(u => u.DateOfUpdate)
                     : this.DB.DataUpdates
                         .Where(u =>(u.Action == (byte) UpdateType.Removed
-                                    || u.Action == (byte) UpdateType.Deleted)
+                                    || u.Action == (byte) UpdateType.Removed)
                                    && tables.Contains(u.Table))
                         .OrderBy(u => u.UpdateOrder).ThenBy(u => u.DateOfUpdate);
 
                 // ToList runs the query while the database lock is held; the cancel check inside
                 // the projection can stop the loop per row.
-                return list
+                return list.AsEnumerable()
                     .Select(u =>
                     {
                         input.Cancel?.Check(nameof(GetDataUpdateRemovedPlaceholders));
-                        var datas = this._ConvertDataUpdateToEntityPlaceholder(u);
+                        var datas = _ConvertDataUpdateToEntityPlaceholder(u);
                         return new DataUpdateEntitiesResult(u, datas);
                     })
                     .ToList();
@@ -244,7 +244,7 @@ namespace ELTENOR.Data
 
                 // Only a Full sync changes the data-state source bits, and only for states that
                 // are not basic: a removal clears PartFullSource, any other sync sets it.
-                if (sync.Type == SyncType.Full)
+                if (sync.Type == SyncType.Download)
                 {
                     var dataState = (DataState) dataUpdate.DataState;
                     if (!dataState.IsBasic())
@@ -297,7 +297,7 @@ namespace ELTENOR.Data
                 
                 dataUpdate.DateOfUpdate = date_UTC;
 
-                var action = show ? UpdateType.Shown : UpdateType.Hidden;
+                var action = show ? UpdateType.Unhidden : UpdateType.Hidden;
                 dataUpdate.Action = (byte) action;
                 // Same rule as the sync path: the tag changes on every show/hide and never lands
                 // on 0 after overflow.
@@ -306,16 +306,16 @@ namespace ELTENOR.Data
                     ++dataUpdate.Tag;
                 }
 
-                if (sync != null && sync.Type != SyncType.None)
+                if (sync != null && sync.Type != SyncType.Keep)
                 {
                     var syncType = sync.Type;
                     // A Remote show/hide on a type that can load data is stored as Local unless
                     // the row already holds a full local change, so the stored sync type keeps
                     // what was last made locally.
-                    if (syncType == SyncType.Remote && entity.CanLoadData() 
+                    if (syncType == SyncType.Download && entity.CanLoadData() 
                         && !((SyncType) dataUpdate.SyncType).IsFullLocalChange())
                     {
-                        syncType = SyncType.Local;
+                        syncType = SyncType.Keep;
                     }
 
                     dataUpdate.SyncType = (byte) syncType;
@@ -335,7 +335,7 @@ namespace ELTENOR.Data
             return DB.DataUpdates.Where(u => u.Table == (byte) entityType 
                                              && u.Action != (byte) UpdateType.Hidden 
                                              && u.Action != (byte) UpdateType.Removed
-                                             && u.Action != (byte) UpdateType.Deleted);
+                                             && u.Action != (byte) UpdateType.Removed);
         }
         
         public bool CheckDataUpdateRemoteId(EntityType entity, Guid remoteId, bool ignoreRemoved)
@@ -351,7 +351,7 @@ namespace ELTENOR.Data
             {
                 return DB.DataUpdates.Where(u => u.Table == (byte) entity && u.RemoteId == remoteId && 
                                                  u.Action != (byte) UpdateType.Removed &&
-                                                 u.Action != (byte) UpdateType.Deleted).Any();
+                                                 u.Action != (byte) UpdateType.Removed).Any();
             }
 
             return DB.DataUpdates.Where(u => u.Table == (byte) entity && u.RemoteId == remoteId).Any();

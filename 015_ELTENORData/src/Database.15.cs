@@ -429,12 +429,12 @@ namespace ELTENOR.Data
                 // and 3 gives "attributes".
                 if (changes > 0 && updater != null)
                 {
-                    updater.Update(String.Format("Removed {0} attribute{1} from tests where the attribute is also used for athletes", changes, changes == 1 ? "" : "s"), ProgressState.Excluded, ProgressLogged.Logged);
+                    updater.Update(String.Format("Removed {0} attribute{1} from tests where the attribute is also used for athletes", changes, changes == 1 ? "" : "s"), ProgressState.Remove, ProgressLogged.Yes);
                 }
 
                 // This runs after the delete above, so only attribute types still attached to
                 // jumps are given jump scope.
-                ExecuteCommand(String.Format(@"UPDATE AttributeTypes SET Scope={0} WHERE Id IN (SELECT DISTINCT AttributeTypeId FROM JumpAttributes);", (Byte)AttributeScope.Jump), false);
+                ExecuteCommand(String.Format(@"UPDATE AttributeTypes SET Scope={0} WHERE Id IN (SELECT DISTINCT AttributeTypeId FROM JumpAttributes);", (Byte)AttributeScope.Test), false);
 
                 ExecuteCommand(@"UPDATE DatabaseVersion SET Version = 38", false);
             }
@@ -592,7 +592,7 @@ namespace ELTENOR.Data
             }
             else
             {
-                SubmitChanges(EntityTypeFlag.Trial, null, null, null);
+                SubmitChanges(EntityTypeFlag.Trial, null);
                 if (updater != null)
                 {
                     // Wording is pluralised by count: 1 gives "trial" and 2 gives "trials".

@@ -12,7 +12,7 @@ using ELTENOR.Model;
 using ELTENOR.Library;
 using ELTENOR.Data;
 using System.IO;
-using ELTENOR.Sample.Analyser;
+using ELTENOR.Sample;
 using System.Diagnostics;
 
 namespace ELTENOR.Data
@@ -68,7 +68,7 @@ namespace ELTENOR.Data
 
             // File syncs skip the uniqueness check, so names arriving from a file are stored as
             // they are even if they clash.
-            if (sync?.Type != SyncType.File)
+            if (sync?.Type != SyncType.Import)
             {
                 // Names are compared trimmed and upper-cased, so " Squad A" and "squad a" count as
                 // the same name. The check only looks among visible values of the same type.
@@ -82,7 +82,7 @@ namespace ELTENOR.Data
             var created = new AttributeValue { Id = (sync != null || attributeValue.Id == Guid.Empty) ? Guid.NewGuid() : attributeValue.Id, TypeId = attributeValue.TypeId, Name = attributeValue.Name };
             DB.AttributeValues.InsertOnSubmit(created);
 
-            SetDataUpdateValue(created.Id, attributeValue, UpdateType.Create, sync, EntityPart.Data);
+            SetDataUpdateValue(created.Id, attributeValue, UpdateType.Created, sync, EntityPart.Data);
 
             if (affected != null) affected.Add(GetDataUpdate(EntityType.AttributeValue, created.Id));
 
@@ -140,7 +140,7 @@ namespace ELTENOR.Data
                 if (dbType.Scope != (int)type.Scope) throw new DatabaseException("Cannot change the scope of an existing " + ModelResources.EntityType.GetAttributeType((AttributeScope)dbType.Scope).Lower);
                 if (type.Name.IsEmptyOrWhiteSpace()) throw new DatabaseException(ModelResources.EntityType.GetAttributeType(type.Scope).Capital + " name is not valid");
 
-                if (sync?.Type != SyncType.File)
+                if (sync?.Type != SyncType.Import)
                 {
                     var checkName = type.Name.Trim().ToUpper();
                     // Excludes the type being renamed, so saving it under its own name is not a
@@ -151,7 +151,7 @@ namespace ELTENOR.Data
 
                 dbType.Name = type.Name;
                 dbType.ShowInOverview = type.ShowInOverview;
-                SetDataUpdateValue(id, type, UpdateType.Update, sync, EntityPart.Data);
+                SetDataUpdateValue(id, type, UpdateType.Updated, sync, EntityPart.Data);
                 if (affected != null) affected.Add(GetDataUpdate(EntityType.AttributeType, id));
                 SubmitChanges(EntityTypeFlag.AttributeType, protector, delegate { _UpdateAttribTypeCache(dbType); });
             }
@@ -174,7 +174,7 @@ namespace ELTENOR.Data
 
 				if (value.Name.IsEmptyOrWhiteSpace()) throw new DatabaseException(ModelResources.EntityType.GetAttributeValue(value.TypeScope).Capital + " name is not valid");
 
-                if (sync?.Type != SyncType.File)
+                if (sync?.Type != SyncType.Import)
                 {
                     var checkName = value.Name.Trim().ToUpper();
                     // Checks names against the new type's values, excluding this value itself.
@@ -197,7 +197,7 @@ namespace ELTENOR.Data
                     DB.JumpAttributes.Where(a => a.AttributeValueId == id && a.AttributeTypeId == oldTypeId).ToList().ForEach(dbAttr => dbAttr.AttributeTypeId = newTypeId);
                 }
 
-                SetDataUpdateValue(id, value, UpdateType.Update, sync, EntityPart.Data);
+                SetDataUpdateValue(id, value, UpdateType.Updated, sync, EntityPart.Data);
                 if (affected != null) affected.Add(GetDataUpdate(EntityType.AttributeValue, id));
                 SubmitChanges(EntityTypeFlag.AttributeValue, protector, delegate { _UpdateAttribValueCache(dbValue); });
 			}

@@ -87,7 +87,7 @@ namespace ELTENOR.Data
         {
             try
             {
-                if (changes.MatchOne(EntityTypeFlag.Attribute)) UpdateDataStatusAttributes();
+                if (changes.MatchOne(EntityTypeFlag.AttributeType | EntityTypeFlag.AttributeValue)) UpdateDataStatusAttributes();
                 if (changes.MatchOne(EntityTypeFlag.Athlete)) UpdateDataStatusAthletes();
 
                 DB.SubmitChanges();
@@ -120,7 +120,7 @@ namespace ELTENOR.Data
             }
         }
 
-        void SubmitChanges(EntityTypeFlag changes, TransactionProtector protectTransaction, Delegate onSuccess = null, Delegate onFailure = null)
+        void SubmitChanges(EntityTypeFlag changes = EntityTypeFlag.None, TransactionProtector protectTransaction = null, Action onSuccess = null, Delegate onFailure = null)
         {
             SubmitChanges(changes, protectTransaction, onSuccess == null ? null : new List<Delegate> { onSuccess }, onFailure);
         }
@@ -130,7 +130,7 @@ namespace ELTENOR.Data
             SubmitChanges(change.ToFlag(), protectTransaction, onSuccess, onFailure);
         }
 
-        void SubmitChanges(EntityType change, TransactionProtector protectTransaction, Delegate onSuccess = null, Delegate onFailure = null)
+        void SubmitChanges(EntityType change, TransactionProtector protectTransaction, Action onSuccess = null, Delegate onFailure = null)
         {
             SubmitChanges(change.ToFlag(), protectTransaction, onSuccess == null ? null : new List<Delegate> { onSuccess }, onFailure);
         }
@@ -314,7 +314,7 @@ namespace ELTENOR.Data
         /// protected ones included, is only marked stale. Each is rebuilt on its thread's next
         /// access. setClosed only moves Opened to Closed.
         /// </summary>
-        void ResetDB(bool all, bool setClosed = false)
+        void ResetDB(bool all = false, bool setClosed = false)
         {
             if (all)
             {
@@ -441,7 +441,7 @@ namespace ELTENOR.Data
             {
                 // Ratio results in one-percent units are ranked by the asymmetry query; all other
                 // units use the non-asymmetry query.
-                if (resultTerm.ResultUnit == UnitType.Ratio1Percent)
+                if (resultTerm.ResultUnit == UnitType.Percent)
                 {
                     return _GetLeaderboardAsym(jumpType, resultTerm, athleteAttributeValueId, topN, fromDate, toDate);
                 }

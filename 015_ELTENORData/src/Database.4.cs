@@ -7,7 +7,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using ELTENOR.Library;
 using ELTENOR.Model;
-using SampleLibrary;
+using ELTENOR.Sample;
 using ELTENOR.ImportExport;
 using Ionic.Zip;
 using System.Data.SqlServerCe;

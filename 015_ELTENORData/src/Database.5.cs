@@ -56,11 +56,11 @@ namespace ELTENOR.Data
             DB.Jumps.InsertOnSubmit(j);
             UpdateDataStatusJump(jump.Id, jump.AthleteId);
             SetDataUpdateValue(jump.Id, jump, UpdateType.Loaded, sync,
-                EntityPart.All, jump.IsLoaded());
+                EntityParts.All, jump.IsLoaded());
             if (jump.Attributes != null)
             {
                 InitAttributeCreateOrder();
-                foreach (var a in jump.Attributes.FilterAttributeScope(AttributeScope.Jump))
+                foreach (var a in jump.Attributes.FilterAttributeScope(AttributeScope.Test))
                 {
                     var attribute = new JumpAttribute()
                     {
@@ -94,7 +94,7 @@ namespace ELTENOR.Data
                     i++;
                 }
             }
-            changes |= EntityTypeFlag.JumpRelated;
+            changes |= EntityTypeFlag.Test | EntityTypeFlag.Trial;
 
             // Adding a test may change its protocol's status. The protocol flag is raised only if
             // the status really changed, so listeners are not notified for nothing.
@@ -223,8 +223,8 @@ namespace ELTENOR.Data
                     ISync tSync;
                     if (sync != null)
                     {
-                        // SyncType.None keeps the trial's existing sync state.
-                        if (sync.Type == SyncType.None)
+                        // SyncType.Keep keeps the trial's existing sync state.
+                        if (sync.Type == SyncType.Keep)
                         {
                             tSync = Sync.Keep;
                         }
@@ -245,8 +245,8 @@ namespace ELTENOR.Data
 
                     // The trial counts as loaded only if its results were replaced.
 
-                    SetDataUpdateValue(trial.Id, trial, UpdateType.LoadedIfReplaced, tSync,
-                        EntityPart.All, replaceResults, !trial.IsPlaceholder);
+                    SetDataUpdateValue(trial.Id, trial, UpdateType.Loaded, tSync,
+                        EntityParts.All, replaceResults, !trial.IsPlaceholder);
                 }
                 order++;
             }
@@ -279,7 +279,7 @@ namespace ELTENOR.Data
 
                 // If the jump properties are being updated....here we update them.  
 
-                if (part.HasFlag(EntityPart.Properties))
+                if (part.HasFlag(EntityPart.Members))
                 {
                     j.AthleteId = jump.AthleteId;
                     j.BodyWeight = jump.Weight;
@@ -316,7 +316,7 @@ namespace ELTENOR.Data
 
                     if (jump.Attributes != null)
                     {
-                        foreach (var a in jump.Attributes.FilterAttributeScope(AttributeScope.Jump))
+                        foreach (var a in jump.Attributes.FilterAttributeScope(AttributeScope.Test))
                         {
                             var attribute = new JumpAttribute()
                             {
@@ -331,15 +331,15 @@ namespace ELTENOR.Data
                     }
                 }
                 SetDataUpdateValue(id, jump, UpdateType.Updated, sync, part,
-                    part.HasFlag(EntityPart.Trials) && jump.IsLoaded(),
-                    part.HasFlag(EntityPart.Trials));
+                    part.HasFlag(EntityPart.Embedded) && jump.IsLoaded(),
+                    part.HasFlag(EntityPart.Embedded));
 
                 // Now for the super complicated part that is the trials updating.
                 // The plan here is that we need to sort out any trials that are
                 // missing, any trials that are new (i.e. need to be added to the
                 // database), and any that need simply to be updated.
 
-                if (part.HasFlag(EntityPart.Trials))
+                if (part.HasFlag(EntityPart.Embedded))
                 {
                     // An empty trial list without a sync is taken as "trials not supplied". It
                     // does not delete all trials. With a sync, an empty list removes every stored
@@ -350,7 +350,7 @@ namespace ELTENOR.Data
                     }
                 }
 
-                SubmitChanges(EntityTypeFlag.JumpRelated, g);
+                SubmitChanges(EntityTypeFlag.Test | EntityTypeFlag.Trial, g);
             }
         }
 
@@ -401,8 +401,8 @@ namespace ELTENOR.Data
                 EndTime = trial.EndTime,
                 HasTrialResults = trial.ResultContainer != null
             };
-            SetDataUpdateValue(trial.Id, trial, UpdateType.LoadedIfReplaced, sync,
-                EntityPart.All,
+            SetDataUpdateValue(trial.Id, trial, UpdateType.Loaded, sync,
+                EntityParts.All,
                 trial.ResultContainer != null);
             DB.Trials.InsertOnSubmit(t);
 
@@ -572,7 +572,7 @@ namespace ELTENOR.Data
             }
             // A test already in the affected list is skipped. This stops a cascade from deleting
             // or recording the same test twice.
-            if (affected != null && affected.Contains(EntityType.Jump, id))
+            if (affected != null && affected.Contains(EntityType.Test, id))
             {
                 return EntityTypeFlag.None;
             }
@@ -591,7 +591,7 @@ namespace ELTENOR.Data
             DB.JumpAttributes.DeleteAllOnSubmit(DB.JumpAttributes.Where(a => a.JumpId == id));
             DB.JumpNotes.DeleteAllOnSubmit(DB.JumpNotes.Where(n => n.JumpId == id));
             _RemoveTrials(DB.Trials.Where(t => t.JumpId == id).Select(t => t.Id).ToList(), affected);
-            var result = EntityTypeFlag.JumpRelated;
+            var result = EntityTypeFlag.Test | EntityTypeFlag.Trial;
 
             // A shared recording is deleted only when this is the last test that references it.
             // For example, two tests on one recording both have to be deleted before the recording
@@ -612,8 +612,8 @@ namespace ELTENOR.Data
             {
                 result |= EntityTypeFlag.AthleteProtocol;
             }
-            SetDataUpdateRemoved(EntityType.Jump, id, sync, jump);
-            affected?.Add(GetDataUpdate(EntityType.Jump, id));
+            SetDataUpdateRemoved(EntityType.Test, id, sync, jump);
+            affected?.Add(GetDataUpdate(EntityType.Test, id));
             return result;
         }
 

@@ -41,10 +41,10 @@ namespace ELTENOR.Data {
                 ? (
                     athleteIds == null
                         ? DB.DataUpdates.Join(DB.Athletes, u => u.OwnerId, e => e.Id, (u, e) => new { u, e })
-                            .Where(ue => ue.u.Action != (byte)Model.DataModifyAction.Delete
-                                        && ue.u.Action != (byte)Model.DataModifyAction.TransferRemove
+                            .Where(ue => ue.u.Action != (byte)Model.UpdateType.Removed
+                                        && ue.u.Action != (byte)Model.UpdateType.SyncRemoved
                                         && ue.u.UpdateOrder > startOrder
-                                        && ue.u.Table == (byte)Model.DataObjectSource.AthleteMedia)
+                                        && ue.u.Table == (byte)Model.EntityType.AthleteMedia)
                             .OrderBy(ue => ue.u.UpdateOrder)
                             .ThenBy(ue => ue.u.DateOfUpdate)
                             .Select(ue => Tuple.Create(ue.u, ue.e))
@@ -54,18 +54,18 @@ namespace ELTENOR.Data {
                     athleteIds == null
                         ? DB.DataUpdates.Join(DB.Athletes, u => u.OwnerId, e => e.Id, (u, e) => new { u, e })
                             .Where(
-                                ue => ue.u.Action != (byte)Model.DataModifyAction.Delete
-                                        && ue.u.Action != (byte)Model.DataModifyAction.TransferRemove
-                                        && ue.u.Table == (byte)Model.DataObjectSource.AthleteMedia
+                                ue => ue.u.Action != (byte)Model.UpdateType.Removed
+                                        && ue.u.Action != (byte)Model.UpdateType.SyncRemoved
+                                        && ue.u.Table == (byte)Model.EntityType.AthleteMedia
                             )
                             .OrderBy(ue => ue.u.UpdateOrder)
                             .ThenBy(ue => ue.u.DateOfUpdate)
                             .Select(ue => Tuple.Create(ue.u, ue.e))
                         : athleteIds.Count > ContainsManyLimit
                         ? DB.DataUpdates.Join(DB.Athletes, u => u.OwnerId, e => e.Id, (u, e) => new { u, e })
-                            .Where(ue => ue.u.Action != (byte)Model.DataModifyAction.Delete
-                                        && ue.u.Action != (byte)Model.DataModifyAction.TransferRemove
-                                        && ue.u.Table == (byte)Model.DataObjectSource.AthleteMedia
+                            .Where(ue => ue.u.Action != (byte)Model.UpdateType.Removed
+                                        && ue.u.Action != (byte)Model.UpdateType.SyncRemoved
+                                        && ue.u.Table == (byte)Model.EntityType.AthleteMedia
                             )
                             .OrderBy(ue => ue.u.UpdateOrder)
                             .ThenBy(ue => ue.u.DateOfUpdate)
@@ -73,9 +73,9 @@ namespace ELTENOR.Data {
                             .WhereContains(athleteIds, v => v.Item2.Id)
                         : DB.DataUpdates.Join(DB.Athletes, u => u.OwnerId, e => e.Id, (u, e) => new { u, e })
                             .Where(
-                                ue => ue.u.Action != (byte)Model.DataModifyAction.Delete
-                                        && ue.u.Action != (byte)Model.DataModifyAction.TransferRemove
-                                        && ue.u.Table == (byte)Model.DataObjectSource.AthleteMedia
+                                ue => ue.u.Action != (byte)Model.UpdateType.Removed
+                                        && ue.u.Action != (byte)Model.UpdateType.SyncRemoved
+                                        && ue.u.Table == (byte)Model.EntityType.AthleteMedia
                                         && athleteIds.Contains(ue.e.Id)
                             )
                             .OrderBy(ue => ue.u.UpdateOrder)
@@ -100,7 +100,7 @@ namespace ELTENOR.Data {
                     // The media entry reuses the change record's Id, not the athlete's Id.
                     var media = new Model.AthleteMedia(u.Item1.Id) {
                         Info = _ConvertDataUpdateToEntityInfo(u.Item1, true, false),
-                        Athlete = Model.EntityLink<Model.Athlete>.FromId(Model.EntityType.Athletes, athlete.Id),
+                        Athlete = Model.EntityLink<Model.Athlete>.FromId(Model.EntityType.Athlete, athlete.Id),
                         ContentType = hasImage ? "image/png" : string.Empty,
                         ContentLength = hasImage ? athlete.Image.Length : 0,
                         ContentHash = hasImage ? Model.Media.BuildContentHash(athlete.Image.ToArray()) : string.Empty,

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Linq;
-using ELTENOR.Portable.Model;
+using ELTENOR.Model;
 using System.Data.Linq;
-using ELTENOR.Sample.Data.Data;
+using ELTENOR.Sample;
 using Dynamic = System.Data.Linq.SqlClient;
 using SqlMethods = System.Data.Linq.SqlClient.SqlMethods;
 

@@ -22,7 +22,7 @@ namespace ELTENOR.Data
         /// <param name="media">The new athlete media.</param>
         /// <param name="sync">The optional sync object.</param>
         /// <returns>Database id of the new media.</returns>
-        private Guid _AddAthletePhotoMedia(AthleteMedia media, ISync sync = null)
+        private Guid _AddAthletePhotoMedia(Model.AthleteMedia media, ISync sync = null)
         {
             if (media == null)
             {
@@ -66,9 +66,9 @@ namespace ELTENOR.Data
             SetDataUpdateValue(
                 newAthleteMediaId,
                 media,
-                UpdateType.Add,
+                UpdateType.Created,
                 sync,
-                EntityPart.Athlete,
+                EntityPart.Embedded,
                 isMediaContent);
             return newAthleteMediaId;
         }
@@ -77,7 +77,7 @@ namespace ELTENOR.Data
         /// <param name="newAthleteMedia">The new athlete media.</param>
         /// <param name="sync">The optional sync object.</param>
         /// <returns>Database id of the new media.</returns>
-        public Guid AddAthletePhotoMedia(AthleteMedia newAthleteMedia, ISync sync = null)
+        public Guid AddAthletePhotoMedia(Model.AthleteMedia newAthleteMedia, ISync sync = null)
         {
             using (ProtectDB(false))
             using (var transaction = ProtectTransaction())
@@ -92,7 +92,7 @@ namespace ELTENOR.Data
         /// <summary>Add new athlete photo medias.</summary>
         /// <param name="newAthleteMedias">List of new athlete media with sync object (also new).</param>
         /// <returns>Database ids of the new media.</returns>
-        public List<Guid> AddAthletePhotoMedias(List<Tuple<AthleteMedia, ISync>> newAthleteMedias)
+        public List<Guid> AddAthletePhotoMedias(List<Tuple<Model.AthleteMedia, ISync>> newAthleteMedias)
         {
             using (ProtectDB(false))
             using (var transaction = ProtectTransaction())
@@ -111,7 +111,7 @@ namespace ELTENOR.Data
         /// <param name="media">The new athlete media to update with.</param>
         /// <param name="part">The part of entity to update with the nedia values..</param>
         /// <param name="sync">The optional sync object.</param>
-        public void UpdateAthletePhotoMedia(Guid mediaId, AthleteMedia media, EntityPart part, ISync sync = null)
+        public void UpdateAthletePhotoMedia(Guid mediaId, Model.AthleteMedia media, EntityPart part, ISync sync = null)
         {
             // Updates are allowed only for sync data with a sync object. An empty mediaId is
             // silently ignored rather than rejected.
@@ -155,9 +155,9 @@ namespace ELTENOR.Data
                 SetDataUpdateValue(
                     mediaId,
                     media,
-                    UpdateType.Update,
+                    UpdateType.Updated,
                     sync,
-                    EntityPart.Athlete,
+                    EntityPart.Embedded,
                     isMediaContent);
 
                 SubmitChanges(EntityTypeFlag.AthleteMedia | EntityTypeFlag.SyncLog, transaction);
@@ -169,7 +169,7 @@ namespace ELTENOR.Data
         /// <param name="media">The athlete media to identify the athlete. May be null.</param>
         /// <param name="sync">The optional sync object.</param>
         /// <param name="affected">The list to return affected deleted protocols. May be null.</param>
-        public void DeleteAthletePhotoMedia(Guid mediaId, AthleteMedia media, ISync sync = null, IList<DatabaseUpdate> affected = null)
+        public void DeleteAthletePhotoMedia(Guid mediaId, Model.AthleteMedia media, ISync sync = null, IList<DatabaseUpdate> affected = null)
         {
             using (ProtectDB(false))
             using (var transaction = ProtectTransaction())
@@ -185,7 +185,7 @@ namespace ELTENOR.Data
         /// <param name="sync">The optional sync object.</param>
         /// <param name="affected">The list to return affected media. May be null.</param>
         /// <returns>Database change flags.</returns>
-        private EntityTypeFlag _DeleteAthletePhotoMedia(Guid mediaId, AthleteMedia media, ISync sync, IList<DatabaseUpdate> affected)
+        private EntityTypeFlag _DeleteAthletePhotoMedia(Guid mediaId, Model.AthleteMedia media, ISync sync, IList<DatabaseUpdate> affected)
         {
             if (mediaId == Guid.Empty)
             {
@@ -557,13 +557,13 @@ namespace ELTENOR.Data
                         // deleted. In both cases their links to the protocol are cleared, so
                         // removing the protocol leaves no jump pointing at it.
                         if(!keepJumps)
-                            dbJump.IsHidden = true;
+                            SetDataUpdate(new DatabaseUpdate(0L, EntityType.Test, dbJump.Id, UpdateType.Hidden, DateTime.Now, DateTime.Now, null, Sync.Keep, null, null, null), EntityPart.None);
                         dbJump.AthleteProtocolId = null;
                         dbJump.ProtocolJumpId = null;
                     }
                 }
                 // The Jump flag is set even when no jumps were touched.
-                changes |= EntityTypeFlag.Jump;
+                changes |= EntityTypeFlag.Test;
 
                 DB.Protocols.DeleteOnSubmit(dbProtocol);
                 SubmitChanges(changes, transaction,
@@ -716,7 +716,7 @@ namespace ELTENOR.Data
                     jump.AthleteProtocolId = null;
                     jump.ProtocolJumpId = null;
                 }
-                changes |= EntityTypeFlag.Jump;
+                changes |= EntityTypeFlag.Test;
                 DB.AthleteProtocols.DeleteOnSubmit(dbProtocol);
                 SubmitChanges(changes, transaction);
             }

@@ -10,9 +10,6 @@ using ELTENOR.Sample;
 using ELTENOR.ImportExport;
 using RecordingData = ELTENOR.Model.RecordingData;
 using ELTENOR.Library.Events;
-using ELTENOR.Library.Extensions;
-using ELTENOR.Library.Helpers;
-using ELTENOR.Library.Threading;
 
 namespace ELTENOR.Data
 {
@@ -100,7 +97,7 @@ namespace ELTENOR.Data
             // Complete.
             if (jumpCount <= 0)
             {
-                status = AthleteProtocolStatus.NotRecorded;
+                status = AthleteProtocolStatus.Empty;
             }
             else if (jumpCount == protocol.ProtocolJumps.Count)
             {
@@ -108,7 +105,7 @@ namespace ELTENOR.Data
             }
             else
             {
-                status = AthleteProtocolStatus.Partial;
+                status = AthleteProtocolStatus.Incomplete;
 			}
 
             // Returns true only when the stored status changed, so callers can tell whether
@@ -140,7 +137,7 @@ namespace ELTENOR.Data
 
                 if (jumpCount <= 0)
                 {
-                    status = AthleteProtocolStatus.NotRecorded;
+                    status = AthleteProtocolStatus.Empty;
                 }
                 else if (jumpCount == protocol.ProtocolJumps.Count)
                 {
@@ -148,7 +145,7 @@ namespace ELTENOR.Data
                 }
                 else
                 {
-                    status = AthleteProtocolStatus.Partial;
+                    status = AthleteProtocolStatus.Incomplete;
                 }
 
                 if (aprotocol.Status != (int)status)
@@ -191,7 +188,7 @@ namespace ELTENOR.Data
 
 				if (recording != null)
                 {
-                    var athleteLink = (linkRequest == EntityLinkRequest.Direct) ? GetAthleteById(recording.AthleteId)?.GetEntityLink() : EntityLink<Athlete>.FromId(EntityType.Athlete, recording.AthleteId);
+                    var athleteLink = (linkRequest == EntityLinkRequest.Direct) ? GetAthleteById(recording.AthleteId)?.GetEntityLink() : EntityLink<Model.Athlete>.FromId(EntityType.Athlete, recording.AthleteId);
 
                     ELTENOR.Model.Recording rec = new ELTENOR.Model.Recording(id)
                     {
@@ -240,7 +237,7 @@ namespace ELTENOR.Data
 
 				if (jump != null)
 				{
-                    var athleteLink = (linkRequest == EntityLinkRequest.Direct) ? GetAthleteById(jump.AthleteId)?.GetEntityLink() : EntityLink<Athlete>.FromId(EntityType.Athlete, jump.AthleteId);
+                    var athleteLink = (linkRequest == EntityLinkRequest.Direct) ? GetAthleteById(jump.AthleteId)?.GetEntityLink() : EntityLink<Model.Athlete>.FromId(EntityType.Athlete, jump.AthleteId);
 
                     var rec = new ELTENOR.Model.Recording(id)
 					{

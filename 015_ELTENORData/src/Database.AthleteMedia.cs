@@ -46,7 +46,7 @@ namespace ELTENOR.Data
 			}
 			// Removed or cleared records are skipped; if all are, the result is Guid.Empty.
 			return (from dbUpdate in queryUpdates
-					where dbUpdate.Action != (int)UpdateType.Removed && dbUpdate.Action != (int)UpdateType.Cleared
+					where dbUpdate.Action != (int)UpdateType.Removed && dbUpdate.Action != (int)UpdateType.DataRemoved
 					select dbUpdate.Id).FirstOrDefault();
 		}
 		/// <summary>
@@ -86,7 +86,7 @@ namespace ELTENOR.Data
 		/// <c>false</c> to get empty data content by default.</param>
 		/// <param name="linkRequest">The kind of access the athlete media can get to its owner (athlete).</param>
 		/// <returns>The athlete media.</returns>
-		public AthleteMedia GetAthleteMediaById(
+		public Model.AthleteMedia GetAthleteMediaById(
 			Guid mediaId,
 			bool loadData,
 			EntityLinkRequest linkRequest)
@@ -129,14 +129,14 @@ namespace ELTENOR.Data
 				// Any stored athlete image is treated as PNG; without one, type is empty and
 				// length is 0.
 				var isPng = dbAthlete.Image != null;
-				var athleteMedia = new AthleteMedia(mediaId)
+				var athleteMedia = new Model.AthleteMedia(mediaId)
 				{
 					Info = mediaUpdate == null ? null : generated ?
 						_ConvertDataUpdateToEntityInfo(mediaUpdate, false, true) : _ConvertDataUpdateToEntityInfo(mediaUpdate),
 					Athlete = athleteLink,
 					ContentType = isPng ? "image/png" : string.Empty,
 					ContentLength = isPng ? dbAthlete.Image.Length : 0,
-					ContentHash = isPng && !loadData ? Media.BuildContentHash(dbAthlete.Image.ToArray()) : string.Empty,
+					ContentHash = isPng && !loadData ? Model.Media.BuildContentHash(dbAthlete.Image.ToArray()) : string.Empty,
 					IsPhoto = true,
 					DataState = generated || (isPng && mediaState == DataState.None) ?
 						AvailableDataState : mediaState,

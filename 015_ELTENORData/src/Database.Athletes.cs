@@ -354,7 +354,7 @@ namespace ELTENOR.Data
 				AddAthleteInternals( athlete, dbAthlete );
 
 				// Do sets and records
-				SetDataUpdateValue( id, athlete, UpdateType.Edit, sync, EntityPart.All, false, true );
+				SetDataUpdateValue( id, athlete, UpdateType.Modified, sync, EntityParts.All, false, true );
 				// The model takes the stored id after recording the edit, so the caller's object
 				// matches the database row.
 				athlete.Id = id;

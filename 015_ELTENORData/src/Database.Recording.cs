@@ -36,7 +36,7 @@ public partial class Database {
         else if (localRecordingIds != null) joined = Enumerable.Empty<Tuple<DataUpdate, Jump>>();
         else {
           joined = from u in DB.DataUpdates join e in DB.Jumps on u.Id equals e.Id
-            where u.UpdateOrder > afterOrder && u.Table == (int)EntityType.Jump && e.RecordingId == Guid.Empty
+            where u.UpdateOrder > afterOrder && u.Table == (int)EntityType.Test && e.RecordingId == Guid.Empty
             orderby u.UpdateOrder, u.DateOfUpdate select Tuple.Create(u, e);
         }
       }
@@ -46,30 +46,30 @@ public partial class Database {
           // filters the joined rows instead.
           if (athleteIds.Count > ContainsManyLimit) {
             joined = (from u in DB.DataUpdates join e in DB.Jumps on u.Id equals e.Id
-              where u.Table == (int)EntityType.Jump && e.RecordingId == Guid.Empty
+              where u.Table == (int)EntityType.Test && e.RecordingId == Guid.Empty
               orderby u.UpdateOrder, u.DateOfUpdate select Tuple.Create(u, e)
             ).WhereContains(athleteIds, v => v.Item2.AthleteId);
           } else {
             joined = from u in DB.DataUpdates join e in DB.Jumps on u.Id equals e.Id
-              where u.Table == (int)EntityType.Jump && e.RecordingId == Guid.Empty && athleteIds.Contains(e.AthleteId)
+              where u.Table == (int)EntityType.Test && e.RecordingId == Guid.Empty && athleteIds.Contains(e.AthleteId)
               orderby u.UpdateOrder, u.DateOfUpdate select Tuple.Create(u, e);
           }
         } else {  
           if (localRecordingIds != null) {
             if (localRecordingIds.Count > ContainsManyLimit) {
               joined = (from u in DB.DataUpdates join e in DB.Jumps on u.Id equals e.Id
-                where u.Table == (int)EntityType.Jump && e.RecordingId == Guid.Empty
+                where u.Table == (int)EntityType.Test && e.RecordingId == Guid.Empty
                 orderby u.UpdateOrder, u.DateOfUpdate select Tuple.Create(u, e)
               ).WhereContains(localRecordingIds, v => v.Item2.Id);
             } else {
               joined = from u in DB.DataUpdates join e in DB.Jumps on u.Id equals e.Id
-                where u.Table == (int)EntityType.Jump && e.RecordingId == Guid.Empty && localRecordingIds.Contains(e.Id)
+                where u.Table == (int)EntityType.Test && e.RecordingId == Guid.Empty && localRecordingIds.Contains(e.Id)
                 orderby u.UpdateOrder, u.DateOfUpdate select Tuple.Create(u, e);
             }
           }
           else {
             joined = from u in DB.DataUpdates join e in DB.Jumps on u.Id equals e.Id
-              where u.Table == (int)EntityType.Jump && e.RecordingId == Guid.Empty
+              where u.Table == (int)EntityType.Test && e.RecordingId == Guid.Empty
               orderby u.UpdateOrder, u.DateOfUpdate select Tuple.Create(u, e);
           }            
         }
@@ -138,7 +138,7 @@ public partial class Database {
     DB.Recordings.InsertOnSubmit(dbRecording);
     // Data is written only when the Data part is asked for; hadData goes into the change record.
     var hadData = part.HasFlag(EntityPart.Data) ? _SetRecordingData(dbRecording, recording) : false;
-    SetDataUpdateValue(dbRecording.Id, recording, UpdateType.Add, sync, part, hadData);
+    SetDataUpdateValue(dbRecording.Id, recording, UpdateType.Created, sync, part, hadData);
     return dbRecording;
   }
   
@@ -171,7 +171,7 @@ public partial class Database {
       using (var t = ProtectTransaction()) {
         var dbRecording = DB.Recordings.Where(r => r.Id == id).FirstOrDefault();
         if (dbRecording == null) throw new DatabaseException($"{ModelResources.EntityType.Recording.Capital} does not exist in the database");
-        if (part.HasFlag(EntityPart.Info)) {
+        if (part.HasFlag(EntityPart.Members)) {
           // When the athlete changes, every jump of this recording moves to the new athlete and
           // gets its own Modify change record, all with the same timestamp.
           if (dbRecording.AthleteId != recording.AthleteId) {
@@ -179,7 +179,7 @@ public partial class Database {
             var dt = DateTime.Now;
             DB.Jumps.Where(j => j.RecordingId == id).ForEach(dbJump => {
               dbJump.AthleteId = recording.AthleteId; 
-              SetDataUpdate(new DatabaseUpdate(0, EntityType.Jump, dbJump.Id, UpdateType.Modify, dt, dt, null, ELTENOR.Model.Sync.Keep, null, null, recording.Owner?.EntityId), EntityPart.Info | EntityPart.Meta, false);
+              SetDataUpdate(new DatabaseUpdate(0, EntityType.Test, dbJump.Id, UpdateType.Modified, dt, dt, null, ELTENOR.Model.Sync.Keep, null, null, recording.Owner?.EntityId), EntityPart.Members, false);
             });
           }
           dbRecording.RecordedDate = recording.Recorded.MinValueIfLessThanMinValue();
@@ -200,10 +200,10 @@ public partial class Database {
           SetDataUpdateRemoveData(id, recording, sync);
         } else {
           var hadData = part.HasFlag(EntityPart.Data) ? _SetRecordingData(dbRecording, recording) : false;
-          SetDataUpdateValue(id, recording, UpdateType.Modify, sync, part, hadData, part.HasFlag(EntityPart.Data));
+          SetDataUpdateValue(id, recording, UpdateType.Modified, sync, part, hadData, part.HasFlag(EntityPart.Data));
         }
         // Jump is flagged as well because jumps may have been moved to the new athlete above.
-        SubmitChanges(EntityTypeFlag.Jump | EntityTypeFlag.Recording, t, cns);
+        SubmitChanges(EntityTypeFlag.Test | EntityTypeFlag.Recording, t, cns);
         return;
       }
     }

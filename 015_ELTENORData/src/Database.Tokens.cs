@@ -85,7 +85,7 @@ namespace ELTENOR.Data
 				DB.KeyValues.InsertOnSubmit(t);
 				// The change record is queued with the row and both are committed by one
 				// SubmitChanges inside the protected transaction.
-				SetDataUpdateValue(t.Id, tokens, UpdateType.Added, sync, EntityPart.All);
+				SetDataUpdateValue(t.Id, tokens, UpdateType.Created, sync, EntityParts.All);
 				SubmitChanges(EntityType.Tokens, totcp);
 				return t.Id;
 			}
@@ -105,7 +105,7 @@ namespace ELTENOR.Data
 					return;
 				k.KeyName = tokens.Name;
 				k.ValueStr = tokens.ValueJson;
-				SetDataUpdateValue(id, tokens, UpdateType.Modified, sync, EntityPart.All);
+				SetDataUpdateValue(id, tokens, UpdateType.Modified, sync, EntityParts.All);
 				SubmitChanges(EntityType.Tokens, totcp);
 			}
 		}

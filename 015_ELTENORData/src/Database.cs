@@ -59,9 +59,9 @@ namespace ELTENOR.Data
             SetDataUpdateValue(
                 dbAthlete.Id,
                 newAthlete,
-                UpdateType.Insert,
+                UpdateType.Created,
                 sync,
-                EntityPart.All
+                EntityParts.All
             );
 
             return dbAthlete;
@@ -205,7 +205,7 @@ namespace ELTENOR.Data
                 affected = new List<DatabaseUpdate>();
             }
 
-            EntityTypeFlag changes = EntityTypeFlag.NoChange;
+            EntityTypeFlag changes = EntityTypeFlag.None;
 
             // Delete notes
             DB.AthleteNotes.DeleteAllOnSubmit(DB.AthleteNotes.Where(n => n.AthleteId == id));
@@ -700,7 +700,7 @@ namespace ELTENOR.Data
                 throw new DatabaseException(ModelResources.EntityType.GetAttributeType(attributeType.Scope).Capital + " name is not valid");
 
             // Check for uniqueness
-            if ((sync == null) || (sync.Type != SyncType.Remote))
+            if ((sync == null) || (sync.Type != SyncType.Download))
             {
                 // Trimmed, upper-cased names are compared. For example, "Speed " clashes with
                 // "speed". Only visible types of the same scope are checked.
@@ -730,9 +730,9 @@ namespace ELTENOR.Data
             SetDataUpdateValue(
                 dbAttributeType.Id,
                 attributeType,
-                UpdateType.Insert,
+                UpdateType.Created,
                 sync,
-                EntityPart.All
+                EntityParts.All
             );
 
             // The update entry is read back after SetDataUpdateValue, so it already reflects this

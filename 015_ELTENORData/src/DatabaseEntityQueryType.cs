@@ -5,7 +5,6 @@ using ELTENOR.Model;
 using ELTENOR.ImportExport;
 using ELTENOR.Data.Properties;
 using ELTENOR.Library;
-using ELTENOR.Library.Messaging;
 using ELTENOR.Library.Utils;
 using ELTENOR.Sample;
 

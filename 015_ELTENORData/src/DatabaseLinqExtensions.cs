@@ -60,6 +60,13 @@ namespace ELTENOR.Data
 		/// The keys themselves are the records here, so no key selector is needed; like
 		/// WhereContains, the filtering happens in memory after AsEnumerable.
 		/// </summary>
+		public static IEnumerable<TSource> WhereContains<TSource, TKey>(
+			this IEnumerable<TSource> source, IList<TKey> from, Func<TSource, TKey> toKey)
+		{
+			// The same in-memory filter for a query already typed as a sequence.
+			return WhereContains(source.AsQueryable(), from, toKey);
+		}
+
 		public static IEnumerable<TKey> WhereContainsKey<TKey>(this IQueryable<TKey> source, ISet<TKey> from)
 		{
 			// An empty set yields an empty result, because Contains never matches.

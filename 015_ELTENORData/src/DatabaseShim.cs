@@ -45,7 +45,7 @@ namespace ELTENOR.Data
 			_managed = true;
 			// The database is created with the CSV import source and both remaining arguments
 			// null.
-			Database = new Database(EntitySourceType.CsvImport, null, null);
+			Database = new Database(EntitySourceType.Import, null, null);
 			Database.SetCsvOptions(false, true);
 		}
 
@@ -91,7 +91,7 @@ namespace ELTENOR.Data
 		/// <param name="typeId">Attribute type Id.</param>
 		/// <param name="register">Linking registration type, indicates if this is Direct,
 		/// Revert or External.</param>
-		public Task<AttributeType> GetAttributeTypeAsync(Guid typeId, RegisterType register = RegisterType.Direct)
+		public Task<Model.AttributeType> GetAttributeTypeAsync(Guid typeId, RegisterType register = RegisterType.No)
 		{
 			// The register argument is not passed on; every lookup goes to the same database
 			// whatever registration type is asked for.
@@ -104,7 +104,7 @@ namespace ELTENOR.Data
 		/// <param name="valueId">Attribute value Id.</param>
 		/// <param name="register">Linking registration type, indicates if this is Direct,
 		/// Revert or External.</param>
-		public Task<AttributeValue> GetAttributeValueAsync(Guid valueId, RegisterType register = RegisterType.Direct)
+		public Task<Model.AttributeValue> GetAttributeValueAsync(Guid valueId, RegisterType register = RegisterType.No)
 		{
 			return TaskUtils.FromFunc(() => Database.GetAttributeValue(valueId, true));
 		}
@@ -150,7 +150,7 @@ namespace ELTENOR.Data
 		/// <param name="athleteId">Athlete Id.</param>
 		/// <param name="register">Linking registration type, indicates if this is Direct,
 		/// Revert or External.</param>
-		public Task<Athlete> GetAthleteByIdAsync(Guid athleteId, RegisterType register = RegisterType.Direct)
+		public Task<Model.Athlete> GetAthleteByIdAsync(Guid athleteId, RegisterType register = RegisterType.No)
 		{
 			// The register argument is ignored here as well.
 			return TaskUtils.FromFunc(() => Database.GetAthleteById(athleteId));
@@ -163,10 +163,10 @@ namespace ELTENOR.Data
 		/// <param name="sourceId">Original Athlete Id.</param>
 		/// <param name="register">Linking registration type, indicates if this is Direct,
 		/// Revert or External.</param>
-		public Task<Athlete> GetAthleteBySourceIdAsync(Guid sourceId, RegisterType register = RegisterType.Direct)
+		public Task<Model.Athlete> GetAthleteBySourceIdAsync(Guid sourceId, RegisterType register = RegisterType.No)
 		{
 			// Not handled by the database as this time
-			return TaskUtils.FromFunc<Athlete>( () => null);
+			return TaskUtils.FromFunc<Model.Athlete>( () => null);
 		}
 
 		/// <summary>
@@ -175,7 +175,7 @@ namespace ELTENOR.Data
 		/// <param name="name">The athlete / set Id.</param>
 		/// <param name="register">Linking registration type, indicates if this is Direct,
 		/// Revert or External.</param>
-		public Task<Athlete> GetAthleteByNameAsync(string name, RegisterType register = RegisterType.Direct)
+		public Task<Model.Athlete> GetAthleteByNameAsync(string name, RegisterType register = RegisterType.No)
 		{
 			return TaskUtils.FromFunc(() => Database.GetAthleteByName(name));
 		}
@@ -188,8 +188,8 @@ namespace ELTENOR.Data
 		/// should also be loaded.</param>
 		/// <param name="register">Linking registration type, indicates if this is Direct,
 		/// Revert or External.</param>
-		public Task<Recording> GetRecordingByIdAsync(Guid recordingId, bool loadData = false,
-			RegisterType register = RegisterType.Direct)
+		public Task<Model.Recording> GetRecordingByIdAsync(Guid recordingId, bool loadData = false,
+			RegisterType register = RegisterType.No)
 		{
 			// The register argument is not used; the link request is always Direct, and the
 			// exception from the database call is discarded, so a failure shows up only as the
@@ -208,8 +208,8 @@ namespace ELTENOR.Data
 		/// Revert or External.</param>
 		/// <param name="from">The entity type where the link is expected from.</param>
 		/// <returns>Loaded jump, or null.</returns>
-		public Task<Jump> GetJumpByIdAsync(Guid jumpId, bool loadTrialResults = false, RegisterType register = RegisterType.Direct,
-			EntityFromType from = EntityFromType.LinkFromPrimaryOfJoin)
+		public Task<Model.Jump> GetJumpByIdAsync(Guid jumpId, bool loadTrialResults = false, RegisterType register = RegisterType.No,
+			EntityFromType from = EntityFromType.Cache)
 		{
 			// The link request is always Direct, whatever register and from are set to.
 			return TaskUtils.FromFunc(() => Database.GetJumpById(jumpId, true, loadTrialResults, EntityLinkRequest.Direct));
@@ -221,7 +221,7 @@ namespace ELTENOR.Data
 		/// <param name="jumpId">Jump Id.</param>
 		/// <param name="register">Linking registration type, indicates if this is Direct,
 		/// Revert or External.</param>
-		public Task<Jump> GetJumpWithResultsAsync(Guid jumpId, RegisterType register = RegisterType.Direct)
+		public Task<Model.Jump> GetJumpWithResultsAsync(Guid jumpId, RegisterType register = RegisterType.No)
 		{
 			// The same as GetJumpByIdAsync, but with trial results always loaded.
 			return TaskUtils.FromFunc(() => Database.GetJumpById(jumpId, true, true, EntityLinkRequest.Direct));
@@ -237,7 +237,7 @@ namespace ELTENOR.Data
 		/// Revert or External.</param>
 		/// <returns>The jump and its recording, or null if either is not found.</returns>
 		public Task<JumpRecording> GetJumpRecordingByIdAsync(Guid jumpId, bool loadData = false,
-			RegisterType register = RegisterType.Direct)
+			RegisterType register = RegisterType.No)
 		{
 			// Both lookups run inside one task, so the recording is fetched only once the jump has
 			// been found.
@@ -245,7 +245,7 @@ namespace ELTENOR.Data
 			{
 				// loadData is passed as the trial-results flag for the jump and as the data flag
 				// for the recording.
-				Jump jump = Database.GetJumpById(jumpId, true, loadData, EntityLinkRequest.Direct);
+				Model.Jump jump = Database.GetJumpById(jumpId, true, loadData, EntityLinkRequest.Direct);
 
 				// Check we know the jump
 				if (jump == null)
@@ -254,7 +254,7 @@ namespace ELTENOR.Data
 				}
 
 				// And the recording exists
-				Recording recording = Database.GetRecordingById(jump.RecordingId, loadData, EntityLinkRequest.Direct,
+				Model.Recording recording = Database.GetRecordingById(jump.RecordingId, loadData, EntityLinkRequest.Direct,
 					out Exception _, false, false, false);
 				// A jump whose recording cannot be loaded gives null as well, so callers never get
 				// a pair with one side missing.
@@ -302,7 +302,7 @@ namespace ELTENOR.Data
 		/// </summary>
 		/// <param name="attributeType">The attribute type entity.</param>
 		/// <returns>Attribute Id of the added record, or Empty if an error occurs.</returns>
-		public Task<Guid> AddAttributeTypeAsync(AttributeType attributeType)
+		public Task<Guid> AddAttributeTypeAsync(Model.AttributeType attributeType)
 		{
 			return TaskUtils.FromFunc(() => Database.AddAttributeType(attributeType, null, null));
 		}
@@ -312,7 +312,7 @@ namespace ELTENOR.Data
 		/// </summary>
 		/// <param name="attributeValue">The attribute value entity.</param>
 		/// <returns>Attribute Id of the added record, or Empty if an error occurs.</returns>
-		public Task<Guid> AddAttributeValueAsync(AttributeValue attributeValue)
+		public Task<Guid> AddAttributeValueAsync(Model.AttributeValue attributeValue)
 		{
 			return TaskUtils.FromFunc(() => Database.AddAttributeValue(attributeValue, null, null));
 		}
@@ -321,7 +321,7 @@ namespace ELTENOR.Data
 		/// </summary>
 		/// <param name="newAthlete">The athlete entity.</param>
 		/// <returns>Athlete Id of the added record, or Empty if an error occurs.</returns>
-		public Task<Guid> AddAthleteAsync(Athlete newAthlete)
+		public Task<Guid> AddAthleteAsync(Model.Athlete newAthlete)
 		{
 			return TaskUtils.FromFunc(() => Database.AddAthlete(newAthlete, null));
 		}
@@ -332,7 +332,7 @@ namespace ELTENOR.Data
 		/// <param name="recording">The recording entity.</param>
 		/// <param name="part">Entities that should be also saved where possible.</param>
 		/// <returns>Recording Id of the added record, or Empty if an error occurs.</returns>
-		public Task<Guid> AddRecordingAsync(Recording recording, EntityPart part)
+		public Task<Guid> AddRecordingAsync(Model.Recording recording, EntityPart part)
 		{
 			return TaskUtils.FromFunc(() => Database.AddRecording(recording, part, null));
 		}
@@ -342,7 +342,7 @@ namespace ELTENOR.Data
 		/// </summary>
 		/// <param name="jump">The jump entity.</param>
 		/// <returns>Jump Id of the added record, or Empty if an error occurs.</returns>
-		public Task<Guid> AddJumpAsync(Jump jump)
+		public Task<Guid> AddJumpAsync(Model.Jump jump)
 		{
 			return TaskUtils.FromFunc(() => Database.AddJump(jump, null));
 		}
@@ -352,7 +352,7 @@ namespace ELTENOR.Data
 		/// </summary>
 		/// <param name="jump">The jump entity. Must have a valid recording Id.</param>
 		/// <param name="part">The parts of the jump that should be saved, see AllParts for saving the full jump.</param>
-		public Task UpdateJumpAsync(Jump jump, EntityPart part)
+		public Task UpdateJumpAsync(Model.Jump jump, EntityPart part)
 		{
 			// A null jump becomes an Empty Id and is still passed on; how that is handled is up to
 			// the database call.

@@ -92,10 +92,10 @@ namespace ELTENOR.Data
 			Tag tag,
 			ISync sync,
 			string name,
-			string fullname,
+			string fullName,
 			EntityId owner,
-			string comparevalue,
-			DataState dataState
+			string compareValue = null,
+			DataState dataState = DataState.None
 		)
 		{
 			Order = order;
@@ -108,9 +108,9 @@ namespace ELTENOR.Data
 			Tag = tag;
 			Sync = sync;
 			Name = name;
-			FullName = fullname;
+			FullName = fullName;
 			Owner = owner;
-			CompareValue = comparevalue;
+			CompareValue = compareValue;
 			DataState = dataState;
 		}
 

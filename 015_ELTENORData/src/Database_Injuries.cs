@@ -31,7 +31,7 @@ namespace ELTENOR.Data
             {
                 var inj = new InjuryName() {Id = Guid.NewGuid(),Name = injuryName};
                 DB.InjuryNames.InsertOnSubmit(inj);
-                SubmitChanges(EntityType.InjuryName, p);
+                SubmitChanges(EntityType.Injury, p);
             }
         }
 
@@ -43,7 +43,7 @@ namespace ELTENOR.Data
                 // A missing id yields null, which throws on the next line.
                 var injury = DB.InjuryNames.Where( n=>n.Id == value.Id).FirstOrDefault();
                 injury.Name = value.Name;
-                SubmitChanges(EntityTypeFlag.InjuryName, p);
+                SubmitChanges(EntityTypeFlag.Injury, p);
             }
         }
 
@@ -55,7 +55,7 @@ namespace ELTENOR.Data
                 // need to remove injury names from athlete.
                 DB.AthleteInjuries.DeleteAllOnSubmit(DB.AthleteInjuries.Where(ai=>ai.InjuryNameId==injuryName.Id));
                 DB.InjuryNames.DeleteOnSubmit(DB.InjuryNames.Where(i => i.Id == injuryName.Id).FirstOrDefault());
-                SubmitChanges(EntityTypeFlag.InjuryName, p);
+                SubmitChanges(EntityTypeFlag.Injury, p);
             }
         }
     }

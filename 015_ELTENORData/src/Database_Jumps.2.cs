@@ -1,6 +1,5 @@
 using ELTENOR.Library;
 using ELTENOR.Model;
-using ELTENOR.Portable;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,15 +17,15 @@ namespace ELTENOR.Data
             // Only a Direct request loads the athlete; any other request builds a link from the id
             // alone, so the link carries no loaded entity. A Direct lookup that finds nothing
             // yields a null link.
-            EntityLink<Athlete> athleteLink = linkRequest != EntityLinkRequest.Direct ? EntityLink<Athlete>.FromId(EntityType.Athlete, dbJump.AthleteId) : GetAthleteById(dbJump.AthleteId)?.GetEntityLink();
-            EntityLink<Recording> recordingLink;
+            EntityLink<Model.Athlete> athleteLink = linkRequest != EntityLinkRequest.Direct ? EntityLink<Model.Athlete>.FromId(EntityType.Athlete, dbJump.AthleteId) : GetAthleteById(dbJump.AthleteId)?.GetEntityLink();
+            EntityLink<Model.Recording> recordingLink;
             Exception recordingError;
             // Outside sync mode a jump with no recording id links to a recording keyed by the
             // jump's own id, so the recording is assumed to share that id.
             if (!IsSyncData && dbJump.RecordingId == Guid.Empty)
-                recordingLink = EntityLink<Recording>.FromId(EntityType.Recording, dbJump.Id);
+                recordingLink = EntityLink<Model.Recording>.FromId(EntityType.Recording, dbJump.Id);
             else
-                recordingLink = linkRequest != EntityLinkRequest.Direct ? EntityLink<Recording>.FromId(EntityType.Recording, dbJump.RecordingId) : GetRecordingById(dbJump.RecordingId, false, linkRequest, out recordingError, false, false, false)?.GetEntityLink();
+                recordingLink = linkRequest != EntityLinkRequest.Direct ? EntityLink<Model.Recording>.FromId(EntityType.Recording, dbJump.RecordingId) : GetRecordingById(dbJump.RecordingId, false, linkRequest, out recordingError, false, false, false)?.GetEntityLink();
             var result = new ELTENOR.Model.Jump(dbJump.Id)
             {
                 JumpTypeId = dbJump.JumpType,
@@ -37,7 +36,7 @@ namespace ELTENOR.Data
                 AnalysisInfo = dbJump.AnalysisInfo,
                 Notes = dbJump.Comments,
                 Recording = recordingLink,
-                DataState = this.GetDataUpdateDataState(EntityType.Jump, dbJump.Id),
+                DataState = this.GetDataUpdateDataState(EntityType.Test, dbJump.Id),
                 Info = info
             };
 
@@ -57,7 +56,7 @@ namespace ELTENOR.Data
             }
 
             result.Metadata.DataSourceDescription = dbJump.DataSourceDescription;
-            result.Metadata.SamplingFrequency = dbJump.SamplingFrequency == null ? (float?)null : (float)dbJump.SamplingFrequency;
+            result.Metadata.SamplingFrequency = dbJump.SamplingFrequency;
             result.Metadata.AthleteProtocolId = dbJump.AthleteProtocolId;
             result.Metadata.ProtocolJumpId = dbJump.ProtocolJumpId;
 
@@ -66,8 +65,8 @@ namespace ELTENOR.Data
 
             foreach (var dbJumpAttribute in orderedJumpAttributes)
             {
-                AttributeType at = GetAttributeType(dbJumpAttribute.AttributeTypeId, true);
-                AttributeValue av = GetAttributeValue(dbJumpAttribute.AttributeValueId, true);
+                Model.AttributeType at = GetAttributeType(dbJumpAttribute.AttributeTypeId, true);
+                Model.AttributeValue av = GetAttributeValue(dbJumpAttribute.AttributeValueId, true);
                 var attribute = new ELTENOR.Model.Attribute(null, null)
                 {
                     Type = at, Value = av
@@ -80,7 +79,7 @@ namespace ELTENOR.Data
             {
                 var jumpNotes = DB.JumpNotes.Where(n => n.JumpId == dbJump.Id).OrderBy(jn => jn.DateCreated);
                 foreach (var dbNote in jumpNotes)
-                    this._appendJumpNote(result, dbNote.Data);
+                    _appendJumpNote(result, dbNote.Data);
             }
             return result;
         }
@@ -140,7 +139,7 @@ namespace ELTENOR.Data
             // ordering by StartTime fixes the trial numbering.
             var rawResult = from t in DB.Trials 
                    join u in DB.DataUpdates on t.Id equals u.Id
-                   where t.JumpId == jump.Id && u.Table == ((byte)DataUpdateTable.Trial)
+                   where t.JumpId == jump.Id && u.Table == TableDataUpdate.Trial
                    orderby t.StartTime
                    select new 
                    {
@@ -207,7 +206,7 @@ namespace ELTENOR.Data
         }
         public IList<ELTENOR.Model.Jump> GetJumps(List<Guid> athleteIds, EntityLinkRequest linkRequest)
         {
-            var query = DatabaseEntityQueryInput.BuildAthletes(athleteIds, EntityTypeFlag.Jump);
+            var query = DatabaseEntityQueryInput.BuildAthletes(athleteIds, EntityTypeFlag.Test);
             query.LinkRequest = linkRequest;
             // Items that are not jumps become null entries in the list.
             return this.GetDataUpdateJumps(query).Select(r => r.Item as ELTENOR.Model.Jump).ToList();

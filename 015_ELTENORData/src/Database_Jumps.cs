@@ -12,7 +12,7 @@ namespace ELTENOR.Data
         /// Separates notes with CRLF. The first note, on null or empty Notes, gets no leading line
         /// break.
         /// </summary>
-        private static void _appendJumpNote(Jump jump, string note)
+        private static void _appendJumpNote(Model.Jump jump, string note)
         {
             if (string.IsNullOrEmpty(jump.Notes))
                 jump.Notes = "";

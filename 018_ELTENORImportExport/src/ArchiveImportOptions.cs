@@ -53,7 +53,7 @@ namespace ELTENOR.ImportExport
         }
 
         /// <summary>
-        /// Attribute records are copied with CopyRecord(EntityPart.Main), so editing the copy
+        /// Attribute records are copied with CopyRecord(EntityParts.All), so editing the copy
         /// leaves this instance's records untouched. Null stays null.
         /// </summary>
         public ArchiveImportOptions DeepCopy()
@@ -61,11 +61,11 @@ namespace ELTENOR.ImportExport
             return new ArchiveImportOptions()
             {
                 IsAthleteAttributeAuto = IsAthleteAttributeAuto,
-                AthleteAttributeType = AthleteAttributeType?.CopyRecord(EntityPart.Main),
-                AthleteAttributeValue = AthleteAttributeValue?.CopyRecord(EntityPart.Main),
+                AthleteAttributeType = AthleteAttributeType?.CopyRecord(EntityParts.All),
+                AthleteAttributeValue = AthleteAttributeValue?.CopyRecord(EntityParts.All),
                 IsTestAttributeAuto = IsTestAttributeAuto,
-                TestAttributeType = TestAttributeType?.CopyRecord(EntityPart.Main),
-                TestAttributeValue = TestAttributeValue?.CopyRecord(EntityPart.Main)
+                TestAttributeType = TestAttributeType?.CopyRecord(EntityParts.All),
+                TestAttributeValue = TestAttributeValue?.CopyRecord(EntityParts.All)
             };
         }
 

@@ -327,7 +327,7 @@ namespace ELTENOR.ImportExport
                 {
                     metadata.RecordingInfo = row[1].Trim();
                 }
-                else if (row[0].EQNoCase("Recording Date"))
+                else if (row[0].EQNoCase("Analysis Date"))
                 {
                     if (DateTime.TryParse(row[1], out var dateTime))
                         metadata.DateOfAnalysis = dateTime;
@@ -361,25 +361,25 @@ namespace ELTENOR.ImportExport
 
             // Extra horizontal and centre-of-pressure outputs are flagged only when both the left
             // and right columns were found.
-            RecordingType = RecordingType.ForceTiming;
-            RecordingOutput = RecordingOutput.VerticalForce;
+            RecordingType = RecordingType.Dual;
+            RecordingOutput = RecordingOutput.ForceZ;
             if (_columnMap.FxLeft > 0 && _columnMap.FxRight > 0)
-                RecordingOutput |= RecordingOutput.HorizontalForceX;
+                RecordingOutput |= RecordingOutput.ForceX;
             if (_columnMap.FyLeft > 0 && _columnMap.FyRight > 0)
-                RecordingOutput |= RecordingOutput.HorizontalForceY;
+                RecordingOutput |= RecordingOutput.ForceY;
             if (_columnMap.COPxLeft > 0 && _columnMap.COPxRight > 0)
-                RecordingOutput |= RecordingOutput.CenterOfPressureX;
+                RecordingOutput |= RecordingOutput.CentreOfPressureX;
             if (_columnMap.COPyLeft > 0 && _columnMap.COPyRight > 0)
-                RecordingOutput |= RecordingOutput.CenterOfPressureY;
+                RecordingOutput |= RecordingOutput.CentreOfPressureY;
             if (_columnMap.CmptsFz1Left > 0 && _columnMap.CmptsFz1Right > 0)
-                RecordingOutput |= RecordingOutput.VerticalComponents;
+                RecordingOutput |= RecordingOutput.ForceComponents;
             if (_columnMap.CustomNames.Count > 0)
-                RecordingOutput |= RecordingOutput.Custom;
+                RecordingOutput |= RecordingOutput.CustomComponents;
 
             // AuxiliaryAB needs both aux plates. An AuxB column without AuxA does not change the
             // type.
             if (_columnMap.FzAuxA > 0)
-                RecordingType |= _columnMap.FzAuxB > 0 ? RecordingType.AuxiliaryAB : RecordingType.AuxiliaryA;
+                RecordingType |= _columnMap.FzAuxB > 0 ? RecordingType.AuxDual : RecordingType.AuxSingle;
 
             // Formatted with one decimal using the invariant culture, so version 2 becomes "2.0"
             // whatever the machine locale.

@@ -259,7 +259,7 @@ namespace ELTENOR.ImportExport
 				       $"{(IsMatch ? (incID ? $"{MatchId}, " : (caps | block ? "Valid ID, " : "valid ID, ")) : "")}" +
 				       $"{RecordingDate.ToCompactString()}" +
 				       $"{(IsAthleteName ? ", " + AthleteName : "")}{(IsJumpTypeId ? ", " + JumpTypeId : "")}" +
-				       $"{(IsValid ? $", {SamplingFrequency}Hz, {RoundTo(Duration, 1)}s" : "")}" +
+				       $"{(IsValid ? $", {SamplingFrequency}Hz, {Duration.RoundTo(1)}s" : "")}" +
 				       $"{(block ? ">" : "")}";
 			}
 
@@ -268,7 +268,7 @@ namespace ELTENOR.ImportExport
 			public override string ToString() => GetInfo(true, true, true, false, null);
 
 			public bool IsMatch => MatchId != Guid.Empty;
-			public bool IsRecordingDate => IsRecent(RecordingDate);
+			public bool IsRecordingDate => RecordingDate.IsRecent();
 			public bool IsAthleteName => !AthleteName.IsEmptyOrWhiteSpace();
 			public bool IsAthleteId => AthleteId != Guid.Empty;
 			public bool IsJumpTypeId => !JumpTypeId.IsEmptyOrWhiteSpace();
@@ -344,7 +344,7 @@ namespace ELTENOR.ImportExport
 				if (IsRead)
 				{
 					info.Add($"{SamplingFrequency}Hz");
-					info.Add($"{RoundTo(Duration, 1)}s");
+					info.Add($"{Duration.RoundTo(1)}s");
 				}
 				if (IsMatched)
 				{
@@ -857,7 +857,7 @@ namespace ELTENOR.ImportExport
 					Trace?.TraceVerbose($"{TraceInput(input, order)} Read Item - {item.FullPath} - {item}");
 					// The progress count was set to unread files + 1, so subtracting 1 shows the
 					// real total.
-					scanUpdater?.Information($"Scanned CSV file {scanUpdater.ProgressValue + 1} of {scanUpdater.ProgressCount - 1} - {item.FullPath}", logged: ProgressLogged.Logged);
+					scanUpdater?.Information($"Scanned CSV file {scanUpdater.ProgressValue + 1} of {scanUpdater.ProgressCount - 1} - {item.FullPath}", logged: ProgressLogged.Yes);
 					startScan = false;
 				}
 
@@ -1023,7 +1023,7 @@ namespace ELTENOR.ImportExport
 							int c = chks.Count(t => !t.Item1.IsRead);
 							if (c > 0 && scanUpdater != null)
 							{
-								scanUpdater.Count($"Scanning {c} CSV file{(c == 1 ? "" : "s")}", c + 1, logged: ProgressLogged.Logged); // + 1 == Get 100%
+								scanUpdater.Count($"Scanning {c} CSV file{(c == 1 ? "" : "s")}", c + 1, logged: ProgressLogged.Yes); // + 1 == Get 100%
 							}
 
 							var matches = chks.Select(t => Tuple.Create(t.Item1, _Check(t.Item1, input, t.Item2, cancelChecker, scanUpdater))).Where(v => v.Item2 != null);
@@ -1059,11 +1059,11 @@ namespace ELTENOR.ImportExport
 								var s = scanUpdater.ProgressValue;
 								if (s == c)
 								{
-									scanUpdater.Information($"Scanned {c} CSV file{(c == 1 ? "" : "s")}", logged: ProgressLogged.Logged);
+									scanUpdater.Information($"Scanned {c} CSV file{(c == 1 ? "" : "s")}", logged: ProgressLogged.Yes);
 								}
 								else
 								{
-									scanUpdater.Information($"Scanned {s} of {c} CSV file{(c == 1 ? "" : "s")} before matching", logged: ProgressLogged.Logged);
+									scanUpdater.Information($"Scanned {s} of {c} CSV file{(c == 1 ? "" : "s")} before matching", logged: ProgressLogged.Yes);
 									// Stopping early leaves progress short of its count, so Sync
 									// is called to settle it.
 									scanUpdater.Sync();

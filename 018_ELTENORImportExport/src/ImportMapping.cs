@@ -64,12 +64,12 @@ namespace ELTENOR.ImportExport
         /// </summary>
         public bool IsNew { get { return IsSourceComplete && !IsExisting; } }
 
-        public ImportMapping(T srcObject, bool isSrcComplete, T existingObject = null)
+        public ImportMapping(T srcObject, bool isSrcComplete, T link = null)
         {
             SourceObject = srcObject;
             IsSourceComplete = isSrcComplete;
             // Assigned through the setter so the derived flags are raised from the start.
-            ExistingObject = existingObject;
+            ExistingObject = link;
         }
     }
 }

@@ -11,13 +11,13 @@ namespace ELTENOR.ImportExport
     {
         public JsonFile JsonFile { get; set; }
 
-        public EntitySourceType SourceType { get { return EntitySourceType.Network; } }
+        public EntitySourceType SourceType { get { return EntitySourceType.Master; } }
 
         public Locker Locker { get { return null; } }
 
         /// <summary>
         /// Resolves links found while deserializing by searching the lists already read from the
-        /// file; returns null until JsonFile is set, or for a null id, a part other than Self, or
+        /// file; returns null until JsonFile is set, or for a null id, a part other than Members, or
         /// an entity type it does not handle.
         /// </summary>
         public IEntity GetEntity(EntityId entityId, EntityPart copy, RegisterType register)
@@ -27,14 +27,14 @@ namespace ELTENOR.ImportExport
             
             // Only the entity itself is held in the file, so requests for other parts cannot be
             // answered here.
-            if (copy != EntityPart.Self)
+            if (copy != EntityPart.Members)
                 return null;
 
             switch (entityId.Entity)
             {
                 case EntityType.Recording:
                     return JsonFile?.Recordings?.FirstOrDefault(r => r.EntityId == entityId);
-                case EntityType.Jump:
+                case EntityType.Test:
                     return JsonFile?.Jumps?.FirstOrDefault(r => r.EntityId == entityId);
                 case EntityType.Athlete:
                     return JsonFile?.Athletes?.FirstOrDefault(r => r.EntityId == entityId);

@@ -35,7 +35,7 @@ namespace ELTENOR.ImportExport
                 
                 // A jump with no athlete link gets a new empty athlete, so every jump ends up
                 // linked to some athlete.
-                var athlete = jump.Athlete?.GetRecord(EntityPart.AthleteGraph, RegisterType.None) ?? new Athlete(Guid.NewGuid());
+                var athlete = jump.Athlete?.GetRecord(EntityPart.Embedded, RegisterType.No) ?? new Athlete(Guid.NewGuid());
                 
                 if (athlete.Id == Guid.Empty)
                     athlete.Id = Guid.NewGuid();
@@ -45,7 +45,7 @@ namespace ELTENOR.ImportExport
                 var jumpRecordingMapping = ImportMapping.FindRecordingMapping(jump.RecordingId, false);
                 // An already mapped recording is reused as is; otherwise the jump's own recording,
                 // or a new one, is used and may be given a fresh id.
-                var jumpRecording = (jumpRecordingMapping?.IsMapped == true ? jumpRecordingMapping.SourceObject : jump.Recording?.GetRecord(EntityPart.RecordingGraph, RegisterType.None) ?? new Recording(Guid.NewGuid()));
+                var jumpRecording = (jumpRecordingMapping?.IsMapped == true ? jumpRecordingMapping.SourceObject : jump.Recording?.GetRecord(EntityPart.Data, RegisterType.No) ?? new Recording(Guid.NewGuid()));
                 
                 if (jumpRecordingMapping?.IsMapped != true && jumpRecording.Id == Guid.Empty)
                     jumpRecording.Id = Guid.NewGuid();

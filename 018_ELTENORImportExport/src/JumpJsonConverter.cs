@@ -182,14 +182,14 @@ namespace ELTENOR.ImportExport
         }
 
         /// <summary>
-        /// The first trial's points start the recording data as body-mass acceleration. Later
+        /// The first trial's points start the recording data as dual vertical force. Later
         /// trials only append the points that lie past the current end.
         /// </summary>
         private void _AddPointsToRecording(ISampleList<SamplePoint> points, ref RecordingData recordingData)
         {
             if (recordingData == null)
             {
-                recordingData = new RecordingData(RecordingType.BodyMass, RecordingOutput.Acceleration, points);
+                recordingData = new RecordingData(RecordingType.Dual, RecordingOutput.ForceZ, points);
                 return;
             }
 

@@ -114,7 +114,7 @@ namespace ELTENOR.ImportExport
 
             // The athlete is written as its header record, not as the full entity.
             if (Output.HasFlag(JumpMetadataJsonOutput.JumpAthlete) && (instance.JumpAthlete != null))
-                writer.SerializeProperty("JumpAthlete", instance.JumpAthlete.GetRecord(EntityPart.Header), serializer);
+                writer.SerializeProperty("JumpAthlete", instance.JumpAthlete.GetRecord(EntityPart.Members, RegisterType.No), serializer);
 
             if (Output.HasFlag(JumpMetadataJsonOutput.JumpAttributes) && (instance.Attributes != null) && (instance.Attributes.Count > 0))
                 writer.SerializeProperty("Attributes", instance.Attributes, serializer);

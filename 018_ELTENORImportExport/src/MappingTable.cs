@@ -146,7 +146,7 @@ public class MappingTable
         if (mapping.IsNew)
         {
             // We have to create the target mapping
-            Athlete new_athlete = mapping.SourceObject.CopyRecord((EntityPart.All & ~EntityPart.DataFile));
+            Athlete new_athlete = mapping.SourceObject.CopyRecord(EntityParts.All);
 
             // This is required to ensure the new target has a unique id.
             new_athlete.Id = Guid.NewGuid();
@@ -241,7 +241,7 @@ public class MappingTable
         if (mapping.IsNew)
         {
             // We have to create the target recording
-            Recording new_recording = mapping.SourceObject.CopyRecord((EntityPart.All & ~EntityPart.DataFile));
+            Recording new_recording = mapping.SourceObject.CopyRecord(EntityParts.All);
 
             // This is required to ensure the new target has a unique id.
             new_recording.Id = Guid.NewGuid();
@@ -566,15 +566,15 @@ public class MappingTable
                                                      && newAthletes)
             {
                 AthleteAttributes.Add(new Attribute(
-                                    options.AthleteAttributeType.CopyRecord((EntityPart.All & ~EntityPart.DataFile)),
-                                    options.AthleteAttributeValue.CopyRecord((EntityPart.All & ~EntityPart.DataFile))));
+                                    options.AthleteAttributeType.CopyRecord(EntityParts.All),
+                                    options.AthleteAttributeValue.CopyRecord(EntityParts.All)));
             }
 
             if (options.TestAttributeType != null && options.TestAttributeValue != null)
             {
                 TestAttributes.Add(new Attribute(
-                                    options.TestAttributeType.CopyRecord((EntityPart.All & ~EntityPart.DataFile)),
-                                    options.TestAttributeValue.CopyRecord((EntityPart.All & ~EntityPart.DataFile))));
+                                    options.TestAttributeType.CopyRecord(EntityParts.All),
+                                    options.TestAttributeValue.CopyRecord(EntityParts.All)));
             }
         }
         catch (Exception e)
@@ -630,7 +630,7 @@ public class MappingTable
                 ?? throw new ImportException("Mapped " + ModelResources.EntityType.Recording.Lower + " not found");
 
             // Clone the original through source .jumps
-            Jump new_jump = srcJump.DuplicateJump(deletePoints:true, writeLoadData:true);
+            Jump new_jump = srcJump.DuplicateJump(newIds:true, newTrials:true);
 
             // Update our destination links
             new_jump.Recording = mapped_recording.GetEntityLink();

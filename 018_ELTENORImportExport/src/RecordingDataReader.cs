@@ -44,11 +44,11 @@ namespace ELTENOR.ImportExport
         public string Type { get { return _dataReader?.Type; } }
         public string Version { get { return _dataReader?.Version; } }
         /// <summary>
-        /// Without a successful ReadHeader these fall back to Normal and Spikes, the strings to
+        /// Without a successful ReadHeader these fall back to None, the strings to
         /// null, and IsValid to false.
         /// </summary>
-        public RecordingType RecordingType { get { return _dataReader?.RecordingType ?? RecordingType.Normal; } }
-        public RecordingOutput RecordingOutput { get { return _dataReader?.RecordingOutput ?? RecordingOutput.Spikes; } }
+        public RecordingType RecordingType { get { return _dataReader?.RecordingType ?? RecordingType.None; } }
+        public RecordingOutput RecordingOutput { get { return _dataReader?.RecordingOutput ?? RecordingOutput.None; } }
         public RecordingMetadata Metadata { get { return _dataReader?.Metadata; } }
 
         public bool IsValid { get { return _dataReader?.IsValid ?? false; } }

@@ -7,16 +7,6 @@ using ELTENOR.Library;
 namespace ELTENOR.ImportExport
 {
     /// <summary>
-    /// Output options for JSON trial converter
-    /// </summary>
-    public enum TrialJsonOutput
-    {
-        DataPoints = 0x0001,
-        Results = 0x0002,
-        All = 0xFFFF,
-    }
-
-    /// <summary>
     /// Writes a Trial as JSON. Reading throws, so trials are only rebuilt through
     /// JumpJsonConverter, which parses each trial object itself.
     /// </summary>

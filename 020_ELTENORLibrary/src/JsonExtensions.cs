@@ -44,11 +44,23 @@ namespace ELTENOR.Library
             if (value.Type == JTokenType.Integer)
             {
                 object number = Enum.ToObject(typeof(T), value.Value<long>());
-                return Enum.IsDefined(typeof(T), number) ? (T)number : def;
+                return IsMember((T)number) ? (T)number : def;
             }
-            if (value.Type == JTokenType.String && Enum.TryParse(value.Value<string>(), ignoreCase, out T result) && Enum.IsDefined(typeof(T), result))
+            if (value.Type == JTokenType.String && Enum.TryParse(value.Value<string>(), ignoreCase, out T result) && IsMember(result))
                 return result;
             return def;
+        }
+
+        /// <summary>
+        /// A declared member, or for a [Flags] enum a combination of declared members (whose name
+        /// then reads "A, B" rather than a number).
+        /// </summary>
+        private static bool IsMember<T>(T value) where T : struct
+        {
+            if (Enum.IsDefined(typeof(T), value))
+                return true;
+            string text = value.ToString();
+            return typeof(T).IsDefined(typeof(FlagsAttribute), false) && !char.IsDigit(text[0]) && text[0] != '-';
         }
     }
 }

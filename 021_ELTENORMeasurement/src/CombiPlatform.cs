@@ -344,7 +344,7 @@ namespace ELTENOR.Measurement
             }
         }
 
-        private void _OnChildStatusUpdated(object sender, Platform.StatusUpdatedEventArgs e)
+        private void _OnChildStatusUpdated(object sender, global::ELTENOR.Platform.StatusUpdatedEventArgs e)
         {
             var platform = _FindChildPlatform(sender);
 

@@ -414,13 +414,13 @@ namespace ELTENOR.Measurement
             _type = FileTypeEnum.Import;
             // Import files always take the platform count from the import reader's options and are
             // treated as vertical force only.
-            _SetPlatformCount(reader.Options.PlatformCount, RecordingType.VerticalGrf, RecordingOutput.VerticalForce);
+            _SetPlatformCount(reader.Options.PlatformCount, RecordingType.Dual, RecordingOutput.ForceZ);
             _recordingDate = reader.RecordingDate;
             _bodyMass = reader.BodyMass;
             SamplingFrequency = reader.SamplingFrequency;
             return true;
         }
-        private void _SetPlatformCount(int count, RecordingType platType = RecordingType.VerticalGrf, RecordingOutput platOutput = RecordingOutput.VerticalForce)
+        private void _SetPlatformCount(int count, RecordingType platType = RecordingType.Dual, RecordingOutput platOutput = RecordingOutput.ForceZ)
         {
             if (count < 1)
                 count = 1;
@@ -543,7 +543,7 @@ namespace ELTENOR.Measurement
         {
             if (_type == FileTypeEnum.Unknown)
                 return;
-            _SetPlatformCount(Options.PlatformCount, RecordingType.VerticalGrf, RecordingOutput.VerticalForce);
+            _SetPlatformCount(Options.PlatformCount, RecordingType.Dual, RecordingOutput.ForceZ);
         }
 
         /// <summary>
@@ -682,13 +682,13 @@ namespace ELTENOR.Measurement
                     if (TimeColumn < 0)
                         return type;
                     if (FzLeftColumn >= 0 && FzRightColumn >= 0)
-                        type = RecordingType.VerticalGrf;
+                        type = RecordingType.Dual;
                     else if (FzColumn >= 0)
-                        type |= RecordingType.VerticalRecording;
+                        type |= RecordingType.Single;
                     // A stiffness flag is added only when the auxiliary column index is above
                     // zero, and auxiliary B is reported only together with auxiliary A.
                     if (FzAuxA > 0)
-                        type |= FzAuxB > 0 ? RecordingType.StiffnessAuxB : RecordingType.StiffnessAuxA;
+                        type |= FzAuxB > 0 ? RecordingType.AuxDual : RecordingType.AuxSingle;
                     return type;
                 }
             }
@@ -702,15 +702,15 @@ namespace ELTENOR.Measurement
                     // Each output flag is set when either the left or the right column for that
                     // quantity is present.
                     if (FzLeftColumn >= 0 || FzRightColumn >= 0 || FzColumn >= 0)
-                        output |= RecordingOutput.VerticalForce;
+                        output |= RecordingOutput.ForceZ;
                     if (XLeftColumn >=0 || XRightColumn >= 0)
-                        output |= RecordingOutput.HorizontalForceX;
+                        output |= RecordingOutput.ForceX;
                     if (YLeftColumn >= 0 || YRightColumn >= 0)
-                        output |= RecordingOutput.HorizontalForceY;
+                        output |= RecordingOutput.ForceY;
                     if (COPXLeftColumn >= 0 || COPXRightColumn >= 0)
-                        output |= RecordingOutput.CopXExcursion;
+                        output |= RecordingOutput.CentreOfPressureX;
                     if (COPYLeftColumn >= 0 || COPYRightColumn >= 0)
-                        output |= RecordingOutput.CopYExcursion;
+                        output |= RecordingOutput.CentreOfPressureY;
                     return output;
                 }
             }

@@ -649,7 +649,7 @@ namespace ELTENOR.Measurement
         /// </summary>
         public RecordingOutput Output
         {
-            get { return RecordingOutput.Raw; }
+            get { return RecordingOutput.ForceComponents; }
             set { }
         }
 
@@ -658,7 +658,7 @@ namespace ELTENOR.Measurement
         /// </summary>
         public RecordingOutput MinimumRequiredOutput
         {
-            get { return RecordingOutput.Raw; }
+            get { return RecordingOutput.ForceComponents; }
             set { }
         }
 

@@ -30,7 +30,7 @@ namespace ELTENOR.Measurement
         /// Defaults to recording every output aspect; nothing here checks it against
         /// MinimumRequiredOutput.
         /// </summary>
-        private RecordingOutput _output = RecordingOutput.All; 
+        private RecordingOutput _output = RecordingOutputs.All; 
         private RecordingOutput _minimumRequiredOutput;
         /// <summary>
         /// Only ClearPlatforms and AddPlatform change this list, so PlatformCount and Platforms

@@ -59,7 +59,7 @@ namespace ELTENOR.Measurement
 
 			for( int p = 0; p < count; p++ )
 			{
-				AddPlatform( new PlatformInfo( PlatformTitle + " " + (p + 1), "0", "ShimPlatform", RecordingType.FlowTotal, RecordingOutput.ALL, null ) );
+				AddPlatform( new PlatformInfo( PlatformTitle + " " + (p + 1), "0", "ShimPlatform", RecordingType.Single, RecordingOutputs.All, null ) );
 			}
 		}
 

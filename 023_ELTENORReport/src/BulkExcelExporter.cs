@@ -183,7 +183,7 @@ namespace ELTENOR.Report
                         _setJumpResults(expData, i, ref y, ref x);
                     }
                     // Progress stays below 1.0 inside the loop and reaches 1.0 only after saving.
-                    subProgress?.UpdateProgress(i / (double)exportJumps.Count);
+                    subProgress?.UpdateProgress(i / (double)exportJumps.Count, "Generating report file...");
                 }
                 catch (Exception ex)
                 {
@@ -420,10 +420,10 @@ namespace ELTENOR.Report
                 {
                     _excelDoc.SetCellStyle(r, c, _asymResultCellStyle); // asymmetry is always a percentage
                 }
-                else if (result.ResultDefinition?.ResultFormatDPs(ResultLimb.NA) >= 0)
+                else if (result.ResultDefinition?.ResultFormatDPs(ResultLimb.None) >= 0)
                 {
                     SpreadsheetLight.SLStyle style = _defCellStyle.Clone();
-                    style.FormatCode = _NumberFormat((int)result.ResultDefinition.ResultFormatDPs(ResultLimb.NA));
+                    style.FormatCode = _NumberFormat((int)result.ResultDefinition.ResultFormatDPs(ResultLimb.None));
                     _excelDoc.SetCellStyle(r, c, style);
                 }
             }
@@ -481,10 +481,10 @@ namespace ELTENOR.Report
             // work out whether we are doing left/right or not and build the field list accordingly
             switch (_exportOptions.ExportTrial)
             {
-                case ExportTrial.KeyTrial:
-                case ExportTrial.BestTrial:
-                case ExportTrial.MeanTrial:
-                case ExportTrial.MedianTrial:
+                case ExportTrial.MaxOfKeyResult:
+                case ExportTrial.MinOfKeyResult:
+                case ExportTrial.MaxResult:
+                case ExportTrial.MinResult:
                 case ExportTrial.AllTrialsFlat:
                     return null;    // for key and optimum trials there is no sub-header
                 case ExportTrial.AllTrials:
@@ -497,7 +497,7 @@ namespace ELTENOR.Report
                     }
                     else
                     {
-                        _appendAllTrialSubHeaders(ResultLimb.NA, data, rtn);
+                        _appendAllTrialSubHeaders(ResultLimb.None, data, rtn);
                     }
                     return rtn;
                 default:

@@ -120,7 +120,7 @@ namespace ELTENOR.Report
         {
             // This is true only when every jump's type allows a single limb. In that case left and
             // right trials are laid out as separate groups.
-            this.IsSingleLimbJump = !jumps.Exists(j => j.JumpType.PossibleLimb != PossibleLimbs.Single);
+            this.IsSingleLimbJump = !jumps.Exists(j => j.JumpType.PossibleLimb != PossibleLimbs.LeftRight);
 
             // Repeats are exported individually only when the option is set and every jump is a
             // repeat test. Otherwise each trial takes one row.
@@ -134,7 +134,7 @@ namespace ELTENOR.Report
                 {
                     var jump = new ExportJump(jumps[i]);
 
-                    var jumpWithResults = await db.GetJumpWithResultsAsync(jumps[i].Id, RegisterType.Register3);
+                    var jumpWithResults = await db.GetJumpWithResultsAsync(jumps[i].Id, RegisterType.Valid);
 
                     this._AddExportTrials(jumpWithResults.Trials, jump);
 
@@ -147,7 +147,7 @@ namespace ELTENOR.Report
                     throw new BulkExcelExportException($"Failure exporting test {jumps[i].FullName} - {e.Message}");
                 }
 
-                progress?.UpdateProgress((double)i / jumps.Count);
+                progress?.UpdateProgress((double)i / jumps.Count, "Loading and analysing tests...");
 
                 // Cancellation is checked after each jump, so the current jump finishes first.
                 // Offsets are still set up for the jumps already added.
@@ -162,7 +162,7 @@ namespace ELTENOR.Report
             // after the loop.
             this._SetupOffsets();
 
-            progress?.UpdateProgress(1);
+            progress?.UpdateProgress(1, "Loading and analysing tests...");
         }
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace ELTENOR.Report
         {
             // NotApplicable shares the left lists, so double-limb exports use only one set of
             // offsets.
-            if (trialLimb == ResultLimb.NotApplicable || trialLimb == ResultLimb.LeftLimb)
+            if (trialLimb == ResultLimb.None || trialLimb == ResultLimb.Left)
             {
                 this.MaxTrialCount = Math.Max(this.MaxTrialCount, limbTrialIdx + 1);
 
@@ -186,7 +186,7 @@ namespace ELTENOR.Report
 
                 this.MaxRepeatsPerTrial[limbTrialIdx] = Math.Max(this.MaxRepeatsPerTrial[limbTrialIdx], repeatCount);
             }
-            else if (trialLimb == ResultLimb.RightLimb)
+            else if (trialLimb == ResultLimb.Right)
             {
                 this.MaxRightTrialCount = Math.Max(this.MaxRightTrialCount, limbTrialIdx + 1);
 
@@ -275,13 +275,13 @@ namespace ELTENOR.Report
 
                 // Left trials and all trials of double-limb jumps use the left or shared lists.
                 // Only right trials of single-limb jumps go to the right lists.
-                if (!IsSingleLimbJump || trial.Limb == ResultLimb.LeftLimb)
+                if (!IsSingleLimbJump || trial.Limb == ResultLimb.Left)
                 {
-                    _UpdateTrialInfo(IsSingleLimbJump ? trial.Limb : ResultLimb.NotApplicable, trialIdx++, limbTrialIdx++, numRepeats, jump);
+                    _UpdateTrialInfo(IsSingleLimbJump ? trial.Limb : ResultLimb.None, trialIdx++, limbTrialIdx++, numRepeats, jump);
                 }
                 else
                 {
-                    _UpdateTrialInfo(ResultLimb.RightLimb, trialIdx++, rightLimbTrialIdx++, numRepeats, jump);
+                    _UpdateTrialInfo(ResultLimb.Right, trialIdx++, rightLimbTrialIdx++, numRepeats, jump);
                 }
             }
 
@@ -290,10 +290,10 @@ namespace ELTENOR.Report
             {
                 // For single-limb jumps each result type is emitted twice, once per limb, so each
                 // limb gets its own average, SD and CV.
-                _AppendSingleResultSet(trials, j, this.IsSingleLimbJump ? ResultLimb.LeftLimb : ResultLimb.NotApplicable, jump);
+                _AppendSingleResultSet(trials, j, this.IsSingleLimbJump ? ResultLimb.Left : ResultLimb.None, jump);
                 if (this.IsSingleLimbJump)
                 {
-                    _AppendSingleResultSet(trials, j, ResultLimb.RightLimb, jump);
+                    _AppendSingleResultSet(trials, j, ResultLimb.Right, jump);
                 }
             }
         }
@@ -308,7 +308,7 @@ namespace ELTENOR.Report
             {
                 // trialIdx still advances for skipped trials, so it stays the trial's position
                 // within the whole jump, matching the index used in _UpdateTrialInfo.
-                if (limb == ResultLimb.NotApplicable || trial.Limb == limb)
+                if (limb == ResultLimb.None || trial.Limb == limb)
                 {
                     _AppendTrialResult(trial, trialIdx, exportResultTerm, exportResultIdx, limb, jump, values);
                 }
@@ -332,7 +332,7 @@ namespace ELTENOR.Report
             jump.AddResult(new EvaluationResult(exportResultTerm, sd), limb, exportResultIdx, trialIdx: -2);
             // The CV row uses the percent term rather than the exported term, since its unit
             // differs.
-            jump.AddResult(new EvaluationResult(Result.PERCENT, limb, cv), limb, exportResultIdx, trialIdx: -3);
+            jump.AddResult(new EvaluationResult(Result.COV, limb, cv), limb, exportResultIdx, trialIdx: -3);
 
             return avg;
         }
@@ -383,7 +383,7 @@ namespace ELTENOR.Report
         private void _AddMinMaxResults(IEnumerable<Trial> trials, Func<double, double, double> aggFunc, ExportJump jump)
         {
             // Min/max export gives every jump one row at trial 0, with no repeats or limbs.
-            this._UpdateTrialInfo(ResultLimb.NotApplicable, 0, 0, 1, jump);
+            this._UpdateTrialInfo(ResultLimb.None, 0, 0, 1, jump);
 
             for (int resTypeIdx = 0; resTypeIdx < _exportOptions.ExportResults.Count; resTypeIdx++)
             {
@@ -405,7 +405,7 @@ namespace ELTENOR.Report
 
                 if (initResult)
                 {
-                    jump.AddResult(new EvaluationResult(exportResultTerm, aggregateResult), ResultLimb.NotApplicable, resTypeIdx, 0);
+                    jump.AddResult(new EvaluationResult(exportResultTerm, aggregateResult), ResultLimb.None, resTypeIdx, 0);
                 }
             }
         }
@@ -414,7 +414,7 @@ namespace ELTENOR.Report
         {
             // The single row is registered even when no key trial is found, so the layout stays
             // the same for every jump.
-            this._UpdateTrialInfo(ResultLimb.NotApplicable, 0, 0, 1, jump);
+            this._UpdateTrialInfo(ResultLimb.None, 0, 0, 1, jump);
 
             // Find the key result for the export (max or min of the result specified in _exportOptions.ExportKeyResult)
             Trial keyTrial = _FindKeyResultTrial(trials, compareFunc);
@@ -431,7 +431,7 @@ namespace ELTENOR.Report
                 EvaluationResult keyTrialResult = keyTrial.ResultContainer.FindResult(_exportOptions.ExportResults[resTypeIdx]);
                 if (keyTrialResult != null)
                 {
-                    jump.AddResult(keyTrialResult, ResultLimb.NotApplicable, resTypeIdx, 0);
+                    jump.AddResult(keyTrialResult, ResultLimb.None, resTypeIdx, 0);
                 }
             }
         }

@@ -101,7 +101,7 @@ namespace ELTENOR.Report
             {
                 // Trial summary result
                 // Use the limb data end offset to ensure the left and right leg data is kept separate
-                int trialOffset = (res.TrialLimb == ResultLimb.RightLimb) ? this._rightTrialDataEndOffset : this._trialDataEndOffset;
+                int trialOffset = (res.TrialLimb == ResultLimb.Right) ? this._rightTrialDataEndOffset : this._trialDataEndOffset;
                 // -TrialIdx - 1 maps the summary indexes -1, -2, -3 to 0, 1, 2 past the data end.
                 // E.g. a data end of 6 puts the average at 6, SD at 7 and CV at 8 within the
                 // block.
@@ -162,7 +162,7 @@ namespace ELTENOR.Report
                 int leftTrialIdx = 0, rightTrialIdx = 0;
                 for (int i = 0; i < this.TrialRepeats.Count; i++)
                 {
-                    this.TrialOffsets.Add((this.Jump.Trials[i].Limb == ResultLimb.LeftLimb) ? data.TrialOffsets[leftTrialIdx++] : data.RightTrialOffsets[rightTrialIdx++]);
+                    this.TrialOffsets.Add((this.Jump.Trials[i].Limb == ResultLimb.Left) ? data.TrialOffsets[leftTrialIdx++] : data.RightTrialOffsets[rightTrialIdx++]);
                 }
 
                 this._rightTrialDataEndOffset = data.RightTrialDataEndOffset;

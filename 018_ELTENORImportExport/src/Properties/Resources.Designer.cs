@@ -48,7 +48,7 @@ namespace ELTENOR.ImportExport.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to ELTENOR version 2.07 - .
+        ///   Looks up a localized string similar to Imported from archive {0} ({1}).
         /// </summary>
         public static string COMMENT_ARCHIVE_IMPORT {
             get {
@@ -57,7 +57,7 @@ namespace ELTENOR.ImportExport.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to (Last).
+        ///   Looks up a localized string similar to  and .
         /// </summary>
         public static string JOINER_LAST {
             get {
@@ -66,7 +66,7 @@ namespace ELTENOR.ImportExport.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to (Middle).
+        ///   Looks up a localized string similar to , .
         /// </summary>
         public static string JOINER_MIDDLE {
             get {
@@ -75,7 +75,7 @@ namespace ELTENOR.ImportExport.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Imported {0}.
+        ///   Looks up a localized string similar to Athlete import complete.
         /// </summary>
         public static string MSG_IMPORT_ATHLETE_COMPLETE {
             get {
@@ -93,7 +93,7 @@ namespace ELTENOR.ImportExport.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Imported {0} {1}{2}.
+        ///   Looks up a localized string similar to Test import complete.
         /// </summary>
         public static string MSG_IMPORT_JUMPS_COMPLETE {
             get {
@@ -102,7 +102,7 @@ namespace ELTENOR.ImportExport.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Importing {0} {1}{2}....
+        ///   Looks up a localized string similar to Importing {0} recorded {1}....
         /// </summary>
         public static string MSG_IMPORT_JUMPS_PROGRESS {
             get {

@@ -57,7 +57,7 @@ namespace ELTENOR.Measurement.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to DataSourceDescription.xml.
+        ///   Looks up a localized string similar to {0} file {1}.
         /// </summary>
         public static string DATA_SOURCE_DESCRIPTION_FILE {
             get {
