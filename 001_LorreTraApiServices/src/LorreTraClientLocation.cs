@@ -82,10 +82,10 @@ namespace LorreTra.ApiServices
 		{
 			var uri = ClientLocation.Type switch
 			{
-				ClientLocationType.CloudTest => GetOnlineDataUri(),
-				ClientLocationType.CloudDevelopment => GetOnlineDataUri(),
-				ClientLocationType.CloudProduction => GetOnlineDataUri(),
-				ClientLocationType.CloudCustom => ProcessUri(ClientLocation.Server),
+				ClientLocationType.StagingWebService => GetOnlineDataUri(),
+				ClientLocationType.DevelopmentWebService => GetOnlineDataUri(),
+				ClientLocationType.WebService => GetOnlineDataUri(),
+				ClientLocationType.CustomerWebService => ProcessUri(ClientLocation.Server),
 				_ => (string) null
 			};
 			// Trace may be null, so logging is optional and never stops the uri being returned.

@@ -9,7 +9,43 @@ using System.Windows.Threading;
 namespace ELTENOR.WPFLibrary
 {
     /// <summary>
-    /// Receives the dragged item, the drop target item, and their source and destination indexes.
+    /// Base of the view models: BindableBase's notifying setters, plus a one-time Unlink on
+    /// Dispose where a view model detaches the handlers it registered.
     /// </summary>
-    public delegate void ListReorderDropCommandExecuted<T>(T src, T dest, int sidx, int didx);
+    public abstract class BaseViewModel : BindableBase, System.IDisposable
+    {
+        protected bool IsUnlinked { get; private set; }
+
+        protected bool IsDisposed { get; private set; }
+
+        /// <summary>
+        /// Detaches what the view model linked; called once, from the first Dispose.
+        /// </summary>
+        protected virtual void Unlink()
+        {
+        }
+
+        /// <summary>
+        /// IsUnlinked is set before Unlink runs, so handlers still firing during it can see it.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+            if (!IsDisposed)
+            {
+                if (disposing)
+                {
+                    IsUnlinked = true;
+
+                    Unlink();
+                }
+
+                IsDisposed = true;
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+        }
+    }
 }

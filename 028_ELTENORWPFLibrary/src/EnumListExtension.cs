@@ -158,7 +158,7 @@ namespace ELTENOR.WPFLibrary
 		protected override string OnGetItemValue(object value)
 		{
 			// Prefix "bird." turns bird.peacock into "peacock".
-			return value.ToValueString(Prefix);
+			return ((Enum)value).ToValueString(Prefix);
 		}
 	}
 }

@@ -16,7 +16,7 @@ namespace ELTENOR.WPFLibrary
         public Style WarningStyle { get; set; }
         public Style ErrorStyle { get; set; }
         public Style CancelStyle { get; set; }
-        public ProgressState DefaultState { get; set; } = ProgressState.Idle;
+        public ProgressState DefaultState { get; set; } = ProgressState.None;
 
         /// <summary>
         /// Every state falls back to NoneStyle. Warning and Cancel try ErrorStyle first, so a
@@ -28,16 +28,16 @@ namespace ELTENOR.WPFLibrary
             var state = value == null || value == DependencyProperty.UnsetValue ? DefaultState : (ProgressState)value;
             switch (state)
             {
-                case ProgressState.Queued:
-                case ProgressState.Starting:
-                case ProgressState.Ongoing: return ActiveStyle ?? NoneStyle;
-                case ProgressState.Stopped:
+                case ProgressState.Pending:
+                case ProgressState.Active:
+                case ProgressState.Continue: return ActiveStyle ?? NoneStyle;
+                case ProgressState.Done:
                 case ProgressState.Stopping: return DoneStyle ?? NoneStyle;
                 case ProgressState.Success: return SuccessStyle ?? NoneStyle;
                 case ProgressState.Warning: return WarningStyle ?? ErrorStyle ?? NoneStyle;
                 case ProgressState.Error: return ErrorStyle ?? NoneStyle;
                 case ProgressState.Cancel: return CancelStyle ?? ErrorStyle ?? NoneStyle;
-                case ProgressState.Idle: return NoneStyle;
+                case ProgressState.None: return NoneStyle;
                 default: return NoneStyle;
             }
         }

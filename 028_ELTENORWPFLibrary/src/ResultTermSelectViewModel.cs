@@ -36,21 +36,22 @@ namespace ELTENOR.WPFLibrary {
 
             const ResultLimb limbLeft = ResultLimb.Left;
             const ResultLimb limbRight = ResultLimb.Right;
-            const ResultLimb limbCombined = ResultLimb.Combined;
-            const ResultLimb limbInvalid = ResultLimb.Invalid;
+            const ResultLimb limbCombined = ResultLimb.Both;
+            const ResultLimb limbInvalid = ResultLimb.None;
 
             ResultGroup[] sampleGroups = new ResultGroup[] {
-                ResultGroup.JumpProperties,
-                ResultGroup.ForceProfileEvents,
-                ResultGroup.ForceProperties,
-                ResultGroup.PowerProfileEvents,
-                ResultGroup.PowerProperties,
-                ResultGroup.VelocityProfileEvents,
-                ResultGroup.VelocityProperties,
-                ResultGroup.JumpHeights,
-                ResultGroup.ContactProperties,
-                ResultGroup.EccentricProperties,
-                ResultGroup.ConcentricProperties,
+                ResultGroup.GENERAL,
+                ResultGroup.TAKEOFF,
+                ResultGroup.REBOUND,
+                ResultGroup.LANDING,
+                ResultGroup.BALANCE,
+                ResultGroup.FUNCTIONAL,
+                ResultGroup.BEST_HOP,
+                ResultGroup.BEST_N_HOPS,
+                ResultGroup.FATIGUE,
+                ResultGroup.EIS_PHASES,
+                ResultGroup.EIS_VARIABLES,
+                ResultGroup.NONE,
             };
 
             // The nesting order sets the ranking: limb is outermost, then group, then jump state.

@@ -15,11 +15,11 @@ namespace ELTENOR.WPFLibrary
         /// <summary>
         /// UpperLevel
         /// </summary>
-        public TimeSpanCompareLevel UpperLevel { get; set; } = TimeSpanCompareLevel.Hours;
+        public TimeSpanCompareLevel UpperLevel { get; set; } = TimeSpanCompareLevel.Hour;
         /// <summary>
         /// LowerLevel
         /// </summary>
-        public TimeSpanCompareLevel LowerLevel { get; set; } = TimeSpanCompareLevel.Minutes;
+        public TimeSpanCompareLevel LowerLevel { get; set; } = TimeSpanCompareLevel.Minute;
 
         /// <summary>
         /// Convert

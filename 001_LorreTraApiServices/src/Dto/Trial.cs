@@ -4,6 +4,7 @@ namespace LorreTra.ApiServices.Dto
     using System.Collections.Generic;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Converters;
+    using ELTENOR.Model;
     using ELTENOR.Sample;
 
     /// <summary>

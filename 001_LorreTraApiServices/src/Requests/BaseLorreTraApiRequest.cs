@@ -46,10 +46,9 @@ namespace LorreTra.ApiServices.Requests
             // actions can refer to it.
             var embedded = extract != null ? extract(dto, flags, value) : null;
 
-            // The parts mask marks which metadata fields the action carries, so these four must
-            // stay in step with the values passed.
-            var action = new ClientActionResult(value.EntityId, UpdateType.Replaced, value, Tag.FromString(dto?.ETag), dto?.LastModified, dto?.Created,
-                    EntityId.FromValue(value.Entity, dto?.LegacyId), null, EntityPart.ETag | EntityPart.LastModified | EntityPart.Created | EntityPart.LegacyId);
+            // The Members part marks that the action carries the tag, times and legacy id passed.
+            var action = new ClientActionResult(value.EntityId, UpdateType.Modified, value, Tag.FromString(dto?.ETag), dto?.LastModified, dto?.Created,
+                    EntityId.FromValue(value.Entity, dto?.LegacyId), null, EntityPart.Members, true);
 
             // Embedded actions are attached only when the extractor returned a list; an empty list
             // still creates the collection.

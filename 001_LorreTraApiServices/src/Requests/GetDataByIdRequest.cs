@@ -36,7 +36,7 @@ namespace LorreTra.ApiServices.Requests
         /// </summary>
         public override async Task<ClientResult<TResult>> ExecuteAsync()
         {
-            using (var updater = Updater?.SnapshotCount($"Performing {Info}", 1, null, ProgressLogged.None))
+            using (var updater = Updater?.SnapshotCount($"Performing {Info}", 1, null, ProgressLogged.No))
             {
                 try
                 {
@@ -50,7 +50,7 @@ namespace LorreTra.ApiServices.Requests
                     result.ThrowIfErrorOrNoValue();
 
                     // The progress state follows the result type, with OK used as the fallback.
-                    updater?.Value($"Performed {Info}", explicitState: result.Result.ToProgressState(ProgressState.OK));
+                    updater?.Value($"Performed {Info}", progressState: result.Result.ToProgressState(ProgressState.Success));
 
                     return result;
                 }

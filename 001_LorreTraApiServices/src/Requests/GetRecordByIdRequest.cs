@@ -42,10 +42,10 @@ namespace LorreTra.ApiServices.Requests
 
                     // The returned action must not be null; a null would be caught below and
                     // reported as a failure.
-                    updater?.Value($"Performed {Info}", explicitState: action.ResultType.ToProgressState(ProgressState.OK));
+                    updater?.Value($"Performed {Info}", progressState: action.ResultType.ToProgressState(ProgressState.Success));
 
                     // Success is always wrapped as Complete whatever the action's own result type.
-                    return new ClientResult<ClientActionResult>(action, ClientResultType.Complete);
+                    return new ClientResult<ClientActionResult>(action, ClientResultType.Ok);
                 }
                 catch (Exception ex)
                 {

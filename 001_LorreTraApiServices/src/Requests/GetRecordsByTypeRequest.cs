@@ -36,9 +36,9 @@ namespace LorreTra.ApiServices.Requests
 
                     // The progress state is taken from the transfer's own result; the result is
                     // still returned as Complete.
-                    updater?.Value($"Performed {Info}", explicitState: tx.Result.Result.ToProgressState(ProgressState.OK));
+                    updater?.Value($"Performed {Info}", progressState: tx.Result.Result.ToProgressState(ProgressState.Success));
 
-                    return new ClientResult<ClientTransferResult>(tx, ClientResultType.Complete);
+                    return new ClientResult<ClientTransferResult>(tx, ClientResultType.Ok);
                 }
                 catch (Exception ex)
                 {

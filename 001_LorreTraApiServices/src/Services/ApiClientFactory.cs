@@ -56,6 +56,9 @@ namespace LorreTra.ApiServices.Services
 				handler.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
 			}
 
+			// Set for a customer's own data server (e.g. a LOCALHOST one with its own certificate).
+			if (ignoreCertificateValidationFailures && IgnoreCertificateValidationFailures) handler.ServerCertificateCustomValidationCallback = (message, certificate, chain, errors) => true;
+
 			// The client owns the handler and disposes it with itself.
 			var client = new HttpClient(handler, true);
 

@@ -3,6 +3,7 @@ using LorreTra.ClientModel.Interfaces;
 using Newtonsoft.Json;
 using ELTENOR.Library;
 using ELTENOR.Library.Interfaces;
+using JetBrains.Annotations;
 using Serilog;
 using System;
 using System.Collections.Concurrent;
@@ -22,6 +23,11 @@ namespace LorreTra.ApiServices.Services
    {
       private readonly ELTENOR.Library.TraceSource Trace = ApiTrace.Source;
       private readonly ISettings               _settings;
+
+      /// <summary>
+      /// Setting that holds a config address to use in place of the fixed ones.
+      /// </summary>
+      public const string CONFIG_URI_SETTING = "ApiConfigUri";
 
       private Task _productionSetupTask;
       private Task _stagingSetupTask;
@@ -89,9 +95,9 @@ namespace LorreTra.ApiServices.Services
 
          // With an initial location, only that location is fetched and the others get a completed
          // task, which EnsureConfigAsync treats as needing a fresh fetch.
-         _productionSetupTask = (initialLocation.HasValue && initialLocation != ClientLocationType.Production) ? Task.CompletedTask : SetupApiConfigAsync(ClientLocationType.Production);
-         _stagingSetupTask    = (initialLocation.HasValue && initialLocation != ClientLocationType.Staging)    ? Task.CompletedTask : SetupApiConfigAsync(ClientLocationType.Staging);
-         _devSetupTask        = (initialLocation.HasValue && initialLocation != ClientLocationType.Dev)        ? Task.CompletedTask : SetupApiConfigAsync(ClientLocationType.Dev);
+         _productionSetupTask = (initialLocation.HasValue && initialLocation != ClientLocationType.WebService) ? Task.CompletedTask : SetupApiConfigAsync(ClientLocationType.WebService);
+         _stagingSetupTask    = (initialLocation.HasValue && initialLocation != ClientLocationType.StagingWebService)    ? Task.CompletedTask : SetupApiConfigAsync(ClientLocationType.StagingWebService);
+         _devSetupTask        = (initialLocation.HasValue && initialLocation != ClientLocationType.DevelopmentWebService)        ? Task.CompletedTask : SetupApiConfigAsync(ClientLocationType.DevelopmentWebService);
       }
 
       public async Task EnsureConfigAsync(ClientLocationType locationType)
@@ -101,8 +107,8 @@ namespace LorreTra.ApiServices.Services
 
          var setupTask = locationType switch
          {
-            ClientLocationType.Staging => _stagingSetupTask,
-            ClientLocationType.Dev     => _devSetupTask,
+            ClientLocationType.StagingWebService => _stagingSetupTask,
+            ClientLocationType.DevelopmentWebService     => _devSetupTask,
             _                          => _productionSetupTask
          };
 
@@ -229,11 +235,15 @@ namespace LorreTra.ApiServices.Services
 
       private string GetConfigJsonUri(ClientLocationType locationType)
       {
+         // A config address in the settings replaces the fixed ones (e.g. a server on this machine).
+         var configUri = _settings.GetSettingValue<string>(CONFIG_URI_SETTING, null);
+         if (!string.IsNullOrWhiteSpace(configUri)) return configUri;
+
          // Any location other than Staging or Dev uses the production address.
          return locationType switch
          {
-            ClientLocationType.Staging => "https://cdn-eng.stg.appconfig.example/config.json",
-            ClientLocationType.Dev     => "https://cdn-eng.dev.appconfig.example/config.json",
+            ClientLocationType.StagingWebService => "https://cdn-eng.stg.appconfig.example/config.json",
+            ClientLocationType.DevelopmentWebService     => "https://cdn-eng.dev.appconfig.example/config.json",
             _                          => "https://cdn-eng.prd.appconfig.example/config.json"
          };
       }

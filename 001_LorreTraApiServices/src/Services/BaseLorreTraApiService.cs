@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using LorreTra.ApiServices.Dto;
+using LorreTra.ApiServices.Entities;
 using LorreTra.ApiServices.Exceptions;
 using LorreTra.ApiServices.Interfaces;
 using LorreTra.ApiServices.Requests;
@@ -86,7 +87,7 @@ namespace LorreTra.ApiServices.Services
             // Load conversions mark the entity as UpdateLoad and anything else as UpdateMatch, so
             // callers can tell an initial load from an incremental match. The legacy id is carried
             // over as a separate EntityId alongside the Guid id.
-            var entityInfo = new EntityInfo(flags.HasFlag(ConvEntityFlags.Load) ? UpdateType.UpdateLoad : UpdateType.UpdateMatch, Tag.FromString(output.ETag), null,
+            var entityInfo = new EntityInfo(flags.HasFlag(ConvEntityFlags.Load) ? UpdateType.Loaded : UpdateType.Updated, Tag.FromString(output.ETag), null,
                 output.Created, output.LastModified, EntityId.FromValue(EntityType.Athlete, output.LegacyId));
 
             // output.Id.Value throws when the server sends no id. The sync loop skips such records
@@ -171,7 +172,7 @@ namespace LorreTra.ApiServices.Services
 
         protected AthleteMedia _convAthleteMedia(Dto.AthleteMedia output, ConvEntityFlags flags)
         {
-            var entityInfo = new EntityInfo(flags.HasFlag(ConvEntityFlags.Load) ? UpdateType.UpdateLoad : UpdateType.UpdateMatch, Tag.FromString(output.ETag), null,
+            var entityInfo = new EntityInfo(flags.HasFlag(ConvEntityFlags.Load) ? UpdateType.Loaded : UpdateType.Updated, Tag.FromString(output.ETag), null,
                 output.Created, output.LastModified, EntityId.FromValue(EntityType.AthleteMedia, output.LegacyId));
 
             // Media converted here is marked with the source's available data state. It is flagged
@@ -225,7 +226,7 @@ namespace LorreTra.ApiServices.Services
 
         protected AttributeType _convAttributeType(Dto.AttributeType output, ConvEntityFlags flags)
         {
-            var entityInfo = new EntityInfo(flags.HasFlag(ConvEntityFlags.Load) ? UpdateType.UpdateLoad : UpdateType.UpdateMatch, Tag.FromString(output.ETag), null,
+            var entityInfo = new EntityInfo(flags.HasFlag(ConvEntityFlags.Load) ? UpdateType.Loaded : UpdateType.Updated, Tag.FromString(output.ETag), null,
                 output.Created, output.LastModified, EntityId.FromValue(EntityType.AttributeType, output.LegacyId));
 
             // AttributeScope.Value throws if the server omits the scope. The sync loop does not
@@ -265,7 +266,7 @@ namespace LorreTra.ApiServices.Services
 
         protected AttributeValue _convAttributeValue(Dto.AttributeValue output, ConvEntityFlags flags)
         {
-            var entityInfo = new EntityInfo(flags.HasFlag(ConvEntityFlags.Load) ? UpdateType.UpdateLoad : UpdateType.UpdateMatch, Tag.FromString(output.ETag), null,
+            var entityInfo = new EntityInfo(flags.HasFlag(ConvEntityFlags.Load) ? UpdateType.Loaded : UpdateType.Updated, Tag.FromString(output.ETag), null,
                 output.Created, output.LastModified, EntityId.FromValue(EntityType.AttributeValue, output.LegacyId));
 
             // The sync loop skips values with a missing or empty type id before converting. The
@@ -280,6 +281,45 @@ namespace LorreTra.ApiServices.Services
         {
             // A missing permission mask becomes 0, meaning no permissions.
             return new EffectivePermission(output.Permissions.GetValueOrDefault(0), output.AttributeValueId, output.LastModified);
+        }
+
+        /// <summary>
+        /// The recording is sent with its data file, when it has one. A conflict means an earlier
+        /// add may have reached the server, so the recovery below is tried before failing.
+        /// </summary>
+        protected async Task<Dto.Recording> _addRecording(Guid id, Recording record, EntityPart part, IApiRequestContext requestContext)
+        {
+            RecordingAdd recordingAddDto = null;
+
+            try
+            {
+                recordingAddDto = new RecordingAdd
+                {
+                    Id = id,
+
+                    AthleteId = record.AthleteId,
+                    Recorded = record.Recorded.UtcToDateTimeOffset(record.RecordedOffset),
+                    RecordedTimezone = record.RecordedTimezone,
+                    RecordingInfo = record.RecordingInfo,
+                    DataSource = record.DataSource,
+                    RecordingType = record.RecordingType,
+                    RecordingOutput = record.RecordingOutput,
+                    SamplingFrequency = record.SamplingFrequency,
+                    Duration = record.Duration,
+                };
+
+                var file = record.File;
+                return await Context.AddRecording(recordingAddDto, file == null ? null : (Func<System.IO.Stream>)file.OpenRead, requestContext).ConfigureAwait(false);
+            }
+            catch (ApiResponseException ex) when (ex.ServerResponse == HttpStatusCode.Conflict)
+            {
+                Log.ForContext<BaseLorreTraApiService>().Warning(ex, "AddRecording conflict for {Recording}, attempting recovery", record.ToString());
+                var existing = await this._attemptAddConflictRecoveryAsync(recordingAddDto, requestContext).ConfigureAwait(false);
+                if (existing != null)
+                    return existing;
+
+                throw;
+            }
         }
 
         /// <summary>
@@ -312,7 +352,7 @@ namespace LorreTra.ApiServices.Services
 
         protected Recording _convRecording(Dto.Recording output, ConvEntityFlags flags)
         {
-            var entityInfo = new EntityInfo(flags.HasFlag(ConvEntityFlags.Load) ? UpdateType.UpdateLoad : UpdateType.UpdateMatch, Tag.FromString(output.ETag), null,
+            var entityInfo = new EntityInfo(flags.HasFlag(ConvEntityFlags.Load) ? UpdateType.Loaded : UpdateType.Updated, Tag.FromString(output.ETag), null,
                 output.Created, output.LastModified, EntityId.FromValue(EntityType.Recording, output.LegacyId));
 
             var result = new Recording(output.Id.Value)
@@ -434,7 +474,7 @@ namespace LorreTra.ApiServices.Services
 
         protected RecordingMedia _convRecordingMedia(Dto.RecordingMedia output, ConvEntityFlags flags)
         {
-            var entityInfo = new EntityInfo(flags.HasFlag(ConvEntityFlags.Load) ? UpdateType.UpdateLoad : UpdateType.UpdateMatch, Tag.FromString(output.ETag), null,
+            var entityInfo = new EntityInfo(flags.HasFlag(ConvEntityFlags.Load) ? UpdateType.Loaded : UpdateType.Updated, Tag.FromString(output.ETag), null,
                 output.Created, output.LastModified, EntityId.FromValue(EntityType.RecordingMedia, output.LegacyId));
 
             // Recording media keeps ContentUrlExpires from the server, so callers can tell when
@@ -560,7 +600,7 @@ namespace LorreTra.ApiServices.Services
                     if (deletedId == Guid.Empty) // NOTE: Server may return empty deleted IDs - must ignore them
                         continue;
 
-                    var entityActionResult = new ClientActionResult(EntityId.FromValue(entity, deletedId), UpdateType.RemoveRecord, null, null, null, null, null, null, EntityPart.Tag | EntityPart.Value | EntityPart.Children | EntityPart.Data, true);
+                    var entityActionResult = new ClientActionResult(EntityId.FromValue(entity, deletedId), UpdateType.Removed, null, null, null, null, null, null, EntityPart.Members | EntityPart.Embedded | EntityPart.Data, true);
 
                     result.Add(entityActionResult);
                     updater?.Value(entityActionResult.GetValueInfo(" - "), 1);
@@ -572,7 +612,7 @@ namespace LorreTra.ApiServices.Services
                     if (removedId == Guid.Empty) // NOTE: Server may return empty deleted IDs - must ignore them
                         continue;
 
-                    var entityActionResult = new ClientActionResult(EntityId.FromValue(entity, removedId), UpdateType.RemoveRecord, null, null, null, null, null, null, EntityPart.Tag | EntityPart.Value | EntityPart.Children | EntityPart.Data, true);
+                    var entityActionResult = new ClientActionResult(EntityId.FromValue(entity, removedId), UpdateType.Removed, null, null, null, null, null, null, EntityPart.Members | EntityPart.Embedded | EntityPart.Data, true);
 
                     result.Add(entityActionResult);
                     updater?.Value(entityActionResult.GetValueInfo(" - "), 1);
@@ -594,7 +634,7 @@ namespace LorreTra.ApiServices.Services
 
                 // Order matters. Attribute types are added before values, and values before
                 // athletes, so referenced records precede the records that use them in the result.
-                if ((csync.AttributeTypes != null) && include.MatchOne(EntityType.AttributeType.Flag())) // SPECIAL: Attribute types always handled before distinct
+                if ((csync.AttributeTypes != null) && include.MatchOne(EntityType.AttributeType.ToFlag())) // SPECIAL: Attribute types always handled before distinct
                 {
                     foreach (var attributeType in csync.AttributeTypes.Modified)
                     {
@@ -606,7 +646,7 @@ namespace LorreTra.ApiServices.Services
                         var record = _convAttributeType(attributeType, flags);
                         var entityInfo = record.Info;
 
-                        var entityActionResult = new ClientActionResult(record.EntityId, entityInfo.Update, record, entityInfo.Tag, attributeType.LastModified, attributeType.Created, EntityId.FromValue(EntityType.AttributeType, attributeType.LegacyId), null, EntityPart.Tag | EntityPart.Value | EntityPart.Children | EntityPart.Data, true);
+                        var entityActionResult = new ClientActionResult(record.EntityId, entityInfo.Update, record, entityInfo.Tag, attributeType.LastModified, attributeType.Created, EntityId.FromValue(EntityType.AttributeType, attributeType.LegacyId), null, EntityPart.Members | EntityPart.Embedded | EntityPart.Data, true);
                         result.Add(entityActionResult);
                         updater?.Value(entityActionResult.GetValueInfo(" - "), 1);
                         updateOk += 1;
@@ -615,7 +655,7 @@ namespace LorreTra.ApiServices.Services
                     addRemoves?.Invoke(csync.AttributeTypes.Deleted, csync.AttributeTypes.Removed, EntityType.AttributeType);
                 }
 
-                if ((csync.AttributeValues != null) && include.MatchOne(EntityType.AttributeValue.Flag()))
+                if ((csync.AttributeValues != null) && include.MatchOne(EntityType.AttributeValue.ToFlag()))
                 {
                     foreach (var attributeValue in csync.AttributeValues.Modified)
                     {
@@ -630,7 +670,7 @@ namespace LorreTra.ApiServices.Services
                         var record = _convAttributeValue(attributeValue, flags);
                         var entityInfo = record.Info;
 
-                        var entityActionResult = new ClientActionResult(record.EntityId, entityInfo.Update, record, entityInfo.Tag, attributeValue.LastModified, attributeValue.Created, EntityId.FromValue(EntityType.AttributeValue, attributeValue.LegacyId), null, EntityPart.Tag | EntityPart.Value | EntityPart.Children | EntityPart.Data, true);
+                        var entityActionResult = new ClientActionResult(record.EntityId, entityInfo.Update, record, entityInfo.Tag, attributeValue.LastModified, attributeValue.Created, EntityId.FromValue(EntityType.AttributeValue, attributeValue.LegacyId), null, EntityPart.Members | EntityPart.Embedded | EntityPart.Data, true);
                         result.Add(entityActionResult);
                         updater?.Value(entityActionResult.GetValueInfo(" - "), 1);
                         updateOk += 1;
@@ -639,7 +679,7 @@ namespace LorreTra.ApiServices.Services
                     addRemoves?.Invoke(csync.AttributeValues.Deleted, csync.AttributeValues.Removed, EntityType.AttributeValue);
                 }
 
-                if ((csync.Athletes != null) && include.MatchOne(EntityType.Athlete.Flag()))
+                if ((csync.Athletes != null) && include.MatchOne(EntityType.Athlete.ToFlag()))
                 {
                     foreach (var athlete in csync.Athletes.Modified)
                     {
@@ -649,7 +689,7 @@ namespace LorreTra.ApiServices.Services
                         var record = _convAthlete(athlete, flags);
                         var entityInfo = record.Info;
 
-                        var entityActionResult = new ClientActionResult(record.EntityId, entityInfo.Update, record, entityInfo.Tag, athlete.LastModified, athlete.Created, EntityId.FromValue(EntityType.Athlete, athlete.LegacyId), null, EntityPart.Tag | EntityPart.Value | EntityPart.Children | EntityPart.Data, true);
+                        var entityActionResult = new ClientActionResult(record.EntityId, entityInfo.Update, record, entityInfo.Tag, athlete.LastModified, athlete.Created, EntityId.FromValue(EntityType.Athlete, athlete.LegacyId), null, EntityPart.Members | EntityPart.Embedded | EntityPart.Data, true);
                         result.Add(entityActionResult);
                         updater?.Value(entityActionResult.GetValueInfo(" - "), 1);
                         updateOk += 1;
@@ -658,7 +698,7 @@ namespace LorreTra.ApiServices.Services
                     addRemoves?.Invoke(csync.Athletes.Deleted, csync.Athletes.Removed, EntityType.Athlete);
                 }
 
-                if ((csync.AthleteMedia != null) && include.MatchOne(EntityType.AthleteMedia.Flag()))
+                if ((csync.AthleteMedia != null) && include.MatchOne(EntityType.AthleteMedia.ToFlag()))
                 {
                     foreach (var media in csync.AthleteMedia.Modified)
                     {
@@ -668,7 +708,7 @@ namespace LorreTra.ApiServices.Services
                         var record = _convAthleteMedia(media, flags);
                         var entityInfo = record.Info;
 
-                        var entityActionResult = new ClientActionResult(record.EntityId, entityInfo.Update, record, entityInfo.Tag, media.LastModified, media.Created, EntityId.FromValue(EntityType.AthleteMedia, media.LegacyId), null, EntityPart.Tag | EntityPart.Value | EntityPart.Children | EntityPart.Data, true);
+                        var entityActionResult = new ClientActionResult(record.EntityId, entityInfo.Update, record, entityInfo.Tag, media.LastModified, media.Created, EntityId.FromValue(EntityType.AthleteMedia, media.LegacyId), null, EntityPart.Members | EntityPart.Embedded | EntityPart.Data, true);
                         result.Add(entityActionResult);
                         updater?.Value(entityActionResult.GetValueInfo(" - "), 1);
                         updateOk += 1;
@@ -682,7 +722,7 @@ namespace LorreTra.ApiServices.Services
             {
                 // Recordings are added before tests, so a test's recording link resolves to a
                 // record that is already in the result.
-                if ((tsync.Recordings != null) && include.MatchOne(EntityType.Recording.Flag())) // SPECIAL: Recordings always handled before tests
+                if ((tsync.Recordings != null) && include.MatchOne(EntityType.Recording.ToFlag())) // SPECIAL: Recordings always handled before tests
                 {
                     foreach (var recording in tsync.Recordings.Modified)
                     {
@@ -692,7 +732,7 @@ namespace LorreTra.ApiServices.Services
                         var record = _convRecording(recording, flags);
                         var entityInfo = record.Info;
 
-                        var entityActionResult = new ClientActionResult(record.EntityId, entityInfo.Update, record, entityInfo.Tag, recording.LastModified, recording.Created, EntityId.FromValue(EntityType.Recording, recording.LegacyId), null, EntityPart.Tag | EntityPart.Value | EntityPart.Children | EntityPart.Data, true);
+                        var entityActionResult = new ClientActionResult(record.EntityId, entityInfo.Update, record, entityInfo.Tag, recording.LastModified, recording.Created, EntityId.FromValue(EntityType.Recording, recording.LegacyId), null, EntityPart.Members | EntityPart.Embedded | EntityPart.Data, true);
                         result.Add(entityActionResult);
                         updater?.Value(entityActionResult.GetValueInfo(" - "), 1);
                         updateOk += 1;
@@ -701,7 +741,7 @@ namespace LorreTra.ApiServices.Services
                     addRemoves?.Invoke(tsync.Recordings.Deleted, tsync.Recordings.Removed, EntityType.Recording);
                 }
 
-                if ((tsync.Tests != null) && include.MatchOne(EntityType.Test.Flag()))
+                if ((tsync.Tests != null) && include.MatchOne(EntityType.Test.ToFlag()))
                 {
                     var isEmbed = input.IsEmbed;
                     // Embedded mode converts trials inside the test itself. Otherwise the trials
@@ -722,7 +762,7 @@ namespace LorreTra.ApiServices.Services
                         // store can update trials directly.
                         var extractActionResults = isEmbed ? null : _extractTest(test, flagsTest, record); // NOTE: Create update actions from embedded for remote work
 
-                        var entityActionResult = new ClientActionResult(record.EntityId, entityInfo.Update, record, entityInfo.Tag, test.LastModified, test.Created, EntityId.FromValue(EntityType.Test, test.LegacyId), null, EntityPart.Tag | EntityPart.Value | EntityPart.Children | EntityPart.Data, true);
+                        var entityActionResult = new ClientActionResult(record.EntityId, entityInfo.Update, record, entityInfo.Tag, test.LastModified, test.Created, EntityId.FromValue(EntityType.Test, test.LegacyId), null, EntityPart.Members | EntityPart.Embedded | EntityPart.Data, true);
                         if (extractActionResults != null)
                         {
                             entityActionResult.EnsureEmbeddedActions().AddRange(extractActionResults);
@@ -743,7 +783,7 @@ namespace LorreTra.ApiServices.Services
 
             if (isLoad || (size > 0))
             {
-                var resultinfo = result.GetInfo();
+                var resultinfo = result.GetInfo(false, ClientTransferInfoFlag.AllBase);
                 if (isLoad)
                 {
                     // size and updateOk only match when no record was skipped.
@@ -838,7 +878,7 @@ namespace LorreTra.ApiServices.Services
 
             // Trials are only sent when children are part of the update. Leaving Trials null keeps
             // the server's existing trials.
-            if (part.HasFlag(EntityPart.Children))
+            if (part.HasFlag(EntityPart.Embedded))
                 testModDto.Trials = _extractTrials(record, false, sync as ISyncMap);
 
             return Context.UpdateTest(testModDto, id, tag, requestContext);
@@ -857,7 +897,7 @@ namespace LorreTra.ApiServices.Services
         {
             var tag = Tag.FromString(output.ETag);
             var entityInfo = new EntityInfo(
-                flags.HasFlag(ConvEntityFlags.Load) ? UpdateType.UpdateLoad : UpdateType.UpdateMatch, tag, null, output.Created, output.LastModified, EntityId.FromValue(EntityType.Test, output.LegacyId));
+                flags.HasFlag(ConvEntityFlags.Load) ? UpdateType.Loaded : UpdateType.Updated, tag, null, output.Created, output.LastModified, EntityId.FromValue(EntityType.Test, output.LegacyId));
 
             var result = new ClientJump(output.Id.Value)
             {
@@ -897,7 +937,7 @@ namespace LorreTra.ApiServices.Services
                     if ((trial.Id == null) || (trial.Id == Guid.Empty))
                         continue;
 
-                    var trialEntityInfo = new EntityInfo(UpdateType.UpdateArbitary, tag, null, output.Created, output.LastModified);
+                    var trialEntityInfo = new EntityInfo(UpdateType.Updated, tag, null, output.Created, output.LastModified, null);
                     // Trials missing their limb or either time are dropped here. In _extractTest
                     // they become placeholders instead.
                     if ((trial.Limb != null) && (trial.StartTime != null) && (trial.EndTime != null))
@@ -977,7 +1017,7 @@ namespace LorreTra.ApiServices.Services
                     var trialId = EntityId.FromValue(EntityType.Trial, trial.Id);
                     count += 1;
 
-                    var trialEntityInfo = new EntityInfo(UpdateType.UpdateArbitary, tag, null, output.Created, output.LastModified);
+                    var trialEntityInfo = new EntityInfo(UpdateType.Updated, tag, null, output.Created, output.LastModified, null);
                     // Incomplete trials still produce a placeholder action, so the local store
                     // keeps track of the trial id even though its data is missing.
                     if ((trial.Limb == null) || (trial.StartTime == null) || (trial.EndTime == null))
@@ -986,7 +1026,7 @@ namespace LorreTra.ApiServices.Services
                         trialRecord.Info = trialEntityInfo;
                         trialRecord.DataState = AvailableDataState;
 
-                        var action = new ClientActionResult(trialId, UpdateType.UpdateArbitary, trialRecord, tag, output.LastModified, output.Created, null, null, EntityPart.Tag | EntityPart.Value | EntityPart.Children | EntityPart.Data, false);
+                        var action = new ClientActionResult(trialId, UpdateType.Updated, trialRecord, tag, output.LastModified, output.Created, null, null, EntityPart.Members | EntityPart.Embedded | EntityPart.Data, false);
                         results.Add(action);
                     }
                     else
@@ -1015,7 +1055,7 @@ namespace LorreTra.ApiServices.Services
                             }
                         }
 
-                        var action = new ClientActionResult(trialId, UpdateType.UpdateArbitary, trialRecord, tag, output.LastModified, output.Created, null, null, EntityPart.Tag | EntityPart.Value | EntityPart.Children | EntityPart.Data, false);
+                        var action = new ClientActionResult(trialId, UpdateType.Updated, trialRecord, tag, output.LastModified, output.Created, null, null, EntityPart.Members | EntityPart.Embedded | EntityPart.Data, false);
                         results.Add(action);
                     }
                 }
@@ -1136,7 +1176,7 @@ namespace LorreTra.ApiServices.Services
         public override String ToString()
         {
             var name = Location?.ToString() ?? "BaseLorreTraApiService";
-            return (SourceType == EntitySourceType.Unknown ? "" : $"{SourceType.ToValueString()} - ") + name + (IsReadOnly ? " - ReadOnly" : "");
+            return (SourceType == EntitySourceType.None ? "" : $"{SourceType.ToValueString()} - ") + name + (IsReadOnly ? " - ReadOnly" : "");
         }
 
         #region Methods
@@ -1215,7 +1255,7 @@ namespace LorreTra.ApiServices.Services
 
             // Unless the input covers every core entity type, no core request is made and the
             // stored token is passed back unchanged.
-            if (!input.Entities.MatchAll(EntityTypeFlag.CoreEntity))
+            if (!input.Entities.MatchAll(EntityTypeFlags.CoreData))
                 return new ClientResult<Tuple<TokenHolder, SyncResponseCore, bool>>(new Tuple<TokenHolder, SyncResponseCore, bool>(rtokens, null, false));
 
             var istokenrequest = input.IsTokenRequest;
@@ -1270,7 +1310,7 @@ namespace LorreTra.ApiServices.Services
             var itestoken = input.Tokens?.TestsStored;
             var rtokens = new TokenHolder(itestoken);
 
-            if (!input.Entities.MatchAll(EntityTypeFlag.TestEntity))
+            if (!input.Entities.MatchAll(EntityTypeFlags.TestData))
                 return new ClientResult<Tuple<TokenHolder, SyncResponseTests>>(new Tuple<TokenHolder, SyncResponseTests>(rtokens, null));
 
             var istokenrequest = input.IsTokenRequest;
@@ -1386,7 +1426,7 @@ namespace LorreTra.ApiServices.Services
             var icoretoken = input.Tokens?.CoreStored;
             var rtokens = new TokenHolder(icoretoken);
 
-            if (!input.Entities.MatchAll(EntityTypeFlag.CoreEntity))
+            if (!input.Entities.MatchAll(EntityTypeFlags.CoreData))
                 return new ClientResult<Tuple<TokenHolder, SyncResponseCore, bool>>(new Tuple<TokenHolder, SyncResponseCore, bool>(rtokens, null, false));
 
             var istokenrequest = input.IsTokenRequest;
@@ -1434,7 +1474,7 @@ namespace LorreTra.ApiServices.Services
             var itestoken = input.Tokens?.TestsStored;
             var rtokens = new TokenHolder(itestoken);
 
-            if (!input.Entities.MatchAll(EntityTypeFlag.TestEntity))
+            if (!input.Entities.MatchAll(EntityTypeFlags.TestData))
                 return new ClientResult<Tuple<TokenHolder, SyncResponseTests>>(new Tuple<TokenHolder, SyncResponseTests>(rtokens, null));
 
             var istokenrequest = input.IsTokenRequest;
@@ -1580,14 +1620,14 @@ namespace LorreTra.ApiServices.Services
                 var dtag = action.Sync?.Tag ?? (ETagService == null ? null : await ETagService.BuildETagAsync(action.Value).ConfigureAwait(false));
                 await del(action.Id, dtag, ownerId, requestContext).ConfigureAwait(false);
 
-                var rraction = new ClientActionResult(action.EntityId, UpdateType.RemoveRecord, null, null, null, null, null, null, EntityPart.Tag | EntityPart.Value | EntityPart.Children | EntityPart.Data, false, null, action.Context);
+                var rraction = new ClientActionResult(action.EntityId, UpdateType.Removed, null, null, null, null, null, null, EntityPart.Members | EntityPart.Embedded | EntityPart.Data, false, null, action.Context);
                 return new ClientResult<ClientActionResult>(rraction);
             }
 
             // Only new-record and update-record actions are supported. Removals return above, and
             // any other update type throws.
-            var create = (action.Update == UpdateType.NewRecord);
-            if (!create && (action.Update != UpdateType.UpdateRecord))
+            var create = (action.Update == UpdateType.Created);
+            if (!create && (action.Update != UpdateType.Updated))
                 throw new ApiTraceException($"{action.Update.ToValueString("Input")} action is not supported");
 
             // SPECIAL: We are using either NOTHING as the input or minimal sync info (with LEGACY ID mapping) as an update so get full updates from database
@@ -1601,7 +1641,7 @@ namespace LorreTra.ApiServices.Services
             // the record is not already loaded. Attribute types, values, athletes and recording
             // media pass false.
             if (loadData && (loadableSrcRecord != null) && !loadableSrcRecord.IsLoaded() && (
-                    action.Part.HasFlag(EntityPart.Children) ||
+                    action.Part.HasFlag(EntityPart.Embedded) ||
                     action.Part.HasFlag(EntityPart.Data)))
             {
                 if (delegates?.LoadData == null)
@@ -1618,7 +1658,7 @@ namespace LorreTra.ApiServices.Services
                 // When the action is set to Stop, any load error aborts. Cancellation always
                 // aborts, and so does a dropped connection unless dropped connections are
                 // configured to be ignored.
-                if ((delegates.DataErrorAction == ClientTransferErrorAction.Stop) || ((loadDataResult is not null) && (
+                if ((delegates.DataErrorAction == ClientTransferErrorAction.Error) || ((loadDataResult is not null) && (
                         (!IsIgnoreDropped && loadDataResult.IsDropped) ||
                         loadDataResult.IsCancelled)))
                     loadDataResult?.ThrowIfError();
@@ -1633,32 +1673,32 @@ namespace LorreTra.ApiServices.Services
                 // With the Skip action, a failed load falls back to the unloaded source record.
                 // Any other action uses the loaded record, even when it is null, which then
                 // throws.
-                if ((dataRecord != null) || (delegates.DataErrorAction != ClientTransferErrorAction.Skip))
+                if ((dataRecord != null) || (delegates.DataErrorAction != ClientTransferErrorAction.Ignore))
                     loadableResultRecord = dataRecord as ILoadableEntity;
 
                 if (loadableResultRecord == null)
                     throw new ApiException($"Unable to load {action.Entity.ToValueString()} record");
 
-                if (!loadableResultRecord.IsLoaded() && (delegates.DataErrorAction == ClientTransferErrorAction.Stop))
+                if (!loadableResultRecord.IsLoaded() && (delegates.DataErrorAction == ClientTransferErrorAction.Error))
                     throw new ApiException($"Unable to load {action.Entity.ToValueString()} data");
 
                 if (loadableResultRecord.IsLoaded())
                 {
                     // The source is copied before merging, so the caller's record is not changed
                     // by loaded data.
-                    srcRecord = srcRecord.CopyEntity(EntityPart.Tag | EntityPart.Value | EntityPart.Children | EntityPart.Data) as T;
+                    srcRecord = srcRecord.CopyEntity(EntityPart.Members | EntityPart.Embedded | EntityPart.Data) as T;
                     loadableSrcRecord = srcRecord as ILoadableEntity;
 
                     if (loadableSrcRecord == null)
                         throw new ApiException($"Unable to copy source {action.Entity.ToValueString()} record for merging data");
 
-                    if (!loadableSrcRecord.MergeLoad(loadableResultRecord, true) && (delegates.DataErrorAction == ClientTransferErrorAction.Stop))
+                    if (!loadableSrcRecord.MergeLoad(loadableResultRecord, true) && (delegates.DataErrorAction == ClientTransferErrorAction.Error))
                         throw new ApiException($"Unable to merge loaded {action.Entity.ToValueString()} data");
 
                     // Tag, value and children are copied from the loaded record only when the
                     // loader reported a full record.
                     if (loadableResultFull) // Only update tags in the source if the data must be applied to the server                               
-                        loadableSrcRecord.CopyFromEntity(loadableResultRecord, EntityPart.Tag | EntityPart.Value | EntityPart.Children);
+                        loadableSrcRecord.CopyFromEntity(loadableResultRecord, EntityPart.Members | EntityPart.Embedded);
                 }
 
                 // A partial load failure is kept and reported on the result instead of aborting
@@ -1743,9 +1783,9 @@ namespace LorreTra.ApiServices.Services
 
             // On update, an unchanged tag means the server kept the record as it was, so the
             // result is reported as NoChange.
-            var rupdate = create ? UpdateType.NewRecord :
-                (etag == rtag) ? UpdateType.NoChange :
-                UpdateType.UpdateMatch;
+            var rupdate = create ? UpdateType.Created :
+                (etag == rtag) ? UpdateType.Existed :
+                UpdateType.Updated;
 
             var legacyId = EntityId.FromValue(action.Entity, output.LegacyId);
 
@@ -2156,10 +2196,10 @@ namespace LorreTra.ApiServices.Services
 
                 var response = await ApiService.Context.LoadTests(request, RequestContext).ConfigureAwait(false);
 
-                var input = ClientSyncInput.BuildAthletes(new List<EntityId> { EntityId.FromValue(EntityType.Athlete, AthleteId) }, EntityType.Recording.Flag(), true);
+                var input = ClientSyncInput.BuildAthletes(new List<EntityId> { EntityId.FromValue(EntityType.Athlete, AthleteId) }, EntityType.Recording.ToFlag(), true);
                 // Passing isFilterRemoved as true means deletion lists are ignored, and only
                 // existing records are returned.
-                return ApiService._ConvertSync(null, input, null, false, response, true, null, EntityType.Recording.Flag(), true);
+                return ApiService._ConvertSync(null, input, null, false, response, true, null, EntityType.Recording.ToFlag(), true);
             }
         }
 
@@ -2202,7 +2242,7 @@ namespace LorreTra.ApiServices.Services
 
                 var response = await ApiService.Context.LoadTests(request, RequestContext).ConfigureAwait(false);
 
-                var include = EntityType.Test.Flag() | EntityType.Trial.Flag();
+                var include = EntityType.Test.ToFlag() | EntityType.Trial.ToFlag();
                 var input = ClientSyncInput.BuildAthletes(new List<EntityId> { EntityId.FromValue(EntityType.Athlete, AthleteId) }, include, true);
                 return ApiService._ConvertSync(null, input, null, false, response, true, null, include, true);
             }

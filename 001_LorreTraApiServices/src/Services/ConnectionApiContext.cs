@@ -101,7 +101,7 @@ namespace LorreTra.ApiServices.Services
          {
             // The response is decoded as a SoftwareUpdate; the request identifier combines the
             // update endpoint with appId.
-            HttpResponseMessage response = await Request(client, request, null, requestContext, null, nameof (GetSoftwareUpdate)).ConfigureAwait(false);
+            string response = await Request(client, request, null, requestContext, null, nameof (GetSoftwareUpdate)).ConfigureAwait(false);
             return this.DecodeJson<SoftwareUpdate>(response);
          }
       }

@@ -7,6 +7,13 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using ELTENOR.Library.Interfaces;
+using Athlete = LorreTra.ApiServices.Dto.Athlete;
+using AthleteMedia = LorreTra.ApiServices.Dto.AthleteMedia;
+using AttributeType = LorreTra.ApiServices.Dto.AttributeType;
+using AttributeValue = LorreTra.ApiServices.Dto.AttributeValue;
+using Permission = LorreTra.ApiServices.Dto.Permission;
+using Recording = LorreTra.ApiServices.Dto.Recording;
+using RecordingMedia = LorreTra.ApiServices.Dto.RecordingMedia;
 
 namespace LorreTra.ApiServices.Services
 {

@@ -36,7 +36,7 @@ namespace LorreTra.ApiServices.Services
         {
             // The base service is always initialised as a Mobile entity source; callers cannot
             // choose another source type.
-            BaseService.Initialise(EntitySourceType.Mobile);
+            BaseService.Initialise(EntitySourceType.Master);
         }
 
         public IApiRequest<EffectivePermissions> CreateGetPermissionsRequest()

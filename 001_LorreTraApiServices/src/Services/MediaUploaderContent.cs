@@ -5,6 +5,7 @@ using LorreTra.ClientModel;
 using LorreTra.ClientModel.Extensions;
 using LorreTra.ClientModel.Interfaces;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
@@ -27,7 +28,7 @@ namespace LorreTra.ApiServices.Services
             MediaUploaderPath = mediaUploaderPath ?? throw new ArgumentNullException(nameof(mediaUploaderPath));
         }
 
-        public async Task<bool> UploadAsync(MediaUploadItem mediaUploadItem, IProgress<double> progress, CancellationToken cancellationToken)
+        public async Task<bool> UploadAsync(MediaUploadItem mediaUploadItem, IProgress<double> progress, IDictionary<string, string> metadata, CancellationToken cancellationToken)
         {
             if (mediaUploadItem == null) throw new ArgumentNullException(nameof(mediaUploadItem));
 
@@ -61,7 +62,7 @@ namespace LorreTra.ApiServices.Services
                 progress?.Report(bytes * 100d / mediaUploadItem.ContentLength);
             });
 
-            await blobUpload.UploadAsync(fullPath, (BlobHttpHeaders) null, null, (BlobRequestConditions) null, uploadProgress, default, default, cancellationToken);
+            await blobUpload.UploadAsync(fullPath, (BlobHttpHeaders) null, metadata, (BlobRequestConditions) null, uploadProgress, default, default, cancellationToken);
 
             return true;
         }

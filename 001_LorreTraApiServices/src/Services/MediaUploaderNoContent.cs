@@ -3,6 +3,7 @@ using LorreTra.ClientModel;
 using LorreTra.ClientModel.Extensions;
 using LorreTra.ClientModel.Interfaces;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
@@ -18,7 +19,7 @@ namespace LorreTra.ApiServices.Services
             MediaUploaderPath = mediaUploaderPath ?? throw new ArgumentNullException(nameof(mediaUploaderPath));
         }
 
-        public async Task<bool> UploadAsync(MediaUploadItem mediaUploadItem, IProgress<double> progress, CancellationToken cancellationToken)
+        public async Task<bool> UploadAsync(MediaUploadItem mediaUploadItem, IProgress<double> progress, IDictionary<string, string> metadata, CancellationToken cancellationToken)
         {
             if (mediaUploadItem == null) throw new ArgumentNullException(nameof(mediaUploadItem));
 

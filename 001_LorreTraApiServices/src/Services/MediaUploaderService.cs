@@ -104,7 +104,7 @@ namespace LorreTra.ApiServices.Services
         public async Task<MediaUploadItem> AddAsync(MediaClass mediaClass, string filePath, Guid recordingId,
             Guid athleteId, double startTime, double? duration, string notes)
         {
-            if (mediaClass == MediaClass.None) throw new ArgumentOutOfRangeException(nameof(mediaClass));
+            if (mediaClass == MediaClass.Undefined) throw new ArgumentOutOfRangeException(nameof(mediaClass));
             if (string.IsNullOrWhiteSpace(filePath)) throw new ArgumentOutOfRangeException(nameof(filePath));
             if (recordingId == Guid.Empty) throw new ArgumentOutOfRangeException(nameof(recordingId));
 
@@ -129,7 +129,7 @@ namespace LorreTra.ApiServices.Services
                 StartTime = startTime,
                 Duration = duration,
                 Notes = notes,
-                State = MediaUploadState.None,
+                State = MediaUploadState.Initial,
                 ErrorMessage = null
             };
             await MediaUploaderStorage.CreateMediaUploadItemAsync(mediaUploadItem).ConfigureAwait(continueOnCapturedContext: false);
@@ -144,7 +144,7 @@ namespace LorreTra.ApiServices.Services
         public async Task SetMediaUploadItemErrorStateAsync(MediaUploadItem mediaUploadItem, Exception ex)
         {
             mediaUploadItem.ErrorMessage = ex.Message;
-            mediaUploadItem.State = MediaUploadState.FileUploadError;
+            mediaUploadItem.State = MediaUploadState.Error;
             mediaUploadItem.Modified = DateTimeOffset.Now;
             try
             {
@@ -169,7 +169,7 @@ namespace LorreTra.ApiServices.Services
                 ClearState(mediaUploadItemId);
                 var mediaUploadItem = await MediaUploaderStorage.GetMediaUploadItemAsync(mediaUploadItemId).ConfigureAwait(continueOnCapturedContext: false);
                 if (mediaUploadItem == null) return null;
-                mediaUploadItem.State = MediaUploadState.Expired;
+                mediaUploadItem.State = MediaUploadState.Removed;
                 await MediaUploaderStorage.DeleteMediaUploadItemAsync(mediaUploadItemId).ConfigureAwait(continueOnCapturedContext: false);
                 NotifyUpdated(mediaUploadItem);
                 return mediaUploadItem;
@@ -197,7 +197,7 @@ namespace LorreTra.ApiServices.Services
                     {
                         if (mediaUploadItem == null) continue;
                         ClearState(mediaUploadItem.Id);
-                        mediaUploadItem.State = MediaUploadState.Expired;
+                        mediaUploadItem.State = MediaUploadState.Removed;
                         await MediaUploaderStorage.DeleteMediaUploadItemAsync(mediaUploadItem.Id).ConfigureAwait(continueOnCapturedContext: false);
                         removed.Add(mediaUploadItem);
                         NotifyUpdated(mediaUploadItem);
@@ -237,24 +237,24 @@ namespace LorreTra.ApiServices.Services
                 if (!mediaUploadItem.IsServerRecord)
                 {
                     mediaUploadItem.Modified = DateTimeOffset.Now;
-                    mediaUploadItem.State = MediaUploadState.MediaRecordCreating;
+                    mediaUploadItem.State = MediaUploadState.Creating;
                     NotifyUpdated(mediaUploadItem);
 
                     var model = new RecordingMedia(Guid.Empty)
                     {
                         RecordingId = mediaUploadItem.RecordingId,
-                        MediaClass = mediaUploadItem.MediaClass == MediaClass.None
+                        MediaClass = mediaUploadItem.MediaClass == MediaClass.Undefined
                             ? MediaClass.Other
                             : mediaUploadItem.MediaClass,
                         FileName = mediaUploadItem.FilePath,
                         Duration = mediaUploadItem.Duration ?? 0,
-                        Status = MediaStatus.Initial,
+                        Status = MediaStatus.Empty,
                         Notes = mediaUploadItem.Notes,
                         StartTime = mediaUploadItem.StartTime
                     };
 
                     var request = LorreTraApiService.CreateActionRequest(
-                        new ClientActionInput(null, UpdateType.Add, model, null, EntityPart.Full, null, false));
+                        new ClientActionInput(null, UpdateType.Created, model, null, EntityParts.All, null, false));
                     // Checked before the request so a cancelled run does not create a server
                     // record.
                     uploaderCancellationToken.ThrowIfCancellationRequested();
@@ -272,7 +272,7 @@ namespace LorreTra.ApiServices.Services
                     mediaUploadItem.IsUploaded = false;
                     mediaUploadItem.IsCompleted = false;
                     mediaUploadItem.Modified = DateTimeOffset.Now;
-                    mediaUploadItem.State = MediaUploadState.MediaRecordCreated;
+                    mediaUploadItem.State = MediaUploadState.Created;
                     // Checked after the server call but before persisting, so a cancellation here
                     // leaves a server record the local item does not know about.
                     uploaderCancellationToken.ThrowIfCancellationRequested();
@@ -285,10 +285,10 @@ namespace LorreTra.ApiServices.Services
                 for (var i = 0; i < 3 && mediaUploadItem.IsUploaded == false; i++)
                 {
                     mediaUploadItem.AttemptCount++;
-                    if (mediaUploadItem.State != MediaUploadState.FileUploading)
+                    if (mediaUploadItem.State != MediaUploadState.Uploading)
                     {
                         mediaUploadItem.Modified = DateTimeOffset.Now;
-                        mediaUploadItem.State = MediaUploadState.FileUploading;
+                        mediaUploadItem.State = MediaUploadState.Uploading;
                         NotifyUpdated(mediaUploadItem);
                     }
                     // Not awaited with ConfigureAwait(false), unlike the other awaits in this
@@ -300,7 +300,7 @@ namespace LorreTra.ApiServices.Services
                 if (mediaUploadItem.IsUploaded)
                 {
                     mediaUploadItem.Modified = DateTimeOffset.Now;
-                    mediaUploadItem.State = MediaUploadState.FileUploadPackaging;
+                    mediaUploadItem.State = MediaUploadState.Completing;
                     NotifyUpdated(mediaUploadItem);
 
                     var request = LorreTraApiService.CreateUploadCompleteRecordingMediaRequest(
@@ -315,7 +315,7 @@ namespace LorreTra.ApiServices.Services
 
                     mediaUploadItem.MediaETag = result.Value.Tag?.String;
                     mediaUploadItem.IsCompleted = true;
-                    mediaUploadItem.State = MediaUploadState.FileUploaded;
+                    mediaUploadItem.State = MediaUploadState.Completed;
                     mediaUploadItem.Modified = DateTimeOffset.Now;
                     uploaderCancellationToken.ThrowIfCancellationRequested();
                     await MediaUploaderStorage.ModifyMediaUploadItemAsync(mediaUploadItem)
@@ -370,12 +370,12 @@ namespace LorreTra.ApiServices.Services
                 var existing = recoveryResult.Value.Value as RecordingMedia;
 
                 // Success if completed or in progress
-                if (existing.Status == MediaStatus.InProgress ||
-                    existing.Status == MediaStatus.Completed)
+                if (existing.Status == MediaStatus.Uploading ||
+                    existing.Status == MediaStatus.Uploaded)
                 {
                     mediaUploadItem.MediaETag = recoveryResult.Value.Tag?.String;
                     mediaUploadItem.IsCompleted = true;
-                    mediaUploadItem.State = MediaUploadState.FileUploaded;
+                    mediaUploadItem.State = MediaUploadState.Completed;
                     mediaUploadItem.Modified = DateTimeOffset.Now;
                     await MediaUploaderStorage.ModifyMediaUploadItemAsync(mediaUploadItem)
                         .ConfigureAwait(continueOnCapturedContext: false);
@@ -417,9 +417,8 @@ namespace LorreTra.ApiServices.Services
                     await RefreshUploadUrl(mediaUploadItem, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
                 }
 
-                var mediaAzureUploader = MediaUploaderContent.Create(mediaUploadItem);
                 var startTime = DateTime.Now;
-                await mediaAzureUploader.UploadAsync(progress, blobMetaData, cancellationToken).ConfigureAwait(false);
+                await MediaUploaderContent.UploadAsync(mediaUploadItem, progress, blobMetaData, cancellationToken).ConfigureAwait(false);
                 _logger.Debug("Uploaded MediaId {MediaId} RecordingId {RecordingId} AthleteId {AthleteId} Duration {Duration} ContentLength " +
                               "{ContentLength} Took {Minutes:N3}  Min(s)",
                     mediaUploadItem.MediaId, mediaUploadItem.RecordingId, mediaUploadItem.AthleteId,

@@ -7,7 +7,6 @@ using LorreTra.ClientModel.Requests;
 using Newtonsoft.Json;
 using ELTENOR.Library;
 using ELTENOR.Model;
-using ELTENOR.Model.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -50,7 +49,7 @@ namespace LorreTra.ApiServices.Services
                 using (HttpClient client = CreateClient())
                 using (HttpRequestMessage request = NewRequestJson(HttpMethod.Post, _BuildRequestRoot(QueryApiContext.TEST_QUERY_ENDPOINT)))
                 {
-                    HttpResponseMessage response = await Request(
+                    string response = await Request(
                             client, request, () => EncodeJson(input), requestContext).ConfigureAwait(continueOnCapturedContext: false);
 
                     // Unlike the settings read, this uses plain DecodeJson, so an empty object is
@@ -89,7 +88,7 @@ namespace LorreTra.ApiServices.Services
                             .ConfigureAwait(continueOnCapturedContext: false);
 
                         // A List's ToString shows its type name, not the items or their count.
-                        updater?.Success($"Performed {Info} => {result}", stateProgress: 1);
+                        updater?.Success($"Performed {Info} => {result}", value: 1);
 
                         return new ClientResult<List<TestQueryItem>>(result);
                     }

@@ -6,7 +6,6 @@ using LorreTra.ClientModel.Requests;
 using Newtonsoft.Json;
 using ELTENOR.Library;
 using ELTENOR.Model;
-using ELTENOR.Model.Extensions;
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -52,7 +51,7 @@ namespace LorreTra.ApiServices.Services
                 using (HttpClient client = CreateClient())
                 using (HttpRequestMessage request = NewRequestJson(HttpMethod.Get, _BuildRequestIdentifier(SettingApiContext.SETTINGS_ENDPOINT, appId, key)))
                 {
-                    HttpResponseMessage response = await Request(
+                    string response = await Request(
                             client, request, null, requestContext).ConfigureAwait(continueOnCapturedContext: false);
 
                     // An empty JSON object from the server decodes to default(TValue), so a
@@ -78,7 +77,7 @@ namespace LorreTra.ApiServices.Services
                 {
                     // The value is encoded lazily through the delegate, at the point Request needs
                     // the body, not before the call.
-                    HttpResponseMessage response = await Request(
+                    string response = await Request(
                             client, request, () => EncodeJson(value), requestContext).ConfigureAwait(continueOnCapturedContext: false);
                 }
             }
@@ -99,7 +98,7 @@ namespace LorreTra.ApiServices.Services
                 {
                     // Delete still sends an empty JSON body instead of none, so the request keeps
                     // a JSON payload like the Put.
-                    HttpResponseMessage response = await Request(
+                    string response = await Request(
                             client, request, () => EmptyJson(), requestContext).ConfigureAwait(continueOnCapturedContext: false);
                 }
             }
@@ -141,7 +140,7 @@ namespace LorreTra.ApiServices.Services
 
                         // The result is rendered with its ToString, so a default value gives an
                         // empty text after the arrow.
-                        updater?.Success($"Performed {Info} => {result}", stateProgress: 1);
+                        updater?.Success($"Performed {Info} => {result}", value: 1);
 
                         return new ClientResult<TValue>(result);
                     }
@@ -188,7 +187,7 @@ namespace LorreTra.ApiServices.Services
                         await ApiService.Context.SetSettingAsync<TValue>(AppId, Key, Value, RequestContext)
                             .ConfigureAwait(continueOnCapturedContext: false);
 
-                        updater?.Success("Performed " + Info, stateProgress: 1);
+                        updater?.Success("Performed " + Info, value: 1);
 
                         return new ClientResult<NoResult>(NoResult.Instance);
                     }
@@ -229,7 +228,7 @@ namespace LorreTra.ApiServices.Services
                         await ApiService.Context.DeleteSettingAsync<TValue>(AppId, Key, RequestContext)
                             .ConfigureAwait(continueOnCapturedContext: false);
 
-                        updater?.Success("Performed " + Info, stateProgress: 1);
+                        updater?.Success("Performed " + Info, value: 1);
 
                         return new ClientResult<NoResult>(NoResult.Instance);
                     }

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using LorreTra.ApiServices.Context;
 using LorreTra.ApiServices.Dto;
 using LorreTra.ApiServices.Interfaces;
+using LorreTra.ApiServices.Requests;
 using LorreTra.ClientModel;
 using LorreTra.ClientModel.Events;
 using LorreTra.ClientModel.Interfaces;
@@ -37,7 +38,7 @@ namespace LorreTra.ApiServices.Services
         private bool _isUpdateActive = false;
         private Guid _currentUserId = Guid.Empty;
         private Guid? _autoReturnTeamId = null;
-        private ClientLocationType _currentLocationType = ClientLocationType.Production;
+        private ClientLocationType _currentLocationType = ClientLocationType.WebService;
         /// <summary>
         /// Replaced on every update pass; an InitUserTeamsAsync caller awaits whichever instance is
         /// current when it checks, so a later pass does not complete an earlier waiter.
@@ -130,7 +131,7 @@ namespace LorreTra.ApiServices.Services
                 updater?.Count($"Selecting LorreTra team {team.Name} in region {team.RegionCode}");
                 // The reply content is not used; a non-null reply only confirms that the server
                 // accepts this team for the signed-in user.
-                var response = await _teamApiContext.GetLorreTraTeamAsync(team.Id, team.RegionCode, _apiState.Location.LocationType).ConfigureAwait(false);
+                var response = await _teamApiContext.GetLorreTraTeamAsync(team.Id, team.RegionCode, _apiState.Location.LocationType, ApiRequestContext.DefaultRetries).ConfigureAwait(false);
                 if (response == null)
                     throw new ClientException("Null select team response");
             }
@@ -235,7 +236,7 @@ namespace LorreTra.ApiServices.Services
         private async Task<IEnumerable<ClientTeam>> GetTeamsAsync(string regionCode, CancellationToken cancelToken)
         {
             // Make API request to fetch teams
-            List<Team> result = await _teamApiContext.GetTeamsAsync(regionCode, _currentLocationType).ConfigureAwait(false);
+            List<Team> result = await _teamApiContext.GetTeamsAsync(regionCode, _currentLocationType, ApiRequestContext.DefaultRetries).ConfigureAwait(false);
             if (result == null || !result.Any())
                 return new List<ClientTeam>();
 

@@ -47,13 +47,12 @@ namespace LorreTra.ApiServices.Strategy
         {
             return entityType switch
             {
-                EntityType.Athletes => true,
-                EntityType.AttributeTypes => true,
-                EntityType.AttributeValues => true,
-                EntityType.Recordings => true,
-                EntityType.Tests => true,
-                EntityType.TestResults => true,
-                EntityType.TestSignals => true,
+                EntityType.Athlete => true,
+                EntityType.AttributeType => true,
+                EntityType.AttributeValue => true,
+                EntityType.Recording => true,
+                EntityType.Test => true,
+                EntityType.Trial => true,
                 _ => false
             };
         }
@@ -167,13 +166,12 @@ namespace LorreTra.ApiServices.Strategy
             // This is the same entity list as IsFetchIdRequired, so the two must be kept in step.
             return entity switch
             {
-                EntityType.Athletes => true,
-                EntityType.AttributeTypes => true,
-                EntityType.AttributeValues => true,
-                EntityType.Recordings => true,
-                EntityType.Tests => true,
-                EntityType.TestResults => true,
-                EntityType.TestSignals => true,
+                EntityType.Athlete => true,
+                EntityType.AttributeType => true,
+                EntityType.AttributeValue => true,
+                EntityType.Recording => true,
+                EntityType.Test => true,
+                EntityType.Trial => true,
                 _ => false
             };
         }
@@ -183,7 +181,7 @@ namespace LorreTra.ApiServices.Strategy
         /// </summary>
         public int PreCreateCount(ClientTransferInput input)
             => input.Actions.Count(a => _EntityFetchIdRequired(a.Entity) 
-                                        && a.Update == UpdateType.Create 
+                                        && a.Update == UpdateType.Created 
                                         && a.Sync?.EntityId == null 
                                         && !a.IsError);
 
@@ -202,7 +200,7 @@ namespace LorreTra.ApiServices.Strategy
                 // Media entity types are left out of the batch count even if they need server IDs.
                 if (entity.IsMedia()) continue; //Special handling of media sets is required
                 var count = input.Actions.Count(a =>
-                    (a.Entity == entity) && (a.Update == UpdateType.Create) &&
+                    (a.Entity == entity) && (a.Update == UpdateType.Created) &&
                     (!a.IsError));
                 if (count == 0) continue;
                 // Only a count is recorded here. The actual IDs are fetched later, a chunk at a
@@ -232,28 +230,28 @@ namespace LorreTra.ApiServices.Strategy
                 List<Guid> ids;
                 switch (entity)
                 {
-                    case EntityType.AttributeTypes:
+                    case EntityType.AttributeType:
                         ids = await apiContext.FetchAttributeTypeIds(new IdsRequest() {Count = reqcount}, requestContext)
                             .ConfigureAwait(false);
                         break;
-                    case EntityType.AttributeValues:
+                    case EntityType.AttributeValue:
                         ids = await apiContext.FetchAttributeValueIds(new IdsRequest() {Count = reqcount}, requestContext)
                             .ConfigureAwait(false);
                         break;
-                    case EntityType.Athletes:
+                    case EntityType.Athlete:
                         ids = await apiContext.FetchAthleteIds(new IdsRequest() {Count = reqcount}, requestContext)
                             .ConfigureAwait(false);
                         break;
-                    case EntityType.Recordings:
+                    case EntityType.Recording:
                         ids = await apiContext.FetchRecordingIds(new IdsRequest() {Count = reqcount}, requestContext)
                             .ConfigureAwait(false);
                         break;
-                    case EntityType.Tests:
+                    case EntityType.Test:
                         ids = await apiContext.FetchTestIds(new IdsRequest() {Count = reqcount}, requestContext)
                             .ConfigureAwait(false);
                         break;
-                    // TestResults and TestSignals need a server ID but have no fetch call here, so
-                    // they always end in this exception.
+                    // Trials need a server ID but have no fetch call here, so they always end in
+                    // this exception.
                     default:
                         throw new ApiTraceException("Unsupported ID pre-fetch for " + entity.ToValueString());
                 }
@@ -272,7 +270,7 @@ namespace LorreTra.ApiServices.Strategy
                 _AddCachedIds(entity, rids, lcount);
                 var message = $"Fetched {rcount} ID{(rcount == 1 ? "" : "s")} for {entity.ToValueString(count == 1 ? "" : "Plural")}";
                 updater?.Information(message);
-                return new ClientResult<int>(ClientResultType.None, message, rcount);
+                return new ClientResult<int>(ClientResultType.Ok, message, rcount);
             }
             catch (Exception ex)
             {
@@ -293,7 +291,7 @@ namespace LorreTra.ApiServices.Strategy
             // A cached ID is used first, so a server round trip is needed only when the queue is
             // empty or expired.
             var id = _PopCachedId(entity);
-            if (id != null) return new ClientResult<EntityId>(id, ClientResultType.None);
+            if (id != null) return new ClientResult<EntityId>(id, ClientResultType.Ok);
             //Implicit request
             var count = _PopRemainingIdCount(entity);
             // With nothing queued ahead, one ID is still fetched for this request.
@@ -305,7 +303,7 @@ namespace LorreTra.ApiServices.Strategy
             // After the fetch the ID is popped from the cache again rather than taken from the
             // result, so a parallel caller may take it first and cause the failure below.
             id = _PopCachedId(entity);
-            if (id != null) return new ClientResult<EntityId>(id, ClientResultType.None);
+            if (id != null) return new ClientResult<EntityId>(id, ClientResultType.Ok);
             return new ClientResult<EntityId>(new ApiTraceException("Failed to pop a fetched ID"));
         }
     }
