@@ -2,6 +2,7 @@ using ELTENOR.ImportExport;
 using ELTENOR.Model;
 using System;
 using System.Threading.Tasks;
+using Attribute = ELTENOR.Model.Attribute;
 
 namespace ELTENOR.Core
 {
@@ -96,7 +97,7 @@ namespace ELTENOR.Core
         }
         public Task<Guid> AddRecordingAsync(Recording recording)
         {
-            return _db.AddRecordingAsync(recording, EntityPart.Body | EntityPart.RecordingFile);
+            return _db.AddRecordingAsync(recording, EntityParts.Core | EntityPart.Data);
         }
         public Task<Guid> AddJumpAsync(Jump jump)
         {

@@ -119,7 +119,7 @@ namespace ELTENOR.Core
                                 jump.Metadata.AppendNote(string.Join(Environment.NewLine, report.Messages), true);
                             // The recording is saved first because the jump stores a link to its
                             // id.
-                            recording.Id = await _db.AddRecordingAsync(recording, EntityPart.Body | EntityPart.RecordingFile);
+                            recording.Id = await _db.AddRecordingAsync(recording, EntityParts.Core | EntityPart.Data);
                             jump.Recording = recording.GetEntityLink();
                             jump.Id = await _db.AddJumpAsync(jump);
                             analysis.Saved = true;

@@ -4,7 +4,6 @@ using ELTENOR.Library.Interfaces;
 using ELTENOR.Library.Utils;
 using ELTENOR.Model;
 using ELTENOR.Sample;
-using ELTENOR.Sample.Plugins;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -83,7 +82,7 @@ namespace ELTENOR.Core
             using (var _csvUpdater = csvUpdater?.Snapshot(0))
             using (var _recUpdater = getRecordingUpdater?.Snapshot(0) ?? csvUpdater?.Snapshot(0))
             {
-                var _csvCancel = cancel != null ? new CancelChecker(cancel) : null;
+                var _csvCancel = cancel != null ? new CancelChecker(cancel, 1) : null;
 
                 _csvUpdater?.Count("Matching recordings", _recordingTotal);
                 _recUpdater?.Count(null, _recordingTotal);

@@ -26,7 +26,7 @@ namespace ELTENOR.Core
             // written.
             if (!jumpIds.Any()) throw new ArgumentOutOfRangeException(nameof(jumpIds));
 
-            var jrs = await _db.GetJumpRecordingsByIdAsync(jumpIds.ToList(), false, RegisterType.NONE);
+            var jrs = await _db.GetJumpRecordingsByIdAsync(jumpIds.ToList(), false, RegisterType.No);
             var jumps = jrs.Select(jr => jr.Item).ToList();
             // Distinct drops repeated recordings, so a recording shared by several selected jumps
             // is written once, while every jump still appears in the jumps list.

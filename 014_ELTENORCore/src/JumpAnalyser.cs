@@ -40,8 +40,8 @@ namespace ELTENOR.Core
         private List<string> _analysisInfo = new List<string>();
         private IProgress _progress = null;
         private bool _abortBulkAnalysis = false;
-        private JumpAnalyserAction _onErrors = JumpAnalyserAction.Default;
-        private JumpAnalyserAction _onWarnings = JumpAnalyserAction.Default;
+        private JumpAnalyserAction _onErrors = JumpAnalyserAction.Notify;
+        private JumpAnalyserAction _onWarnings = JumpAnalyserAction.Notify;
 
         public int SuccessCount { get; private set; } = 0;
         public int SkippedCount { get; private set; } = 0;
@@ -93,7 +93,7 @@ namespace ELTENOR.Core
 
                 try
                 {
-                    var _jumpRec = await _db.GetJumpRecordingByIdAsync(_id, includeMetaData: true);
+                    var _jumpRec = await _db.GetJumpRecordingByIdAsync(_id, loadData: true);
                     if (_jumpRec == null)
                         throw new AnalysisException("Unable to load test/recording, please reload tests and try again");
                     _jump = _jumpRec.Item;
@@ -124,7 +124,7 @@ namespace ELTENOR.Core
                         // If any infos, append them as a note in the test's metadata
                         if (_analysisInfo.Count > 0)
                             _jump.Metadata.AppendNote(" (" + string.Join(", ", _analysisInfo) + ")");
-                        await _db.UpdateJumpAsync(_jump, EntityPart.ScalarProperties | EntityPart.SecondaryLinks);
+                        await _db.UpdateJumpAsync(_jump, EntityPart.Members | EntityPart.Embedded);
                         ++SuccessCount;
                     }
                     else
@@ -153,11 +153,11 @@ namespace ELTENOR.Core
         protected override bool OnAnalyseJumpSuccess(AnalysisReport report, Jump jump)
         {
             var _jumpSaved = true;
-            // Any message triggers the warning handling; with the Default setting the decision is
+            // Any message triggers the warning handling; with the Notify setting the decision is
             // left to the event subscribers.
             if (report.HasMessages)
             {
-                switch (_onWarnings == JumpAnalyserAction.Default ? OnAnalyseJumpWarning(report, jump) : _onWarnings)
+                switch (_onWarnings == JumpAnalyserAction.Notify ? OnAnalyseJumpWarning(report, jump) : _onWarnings)
                 {
                     case JumpAnalyserAction.Skip:
                         _jumpSaved = false;

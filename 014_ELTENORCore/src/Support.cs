@@ -80,7 +80,7 @@ namespace ELTENOR.Core
             if (_logListener == null)
                 throw new InvalidOperationException("Log must have been opened before adding trace sources");
 
-            ELTENOR.Library.TraceSource.AddListener(sourceNames, _logListener);
+            ELTENOR.Library.TraceSource.AddListener(sourceNames, _logListener, false);
         }
 
         public static void AddLogFileListenerSource(params TraceSource[] sources)
@@ -88,7 +88,7 @@ namespace ELTENOR.Core
             if (_logListener == null)
                 throw new InvalidOperationException("Log must have been opened before adding trace sources");
 
-            ELTENOR.Library.TraceSource.AddListener(sources.Select(s => s.Name), _logListener);
+            ELTENOR.Library.TraceSource.AddListener(sources.Select(s => s.Name), _logListener, false);
         }
 
         public static void FlushLogFile()
@@ -116,7 +116,7 @@ namespace ELTENOR.Core
         {
             Trace.TraceInformation("Saving support file to " + filePath);
 
-            OperationLog.Single("SupportFile", OperationLevel.AppSupportIssue);
+            OperationLog.Single("SupportFile", OperationLevel.Information);
 
             string json = activations == null ? null : JsonConvert.SerializeObject(activations, Formatting.Indented);
 

@@ -69,7 +69,7 @@ namespace ELTENOR.ImportExport
             // Load Recording
             var tempRecording = instance.IsLoaded()
                 ? instance
-                : _db?.GetRecordingByIdAsync(instance.Id).Result ?? instance;
+                : _db?.GetRecordingByIdAsync(instance.Id, loadData: true).Result ?? instance;
 
             // Get Recording Data
             var recordingData = tempRecording.GetData();

@@ -44,7 +44,7 @@ namespace ELTENOR.ImportExport
             // directly.
             if (_db != null)
             {
-                JumpRecording jumpRecording = _db?.GetJumpRecordingByIdAsync(trial.Jump?.Id ?? Guid.Empty).Result;
+                JumpRecording jumpRecording = _db?.GetJumpRecordingByIdAsync(trial.Jump?.Id ?? Guid.Empty, loadData: true).Result;
                 jump = jumpRecording?.Item;
                 recording = jumpRecording?.FirstChild;
             }

@@ -6,7 +6,7 @@ using System.Threading;
 
 namespace ELTENOR.Library.Utils
 {
-  public class Cancellor : ICancellor // interface for better testing
+  public class Cancellor : ICancel, ICancellor // interface for better testing
   {
     CancellationTokenSource _cancel;
     public CancellationToken CancellationToken { get; }
