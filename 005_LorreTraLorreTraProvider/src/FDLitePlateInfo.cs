@@ -17,7 +17,7 @@ namespace LorreTra.LorreTraProvider
         /// fallback when none is stored.
         /// </summary>
         public FDLitePlateInfo()
-        : base(PlateType.Lite, 0, 0) { }
+        : base(PlateType.FDLite, 0, 0) { }
 
         #endregion
 

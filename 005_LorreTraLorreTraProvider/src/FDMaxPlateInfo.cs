@@ -16,7 +16,7 @@ namespace LorreTra.LorreTraProvider
         /// Private constructor, so Instance is the only Max plate info object.
         /// </summary>
         private FDMaxPlateInfo()
-        : base(PlateType.Max, 0, 0) { }
+        : base(PlateType.FDMax, 0, 0) { }
 
         #endregion
 

@@ -16,7 +16,7 @@ namespace LorreTra.LorreTraProvider
         /// Private constructor, so Instance is the only Mini plate info object.
         /// </summary>
         private FDMiniPlateInfo()
-        : base(PlateType.Mini, 0, 0) { }
+        : base(PlateType.FDMini, 0, 0) { }
 
         #endregion
 

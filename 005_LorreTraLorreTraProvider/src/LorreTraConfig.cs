@@ -178,7 +178,7 @@ namespace LorreTra.LorreTraProvider
         }
 
         /// <summary>
-        /// Key is type and serial, for example "MelvoZo-1234", so plates of different types that
+        /// Key is type and serial, for example "LorreTra-1234", so plates of different types that
         /// share a serial are kept apart.
         /// </summary>
         private static string DeviceLookupId(IForceDevice forceDevice)

@@ -21,6 +21,11 @@ namespace LorreTra.LorreTraProvider
         {
         }
 
+        public LorreTraException(System.Exception innerException, string format, params object[] args)
+        : base(string.Format(format, args), innerException)
+        {
+        }
+
         #endregion
     }
 

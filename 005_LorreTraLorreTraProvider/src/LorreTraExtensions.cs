@@ -13,16 +13,16 @@ namespace LorreTra.LorreTraProvider
         #region Methods
 
         /// <summary>
-        /// Only the three MelvoZo kinds have a start command; any other type throws
+        /// Only the three LorreTra kinds have a start command; any other type throws
         /// LorreTraException.
         /// </summary>
         public static DeviceCommand DeviceTypeToStartCommand(this DeviceType deviceType)
         {
             switch (deviceType)
             {
-                case DeviceType.MelvoZo: return DeviceCommand.StartFD;
-                case DeviceType.MelvoZoLite: return DeviceCommand.StartFDL;
-                case DeviceType.MelvoZoMini: return DeviceCommand.StartFDM;
+                case DeviceType.LorreTra: return DeviceCommand.StartMeasExt;
+                case DeviceType.MelvoZoLite: return DeviceCommand.StartMeasExt;
+                case DeviceType.MelvoZoMini: return DeviceCommand.StartMeasExt;
                 default: throw new LorreTraException("Unsupported device type: {0}", deviceType);
             }
         }

@@ -23,7 +23,7 @@ namespace LorreTra.LorreTraProvider
         #region Methods
 
         /// <summary>
-        /// Expects semicolon-separated parts where the MelvoZo name is followed by its version
+        /// Expects semicolon-separated parts where the LorreTra name is followed by its version
         /// string; any failure gives null.
         /// </summary>
         public IPlateInfo GetPlateInfo(string lookupString)
@@ -35,7 +35,7 @@ namespace LorreTra.LorreTraProvider
 
                 var sdata = lookupString.Split(';');
 
-                var fdName = DeviceType.MelvoZo.ToString();
+                var fdName = DeviceType.LorreTra.ToString();
 
                 var idx = sdata.FindItemIndex(t => t == fdName);
 
@@ -46,8 +46,8 @@ namespace LorreTra.LorreTraProvider
 
                 var dv = DeviceVersion.ParseVersionString(sdata[idx + 1]);
 
-                // Only MelvoZo versions that report a primary plate type can be matched.
-                if (dv.DeviceType != DeviceType.MelvoZo || !dv.PrimaryPlateType.HasValue)
+                // Only LorreTra versions that report a primary plate type can be matched.
+                if (dv.DeviceType != DeviceType.LorreTra || !dv.PrimaryPlateType.HasValue)
                     return null;
 
                 var forPlateType = dv.PrimaryPlateType.Value.ToString();

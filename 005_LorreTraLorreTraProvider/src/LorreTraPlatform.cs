@@ -10,6 +10,7 @@ using ELTENOR.Sample;
 using Prirarel.ForceDevice.Core;
 using Prirarel.ForceDevice.Sdk;
 using LorreTra.LorreTraProvider.Properties;
+using ConnectionType = ELTENOR.Platform.ConnectionType;
 
 namespace LorreTra.LorreTraProvider
 {
@@ -131,12 +132,12 @@ namespace LorreTra.LorreTraProvider
       this._channelCount = deviceInfo.ChannelCount;
       this._opposingSensors = deviceInfo.OpposingSensors;
 
-      // Plate counts other than 1 to 4 give RecordingType.Unknown.
+      // Plate counts other than 1 to 4 give RecordingType.None.
       this.PlatformRecordingType = this._plateCount == 1 ? RecordingType.Single :
                                    this._plateCount == 2 ? RecordingType.Dual :
-                                   this._plateCount == 3 ? RecordingType.Triple :
-                                   this._plateCount == 4 ? RecordingType.Quad :
-                                   RecordingType.Unknown;
+                                   this._plateCount == 3 ? RecordingType.Dual | RecordingType.AuxSingle :
+                                   this._plateCount == 4 ? RecordingType.Dual | RecordingType.AuxDual :
+                                   RecordingType.None;
 
       string name = $"{forceDevice.DeviceInfo.DeviceName}-{forceDevice.DeviceProperties.ConnectionType}";
       // When the first plate's serial differs from the device serial, both are combined as
@@ -145,8 +146,8 @@ namespace LorreTra.LorreTraProvider
           $"{forceDevice.DeviceInfo.PlatformTable[0].SerialNumber}-{forceDevice.DeviceInfo.SerialNumber}" :
           forceDevice.DeviceInfo.SerialNumber;
 
-      var platformOutput = RecordingOutput.TotalForce | (forceDevice.DeviceInfo.DeviceType == DeviceType.LorreTra ?
-                                  RecordingOutput.ForceComponents | RecordingOutput.COP | RecordingOutput.ComponentCOP :
+      var platformOutput = RecordingOutput.ForceZ | (forceDevice.DeviceInfo.DeviceType == DeviceType.LorreTra ?
+                                  RecordingOutput.ForceComponents | RecordingOutput.CentreOfPressureX | RecordingOutput.CentreOfPressureY :
                                   RecordingOutput.None);
 
       // Only BLE connections cap the component sampling frequency. USB connections use 0, meaning
@@ -198,7 +199,7 @@ namespace LorreTra.LorreTraProvider
     /// previously tared without multicomponent at this sampling frequency.
     public async Task StartSamplingAsync(int sampleFrequency,
                                                  RecordingOutput outputs,
-                                                 RecordingOutput minimumRequiredOutputs = RecordingOutput.TotalForce)
+                                                 RecordingOutput minimumRequiredOutputs = RecordingOutput.ForceZ)
     {
       if (!ForceDevice.DeviceInfo.SamplingFrequencies.Any(f => f == sampleFrequency))
         throw new LorreTraException(Resources.ERROR_UNSUPPORTED_SAMPLEFREQ, sampleFrequency);
@@ -213,8 +214,8 @@ namespace LorreTra.LorreTraProvider
 
       // let these exceptions transit back to the caller if the minimum
       // requirement cannot be met
-      if ((minimumRequiredOutputs.HasFlag(RecordingOutput.ComponentCOP) ||
-        minimumRequiredOutputs.HasFlag(RecordingOutput.COP))
+      if ((minimumRequiredOutputs.HasFlag(RecordingOutput.ForceComponents) ||
+        minimumRequiredOutputs.HasFlag(RecordingOutput.CentreOfPressureX | RecordingOutput.CentreOfPressureY))
         && !requiresComponents)
 
         throw new LorreTraException(isBTLE ?
@@ -227,10 +228,10 @@ namespace LorreTra.LorreTraProvider
       if (!_isTareActive && requiresComponents && !Platform.CurrentZero.HasForceComponents)
         throw new LorreTraException(Resources.ERROR_TARE_MULTICOMPONENT_REQUIRED, sampleFrequency);
 
-      // in other cases reduce ComponentCOP returned samples to TotalForce
+      // in other cases reduce ForceComponents returned samples to ForceZ
       // just log it here to the trace log
-      if ((outputs.HasFlag(RecordingOutput.ComponentCOP) ||
-        outputs.HasFlag(RecordingOutput.COP)) &&
+      if ((outputs.HasFlag(RecordingOutput.ForceComponents) ||
+        outputs.HasFlag(RecordingOutput.CentreOfPressureX | RecordingOutput.CentreOfPressureY)) &&
         !requiresComponents)
 
         Trace.TraceWarning(isBTLE ? Resources.ERROR_EXCEEDS_MAX_BTLE_SAMPLEFREQ :
@@ -248,7 +249,7 @@ namespace LorreTra.LorreTraProvider
       this._isTimebasePaused = false;
 
       DeviceCommand cmd = this.DeviceStartCommand();
-      if (cmd == DeviceCommand.StartMeasurementEx)
+      if (cmd == DeviceCommand.StartMeasExt)
       {
         // Without components the extended start sends one value per plate, and the scale factor
         // multiplies it by the channel count. With 4 channels, a value of 25 gives Fz = 25 * 4 =
@@ -259,9 +260,9 @@ namespace LorreTra.LorreTraProvider
         var modeinfo = new MeasureMode()
         {
           SampleRate = sampleFrequency,
-          SampleRange = SampleRange.Auto,
-          SequenceCounter = SequenceCounter.UInt32,
-          SampleFormat = SampleFormat.Float | (this._includeComponents ? SampleFormat.Long : SampleFormat.Short),
+          SampleRange = SampleRange.Signed,
+          SequenceCounter = SequenceCounter.ThirtyTwoBit,
+          SampleFormat = SampleFormat.SampleSizeFull | (this._includeComponents ? SampleFormat.SamplePerChannel : SampleFormat.SampleAveragePerPlate),
         };
         // The second argument is passed as true on both start paths.
         await ForceDevice.StartMeasuringExtAsync(modeinfo, true).ConfigureAwait(false);
@@ -424,8 +425,8 @@ namespace LorreTra.LorreTraProvider
       // start sampling to collect the tare samples
       bool requiresComponents = SupportsMultiComponentSampling(tareFrequency);
       await this.StartSamplingAsync(tareFrequency,
-        outputs: RecordingOutput.TotalForce | (requiresComponents ? RecordingOutput.ForceComponents : 0),
-        minimumRequiredOutputs: RecordingOutput.TotalForce);
+        outputs: RecordingOutput.ForceZ | (requiresComponents ? RecordingOutput.ForceComponents : 0),
+        minimumRequiredOutputs: RecordingOutput.ForceZ);
 
       Stopwatch abortTareTimer = Stopwatch.StartNew();
       // The loop polls every 100 ms until enough samples arrive, the timeout passes or
@@ -524,15 +525,13 @@ namespace LorreTra.LorreTraProvider
     {
       switch (this.ForceDevice.DeviceInfo.DeviceType)
       {
-        case DeviceType.MelvoZo:
-          return DeviceCommand.StartMeasurementEx;
         case DeviceType.LorreTra:
           return this.ForceDevice.DeviceInfo.Version.FirmwareVersion >= MIN_FWVER_STARTMEASEXT ?
-            DeviceCommand.StartMeasurementEx : DeviceCommand.StartMeasurementCopTare;
+            DeviceCommand.StartMeasExt : DeviceCommand.StartMeasWCounterNegative;
         case DeviceType.MSquared:
-          return DeviceCommand.StartMeasurementTare;
+          return DeviceCommand.StartMeasWNegative;
         case DeviceType.VFP:
-          return DeviceCommand.StartMeasurement;
+          return DeviceCommand.StartMeas;
         default:
           throw new LorreTraException("Unsupported device type: {0}", this.ForceDevice.DeviceInfo.DeviceType);
       }

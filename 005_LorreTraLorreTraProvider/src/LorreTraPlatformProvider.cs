@@ -256,9 +256,9 @@ namespace LorreTra.LorreTraProvider
             return actual;
         }
 
-        public override bool StartSampling(int sampleFrequency, RecordingOutput outputs, RecordingOutput minimumRequiredOutputs = RecordingOutput.OutForce) => Task.Run(() => StartSamplingAsync(sampleFrequency, outputs, minimumRequiredOutputs)).GetAwaiter().GetResult();
+        public override bool StartSampling(int sampleFrequency, RecordingOutput outputs, RecordingOutput minimumRequiredOutputs = RecordingOutput.ForceZ) => Task.Run(() => StartSamplingAsync(sampleFrequency, outputs, minimumRequiredOutputs)).GetAwaiter().GetResult();
 
-        public override async Task<bool> StartSamplingAsync(int sampleFrequency, RecordingOutput outputs, RecordingOutput minimumRequiredOutputs = RecordingOutput.OutForce)
+        public override async Task<bool> StartSamplingAsync(int sampleFrequency, RecordingOutput outputs, RecordingOutput minimumRequiredOutputs = RecordingOutput.ForceZ)
         {
             // A second start while sampling succeeds without changing frequency or outputs.
             if (IsSampling)
@@ -381,7 +381,7 @@ namespace LorreTra.LorreTraProvider
                 }
 
                 if (!LorreTraConfig.DiscoverAllDeviceTypes
-                        && deviceRecord.DeviceInfo.DeviceType != DeviceType.MelvoZo
+                        && deviceRecord.DeviceInfo.DeviceType != DeviceType.LorreTra
                         && deviceRecord.DeviceInfo.DeviceType != DeviceType.NanoMelvoZo)
                 {
                     continue;
@@ -628,7 +628,7 @@ namespace LorreTra.LorreTraProvider
             var deviceTypes = firmwareUpdates.Select(u => u.DeviceType.ToValueString()).Distinct().ToArray();
             var transitions = firmwareUpdates.Select(u => u.VersionTransition).ToArray();
             // The message names each device type once but counts every plate with an update, e.g.
-            // two MelvoZo plates give "MelvoZo firmware updates available for 2 devices: a, b"
+            // two LorreTra plates give "LorreTra firmware updates available for 2 devices: a, b"
             // with one transition per plate.
             return $"{string.Join(", ", deviceTypes)} firmware update{(numUpdates == 1 ? "" : "s")} available{(numUpdates == 1 ? "" : $" for {numUpdates} devices")}: {string.Join(", ", transitions)}";
         }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ELTENOR.Platform;
 using Prirarel.ForceDevice.Sdk;
+using PowerState = ELTENOR.Platform.PowerState;
 
 #endregion Using Directives
 
@@ -44,11 +45,12 @@ namespace LorreTra.LorreTraProvider
 					batteryLevel = PowerBatteryLevel.Critical;
 					break;
 
-				case Prirarel.ForceDevice.Sdk.BatteryState.High:
+				case Prirarel.ForceDevice.Sdk.BatteryState.Full:
+				case Prirarel.ForceDevice.Sdk.BatteryState.Good:
 					batteryLevel = PowerBatteryLevel.Ok;
 					break;
 
-				case Prirarel.ForceDevice.Sdk.BatteryState.Log:
+				case Prirarel.ForceDevice.Sdk.BatteryState.Low:
 					batteryLevel = PowerBatteryLevel.Log;
 					break;
 
@@ -95,7 +97,7 @@ namespace LorreTra.LorreTraProvider
 					}
 					break;
 
-				case Prirarel.ForceDevice.Sdk.ChargerState.Charged:
+				case Prirarel.ForceDevice.Sdk.ChargerState.ChargeDone:
 					chargerState = PowerChargerState.Paused;
 					break;
 

@@ -153,9 +153,9 @@ namespace LorreTra.LorreTraProviderConfigUI.WPF
 					_firmwareUpdater.PropertyChanged += (o, e) =>
 					{
 						var status = _firmwareUpdater.State.ToValueString();
-						if (_firmwareUpdater.State == UpdateFirmwareState.UpdatingFirmware ||
-							_firmwareUpdater.State == UpdateFirmwareState.RestartingPlate ||
-							_firmwareUpdater.State == UpdateFirmwareState.Restarting ||
+						if (_firmwareUpdater.State == UpdateFirmwareState.Updating ||
+							_firmwareUpdater.State == UpdateFirmwareState.RebootingToBootloader ||
+							_firmwareUpdater.State == UpdateFirmwareState.Rebooting ||
 							_firmwareUpdater.State == UpdateFirmwareState.Verifying)
 						{
 							// During the per-plate states the status names the plate by serial

@@ -119,7 +119,13 @@ namespace Prirarel.ForceDevice.Sdk
         /// Resource lookups use the member names, e.g. DeviceType_Unknown, so names must stay in
         /// step with the resource keys.
         /// </summary>
-        Unknown = 0x63
+        Unknown = 0x63,
+        MelvoZoLite = 0x64,
+        MelvoZoMini = 0x65,
+        NanoMelvoZo = 0x66,
+        MSquared = 0x67,
+        VFP = 0x68,
+        ODMelvoZo = 0x69
     }
 
     public enum DeviceMode : byte
@@ -169,7 +175,8 @@ namespace Prirarel.ForceDevice.Sdk
     public enum ChargeSource : byte
     {
         External = 0x01,
-        USB = 0x02
+        USB = 0x02,
+        SwitchingCharger = 0x04
     }
 
     public enum ChargerState : byte
@@ -178,7 +185,10 @@ namespace Prirarel.ForceDevice.Sdk
         Charging = 0x01,
         ChargeDone = 0x02,
         Fault = 0x03,
-        Sleep = 0x04
+        Sleep = 0x04,
+        NoCharger = 0x05,
+        NotCharging = 0x06,
+        ChargerAttachedPaused = 0x07
     }
 
     public enum BatteryState : byte
@@ -188,7 +198,8 @@ namespace Prirarel.ForceDevice.Sdk
         Critical = 0x02,
         Low = 0x03,
         Good = 0x04,
-        Full = 0x05
+        Full = 0x05,
+        OutOfBounds = 0x06
     }
 
     public enum DisplayUnits : byte

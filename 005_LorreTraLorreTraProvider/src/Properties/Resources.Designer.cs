@@ -48,7 +48,7 @@ namespace LorreTra.LorreTraProvider.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Use LorreTra USB connection only.
+        ///   Looks up a localized string similar to Use LorreTra Bluetooth connection only.
         /// </summary>
         internal static string ConnectionFilter_OnlyBLE {
             get {
@@ -57,7 +57,7 @@ namespace LorreTra.LorreTraProvider.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Use LorreTra Bluetooth connection only.
+        ///   Looks up a localized string similar to Use LorreTra USB connection only.
         /// </summary>
         internal static string ConnectionFilter_OnlyUSB {
             get {
