@@ -31,7 +31,7 @@ namespace ELTENOR.Client
 
         //~~
 
-        private AttributeTypeExtra(IClientService clientService, AttributeType from, EntityPart part = EntityPart.All)
+        private AttributeTypeExtra(IClientService clientService, AttributeType from, EntityPart part = EntityParts.All)
         {
             _ClientService = clientService;
             this.CopyFromRecord(from, part);
@@ -49,7 +49,7 @@ namespace ELTENOR.Client
 
         //~~
 
-        public override IEntity CopyEntity(EntityPart part = EntityPart.All)
+        public override IEntity CopyEntity(EntityPart part = EntityParts.All)
         {
             return new AttributeTypeExtra(_ClientService, this, part);
         }
@@ -57,7 +57,7 @@ namespace ELTENOR.Client
         /// <summary>
         /// The base copy runs first. If it fails, the usage count is left unchanged.
         /// </summary>
-        public override bool CopyFromEntity(IEntity entity, EntityPart part = EntityPart.All)
+        public override bool CopyFromEntity(IEntity entity, EntityPart part = EntityParts.All)
         {
             //~~ Call: base.CopyFromEntity()
 
@@ -68,7 +68,7 @@ namespace ELTENOR.Client
 
             //~~ Copy: Content
 
-            if (part.HasFlag(EntityPart.Content))
+            if (part.HasFlag(EntityPart.Data))
             {
                 //~~
 

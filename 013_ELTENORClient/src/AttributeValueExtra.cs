@@ -32,7 +32,7 @@ namespace ELTENOR.Client
 
         //~~
 
-        private AttributeValueExtra(IClientService clientService, AttributeValue from, EntityPart part = EntityPart.All)
+        private AttributeValueExtra(IClientService clientService, AttributeValue from, EntityPart part = EntityParts.All)
         {
             _ClientService = clientService;
             this.CopyFromRecord(from, part);
@@ -50,7 +50,7 @@ namespace ELTENOR.Client
 
         //~~
 
-        public override IEntity CopyEntity(EntityPart part = EntityPart.All)
+        public override IEntity CopyEntity(EntityPart part = EntityParts.All)
         {
             return new AttributeValueExtra(_ClientService, this, part);
         }
@@ -58,7 +58,7 @@ namespace ELTENOR.Client
         /// <summary>
         /// The base copy runs first. If it fails, the usage count is left unchanged.
         /// </summary>
-        public override bool CopyFromEntity(IEntity entity, EntityPart part = EntityPart.All)
+        public override bool CopyFromEntity(IEntity entity, EntityPart part = EntityParts.All)
         {
             //~~ Call: base.CopyFromEntity()
 
@@ -69,7 +69,7 @@ namespace ELTENOR.Client
 
             //~~ Copy: Content
 
-            if (part.HasFlag(EntityPart.Content))
+            if (part.HasFlag(EntityPart.Data))
             {
                 //~~
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LorreTra.ClientModel.Services.Location;
 using ELTENOR.Library;
 using ELTENOR.Model;
 using System.Threading.Tasks;

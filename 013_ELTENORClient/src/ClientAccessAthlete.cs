@@ -4,7 +4,6 @@ using LorreTra.ClientModel;
 using ELTENOR.Library;
 using ELTENOR.Model;
 using System.Threading.Tasks;
-using LorreTra.ClientModel.Services.Location;
 
 
 
@@ -20,7 +19,7 @@ namespace ELTENOR.Client
         {
         }
 
-        public Task<Athlete> GetByIdAsync(Guid id, RegisterType register = RegisterType.Active)
+        public Task<Athlete> GetByIdAsync(Guid id, RegisterType register = RegisterType.Data)
         {
             // The lookups search the active register unless another one is given.
             return TaskUtils.FromFunc(() => Service.GetAthlete(id, register));
@@ -31,17 +30,17 @@ namespace ELTENOR.Client
             return TaskUtils.FromFunc(() => Service.GetAthleteName(id));
         }
 
-        public Task<Athlete> GetBySourceIdAsync(Guid sourceId, RegisterType register = RegisterType.Active)
+        public Task<Athlete> GetBySourceIdAsync(Guid sourceId, RegisterType register = RegisterType.Data)
         {
             return TaskUtils.FromFunc(() => Service.GetAthleteBySourceId(sourceId, register));
         }
 
-        public Task<Athlete> GetByNameAsync(string name, RegisterType register = RegisterType.Active)
+        public Task<Athlete> GetByNameAsync(string name, RegisterType register = RegisterType.Data)
         {
             return TaskUtils.FromFunc(() => Service.GetAthleteByName(name, register));
         }
 
-        public Task<IList<Athlete>> GetCollectionAsync(RegisterType register = RegisterType.Active)
+        public Task<IList<Athlete>> GetCollectionAsync(RegisterType register = RegisterType.Data)
         {
             return TaskUtils.FromFunc(() => Service.GetAthletes(register));
         }

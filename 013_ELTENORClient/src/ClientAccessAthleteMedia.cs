@@ -20,13 +20,13 @@ namespace ELTENOR.Client
         {
         }
 
-        public Task<AthleteMedia> LoadByIdAsync(Guid id, RegisterType register = RegisterType.Active, bool immediate = false)
+        public Task<AthleteMedia> LoadByIdAsync(Guid id, RegisterType register = RegisterType.Data, bool immediate = false)
         {
             // Awaits the service's own task rather than wrapping a synchronous call.
             return Service.LoadAthleteMediaAsync(id, register, immediate);
         }
 
-        public Task<IList<AthleteMedia>> GetCollectionAsync(RegisterType register = RegisterType.Active)
+        public Task<IList<AthleteMedia>> GetCollectionAsync(RegisterType register = RegisterType.Data)
         {
             return TaskUtils.FromFunc(() => Service.GetAthleteMedia(register));
         }

@@ -20,17 +20,17 @@ namespace ELTENOR.Client
         {
         }
 
-        public Task<AttributeType> GetByIdAsync(Guid id, RegisterType register = RegisterType.Active)
+        public Task<AttributeType> GetByIdAsync(Guid id, RegisterType register = RegisterType.Data)
         {
             return TaskUtils.FromFunc(() => Service.GetAttributeType(id, register));
         }
 
-        public Task<AttributeType> GetByNameAsync(AttributeScope scope, string name, RegisterType register = RegisterType.Active)
+        public Task<AttributeType> GetByNameAsync(AttributeScope scope, string name, RegisterType register = RegisterType.Data)
         {
             return TaskUtils.FromFunc(() => Service.GetAttributeTypeByName(scope, name, register));
         }
 
-        public Task<IList<AttributeType>> GetCollectionAsync(AttributeScope scope, RegisterType register = RegisterType.Active)
+        public Task<IList<AttributeType>> GetCollectionAsync(AttributeScope scope, RegisterType register = RegisterType.Data)
         {
             // Passes false for the service's second flag, while the observable overload lets the
             // caller set isFilterUnused.

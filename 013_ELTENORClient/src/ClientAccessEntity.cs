@@ -37,7 +37,7 @@ namespace ELTENOR.Client
             return _GetObservableCollection();
         }
 
-        public async Task<ClientResult<T>> CreateAsync(T entity, EntityPart part = EntityPart.All,
+        public async Task<ClientResult<T>> CreateAsync(T entity, EntityPart part = EntityParts.All,
             IProgressBarUpdate progress = null)
         {
             // ConfigureAwait(false) means the code after this await may run off the calling
@@ -46,7 +46,7 @@ namespace ELTENOR.Client
             return result.Derived<T>();
         }
 
-        public async Task<ClientResult<T>> ModifyAsync(T entity, EntityPart part = EntityPart.All,
+        public async Task<ClientResult<T>> ModifyAsync(T entity, EntityPart part = EntityParts.All,
             IProgressBarUpdate progress = null)
         {
             var result = await Service.ModifyEntity(entity, part, progress).ConfigureAwait(false);

@@ -33,11 +33,10 @@ namespace ELTENOR.Client
         {
             switch (self)
             {
-                case UpdateType.Create: return 1;
-                case UpdateType.Modify: return 2;
-                case UpdateType.Delete: return 3;
-                case UpdateType.Unhide: return 4;
-                case UpdateType.Insert: return 0;
+                case UpdateType.Created: return 1;
+                case UpdateType.Modified: return 2;
+                case UpdateType.Removed: return 3;
+                case UpdateType.Unhidden: return 4;
                 default: return 5;
             }
         }
@@ -50,9 +49,9 @@ namespace ELTENOR.Client
         {
             switch (self)
             {
-                case UpdateType.Delete: return 0;
-                case UpdateType.Unhide: return 1;
-                case UpdateType.Insert: return 2;
+                case UpdateType.Removed: return 0;
+                case UpdateType.Unhidden: return 1;
+                case UpdateType.Created: return 2;
                 default: return 3;
             }
         }
@@ -67,15 +66,6 @@ namespace ELTENOR.Client
         }
 
         /// <summary>
-        /// Gives text like "3 of 10". With incValue set, each call advances the counter, so call it
-        /// once per processed action.
-        /// </summary>
-        public static string GetProgressString(this IClientActionProgress progress, EntityType entity, bool incValue = true)
-        {
-            return string.Format("{0} of {1}", progress.EntityProgressValue(entity, incValue), progress.EntityProgressCount(entity));
-        }
-
-        /// <summary>
         /// The Key and Sync details are added only when the matching trace logging is on.
         /// </summary>
         public static string GetProgressInfo(this ClientActionInput action, bool incUpdate = true, IClientActionProgress incProgress = null)
@@ -83,9 +73,9 @@ namespace ELTENOR.Client
             bool isTraceId = ClientTrace.IsTraceLogId;
             bool isTraceSync = ClientTrace.IsTraceLogSync;
 
-            return action.GetInfo(ClientActionInfoFlag.Entity | ClientActionInfoFlag.Unformatted
-                | (incUpdate ? ClientActionInfoFlag.Update : 0) | (isTraceId ? ClientActionInfoFlag.Key : 0) | (isTraceSync ? ClientActionInfoFlag.Sync : 0)
-                | ClientActionInfoFlag.Element | ClientActionInfoFlag.Value, " - ", incProgress);
+            return action.GetInfo(ClientActionInfoFlag.Entity | ClientActionInfoFlag.Progress
+                | (incUpdate ? ClientActionInfoFlag.Update : 0) | (isTraceId ? ClientActionInfoFlag.Id : 0) | (isTraceSync ? ClientActionInfoFlag.Sync : 0)
+                | ClientActionInfoFlag.Context | ClientActionInfoFlag.Value, " - ", incProgress);
         }
 
         /// <summary>
@@ -97,9 +87,9 @@ namespace ELTENOR.Client
             bool isTraceId = ClientTrace.IsTraceLogId;
             bool isTraceSync = ClientTrace.IsTraceLogSync;
 
-            return result.GetInfo(ClientActionInfoFlag.Entity | ClientActionInfoFlag.Unformatted
-                | (incUpdate ? ClientActionInfoFlag.Update : 0) | (isTraceId ? ClientActionInfoFlag.Key : 0) | (isTraceSync ? ClientActionInfoFlag.Sync : 0) | ClientActionInfoFlag.Status
-                | ClientActionInfoFlag.Element | ClientActionInfoFlag.Value | ClientActionInfoFlag.UploadPart, " - ", incProgress);
+            return result.GetInfo(ClientActionInfoFlag.Entity | ClientActionInfoFlag.Progress
+                | (incUpdate ? ClientActionInfoFlag.Update : 0) | (isTraceId ? ClientActionInfoFlag.Id : 0) | (isTraceSync ? ClientActionInfoFlag.Sync : 0) | ClientActionInfoFlag.Result
+                | ClientActionInfoFlag.Context | ClientActionInfoFlag.Value | ClientActionInfoFlag.Affected, " - ", incProgress);
         }
     }
 

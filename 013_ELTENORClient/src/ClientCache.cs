@@ -490,7 +490,7 @@ namespace ELTENOR.Client
                 _Cache = cache;
             }
 
-            public IEntity GetEntity(EntityId entityId, EntityPart copy = EntityPart.None, RegisterType register = RegisterType.None)
+            public IEntity GetEntity(EntityId entityId, EntityPart copy = EntityPart.None, RegisterType register = RegisterType.No)
             {
                 using (Locker.Lock())
                 {
@@ -499,7 +499,7 @@ namespace ELTENOR.Client
                     // Otherwise a copy of the requested part is returned. Only copies are
                     // registered, so the cached instance is never handed to the register.
                     var entity = action == null ? null : copy == EntityPart.None ? action.Value : action.Value?.CopyEntity(copy);
-                    if (copy != EntityPart.None && register != RegisterType.None && _Cache.Register != null)
+                    if (copy != EntityPart.None && register != RegisterType.No && _Cache.Register != null)
                         _Cache.Register.RegisterEntity(entity, register);
                     return entity;
                 }
@@ -689,7 +689,7 @@ namespace ELTENOR.Client
         /// <summary>
         /// Get all client actions in this cache, each including their entity and any embedded actions.
         /// </summary>
-        public IEnumerable<ClientActionResult> GetActions(EntityTypeFlag entities = EntityTypeFlag.MasterEntities) => entities
+        public IEnumerable<ClientActionResult> GetActions(EntityTypeFlag entities = EntityTypeFlags.AllData) => entities
 #pragma warning disable HeapAnalyzerClosureCaptureAllocation // Closure Capture Allocation
             .ToTypeList().SelectMany(entity => GetActions(entity));
 #pragma warning restore HeapAnalyzerClosureCaptureAllocation // Closure Capture Allocation
@@ -1319,7 +1319,7 @@ namespace ELTENOR.Client
 #pragma warning disable HeapAnalyzerClosureCaptureAllocation // Closure Capture Allocation
             // This uses the action's own hidden flag, so entities hidden only through a parent are
             // not returned.
-            return GetActions(EntityTypeFlag.AllParentEntities)
+            return GetActions(EntityTypeFlags.AllData)
                 .Where(a => a?.Value != null && a.IsHidden)
                 .Select(a => a.Value);
 #pragma warning restore HeapAnalyzerClosureCaptureAllocation // Closure Capture Allocation
@@ -1498,7 +1498,7 @@ namespace ELTENOR.Client
                         if (descendant != null && !descendant.IsRemoved)
                             return true;
                     }
-                    else if (action.Update == UpdateType.Add || action.Update.IsModified())
+                    else if (action.Update == UpdateType.Created || action.Update.IsModified())
                     {
                         if (descendant == null || descendant.Tag != action.Tag)
                             return true;
@@ -1728,14 +1728,14 @@ namespace ELTENOR.Client
                 {
                     trace?.TraceVerbose($"{TracePre} Ignored update of {newAction.GetVerboseInfo()}");
                 }
-                else if (Process == ClientProcessType.Change)
+                else if (Process == ClientProcessType.Direct)
                 {
                     // A change process only merges loaded data into the existing entity. The
                     // entity itself is never replaced, so the hierarchy, hidden state and
                     // attributes stay as they were.
                     if (entity.CanMergeData())
                     {
-                        if ((oldAction.Value as ILoadableEntity)?.MergeLoad(newAction.Value as ILoadableEntity) ?? false)
+                        if ((oldAction.Value as ILoadableEntity)?.MergeLoad(newAction.Value as ILoadableEntity, true) ?? false)
                         {
                             // The loaded set is refreshed only when the merge reports success. It
                             // is refreshed for the entity and every embedded ancestor, because a
@@ -1749,14 +1749,14 @@ namespace ELTENOR.Client
                     else
                         trace?.TraceVerbose($"{TracePre} Did not merge data for {newAction.GetVerboseInfo()}");
                 }
-                else if (Process == ClientProcessType.Available || Process == ClientProcessType.Filter)
+                else if (Process == ClientProcessType.SaveData || Process == ClientProcessType.RemoveData)
                 {
                     var flag = false;
                     // A filter process always copies the data state, and it passes false for the
                     // second argument of SetAvailable. An available process copies the state only
                     // when the new state is available, so an older or unavailable state never
                     // overwrites the cached one.
-                    var filter = Process == ClientProcessType.Filter;
+                    var filter = Process == ClientProcessType.RemoveData;
                     if (entity.CanMergeData())
                     {
                         if (newAction.Value is ILoadableEntity newData && oldAction.Value is ILoadableEntity oldData)
@@ -1795,7 +1795,7 @@ namespace ELTENOR.Client
                             newAction.Value is ILoadableEntity newData &&
                             !newData.IsLoaded() && oldData.IsLoaded())
                         {
-                            if (Process.IsChange() || !newData.MergeLoad(oldData))
+                            if (Process.IsChange() || !newData.MergeLoad(oldData, true))
                                 fullyUnloaded = true;
                             else
                                 fullyMerged = true;
@@ -1805,7 +1805,7 @@ namespace ELTENOR.Client
                     // Show-attribute settings and access are set before the value goes into the
                     // map. Readers of the map then never see a value without them.
                     newAction.Value?.SetShowAttributes(ShowAttributes);
-                    newAction.Value?.SetAccess(Access);
+                    newAction.Value?.SetAccess(Access, false);
 
                     map[entityId] = newAction;
                     // The hierarchy is modified using both the new and the old value, so parent
@@ -1856,7 +1856,7 @@ namespace ELTENOR.Client
                     _TypeFiltered.Remove(entityId);
 
                     newAction.Value?.SetShowAttributes(ShowAttributes);
-                    newAction.Value?.SetAccess(Access);
+                    newAction.Value?.SetAccess(Access, false);
 
                     map.Add(entityId, newAction);
                     _Hierarchy.Add(newAction.Value);
@@ -1883,9 +1883,9 @@ namespace ELTENOR.Client
             // whenever the process is a merge or a save. During an update process only the listed
             // update kinds mark it. This lets the register refresh an entity even when the cache
             // ignored its payload, such as a merge onto a missing entry or a link-only change.
-            if (handled || Process.IsMerge() || Process == ClientProcessType.Save ||
-                (Process.IsUpdate() && (update == UpdateType.Link || update == UpdateType.Add || update == UpdateType.New || update == UpdateType.Set ||
-                update == UpdateType.Changed || update == UpdateType.Available || update == UpdateType.Filtered || update == UpdateType.Embedded)))
+            if (handled || Process.IsMerge() || Process == ClientProcessType.SaveData ||
+                (Process.IsUpdate() && (update == UpdateType.Embedded || update == UpdateType.Created || update == UpdateType.Updated ||
+                update == UpdateType.Modified || update == UpdateType.Existed || update == UpdateType.Queried || update == UpdateType.Embedded)))
             {
                 _AddUpdateId(entityId);
             }
@@ -1989,7 +1989,7 @@ namespace ELTENOR.Client
             if (value == null)
                 return;
             // Access is set again here, because a value kept from an earlier pass may not have it.
-            value.SetAccess(Access);
+            value.SetAccess(Access, false);
             switch (value.Entity)
             {
                 case EntityType.None:
@@ -2117,7 +2117,7 @@ namespace ELTENOR.Client
             // Trials are sorted after they are all added. The test's loaded state is refreshed
             // last, because it may depend on the trials just attached.
             jump.SortTrials();
-            jump.SetAccess(Access);
+            jump.SetAccess(Access, false);
             _TypeLoaded.Update(jump.EntityId, jump.IsLoaded());
 
             return true;
@@ -2550,7 +2550,7 @@ namespace ELTENOR.Client
                                 recording.Tests.RemoveWhere(j => TestsRemoved.Contains(j.Id));
                                 tr = cur - recording.Tests.Count;
                             }
-                            recording.SetAccess(Access);
+                            recording.SetAccess(Access, false);
                             _AddUpdateId(recording.EntityId);
                             trace?.TraceVerbose($"{TracePre} Post processed {recording.Tests.Count} test{(recording.Tests.Count == 1 ? "" : "s")}" +
                                 $"{(tr > 0 ? $" ({tr} removed)" : "")} for recording - {recording}");
@@ -2627,7 +2627,7 @@ namespace ELTENOR.Client
                     {
                         changed = true;
                         updater?.Information($"Removed {ModelResources.EntityType.Group.Lower} {oldAttr.ValueName} ({oldAttr.TypeName}) from {athlete.GetInfo(EntityInfoFlag.Type)} - {(type == null ? ModelResources.EntityType.Category.Lower : ModelResources.EntityType.Group.Lower)} itself removed",
-                            0, ProgressLogged.Console);
+                            0, ProgressLogged.Yes);
                         if (athlete is LorreTra.ClientModel.ClientAthlete clientA)
                             clientA.AttributeValueIds.Remove(oldAttr.ValueId);
                     }
@@ -2643,10 +2643,10 @@ namespace ELTENOR.Client
                             attributes.Add(new Model.Attribute(parent, value));
                             if (valueNameChanged)
                                 updater?.Information($"{athlete.GetInfo(EntityInfoFlag.Type)} {ModelResources.EntityType.Group.Lower} {oldAttr.ValueName} ({oldAttr.TypeName}) updated - {ModelResources.EntityType.Group.Capital} name and {ModelResources.EntityType.Category.Lower} changed to {value.Name} ({parent.Name})",
-                                    0, ProgressLogged.Console);
+                                    0, ProgressLogged.Yes);
                             else
                                 updater?.Information($"{athlete.GetInfo(EntityInfoFlag.Type)} {ModelResources.EntityType.Group.Lower} {oldAttr.ValueName} ({oldAttr.TypeName}) updated - {ModelResources.EntityType.Category.Capital} changed to {parent.Name}",
-                                    0, ProgressLogged.Console);
+                                    0, ProgressLogged.Yes);
                         }
                         else
                         {
@@ -2660,16 +2660,16 @@ namespace ELTENOR.Client
                                 attributes.Add(new Model.Attribute(type, value));
                                 if (typeNameChanged && valueNameChanged)
                                     updater?.Information($"{athlete.GetInfo(EntityInfoFlag.Type)} {ModelResources.EntityType.Group.Lower} {oldAttr.ValueName} ({oldAttr.TypeName}) updated - {ModelResources.EntityType.Group.Capital} and {ModelResources.EntityType.Category.Lower} names changed to {value.Name} ({type.Name})",
-                                        0, ProgressLogged.Console);
+                                        0, ProgressLogged.Yes);
                                 else if (typeNameChanged)
                                     updater?.Information($"{athlete.GetInfo(EntityInfoFlag.Type)} {ModelResources.EntityType.Group.Lower} {oldAttr.ValueName} ({oldAttr.TypeName}) updated - {ModelResources.EntityType.Category.Capital} name changed to {type.Name}",
-                                        0, ProgressLogged.Console);
+                                        0, ProgressLogged.Yes);
                                 else if (valueNameChanged)
                                     updater?.Information($"{athlete.GetInfo(EntityInfoFlag.Type)} {ModelResources.EntityType.Group.Lower} {oldAttr.ValueName} ({oldAttr.TypeName}) updated - {ModelResources.EntityType.Group.Capital} name changed to {value.Name}",
-                                        0, ProgressLogged.Console);
+                                        0, ProgressLogged.Yes);
                                 else
                                     updater?.Information($"{athlete.GetInfo(EntityInfoFlag.Type)} {ModelResources.EntityType.Group.Lower} {oldAttr.ValueName} ({oldAttr.TypeName}) updated - {ModelResources.EntityType.Category.Capital} overview {(type.ShowInOverview ? "now shown" : "no longer shown")}",
-                                        0, ProgressLogged.Console);
+                                        0, ProgressLogged.Yes);
                             }
                             else
                                 attributes.Add(oldAttr);
@@ -2702,7 +2702,7 @@ namespace ELTENOR.Client
                     {
                         changed = true;
                         updater?.Information($"Removed {ModelResources.EntityType.TagValue.Lower} {oldAttr.ValueName} ({oldAttr.TypeName}) from {jump.GetInfo(EntityInfoFlag.Type)} - {(type == null ? ModelResources.EntityType.TagType.Lower : ModelResources.EntityType.TagValue.Lower)} itself removed",
-                            0, ProgressLogged.Console);
+                            0, ProgressLogged.Yes);
                         if (jump is LorreTra.ClientModel.ClientJump clientJ)
                             clientJ.AttributeValueIds.Remove(oldAttr.ValueId);
                     }
@@ -2716,10 +2716,10 @@ namespace ELTENOR.Client
                             attributes.Add(new Model.Attribute(parent, value));
                             if (valueNameChanged)
                                 updater?.Information($"{jump.GetInfo(EntityInfoFlag.Type)} {ModelResources.EntityType.TagValue.Lower} {oldAttr.ValueName} ({oldAttr.TypeName}) updated - {ModelResources.EntityType.TagValue.Capital} name and {ModelResources.EntityType.TagType.Lower} changed to {value.Name} ({parent.Name})",
-                                    0, ProgressLogged.Console);
+                                    0, ProgressLogged.Yes);
                             else
                                 updater?.Information($"{jump.GetInfo(EntityInfoFlag.Type)} {ModelResources.EntityType.TagValue.Lower} {oldAttr.ValueName} ({oldAttr.TypeName}) updated - {ModelResources.EntityType.TagType.Capital} changed to {parent.Name}",
-                                    0, ProgressLogged.Console);
+                                    0, ProgressLogged.Yes);
                         }
                         else
                         {
@@ -2731,16 +2731,16 @@ namespace ELTENOR.Client
                                 attributes.Add(new Model.Attribute(type, value));
                                 if (typeNameChanged && valueNameChanged)
                                     updater?.Information($"{jump.GetInfo(EntityInfoFlag.Type)} {ModelResources.EntityType.TagValue.Lower} {oldAttr.ValueName} ({oldAttr.TypeName}) updated - {ModelResources.EntityType.TagValue.Capital} and {ModelResources.EntityType.TagType.Lower} names changed to {value.Name} ({type.Name})",
-                                        0, ProgressLogged.Console);
+                                        0, ProgressLogged.Yes);
                                 else if (typeNameChanged)
                                     updater?.Information($"{jump.GetInfo(EntityInfoFlag.Type)} {ModelResources.EntityType.TagValue.Lower} {oldAttr.ValueName} ({oldAttr.TypeName}) updated - {ModelResources.EntityType.TagType.Capital} name changed to {type.Name}",
-                                        0, ProgressLogged.Console);
+                                        0, ProgressLogged.Yes);
                                 else if (valueNameChanged)
                                     updater?.Information($"{jump.GetInfo(EntityInfoFlag.Type)} {ModelResources.EntityType.TagValue.Lower} {oldAttr.ValueName} ({oldAttr.TypeName}) updated - {ModelResources.EntityType.TagValue.Capital} name changed to {value.Name}",
-                                        0, ProgressLogged.Console);
+                                        0, ProgressLogged.Yes);
                                 else
                                     updater?.Information($"{jump.GetInfo(EntityInfoFlag.Type)} {ModelResources.EntityType.TagValue.Lower} {oldAttr.ValueName} ({oldAttr.TypeName}) updated - {ModelResources.EntityType.TagType.Capital} overview {(type.ShowInOverview ? "now shown" : "no longer shown")}",
-                                        0, ProgressLogged.Console);
+                                        0, ProgressLogged.Yes);
                             }
                             else
                                 attributes.Add(oldAttr);
@@ -2834,7 +2834,7 @@ namespace ELTENOR.Client
         /// </summary>
         /// <returns></returns>
         public string GetInfo(ClientCacheInfoFlag flags, string joiner = ", ",
-            EntityTypeFlag individualEntities = EntityTypeFlag.AllParentEntities)
+            EntityTypeFlag individualEntities = EntityTypeFlags.AllData)
         {
             var parts = new List<string>();
             if (flags.HasFlag(ClientCacheInfoFlag.Overall))

@@ -17,7 +17,7 @@ namespace ELTENOR.Client
         /// </summary>
         private static T _Get<T>(this Dictionary<EntityType, T> container, EntityType key) where T : class
         {
-            if (key == EntityType.Unknown)
+            if (key == EntityType.None)
                 return null;
             if (container == null)
                 return null;
@@ -33,7 +33,7 @@ namespace ELTENOR.Client
         {
             if (container == null)
                 throw new ArgumentNullException("container");
-            if (key == EntityType.Unknown)
+            if (key == EntityType.None)
                 throw new ArgumentException("Invalid key");
 
             T value;

@@ -124,7 +124,7 @@ namespace ELTENOR.Client
             var entityId = localAction.EntityId;
 
             // A private activation drops the pairing instead of adding one.
-            if (sync.Type == SyncType.Activate && localAction.Update == UpdateType.Private &&
+            if (sync.Type == SyncType.Upload && localAction.Update == UpdateType.Hidden &&
                 entityId != null)
             {
                 self.RemoveLocal(entityId);
@@ -134,13 +134,13 @@ namespace ELTENOR.Client
             // An invalid sync is still accepted for an activation carrying an id.
             if (!sync.IsValid)
             {
-                if (sync.Type != SyncType.Activate || sync.EntityId == null)
+                if (sync.Type != SyncType.Upload || sync.EntityId == null)
                     return false;
             }
 
             // Removed entities need no pairing after a delete or clear.
             if (localAction.IsRemoved)
-                if (sync.Type == SyncType.Delete || sync.Type == SyncType.Clear)
+                if (sync.Type == SyncType.Upload || sync.Type == SyncType.Keep)
                     return true;
 
             if (entityId == null)

@@ -17,6 +17,7 @@ namespace ELTENOR.Client
         Hidden = 1 << 4,
         Filtered = 1 << 5,
         Loaded = 1 << 6,
+        LastSynced = 1 << 7,
 
         /// <summary>
         /// Info and Display differ only by Loaded, so Display is the Info set plus Loaded.

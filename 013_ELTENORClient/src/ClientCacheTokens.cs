@@ -71,7 +71,7 @@ namespace ELTENOR.Client
             // Tokens is null.
             copy.IsSaveable = _isSaveable;
             copy.IsChecked = _isChecked;
-            copy.Tokens = Tokens?.CopyRecord(EntityPart.DefinitionCoreWorkTokenHolder);
+            copy.Tokens = Tokens?.CopyRecord(EntityPart.Data);
             return copy;
         }
 

@@ -12,22 +12,22 @@ namespace ELTENOR.Client
     {
         public bool Contains(EntityId entityId)
         {
-            return Contains(entityId?.Entity ?? EntityType.Unknown, entityId);
+            return Contains(entityId?.Entity ?? EntityType.None, entityId);
         }
 
         public bool Add(EntityId entityId)
         {
-            return Add(entityId?.Entity ?? EntityType.Unknown, entityId);
+            return Add(entityId?.Entity ?? EntityType.None, entityId);
         }
 
         public bool Remove(EntityId entityId)
         {
-            return Remove(entityId?.Entity ?? EntityType.Unknown, entityId);
+            return Remove(entityId?.Entity ?? EntityType.None, entityId);
         }
 
         public bool Update(EntityId entityId, bool add)
         {
-            return Update(entityId?.Entity ?? EntityType.Unknown, entityId, add);
+            return Update(entityId?.Entity ?? EntityType.None, entityId, add);
         }
     }
 }

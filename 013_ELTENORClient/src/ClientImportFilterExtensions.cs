@@ -1,6 +1,7 @@
 using System;
 
 using ELTENOR.Model;
+using LorreTra.ClientModel;
 
 
 namespace ELTENOR.Client
@@ -29,16 +30,16 @@ namespace ELTENOR.Client
                     break;
 
                 case ClientImportFilterEntity.Attributes:
-                    if (entity != EntityType.AttributeData &&
-                        entity != EntityType.Attribute) return false;
+                    if (entity != EntityType.AttributeValue &&
+                        entity != EntityType.AttributeValue) return false;
                     break;
 
 #pragma warning disable CS0618 // Type or member is obsolete
                 // Both the current and the obsolete media types are kept so older records still
                 // show.
                 case ClientImportFilterEntity.Media:
-                    if (entity != EntityType.Attachment &&
-                        entity != EntityType.Photo) return false;
+                    if (entity != EntityType.TestMedia &&
+                        entity != EntityType.AthleteMedia) return false;
                     break;
 #pragma warning restore CS0618 // Type or member is obsolete
             }

@@ -35,7 +35,7 @@ namespace ELTENOR.Client
             get => _ManualFilterTaskDelegate;
             // Raises change notifications for IsManualChoice and HasManualChoice too, since both
             // depend on the delegate.
-            set => SetPropertyWithTestedDependants(ref _ManualFilterTaskDelegate, value, test:nameof(IsManualChoice)+","+nameof(HasManualChoice));
+            set => SetPropertyWithTestedDependants(ref _ManualFilterTaskDelegate, value, dependentProperties:nameof(IsManualChoice)+","+nameof(HasManualChoice));
         }
         private Func<ClientTransferInput, ClientImportOptions, Task<ClientTransferInput>> _ManualFilterTaskDelegate;
 
@@ -167,13 +167,13 @@ namespace ELTENOR.Client
                 IsUploadExisting = IsUploadExisting,
 
                 IsAthleteAttributeAuto = IsAthleteAttributeAuto,
-                AthleteAttributeType = AthleteAttributeType?.CopyRecord(ELTENOR.Model.EntityPart.All), // copy with all parts
-                AthleteAttributeValue = AthleteAttributeValue?.CopyRecord(ELTENOR.Model.EntityPart.All),
+                AthleteAttributeType = AthleteAttributeType?.CopyRecord(ELTENOR.Model.EntityParts.All), // copy with all parts
+                AthleteAttributeValue = AthleteAttributeValue?.CopyRecord(ELTENOR.Model.EntityParts.All),
                 AthleteAttributes = AthleteAttributes?.DeepCopy(),
 
                 IsTestAttributeAuto = IsTestAttributeAuto,
-                TestAttributeType = TestAttributeType?.CopyRecord(ELTENOR.Model.EntityPart.All), // copy with all parts
-                TestAttributeValue = TestAttributeValue?.CopyRecord(ELTENOR.Model.EntityPart.All), // copy with all parts
+                TestAttributeType = TestAttributeType?.CopyRecord(ELTENOR.Model.EntityParts.All), // copy with all parts
+                TestAttributeValue = TestAttributeValue?.CopyRecord(ELTENOR.Model.EntityParts.All), // copy with all parts
                 TestAttributes = TestAttributes?.DeepCopy(),
 
                 IsAllowPartialAttributes = IsAllowPartialAttributes,

@@ -33,7 +33,7 @@ namespace ELTENOR.Client
 
       Location = new ClientLocation()
       {
-        Type = ClientLocationType.Disk,
+        Type = ClientLocationType.MelvoZoDatabase,
         IsCsvRecordings = true,
         IsGeneratedRecordings = false
       };
@@ -116,7 +116,7 @@ namespace ELTENOR.Client
       {
         if (!IsRunning || Context == null)
         {
-          return new ClientResult(ClientResultType.Info, "Already complete");
+          return new ClientResult(ClientResultType.Ok, "Already complete");
         }
         if (IsCancelling)
         {

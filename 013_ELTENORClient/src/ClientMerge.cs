@@ -81,7 +81,7 @@ namespace ELTENOR.Client {
 				// Monitoring stops before the swap because Remote and Compare were copied from the
 				// old Local.
 				IsMonitorRemote = false;
-				if (value != null && Service != null) value.ClientRegister(Service, RegisterType.Direct);
+				if (value != null && Service != null) value.ClientRegister(Service, RegisterType.Basic);
 				_Local = value;
 			}
 		}
@@ -106,9 +106,9 @@ namespace ELTENOR.Client {
 				// setting true.
 				if (value && Local != null && Service != null) {
 					// Start monitoring
-					Compare = Local.CopyRecord(EntityPart.Default | EntityPart.Embedded);
-					Remote = Local.CopyRecord(EntityPart.Default | EntityPart.Embedded);
-					Remote.ClientRegister(Service, RegisterType.Monitor);
+					Compare = Local.CopyRecord(EntityParts.All | EntityPart.Embedded);
+					Remote = Local.CopyRecord(EntityParts.All | EntityPart.Embedded);
+					Remote.ClientRegister(Service, RegisterType.Data);
 					// Copy handlers are hooked before PropertyChanged so Local is already flagged
 					// as copying when the property events arrive.
 					Remote.CopyBegin += Remote_CopyBegin;

@@ -9,7 +9,6 @@ using Client = ELTENOR.Client;
 using ELTENOR.Evaluation;
 using Evaluation = ELTENOR.Evaluation;
 using LorreTra.ClientModel;
-using LorreTra.ClientModel.EventHelper;
 using System;
 using System.ComponentModel;
 using System.Linq;

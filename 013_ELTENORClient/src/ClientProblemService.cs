@@ -16,6 +16,7 @@ namespace ELTENOR.Client {
         int ProblemCount { get; }
         bool IsCount { get; }
         int Count { get; }
+        void Dismiss(IClientProblem problem);
     }
     /// <summary>
     /// Collects problem notices from the client status and shows them on the dispatcher thread,

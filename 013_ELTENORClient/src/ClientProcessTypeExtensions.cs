@@ -10,41 +10,40 @@ namespace ELTENOR.Client
     {
         internal static bool IsLoad(this ClientProcessType process)
         {
-            return process == ClientProcessType.LoadFull || process == ClientProcessType.LoadResources;
+            return process == ClientProcessType.Load;
         }
 
         internal static bool IsUpdate(this ClientProcessType process)
         {
-            return process == ClientProcessType.Change
-                || process == ClientProcessType.ChangeResource
-                || process == ClientProcessType.ChangeCloud
-                || process == ClientProcessType.ChangeIntegrate
-                || process == ClientProcessType.UpdateHostFile
-                || process == ClientProcessType.RestoreAll
-                || process == ClientProcessType.ChangeFile;
+            return process == ClientProcessType.Direct
+                || process == ClientProcessType.Import
+                || process == ClientProcessType.Synchronise
+                || process == ClientProcessType.Download
+                || process == ClientProcessType.User
+                || process == ClientProcessType.Insert
+                || process == ClientProcessType.Update;
         }
 
         internal static bool IsChange(this ClientProcessType process)
         {
-            return process == ClientProcessType.Change || process == ClientProcessType.ChangeFile;
+            return process == ClientProcessType.Direct || process == ClientProcessType.Update;
         }
 
         internal static bool IsLink(this ClientProcessType process)
         {
-            return process == ClientProcessType.Change
-                || process == ClientProcessType.ChangeResource
-                || process == ClientProcessType.ChangeFile
-                || process == ClientProcessType.ChangeCloud
-                || process == ClientProcessType.ChangeIntegrate
-                || process == ClientProcessType.UpdateHostFile
-                || process == ClientProcessType.LoadFull
-                || process == ClientProcessType.LoadResources
-                || process == ClientProcessType.RestoreAll;
+            return process == ClientProcessType.Direct
+                || process == ClientProcessType.Import
+                || process == ClientProcessType.Update
+                || process == ClientProcessType.Synchronise
+                || process == ClientProcessType.Download
+                || process == ClientProcessType.User
+                || process == ClientProcessType.Load
+                || process == ClientProcessType.Insert;
         }
 
         internal static bool IsMerge(this ClientProcessType process)
         {
-            return process == ClientProcessType.MergeLocation || process == ClientProcessType.MergeDetach || process == ClientProcessType.MergeClone;
+            return process == ClientProcessType.DataMerge;
         }
 
         /// <summary>
@@ -53,7 +52,7 @@ namespace ELTENOR.Client
         /// </summary>
         internal static bool IsSync(this ClientProcessType process)
         {
-            return !IsChange(process) && process != ClientProcessType.UpdateHostFile && process != ClientProcessType.RestoreAll && process != ClientProcessType.Unknown;
+            return !IsChange(process) && process != ClientProcessType.User && process != ClientProcessType.Insert && process != ClientProcessType.None;
         }
 
         /// <summary>
@@ -61,19 +60,18 @@ namespace ELTENOR.Client
         /// </summary>
         internal static bool IsNotifySuccess(this ClientProcessType process)
         {
-            return process == ClientProcessType.ChangeFile;
+            return process == ClientProcessType.Update;
         }
 
         internal static bool IsNotifyProblem(this ClientProcessType process)
         {
-            return process == ClientProcessType.Change
-                || process == ClientProcessType.ChangeResource
+            return process == ClientProcessType.Direct
+                || process == ClientProcessType.Import
                 || process == ClientProcessType.Upload
-                || process == ClientProcessType.UpdateHostFile
-                || process == ClientProcessType.RestoreAll
-                || process == ClientProcessType.ChangeFile
-                || process == ClientProcessType.MergeDetach
-                || process == ClientProcessType.MergeClone;
+                || process == ClientProcessType.User
+                || process == ClientProcessType.Insert
+                || process == ClientProcessType.Update
+                || process == ClientProcessType.DataMerge;
         }
     }
 }

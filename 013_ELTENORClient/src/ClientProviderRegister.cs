@@ -69,13 +69,13 @@ public static class ClientProviderRegister
 	{
 		// Return values are ignored; location types that already have a provider keep it, and the
 		// rest go to this type.
-		Register(ClientLocationType.ComHub, type);
-		Register(ClientLocationType.CloudHub, type);
-		Register(ClientLocationType.LocalFile, type);
-		Register(ClientLocationType.Archive, type);
-		Register(ClientLocationType.StorageFile, type);
-		Register(ClientLocationType.Memory, type);
-		Register(ClientLocationType.Landing, type);
+		Register(ClientLocationType.DatabaseService, type);
+		Register(ClientLocationType.OfflineLogin, type);
+		Register(ClientLocationType.UserDatabaseFile, type);
+		Register(ClientLocationType.LoadDatabaseFile, type);
+		Register(ClientLocationType.PreClientDatabase, type);
+		Register(ClientLocationType.Offline, type);
+		Register(ClientLocationType.MelvoZoDatabase, type);
 	}
 
 	/// <summary>
@@ -83,10 +83,10 @@ public static class ClientProviderRegister
 	/// </summary>
 	public static void RegisterWebClient(Type type)
 	{
-		Register(ClientLocationType.Website, type);
-		Register(ClientLocationType.Cookie, type);
-		Register(ClientLocationType.Chrome, type);
-		Register(ClientLocationType.Edge, type);
+		Register(ClientLocationType.WebService, type);
+		Register(ClientLocationType.CustomerWebService, type);
+		Register(ClientLocationType.StagingWebService, type);
+		Register(ClientLocationType.DevelopmentWebService, type);
 	}
 
 	/// <summary>
@@ -102,7 +102,7 @@ public static class ClientProviderRegister
 		Register(ClientLocationType.Dummy, dummy);
 
 		// test client is used to test client provider coverage
-		Register(ClientLocationType.Test, test);
+		Register(ClientLocationType.TestService, test);
 	}
 
 	/// <summary>

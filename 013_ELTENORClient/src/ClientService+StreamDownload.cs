@@ -27,9 +27,9 @@ namespace ELTENOR.Client
 
             using (IClientLauncher _launcher = CreateLauncherReset(nameof(_launchDownloadSave)))
             {
-                using (OperationLog.StartFinish($"MakeAvailableOffline", OperationLevel.Critical))
+                using (OperationLog.StartFinish($"MakeAvailableOffline", OperationLevel.Information))
                 {
-                    using (ClientUpdater launch = isBackground ? new ClientUpdater(BackgroundSequence) : new ClientUpdater(LaunchSequence, _appendActionLogItem, ClientProcessType.DataSave, true))
+                    using (ClientUpdater launch = isBackground ? new ClientUpdater(BackgroundSequence) : new ClientUpdater(LaunchSequence, _appendActionLogItem, ClientProcessType.SaveData, true))
                     {
                         bool actioned = false;
                         IClientContext context = null;
@@ -85,7 +85,7 @@ namespace ELTENOR.Client
         /// download-save lock. Only ids kept by _filterDownloadDataIds are used. Returns an error
         /// result without throwing when offline or without a server provider.
         /// </summary>
-        private async Task<ClientResult> _taskDownloadSave(IClientContext context, bool internalLaunch, IEnumerable<EntityId> ids, IProgressBarUpdate progress, ICancel cancel, bool useTestLoader)
+        private async Task<ClientResult> _taskDownloadSave(IClientContext context, bool internalLaunch, IEnumerable<EntityId> ids, IProgressBarUpdate progress = null, ICancel cancel = null, bool useTestLoader = false)
         {
             if (ids == null || ids.Any() != true)
                 return ClientResult.Ok;
@@ -94,7 +94,7 @@ namespace ELTENOR.Client
 
             using (IClientLauncher _launcher = CreateLauncher($"{nameof(_taskDownloadSave)} ({(ids == null ? "<NULL IDS>" : ids.Any() != true ? "<EMPTY IDS>" : string.Join(", ", ids))})"))
             {
-                using (ClientUpdater launch = internalLaunch ? new ClientUpdater(BackgroundSequence) : new ClientUpdater(LaunchSequence, _appendActionLogItem, ClientProcessType.DataSave, false))
+                using (ClientUpdater launch = internalLaunch ? new ClientUpdater(BackgroundSequence) : new ClientUpdater(LaunchSequence, _appendActionLogItem, ClientProcessType.SaveData, false))
                 {
                     using (ClientUpdater droppedUpdater = internalLaunch ? new ClientUpdater(BackgroundSequence) : null)
                     {
@@ -138,7 +138,7 @@ namespace ELTENOR.Client
                                         if (input == null || input.Count == 0)
                                             return ClientResult.Ok;
 
-                                        info = input.GetInfo();
+                                        info = input.ToString();
 
                                         launch?.Count($"Executing {info}");
 
@@ -148,11 +148,11 @@ namespace ELTENOR.Client
 
                                         // The cache is updated before the result is checked, so a
                                         // partly successful transfer still records what it saved.
-                                        _UpdateCache(tx, localUpdater, ClientProcessType.DataSave);
+                                        _UpdateCache(tx, localUpdater, ClientProcessType.SaveData);
 
                                         tx.Result.ThrowIfError();
 
-                                        info = tx.GetInfo(false);
+                                        info = tx.GetInfo(false, ClientTransferInfoFlag.AllBase);
 
                                         launch?.Success($"Successfully executed {info}");
 
@@ -166,7 +166,7 @@ namespace ELTENOR.Client
                                         launch?.Exception($"Failed to execute {info}", ex);
 
                                         if (internalLaunch)
-                                            _setLastError($"Action error - {ex.CompositeMessage()}", false, addLog: false);
+                                            _setLastError($"Action error - {ex.CompositeMessage()}", appendActionLog: false);
 
                                         return new ClientResult(ex);
                                     }
@@ -192,7 +192,7 @@ namespace ELTENOR.Client
             ClientTransferInput result = new ClientTransferInput(EntitySourceType.Local)
             {
                 IsBulkMergeEnabled = true,
-                Delegates = new ClientTransferInputDelegates(ClientProcessType.DataUpload)
+                Delegates = new ClientTransferInputDelegates(ClientProcessType.SaveData)
                 {
                     Start = (context, actionCount, preCreateCount, loadDataCount) => _DownloadStart(context, actionCount, preCreateCount, loadDataCount, updatePermissions),
                     Stop = _DownloadStop,
@@ -200,7 +200,7 @@ namespace ELTENOR.Client
                     LoadDataFilter = _DownloadLoadDataFilter,
                     LoadData = _DownloadLoadData,
                     IsParallelLoadData = MasterProvider?.IsParallelQuery ?? false,
-                    DataErrorAction = ClientTransferErrorAction.Continue,
+                    DataErrorAction = ClientTransferErrorAction.Ignore,
                     Translate = _DownloadTranslate,
                     TranslateId = _findLocalIdLocked,
                     PreAction = _DownloadPreAction,
@@ -214,14 +214,14 @@ namespace ELTENOR.Client
             // Maps each created or merged record's legacy id to its new id. The removal branch
             // uses it to recognise a server removal that is really an id remap, so the local
             // record can be carried over instead of deleted.
-            Dictionary<EntityId, EntityId> legacyCountKeys = tx.Actions.Where(a => (a.Update == UpdateType.Create || a.Update == UpdateType.Merge) && a.LegacyId != null).ToDictionaryDistinct(a => a.LegacyId, a => a.EntityId);
+            Dictionary<EntityId, EntityId> legacyCountKeys = tx.Actions.Where(a => (a.Update == UpdateType.Created || a.Update == UpdateType.Updated) && a.LegacyId != null).ToDictionaryDistinct(a => a.LegacyId, a => a.EntityId);
             Dictionary<EntityId, EntityId> dependantKeys = null;            
 
             // Runs in dependency order so a remapping recorded in dependantKeys for one record is
             // already present when its dependants are processed.
             foreach (ClientActionResult item in tx.Actions.SortDepends(false))
             {
-                if (item.IsError || item.Update == UpdateType.Load)
+                if (item.IsError || item.Update == UpdateType.Loaded)
                     continue;
 
                 EntityId entityId = item.EntityId;
@@ -278,9 +278,9 @@ namespace ELTENOR.Client
                         if (localAction?.IsRemoved == true || (localId != null && localAction == null))
                             continue; //removed locally
 
-                        ISync sync = item.BuildSync(SyncType.Pull);
+                        ISync sync = item.BuildSync(SyncType.Download);
 
-                        result.AddInput(_cache, new ClientActionInput(null, UpdateType.Add, entity.CopyEntity(), sync), clone: false, validationEnabled: true);
+                        result.AddInput(_cache, new ClientActionInput(null, UpdateType.Created, entity.CopyEntity(), sync));
                         continue; //does not exist locally
                     }
                     
@@ -322,23 +322,23 @@ namespace ELTENOR.Client
                         if (!_checkSyncDownloadRemoveId(entityId))
                             continue; //failed too many times
 
-                        ISync removeSync = item.BuildSync(SyncType.Pull);
+                        ISync removeSync = item.BuildSync(SyncType.Download);
                         // A remove needs only a placeholder. The server value is preferred and the
                         // local copy is the fallback.
-                        result.AddInput(_cache, new ClientActionInput(localId, UpdateType.Remove, (entity ?? localEntity)?.ToPlaceholder(), removeSync) { MergeType = uploadChanges.FindValue(changeKey)}, clone: false, validationEnabled: true);
+                        result.AddInput(_cache, new ClientActionInput(localId, UpdateType.Removed, (entity ?? localEntity)?.ToPlaceholder(), removeSync) { MergeType = uploadChanges.FindValue(changeKey)});
 
                         continue; //removed
                     }
 
                     // A local conflict is answered with ConflictResolve so the merge is marked as
                     // settling that conflict; any other state is a plain Pull.
-                    ISync merge = item.BuildSync(localSync?.Type == SyncType.Conflict ? SyncType.ConflictResolve : SyncType.Pull);
+                    ISync merge = item.BuildSync(localSync?.Type == SyncType.Change ? SyncType.Change : SyncType.Download);
 
                     // The same tag on an already applied or resolved sync means this server
                     // version is already in the local store, so it is skipped.
                     if (localSync != null && localSync.Tag == merge.Tag)
                     {
-                        if (localSync.Type == SyncType.Update || localSync.Type == SyncType.ConflictOverwrite || localSync.Type == SyncType.ConflictCopy || localSync.Type == SyncType.Pull || localSync.Type == SyncType.ConflictResolve)
+                        if (localSync.Type == SyncType.Change || localSync.Type == SyncType.Upload || localSync.Type == SyncType.Creating || localSync.Type == SyncType.Download || localSync.Type == SyncType.Change)
                             continue; //already resolved
                     }
 
@@ -350,10 +350,10 @@ namespace ELTENOR.Client
                     // local copy is removed and the server copy is added.
                     if (item.Entity.IsModifyDisabled())
                     {
-                        ISync sync = item.BuildSync(SyncType.Pull);
+                        ISync sync = item.BuildSync(SyncType.Download);
 
-                        result.AddInput(_cache, new ClientActionInput(localId, UpdateType.Remove, (entity ?? localEntity)?.ToPlaceholder(), sync) { MergeType = uploadChanges.FindValue(changeKey) }, clone: false, validationEnabled: true);
-                        result.AddInput(_cache, new ClientActionInput(null, UpdateType.Add, entity.CopyEntity(), sync), clone: false, validationEnabled: true);
+                        result.AddInput(_cache, new ClientActionInput(localId, UpdateType.Removed, (entity ?? localEntity)?.ToPlaceholder(), sync) { MergeType = uploadChanges.FindValue(changeKey) });
+                        result.AddInput(_cache, new ClientActionInput(null, UpdateType.Created, entity.CopyEntity(), sync));
                         continue; //force create and remove
                     }
 
@@ -361,13 +361,11 @@ namespace ELTENOR.Client
                     // data locally, as _DownloadLoadDataFilter checks.
                     result.AddInput(
                         _cache, 
-                        new ClientActionInput(localId, UpdateType.Merge, entity.CopyEntity(), merge)
+                        new ClientActionInput(localId, UpdateType.Updated, entity.CopyEntity(), merge)
                         {
                             IsReload = localEntity.DataState.IsAvailableLocal(), //check if more data available
                             MergeType = uploadChanges.FindValue(changeKey)
-                        }, 
-                        clone: false, 
-                        validationEnabled: true);
+                        });
                 }
             }
 
@@ -384,7 +382,7 @@ namespace ELTENOR.Client
         private DataState _DownloadTranslateDataState(DataState src)
         {
             if (src.IsLoaded())
-                return DataState.LoadedMax;
+                return DataState.Loaded;
             if (src.IsAvailable())
                 return DataState.AvailableLocal;
             return DataState.None;
@@ -471,8 +469,8 @@ namespace ELTENOR.Client
 
             foreach (EntityLink<AttributeValue> attrValueLink in srcValueIds.Select(id => EntityLink<AttributeValue>.FromId(EntityType.AttributeValue, id)))
             {
-                AttributeValue attrValue = attrValueLink?.Translate(translate, translatedAccess, translateAttributeContext)?.GetRecord();
-                AttributeType attrType = attrValue?.Type?.GetRecord();
+                AttributeValue attrValue = attrValueLink?.Translate(translate, translatedAccess, translateAttributeContext)?.GetRecord(EntityParts.All, RegisterType.No);
+                AttributeType attrType = attrValue?.Type?.GetRecord(EntityParts.All, RegisterType.No);
 
                 if (attrValue == null || attrType == null)
                 {

@@ -338,7 +338,7 @@ namespace ELTENOR.Client
             // The reset launcher owns the context and the mutexes taken below. Disposing it on
             // exit is expected to release them on both success and failure.
             using (var _launcher = CreateLauncherReset(nameof(_launchTestLoader)))
-            using (var updater = new ClientUpdater(BackgroundSequence, _appendActionLogItem, ClientProcessType.Background, block: true))
+            using (var updater = new ClientUpdater(BackgroundSequence, _appendActionLogItem, ClientProcessType.Load, runOnlyErrorWarningCancel: true))
             try
             {
                 // initialise
@@ -371,7 +371,7 @@ namespace ELTENOR.Client
                 // failed
                 updater?.Exception("Failed to load test records", e);
                 // commit: false records the message without committing it.
-                _setLastError($"Test load error - {e.CompositeMessage()}", commit: false);
+                _setLastError($"Test load error - {e.CompositeMessage()}", appendActionLog: false);
                 return new ClientResult(e);
             }
         }
@@ -448,11 +448,11 @@ namespace ELTENOR.Client
                     var athleteIds = loadIds.Where(e => e.Entity == ELTENOR.Model.EntityType.Athlete).ToList();
                     var jumpIds = loadIds.Where(e => e.Entity == ELTENOR.Model.EntityType.Test).ToList();
                     ClientSyncInput athleteInput = athleteIds.Count == 0? null : ClientSyncInput.BuildAthletes(athleteIds,
-                        ELTENOR.Model.EntityTypeFlag.Athlete | ELTENOR.Model.EntityTypeFlag.Attribute | ELTENOR.Model.EntityTypeFlag.Device |
-                        ELTENOR.Model.EntityTypeFlag.Media);
+                        ELTENOR.Model.EntityTypeFlag.Athlete | ELTENOR.Model.EntityTypeFlag.AttributeValue | ELTENOR.Model.EntityTypeFlag.None |
+                        ELTENOR.Model.EntityTypeFlags.Media);
                     var testInput = jumpIds.Count == 0 ? null : ClientSyncInput.BuildTests(jumpIds,
-                        ELTENOR.Model.EntityTypeFlag.Athlete | ELTENOR.Model.EntityTypeFlag.Attribute | ELTENOR.Model.EntityTypeFlag.Device |
-                        ELTENOR.Model.EntityTypeFlag.Media);
+                        ELTENOR.Model.EntityTypeFlag.Athlete | ELTENOR.Model.EntityTypeFlag.AttributeValue | ELTENOR.Model.EntityTypeFlag.None |
+                        ELTENOR.Model.EntityTypeFlags.Media);
                     var athleteThingDescription = athleteInput?.Things;
                     var testThingDescription = testInput?.Things;
                     // Builds the suffix from whichever parts are non-empty. With both present it
@@ -481,7 +481,7 @@ namespace ELTENOR.Client
                         context.CheckCancel(nameof(_taskTestLoader));
 
                         // update
-                        _UpdateCache(filtered, updater, ClientProcessType.Demand);
+                        _UpdateCache(filtered, updater, ClientProcessType.Load);
                         info += $" - {filtered.ResultInfo}";
                     }
 
@@ -494,7 +494,7 @@ namespace ELTENOR.Client
                         context.CheckCancel(nameof(_taskTestLoader));
 
                         // update
-                        _UpdateCache(filtered, updater, ClientProcessType.Demand);
+                        _UpdateCache(filtered, updater, ClientProcessType.Load);
                         info += $" - {filtered.ResultInfo}";
                     }
 
@@ -502,7 +502,7 @@ namespace ELTENOR.Client
                     _SetTestLoaderLoaded(loadIds);
 
                     // done
-                    outer.Value($"Loaded tests and recordings{things}{info}", 1, ProgressState.Background, forceAll? ProgressLogged.NormalOnce : ProgressLogged.Once);
+                    outer.Value($"Loaded tests and recordings{things}{info}", 1, ProgressState.Done, forceAll? ProgressLogged.Yes : ProgressLogged.Yes);
                     PromptCache();
                     var resultOK = ClientResult.Ok;
                     // forcedCompletion is only set when this call extracted the queued load-all,

@@ -50,7 +50,7 @@ namespace ELTENOR.Client
 				ObservableCollectionEx<AttributeTypeExtra> target2 = _ObservableAttributeTypes(false);
 				if (target2 != null && (target == null || object.ReferenceEquals(target, target2)))
 				{
-					_FillTarget(target2, ids, EntityType.AttributeType, () => _cache?.GetVisibleAttributeTypes(false), (id) => _cache?.GetVisibleRecord<AttributeTypeExtra>(id, false), loaded);
+					_FillTarget(target2, ids, EntityType.AttributeType, () => _cache?.GetVisibleAttributeTypes().Select(a => AttributeTypeExtra.FromModel(this, a)), (id) => AttributeTypeExtra.FromModel(this, _cache?.GetVisibleRecord<AttributeType>(id)), loaded);
 				}
 			}, "_PromptAttributeTypes");
 		}
@@ -64,7 +64,7 @@ namespace ELTENOR.Client
 				ObservableCollectionEx<AttributeValueExtra> target2 = _ObservableAttributeValues(false);
 				if (target2 != null && (target == null || object.ReferenceEquals(target, target2)))
 				{
-					_FillTarget(target2, ids, EntityType.AttributeValue, () => _cache?.GetVisibleAttributeValues(false), (id) => _cache?.GetVisibleRecord<AttributeValueExtra>(id, false), loaded);
+					_FillTarget(target2, ids, EntityType.AttributeValue, () => _cache?.GetVisibleAttributeValues().Select(a => AttributeValueExtra.FromModel(this, a)), (id) => AttributeValueExtra.FromModel(this, _cache?.GetVisibleRecord<AttributeValue>(id)), loaded);
 				}
 			}, "_PromptAttributeValues");
 		}
@@ -92,7 +92,7 @@ namespace ELTENOR.Client
 				ObservableCollectionEx<Jump> target2 = _ObservableTests(false);
 				if (target2 != null && (target == null || object.ReferenceEquals(target, target2)))
 				{
-					_FillTarget(target2, ids, EntityType.Jump, () => _cache?.GetVisibleJumps(), (id) => _cache?.GetVisibleRecord<Jump>(id), loaded);
+					_FillTarget(target2, ids, EntityType.Test, () => _cache?.GetVisibleTests(), (id) => _cache?.GetVisibleRecord<Jump>(id), loaded);
 				}
 			}, "_PromptTests");
 		}
@@ -107,7 +107,7 @@ namespace ELTENOR.Client
 				if (target2 != null && (target == null || object.ReferenceEquals(target, target2)))
 				{
 					// For jump recordings make sure we have recording information
-					_FillTarget(target2, ids, EntityType.JumpRecording, () => _cache?.GetVisibleJumpRecordings(), (id) => _cache?.GetVisibleRecord<JumpRecording>(id), loaded);
+					_FillTarget(target2, ids, EntityType.Test, () => _cache?.GetVisibleTestRecordingsByJumpIds(_cache.GetVisibleTests().Select(j => j.Id)), (id) => _cache?.GetVisibleRecord<JumpRecording>(id), loaded);
 				}
 			}, "_PromptTestRecordings");
 		}
@@ -118,11 +118,11 @@ namespace ELTENOR.Client
 			DispatcherService.TestInvoke(() =>
 			{
 				// Compare references as _PromptHidden can be called by ObservableCollectionEx<IEntity> set
-				ObservableCollectionEx<IEntity> target2 = _ObservableHidden(false);
+				ObservableCollectionEx<IEntity> target2 = _ObservableHiddenEntities(false);
 				if (target2 != null && (target == null || object.ReferenceEquals(target, target2)))
 				{
 					// See if we have been got updates
-					IEnumerable<IEntity> getEntities() => _cache?.GetHiddenEntities()?.Where(e => e != null && !e.IsRemovedOrHidden);
+					IEnumerable<IEntity> getEntities() => _cache?.FindHidden()?.Where(e => e != null);
 					// With no ids, the whole hidden list is rebuilt from the cache and the
 					// collection is replaced, the true argument asking for a full refresh. An
 					// empty id list is treated the same as null.
@@ -151,7 +151,7 @@ namespace ELTENOR.Client
 							// cache as it is at that moment, not a snapshot.
 							IEnumerable<IEntity> entities = getEntities();
 							// Initial load so pick all top level or specified entities
-							return all ? entities?.Where(e => e.UpdateState == DataState.NotLoaded) : entities?.Where(e => !target2.Contains(e) && ids.Contains(e.EntityId));
+							return all ? entities?.Where(e => e.DataState == DataState.NotPresent) : entities?.Where(e => !target2.Contains(e) && ids.Contains(e.EntityId));
 						}
 						// This first looks for any entity still in the NotLoaded state. If one
 						// exists, the full refresh below runs, so no unloaded entity stays
@@ -277,7 +277,7 @@ namespace ELTENOR.Client
 			{
 				// Goes through the EffectivePermissions copy, so the info string is built outside
 				// the lock. Attribute value ids are shown by name using the cached name lookup.
-				return EffectivePermissions.GetInfo(PermissionInfoFlag.UsabilityAndWho, GetCachedAttributeValueName, " - ");
+				return EffectivePermissions.GetInfo(PermissionInfoFlag.Info, GetCachedAttributeValueName, " - ");
 			}
 		}
 
@@ -290,7 +290,7 @@ namespace ELTENOR.Client
 			{
 				// No name lookup is passed for master permissions, since their ids belong to the
 				// master system rather than this cache.
-				return MasterPermissions.GetInfo(PermissionInfoFlag.UsabilityAndWho, null, " - ");
+				return MasterPermissions.GetInfo(PermissionInfoFlag.Info, null, " - ");
 			}
 		}
 
@@ -385,7 +385,7 @@ namespace ELTENOR.Client
 		/// <summary>
 		/// Is allowed import (based on global level)?
 		/// </summary>
-		public bool IsImportPermission => CheckGlobalPermission(Permission.ImportAllowed);
+		public bool IsImportPermission => CheckGlobalPermission(Permissions.ImportGlobal);
 
 		/// <summary>
 		/// Is allowed to read user (based on global level)?
@@ -420,22 +420,22 @@ namespace ELTENOR.Client
 		/// <summary>
 		/// Is allowed to create athlete (based on permission profile)?
 		/// </summary>
-		public bool IsCreateAthletePossiblePermission => CheckPossiblePermission(Permission.CreateOwnAthlete | Permission.CreateOtherAthlete);
+		public bool IsCreateAthletePossiblePermission => CheckPossiblePermission(Permission.CreateAthlete | Permission.CreateAthlete);
 
 		/// <summary>
 		/// Is allowed to update athlete (based on permission profile)?
 		/// </summary>
-		public bool IsUpdateAthletePossiblePermission => CheckPossiblePermission(Permission.UpdateOwnAthlete | Permission.UpdateOtherAthlete);
+		public bool IsUpdateAthletePossiblePermission => CheckPossiblePermission(Permission.UpdateAthlete | Permission.UpdateAthlete);
 
 		/// <summary>
 		/// Is allowed to delete athlete (based on permission profile)?
 		/// </summary>
-		public bool IsDeleteAthletePossiblePermission => CheckPossiblePermission(Permission.DeleteOwnAthlete | Permission.DeleteOtherAthlete);
+		public bool IsDeleteAthletePossiblePermission => CheckPossiblePermission(Permission.DeleteAthlete | Permission.DeleteAthlete);
 
 		/// <summary>
 		/// Is allowed to import athlete (based on permission profile)?
 		/// </summary>
-		public bool IsImportAthletePossiblePermission => CheckPossiblePermission(Permission.UpdateOwnAthlete | Permission.UpdateOtherAthlete | Permission.CreateOwnAthlete | Permission.CreateOtherAthlete);
+		public bool IsImportAthletePossiblePermission => CheckPossiblePermission(Permission.UpdateAthlete | Permission.UpdateAthlete | Permission.CreateAthlete | Permission.CreateAthlete);
 
 		/// <summary>
 		/// Is allowed to read test (based on permission profile)?
@@ -445,17 +445,17 @@ namespace ELTENOR.Client
 		/// <summary>
 		/// Is allowed to create test (based on permission profile)?
 		/// </summary>
-		public bool IsCreateTestPossiblePermission => CheckPossiblePermission(Permission.CreateOwnTest | Permission.CreateOtherTest);
+		public bool IsCreateTestPossiblePermission => CheckPossiblePermission(Permission.CreateTest | Permission.CreateTest);
 
 		/// <summary>
 		/// Is allowed to update test (based on permission profile)?
 		/// </summary>
-		public bool IsUpdateTestPossiblePermission => CheckPossiblePermission(Permission.UpdateOwnTest | Permission.UpdateOtherTest);
+		public bool IsUpdateTestPossiblePermission => CheckPossiblePermission(Permission.UpdateTest | Permission.UpdateTest);
 
 		/// <summary>
 		/// Is allowed to delete test (based on permission profile)?
 		/// </summary>
-		public bool IsDeleteTestPossiblePermission => CheckPossiblePermission(Permission.DeleteOwnTest | Permission.DeleteOtherTest);
+		public bool IsDeleteTestPossiblePermission => CheckPossiblePermission(Permission.DeleteTest | Permission.DeleteTest);
 
 		/// <summary>
 		/// Is allowed to monitor system (based on global level)?
@@ -469,7 +469,7 @@ namespace ELTENOR.Client
 		/// <returns><c>true</c> if read permission for entity, <c>false</c> otherwise.</returns>
 		public bool CheckEntityReadPermission(IEntity entity)
 		{
-			return _CheckEntityPermission(entity, UpdateType.Select);
+			return _CheckEntityPermission(entity, UpdateType.Queried);
 		}
 
 		/// <summary>
@@ -479,7 +479,7 @@ namespace ELTENOR.Client
 		/// <returns><c>true</c> if create permission for entity, <c>false</c> otherwise.</returns>
 		public bool CheckEntityCreatePermission(IEntity entity)
 		{
-			return _CheckEntityPermission(entity, UpdateType.New);
+			return _CheckEntityPermission(entity, UpdateType.Created);
 		}
 
 		/// <summary>
@@ -759,17 +759,17 @@ namespace ELTENOR.Client
 						// Load tokens
 						if (tokens != null)
 						{
-							updates.AddRange(tokens.Holder.GetPermissions());
+							updates.AddRange(tokens.Holder.ToPermissions());
 							if (ClientTrace.IsTracePermission)
 							{
-								Trace.TraceVerbose(string.Format("Loaded {0} - {1}", name, updates.ToPermissionInfo(PermissionInfoFlag.UsabilityAndWho, GetCachedAttributeValueName, " - ")));
+								Trace.TraceVerbose(string.Format("Loaded {0} - {1}", name, EffectivePermissions.BuildPermissions(null, true, updates).GetInfo(PermissionInfoFlag.Info, GetCachedAttributeValueName, " - ")));
 							}
 						}
 						else if (ClientTrace.IsTracePermission)
 						{
 							Trace.TraceVerbose("No saved tokens");
 						}
-						return new ClientResult<EffectivePermissions>(new EffectivePermissions(updates), ClientResult.Ok);
+						return new ClientResult<EffectivePermissions>(EffectivePermissions.BuildPermissions(null, true, updates), ClientResultType.Ok);
 					}
 					catch (Exception ex)
 					{
@@ -779,7 +779,7 @@ namespace ELTENOR.Client
 						}
 						// On error the value is null, and _LoadAllPermissions reads master.Value
 						// without checking it.
-						return new ClientResult<EffectivePermissions>(null, new ClientResult(ex));
+						return new ClientResult<EffectivePermissions>(ex);
 					}
 				}
 			}
@@ -840,18 +840,18 @@ namespace ELTENOR.Client
 			// checked and is always allowed.
 			switch (action.Update)
 			{
-				case UpdateType.New:
+				case UpdateType.Created:
 					create = true;
 					break;
 				case UpdateType.Modified:
-				case UpdateType.Masked:
+				case UpdateType.Hidden:
 					update = true;
 					break;
 				case UpdateType.Removed:
-				case UpdateType.ForceMask:
+				case UpdateType.None:
 					delete = true;
 					break;
-				case UpdateType.Select:
+				case UpdateType.Queried:
 					read = true;
 					break;
 				default:
@@ -860,7 +860,7 @@ namespace ELTENOR.Client
 			IEnumerable<Guid> attributeValueIds = null;
 			switch (action.Entity)
 			{
-				case EntityType.Jump:
+				case EntityType.Test:
 					// A jump is checked against its athlete's attributes. Without an athlete, the
 					// recording's id is passed to the athlete attribute lookup instead.
 					EntityId athleteId = (action.Value as Jump)?.Athlete?.EntityId;
@@ -877,14 +877,14 @@ namespace ELTENOR.Client
 					}
 					// Own and other variants are combined with OR. CheckAttributes decides which
 					// of them applies, giving priority to those granted.
-					return CheckAttributesPermission(attributeValueIds, create ? Permission.CreateOwnTest | Permission.CreateOtherTest : update ? Permission.UpdateOwnTest | Permission.UpdateOtherTest : delete ? Permission.DeleteOwnTest | Permission.DeleteOtherTest : read ? ReadTestPermission : Permission.None);
+					return CheckAttributesPermission(attributeValueIds, create ? Permission.CreateTest | Permission.CreateTest : update ? Permission.UpdateTest | Permission.UpdateTest : delete ? Permission.DeleteTest | Permission.DeleteTest : read ? ReadTestPermission : Permission.None);
 				case EntityType.Recording:
 					attributeValueIds = GetCachedAthleteAttributeValueIds((action.Value as Recording)?.Athlete?.EntityId);
 					if (attributeValueIds == null)
 					{
 						return false;
 					}
-					return CheckAttributesPermission(attributeValueIds, create ? Permission.CreateOwnTest | Permission.CreateOtherTest : update ? Permission.UpdateOwnTest | Permission.UpdateOtherTest : delete ? Permission.DeleteOwnTest | Permission.DeleteOtherTest : read ? ReadTestPermission : Permission.None);
+					return CheckAttributesPermission(attributeValueIds, create ? Permission.CreateTest | Permission.CreateTest : update ? Permission.UpdateTest | Permission.UpdateTest : delete ? Permission.DeleteTest | Permission.DeleteTest : read ? ReadTestPermission : Permission.None);
 				case EntityType.Athlete:
 					Athlete athlete = action.Value as Athlete;
 					if (athlete == null)
@@ -895,7 +895,7 @@ namespace ELTENOR.Client
 					// lookup, so an athlete not yet cached, such as a new one, can still be
 					// checked.
 					attributeValueIds = athlete.GetAttributeValueIds();
-					return CheckAttributesPermission(attributeValueIds, create ? Permission.CreateOwnAthlete | Permission.CreateOtherAthlete : update ? Permission.UpdateOwnAthlete | Permission.UpdateOtherAthlete : delete ? Permission.DeleteOwnAthlete | Permission.DeleteOtherAthlete : read ? ReadAthletePermission : Permission.None);
+					return CheckAttributesPermission(attributeValueIds, create ? Permission.CreateAthlete | Permission.CreateAthlete : update ? Permission.UpdateAthlete | Permission.UpdateAthlete : delete ? Permission.DeleteAthlete | Permission.DeleteAthlete : read ? ReadAthletePermission : Permission.None);
 				case EntityType.AthleteMedia:
 					// Media can only be added or removed. Any modify or mask action on it is
 					// always refused.
@@ -917,11 +917,11 @@ namespace ELTENOR.Client
 						// Adding media needs create or update permission on the athlete. Removing
 						// it, below, needs delete or update permission, so an editor may manage
 						// media without delete rights.
-						return CheckAttributesPermission(attributeValueIds, Permission.CreateOwnAthlete | Permission.CreateOtherAthlete) ||
-							CheckAttributesPermission(attributeValueIds, Permission.UpdateOwnAthlete | Permission.UpdateOtherAthlete);
+						return CheckAttributesPermission(attributeValueIds, Permission.CreateAthlete | Permission.CreateAthlete) ||
+							CheckAttributesPermission(attributeValueIds, Permission.UpdateAthlete | Permission.UpdateAthlete);
 					}
-					return delete && (CheckAttributesPermission(attributeValueIds, Permission.DeleteOwnAthlete | Permission.DeleteOtherAthlete) ||
-						CheckAttributesPermission(attributeValueIds, Permission.UpdateOwnAthlete | Permission.UpdateOtherAthlete));
+					return delete && (CheckAttributesPermission(attributeValueIds, Permission.DeleteAthlete | Permission.DeleteAthlete) ||
+						CheckAttributesPermission(attributeValueIds, Permission.UpdateAthlete | Permission.UpdateAthlete));
 				case EntityType.TestMedia:
 					if (update)
 					{
@@ -940,11 +940,11 @@ namespace ELTENOR.Client
 					}
 					if (create)
 					{
-						return CheckAttributesPermission(attributeValueIds, Permission.CreateOwnTest | Permission.CreateOtherTest) ||
-							CheckAttributesPermission(attributeValueIds, Permission.UpdateOwnTest | Permission.UpdateOtherTest);
+						return CheckAttributesPermission(attributeValueIds, Permission.CreateTest | Permission.CreateTest) ||
+							CheckAttributesPermission(attributeValueIds, Permission.UpdateTest | Permission.UpdateTest);
 					}
-					return delete && (CheckAttributesPermission(attributeValueIds, Permission.DeleteOwnTest | Permission.DeleteOtherTest) ||
-						CheckAttributesPermission(attributeValueIds, Permission.UpdateOwnTest | Permission.UpdateOtherTest));
+					return delete && (CheckAttributesPermission(attributeValueIds, Permission.DeleteTest | Permission.DeleteTest) ||
+						CheckAttributesPermission(attributeValueIds, Permission.UpdateTest | Permission.UpdateTest));
 				case EntityType.AttributeType:
 				case EntityType.AttributeValue:
 					// Attribute types and values can always be read. Changes need the matching
@@ -1033,49 +1033,6 @@ namespace ELTENOR.Client
 		}
 		#endregion
 		#region IClientCache - Registrations
-		/// <summary>
-		/// Information about cached entity updated
-		/// </summary>
-		[Flags]
-		private enum CacheEntityUpdateFlag
-		{
-			/// <summary>
-			/// No event occurred
-			/// </summary>
-			None = 0,
-			/// <summary>
-			/// Updated
-			/// </summary>
-			Updated = 0x0004,
-			/// <summary>
-			/// Newly added
-			/// </summary>
-			Added = 0x0008,
-			/// <summary>
-			/// Entity has been removed
-			/// </summary>
-			Removed = 0x0010,
-			/// <summary>
-			/// Orphan has been removed due to enity removal
-			/// </summary>
-			OrphanRemoved = 0x0020,
-			/// <summary>
-			/// Entity has been filtered
-			/// </summary>
-			Filtered = 0x0040,
-			/// <summary>
-			/// Item was meta data only
-			/// </summary>
-			MetaDataOnly = 0x1000,
-			/// <summary>
-			/// Child data was updated
-			/// </summary>
-			ChildUpdated = 0x2000,
-			/// <summary>
-			/// Data was unloaded
-			/// </summary>
-			DataUnloaded = 0x4000,
-		}
 
 		/// <summary>
 		/// Determines whether the flags indicate an update other than a data unload.

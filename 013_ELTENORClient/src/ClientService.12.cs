@@ -105,7 +105,7 @@ namespace ELTENOR.Client
         private bool _RegisterEntity(IEntity entity, RegisterType register)
         {
             if (entity == null) return false;
-            if (register == RegisterType.Default) return _UnregisterEntity(entity);
+            if (register == RegisterType.No) return _UnregisterEntity(entity);
             var entityId = entity.EntityId;
             if (entityId == null) return false;
             var cont = entity as IRegisterContainerEntity;
@@ -174,7 +174,7 @@ namespace ELTENOR.Client
                 {
                     // The instance's RegisterType is reset to Default on the dispatcher, just as
                     // registration sets it.
-                    _UpdateRegistration(new WeakReference<IEntity>(entity), RegisterType.Default);
+                    _UpdateRegistration(new WeakReference<IEntity>(entity), RegisterType.No);
                     item.EntityRef.SetTarget(null);
                     count++;
                 }
@@ -267,13 +267,13 @@ namespace ELTENOR.Client
         /// </summary>
         private T _RegisterRecord<T>(T entity, RegisterType register) where T : class, IEntity
         {
-            if (register != RegisterType.Default) _RegisterEntity(entity, register);
+            if (register != RegisterType.No) _RegisterEntity(entity, register);
             return entity;
         }
 
         private IList<T> _RegisterRecords<T>(IList<T> entities, RegisterType register) where T : class, IEntity
         {
-            if (register != RegisterType.Default) _RegisterEntities(entities, register);
+            if (register != RegisterType.No) _RegisterEntities(entities, register);
             return entities;
         }
 
@@ -301,10 +301,10 @@ namespace ELTENOR.Client
             _UpdateRegisteredEntities(new List<EntityId> { entityId }, flag);
         }
 
-        private void _UpdateRegisteredEntities(ICollection<EntityId> entityIds, CacheEntityUpdateFlag flag)
+        private void _UpdateRegisteredEntities(ICollection<EntityId> entityIds, CacheEntityUpdateFlag flag = CacheEntityUpdateFlag.Update)
         {
             if (entityIds == null || entityIds.Count == 0) return;
-            if (flag == CacheEntityUpdateFlag.NA) return;
+            if (flag == CacheEntityUpdateFlag.None) return;
             if (ClientTrace.IsTraceRegistered)
             {
                 Trace.TraceVerbose(string.Format("Updating {0} registered entit{1} - {2}",
@@ -337,7 +337,7 @@ namespace ELTENOR.Client
                     if (cache != null)
                     {
                         updateLoaded = cache.IsLoaded();
-                        var parts = EntityPart.NA;
+                        var parts = EntityPart.None;
                         foreach (var item in remList)
                         {
                             parts |= _RegisteredUpdateParts(flag, item.Item2, updateLoaded);
@@ -345,15 +345,15 @@ namespace ELTENOR.Client
                         // Parts that only make sense on the cached instance itself are stripped
                         // before copying. An explicit DataEmpty takes precedence over Data. Full
                         // Data makes DataCount redundant.
-                        parts &= ~EntityPart.PartsReferenced;
-                        if (parts.HasFlag(EntityPart.DataEmpty))
+                        parts &= ~EntityPart.Embedded;
+                        if (parts.HasFlag(EntityPart.Unload))
                         {
                             parts &= ~EntityPart.Data;
                         }
                         else
                         if (parts.HasFlag(EntityPart.Data))
                         {
-                            parts &= ~EntityPart.DataCount;
+                            parts &= ~EntityPart.None;
                         }
                         // One copy is taken under the cache lock and shared by every registered
                         // instance of this id. This keeps the cache lock short and keeps UI-thread
@@ -398,31 +398,31 @@ namespace ELTENOR.Client
         /// </summary>
         private static EntityPart _RegisteredUpdateParts(CacheEntityUpdateFlag updateFlag, RegisterType registerType, bool isLoaded)
         {
-            var parts = EntityPart.Referenced | EntityPart.Property;
+            var parts = EntityPart.Embedded | EntityPart.Members;
             if (HasUpdateFlag(updateFlag))
             {
                 switch (registerType)
                 {
-                    case RegisterType.None:
-                        parts |= EntityPart.PartsMetadata;
+                    case RegisterType.No:
+                        parts |= EntityPart.Members;
                         break;
-                    case RegisterType.Property:
+                    case RegisterType.Basic:
                     {
                         if (isLoaded)
                         {
-                            parts |= _LoadOuterCount;
+                            parts |= (EntityPart)_LoadOuterCount;
                         }
                         else
                         {
-                            parts |= EntityPart.PartsMetadata;
+                            parts |= EntityPart.Members;
                         }
                     }
                         break;
                     case RegisterType.Data:
-                        parts |= _LoadOuterCount;
+                        parts |= (EntityPart)_LoadOuterCount;
                         break;
-                    case RegisterType.All:
-                        parts |= EntityPart.PartsMetaDataCount;
+                    case RegisterType.State:
+                        parts |= EntityPart.Members;
                         break;
                 }
             }
@@ -431,7 +431,7 @@ namespace ELTENOR.Client
             if (!isLoaded && updateFlag.HasFlag(CacheEntityUpdateFlag.DataUnloaded))
             {
                 // if it was unloaded then there is no point in updating the entity with the current empty data
-                parts |= EntityPart.DataEmpty;
+                parts |= EntityPart.Unload;
                 parts &= ~EntityPart.Data;
             }
             return parts;

@@ -375,9 +375,9 @@ namespace ELTENOR.Client
         }
         private void _updateCacheInfo()
         {
-            var info = _GetCacheInfo(ClientCacheInfoFlag.Display, ", ", EntityTypeFlag.None | EntityTypeFlag.ApplicationUser | EntityTypeFlag.Athlete | EntityTypeFlag.Evaluation | EntityTypeFlag.Tare |
-                EntityTypeFlag.Software | EntityTypeFlag.Device | EntityTypeFlag.DeviceType | EntityTypeFlag.Detector | EntityTypeFlag.Trial | EntityTypeFlag.Repetition |
-                EntityTypeFlag.Diagnostic);
+            var info = _GetCacheInfo(ClientCacheInfoFlag.Display, ", ", EntityTypeFlag.None | EntityTypeFlag.None | EntityTypeFlag.Athlete | EntityTypeFlag.None | EntityTypeFlag.None |
+                EntityTypeFlag.None | EntityTypeFlag.None | EntityTypeFlag.None | EntityTypeFlag.None | EntityTypeFlag.Trial | EntityTypeFlag.None |
+                EntityTypeFlag.None);
             DispatcherService.BeginInvoke(delegate
             {
                 CacheInfo = info;
@@ -418,7 +418,7 @@ namespace ELTENOR.Client
             }
             if (appendActionLog && isError)
             {
-                _notifyErrorProblem(_appendActionLogItem(ProgressState.Major, error, _locationActionLogGrouper, ClientProcessType.Nothing));
+                _notifyErrorProblem(_appendActionLogItem(ProgressState.Error, error, _locationActionLogGrouper, ClientProcessType.None));
             }
         }
         private void _setLocation(ClientLocation location, ClientLocation localLocation)
@@ -749,16 +749,16 @@ namespace ELTENOR.Client
             }
             // A Nothing process falls back to the item's own process. If that is also Nothing, no
             // notification is made.
-            if (process == ClientProcessType.Nothing)
+            if (process == ClientProcessType.None)
             {
                 process = item.Process;
             }
-            if (process == ClientProcessType.Nothing)
+            if (process == ClientProcessType.None)
             {
                 return;
             }
             // In merge mode a merge item always gives a merge problem, whatever its state.
-            if (merge && (process == ClientProcessType.Merge))
+            if (merge && (process == ClientProcessType.DataMerge))
             {
                 _notifyMergeProblem(item);
                 return;
@@ -816,7 +816,7 @@ namespace ELTENOR.Client
             ActionLog?.Invoke(this, new ClientActionLogEventArgs(item));
             return item;
         }
-        private ClientActionLogItem _appendActionLogItem(ProgressState state, string message, int grouper, ClientProcessType process)
+        private ClientActionLogItem _appendActionLogItem(ProgressState state, string message, int grouper, ClientProcessType process = ClientProcessType.None)
         {
             // With no ActionLog subscriber, message items are not built at all, so null is
             // returned and no problem is raised from them.

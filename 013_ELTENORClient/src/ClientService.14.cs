@@ -52,7 +52,7 @@ namespace ELTENOR.Client
                 {
                   // Core means the requested entities include all of Admin, Core and ExtraProfile.
                   // Only a core load touches permissions and sets the service state to Working.
-                  var isCore = entities.MatchAll(EntityTypeFlag.Admin | EntityTypeFlag.Core | EntityTypeFlag.ExtraProfile);
+                  var isCore = entities.MatchAll(EntityTypeFlags.CoreData | EntityTypeFlags.CoreData | EntityTypeFlags.CoreData);
 
                   var datatype = entities.DataName("data");
 
@@ -66,14 +66,14 @@ namespace ELTENOR.Client
                     {
                       context.CheckCancel("_taskLoad");
 
-                      outer.Update("Ensuring " + datatype + " tokens", null, ProgressLogged.Debug);
+                      outer.Update("Ensuring " + datatype + " tokens", null, ProgressLogged.Default);
 
                       // Item2 reports whether the tokens were ensured. A failure is only logged,
                       // and loading continues with whatever tokens came back in Item1.
                       var mtokens = await _ensureTokens(localProvider, localUpdater, tokensName, false).ConfigureAwait(false);
 
                       if(mtokens.Item2)
-                        outer.Value("Ensured " + datatype + " tokens", 1, null, ProgressLogged.Debug);
+                        outer.Value("Ensured " + datatype + " tokens", 1, null, ProgressLogged.Default);
                       else
                         outer.Error("Failed to ensure " + datatype + " tokens");
 
@@ -128,7 +128,7 @@ namespace ELTENOR.Client
                           outer.Warning("No saved permissions exist");
 
                         else
-                          outer.Information("Loaded " + PermissionInfo, 1, ProgressLogged.Debug);
+                          outer.Information("Loaded " + PermissionInfo, 1, ProgressLogged.Default);
                       }
                       else
                       {
@@ -154,7 +154,7 @@ namespace ELTENOR.Client
                         throw new ClientException("No " + datatype + " tokens returned");
 
                       if(mainUpdater?.IsEmpty == true)
-                        mainUpdater.Update("No loading status", ProgressState.Neutral);
+                        mainUpdater.Update("No loading status", ProgressState.Skip);
                       
                       await _taskSyncPreloadDownload(context, outer, maincheck, localProvider, localUpdater).ConfigureAwait(false);
 
@@ -173,11 +173,11 @@ namespace ELTENOR.Client
 
                       // The master cache holds main data only for comparison during the sync. It
                       // is disposed when the load ends, so it never outlives this method.
-                      masterCache = new ClientCache(EntitySourceType.Client, null, null, ShowAttributes);
+                      masterCache = new ClientCache(EntitySourceType.Local, null, null, ShowAttributes);
 
                       outer.Update("Updating main " + datatype + " cache");
 
-                      masterCache.ProcessActions(mainapply.Actions, mainUpdater, ClientProcessType.Uploaded);
+                      masterCache.ProcessActions(mainapply.Actions, mainUpdater, ClientProcessType.Load);
 
                       outer.Information("Updated main " + datatype + " cache");
 
@@ -197,7 +197,7 @@ namespace ELTENOR.Client
                         throw new ClientException("No local " + datatype + " tokens returned");
 
                       if(localUpdater?.IsEmpty == true)
-                        localUpdater.Update("No loading status", ProgressState.Neutral);
+                        localUpdater.Update("No loading status", ProgressState.Skip);
 
                       // Stored local tokens are converted back to sync tokens and added to the
                       // holder, so the next incremental load resumes both the main and the local
@@ -216,7 +216,7 @@ namespace ELTENOR.Client
 
                       outer.Update("Updating local " + datatype + " cache");
 
-                      _UpdateCache(localapply, localUpdater, ClientProcessType.Uploaded, entities);
+                      _UpdateCache(localapply, localUpdater, ClientProcessType.Load, entities);
 
                       outer.Information("Updated local " + datatype + " cache");
 
@@ -274,9 +274,7 @@ namespace ELTENOR.Client
                         outer.Warning("No permissions loaded");
                       }
 
-                      // An initial sync (the argument isCore && !isUpdate) is requested only for a
-                      // core load that is not an incremental update.
-                      var synccheck = await _taskSync(context, outer, entities, tokensName, datatype, tokens, localTokens, mainapply, localapply, mainProvider, mainUpdater, localProvider, localUpdater, (isCore && !isUpdate), true, launcher, null, postAction).ConfigureAwait(false);
+                      var synccheck = await _taskSync(context, mainapply, localapply, tokens, localTokens, entities, tokensName, localProvider, mainProvider, postAction, outer, localUpdater, mainUpdater, null, true, datatype, launcher).ConfigureAwait(false);
 
                       synccheck?.ThrowIfError();
                     }
@@ -312,7 +310,7 @@ namespace ELTENOR.Client
                         throw new ClientException("No " + datatype + " tokens returned");
 
                       if(liveUpdater?.IsEmpty == true)
-                        liveUpdater.Update("No loading status", ProgressState.Neutral);
+                        liveUpdater.Update("No loading status", ProgressState.Skip);
 
                       var livepermissions = (isCore && livecheck.HasPermissionUpdates) ? EffectivePermissions.BuildPermissions(EffectivePermissions, livecheck.IsPermissionAbsolute, livecheck.PermissionUpdates) : EffectivePermissions;
 
@@ -328,7 +326,7 @@ namespace ELTENOR.Client
 
                       outer.Update("Updating " + srctype + " " + datatype + " cache");
 
-                      _UpdateCache(directapply, liveUpdater, ClientProcessType.Uploaded, entities);
+                      _UpdateCache(directapply, liveUpdater, ClientProcessType.Load, entities);
 
                       outer.Information("Updated " + srctype + " " + datatype + " cache");
 
@@ -456,7 +454,7 @@ namespace ELTENOR.Client
       var ix = 0;
       // For downloads the attempt index is one more than the recorded attempts, so a first attempt
       // gives 1. Any other process leaves it at 0.
-      if(process == ClientProcessType.Downloaded && _syncDownloadErrors != null)
+      if(process == ClientProcessType.Download && _syncDownloadErrors != null)
         ix = _syncDownloadErrors.GetAttemptCount(entityid, syncid) + 1;
 
       _syncDownloadErrors?.SetAction(entityid, syncid, dest);
@@ -468,7 +466,7 @@ namespace ELTENOR.Client
       {
         _ProcessCacheAction(tx, dest, process);
 
-        if(process != ClientProcessType.Updated)
+        if(process != ClientProcessType.Synchronise)
         {
           var logitem = _appendActionLogItem(src, dest, process, entityid, syncid, 0, ix);
 
@@ -480,10 +478,10 @@ namespace ELTENOR.Client
 
       // Only real add, modify or delete changes to Core-type or ExtraWrite entities mark an upload
       // as pending. Success, None and Display entities are excluded.
-      if(process.IsChange() && dest.Update.IsAddModDel() && dest.Update != UpdateType.Success && dest.Entity != EntityType.None && dest.Entity != EntityType.Display)
+      if(process.IsChange() && dest.Update.IsAddModDel() && dest.Update != UpdateType.None && dest.Entity != EntityType.None && dest.Entity != EntityType.None)
       {
-        var iscore = dest.Entity.MatchFlag(EntityTypeFlag.Admin | EntityTypeFlag.Core | EntityTypeFlag.ExtraProfile);
-        var isextra = dest.Entity.MatchFlag(EntityTypeFlag.ExtraWrite);
+        var iscore = dest.Entity.MatchFlag(EntityTypeFlags.CoreData | EntityTypeFlags.CoreData | EntityTypeFlags.CoreData);
+        var isextra = dest.Entity.MatchFlag(EntityTypeFlags.TestData);
 
         if(iscore || isextra)
           _persistIsUploadPending(iscore, true);
@@ -620,7 +618,7 @@ namespace ELTENOR.Client
             _ResetPermissions();
             _ResetCache();
 
-            _setServiceState(logout ? ClientStateEnum.Disconnecting : ClientStateEnum.Resetting);
+            _setServiceState(logout ? ClientStateEnum.Disconnecting : ClientStateEnum.Disconnecting);
 
             _updateCacheInfo();
 
@@ -635,7 +633,7 @@ namespace ELTENOR.Client
             _setIsAthleteNameSplit(false);
             _setIsShowAthleteHeight(false);
 
-            _setIsUploadPending(false, false);
+            _setIsUploadPending(false, false, false);
 
             // Each provider property is nulled before its provider is closed, so concurrent
             // readers stop using a provider that is shutting down. The main provider closes before
@@ -674,7 +672,7 @@ namespace ELTENOR.Client
 
             _setLocalState(ClientStateEnum.Disconnected);
 
-            _setServiceState(logout ? ClientStateEnum.Idle : ClientStateEnum.Available);
+            _setServiceState(logout ? ClientStateEnum.LoggedOut : ClientStateEnum.Disconnected);
 
             _updateCacheInfo();
 

@@ -92,7 +92,7 @@ namespace ELTENOR.Client
                     if (!isTeamMatch || !isUserMatch)
                     {
                         var userToken = tokensHolder.GetToken("User");
-                        var userHash = StringUtils.Hash(mainLocation.User, "<USER_SALT_1>", "<USER_SALT_2>");
+                        var userHash = StringUtils.Hash(mainLocation.User, "{USER_SALT_1}", "{USER_SALT_2}");
                         if (userToken != null && userToken.String != userHash)
                         {
                             throw new ClientException("Expected user mismatch");
@@ -112,7 +112,7 @@ namespace ELTENOR.Client
                     // as is.
                     if (updatePwd)
                     {
-                        tokensHolder.AddToken(Token.FromString("Hash", StringUtils.Hash(mainLocation.Pwd, "<PWD_SALT_1>", "<PWD_SALT_2>")));
+                        tokensHolder.AddToken(Token.FromString("Hash", StringUtils.Hash(mainLocation.Pwd, "{PWD_SALT_1}", "{PWD_SALT_2}")));
                     }
 
                     if (isAthleteNameSplit != null)
@@ -246,7 +246,7 @@ namespace ELTENOR.Client
                 isLastSyncFailed = controlTokens.Item2;
             }
 
-            var result = await _LoadCacheAll(launcher, context, parentOuter).ConfigureAwait(false);
+            var result = await _taskLoadInitial(launcher, context, parentOuter).ConfigureAwait(false);
             if (result.IsError && result.Error.ContainsSystemSyncException())
             {
                 // After a system sync fault, syncing stays off. The control tokens are then
@@ -314,7 +314,7 @@ namespace ELTENOR.Client
         {
             if (provider == null)
             {
-                return new ClientResult(ClientResultType.NotOk);
+                return new ClientResult(ClientResultType.Error);
             }
 
             var resultInitialise = await provider.Initialise(sourceType, updater).ConfigureAwait(false);

@@ -54,8 +54,8 @@ namespace ELTENOR.Client {
 					_notifyErrorProblem(_appendActionLogItem(ProgressState.Warning, message, _locationActionLogGrouper));
 				} else {
 					_setServiceState(ClientStateEnum.Dropped);
-					launch.Update(message, ProgressState.Demand);
-					_notifyConnectionProblem(_appendActionLogItem(ProgressState.Demand, message, _locationActionLogGrouper));
+					launch.Update(message, ProgressState.Warning);
+					_notifyConnectionProblem(_appendActionLogItem(ProgressState.Warning, message, _locationActionLogGrouper));
 					// Set only in the Dropped branch, while a master provider is present.
 					_updateSkip = true;
 				}
@@ -243,7 +243,7 @@ namespace ELTENOR.Client {
 				var result = await directProvider.Initialise(sourceType, directUpdater).ConfigureAwait(false);
 				// Availability is checked only when initialisation succeeded; the later error test
 				// covers both calls.
-				if (!result.IsError) result = await directProvider.IsAvailable(directUpdater).ConfigureAwait(false);
+				if (!result.IsError) result = (await directProvider.IsAvailable(directUpdater).ConfigureAwait(false)).Derived(result.Value);
 				
 				// The provider's resolved path is copied back into the caller's location object,
 				// which this method changes.
@@ -252,7 +252,7 @@ namespace ELTENOR.Client {
 
 				if (!result.IsError) {
 					state?.SetDirectState(ClientStateEnum.Connected);
-					outer.Success($"Directly connected to {location.GetInfo(ClientLocationInfoFlag.UserLocation,  " - ")}");
+					outer.Success($"Directly connected to {location.GetInfo(ClientLocationInfoFlag.Description,  " - ")}");
 					
 					if (directProvider.IsLoginRequired) {
 						context.CheckCancel("_outerDirectConnect");
@@ -311,7 +311,7 @@ namespace ELTENOR.Client {
 					
 				// initialise storage - only done for successful completion of Login
 				if (directOnline != null) {
-					await directOnline.InitialiseStorage().ConfigureAwait(false);
+					await directOnline.InitialiseStorage(null).ConfigureAwait(false);
 				}
 
 				state?.SetDirectState(ClientStateEnum.Working);
@@ -365,7 +365,7 @@ namespace ELTENOR.Client {
 					(await launcher.LockBulkMutex(ClientServiceBulkMutexType.Location).ConfigureAwait(false)).ThrowIfError();
 					(await launcher.LockMutex(_locationMutex).ConfigureAwait(false)).ThrowIfError();
 
-					launch.Count($"{op} - {location.Description}", 1, null, ProgressLogged.Logged);
+					launch.Count($"{op} - {location.Description}", 1, null, ProgressLogged.Yes);
 					_locationActionLogGrouper = launch.RunGrouper;
 
 					// Sized to 37 outer steps; sub-operations take snapshots of this total.
@@ -395,7 +395,7 @@ namespace ELTENOR.Client {
 						// Final state order: exception without sync gives LoadingFailed, no main
 						// provider gives LoadingWorkOffline, a service gives Online or Offline
 						// depending on the master provider, anything else gives Local.
-						if (!result.IsCancelled) _setServiceState(result.IsException && !result.IsSync ? ClientStateEnum.LoadingFailed : MainProvider == null ? ClientStateEnum.LoadingWorkOffline : location.IsService ? (MasterProvider == null ? ClientStateEnum.Offline : ClientStateEnum.Online) : ClientStateEnum.Local);
+						if (!result.IsCancelled) _setServiceState(result.IsException && !result.IsSync ? ClientStateEnum.Error : MainProvider == null ? ClientStateEnum.Offline : location.IsService ? (MasterProvider == null ? ClientStateEnum.Offline : ClientStateEnum.Online) : ClientStateEnum.Local);
 
 						if (result.IsCancelled) {
 							launch.Cancel($"{op} cancelled", 1);
@@ -490,7 +490,7 @@ namespace ELTENOR.Client {
 					// while the description is logged.
 					var old = Location;
 
-					launch.Count($"{(logout ? "Logging Out" : "Disconnecting")} - {old.Description}", 1, null, ProgressLogged.Logged);
+					launch.Count($"{(logout ? "Logging Out" : "Disconnecting")} - {old.Description}", 1, null, ProgressLogged.Yes);
 					_locationActionLogGrouper = launch.RunGrouper;
 						
 					outer.Count("Disconnect");
@@ -532,7 +532,7 @@ namespace ELTENOR.Client {
 			var averageCount = input?.Count ?? 0;
 			// When input is null the summary is built from a zero count, e.g. "0 actions"; a count
 			// of 1 drops the plural "s".
-			var info = input?.GetInfo(true, ClientTransferInfoFlag.CountType, ", ", false, action) ?? $"{averageCount} {action}{(averageCount == 1 ? "": "s")}";
+			var info = input?.GetInfo(true, ClientTransferInfoFlag.CountInfo, ", ", false, action) ?? $"{averageCount} {action}{(averageCount == 1 ? "": "s")}";
 
 			using (CreateLauncher($"_outerActions ({input?.ToString() ?? "<NULL Input>"})"))
 			using (var outer = parentOuter?.Snapshot(1) ?? (createOuter ? new ClientUpdater(OuterSequence, averageCount != 0 ? 1 : 0) : (IProgressUpdater)null))
@@ -552,13 +552,13 @@ namespace ELTENOR.Client {
 
 					context.CheckCancel("_outerActions");
 
-					var logged = internalLaunch ? ProgressLogged.LogOnly : ProgressLogged.None;
+					var logged = internalLaunch ? ProgressLogged.Yes : ProgressLogged.Default;
 					outer?.Update($"{preOp} - {info}", null, logged);
 					
 					tx = await provider.Actions(updater, input).ConfigureAwait(false);
 					tx.Result.ThrowIfError();
 						
-					info = tx.GetInfo(false, ClientTransferInfoFlag.CountType, ", ", false, action);
+					info = tx.GetInfo(false, ClientTransferInfoFlag.CountInfo, ", ", false, action);
 					outer?.Value($"{postOp} - {info}", 1, ProgressState.Success, logged);
 						
 					return tx;
@@ -569,7 +569,7 @@ namespace ELTENOR.Client {
 					// If the provider threw before returning, a result is built here; Online is
 					// used as source type only when the provider is null.
 					if (tx == null) {
-						tx = new ClientTransferResult(provider?.SourceType ?? EntitySourceType.Online, input) {
+						tx = new ClientTransferResult(provider?.SourceType ?? EntitySourceType.Master, input) {
 							Result = new ClientResult(ex)
 						};
 					} else tx.Result = new ClientResult(ex);
@@ -598,7 +598,7 @@ namespace ELTENOR.Client {
 
 			// The trace call runs before any null check on the entity.
 			if (ClientTrace.IsTraceControl) Trace.TraceVerbose($"_launchCreateEntity ({entity.GetInfo(EntityInfoFlag.Type)})");
-			var input = new ClientActionInput(null, UpdateType.Add, entity, null, part);
+			var input = new ClientActionInput(null, UpdateType.Created, entity, null, part);
 			var result = await _launchAction(input, progress, flags).ConfigureAwait(false);
 			// The inner action result value is unwrapped as the entity, keeping the outer result's
 			// status.
@@ -611,7 +611,7 @@ namespace ELTENOR.Client {
 			// The cached source sync goes with the modify so the provider can match it to its
 			// stored copy.
 			var sync = _findSourceSync(entity);
-			var input = new ClientActionInput(entity.EntityId, UpdateType.Modify, entity, sync, part);
+			var input = new ClientActionInput(entity.EntityId, UpdateType.Modified, entity, sync, part);
 			var result = await _launchAction(input, progress, flags).ConfigureAwait(false);
 			return result.Derived<IEntity>(result.Value?.Value);
 		}

@@ -94,7 +94,7 @@ public partial class ClientService : BaseService, IClientService, IClientControl
             + (removeValueIds == null ? "<NULL REMOVE>" : !removeValueIds.Any() ? "<EMPTY REMOVE>" : String.Join(", ", removeValueIds)) + ")");
 
         using var operation = OperationLog.StartFinish("ClientModifyAttributes");
-        using var launch = new ClientUpdater(LaunchSequence, _appendActionLogItem, ClientProcessType.Process, false);
+        using var launch = new ClientUpdater(LaunchSequence, _appendActionLogItem, ClientProcessType.User, false);
         using var sequence = new ClientSequence(this, progress, ClientProgressType.User, "Attributes");
         using var outer = new ClientUpdater(sequence, 0);
 
@@ -107,7 +107,7 @@ public partial class ClientService : BaseService, IClientService, IClientControl
             // of messages.
             var entity = sourceIds?.Where(id => id != null).FirstOrDefault()?.Entity ?? default(EntityType);
             if (!(sourceIds?.All(id => (id != null) && (id.Entity == entity)) ?? false))
-                entity = EntityType.NULL;
+                entity = EntityType.None;
 
             String attributesStr = ModelResources.PluralEntityType
                 .GetAttributeValue(entity.ToRelevantAttributeScope()).Lower;
@@ -181,16 +181,16 @@ public partial class ClientService : BaseService, IClientService, IClientControl
                         // Each record gets its own copy of the type and value, so attribute
                         // objects are never shared between records.
                         attributes.AddRange(addList.Where(a => !currentSet.Contains(a.ValueEntityId))
-                            .Select(a => new ELTENOR.Model.Attribute(a.Type.CopyRecord(EntityPart.OuterProperties),
-                                a.Value.CopyRecord(EntityPart.OuterProperties))));
+                            .Select(a => new ELTENOR.Model.Attribute(a.Type.CopyRecord(EntityParts.Core),
+                                a.Value.CopyRecord(EntityParts.Core))));
                     }
 
-                    (await _launchModifyEntity(source, EntityPart.Record, null, LaunchFlag.Internal).ConfigureAwait(false))?.ThrowIfError();
+                    (await _launchModifyEntity(source, EntityParts.All, null, LaunchFlag.Internal).ConfigureAwait(false))?.ThrowIfError();
 
                     outer.Success($"Modified {attributesStr} for {EnumUtils.ToValueString(entity, "")} {index} of {count} - {source.InfoName}");
                 }
 
-                result = new ClientResult(ClientResultType.Success,
+                result = new ClientResult(ClientResultType.Ok,
                     $"Modified {attributesStr} for {count} {ModelResources.CheckPluralEntityType(count).GetRecord(entity).Lower}");
             }
             catch (Exception e)
@@ -204,7 +204,7 @@ public partial class ClientService : BaseService, IClientService, IClientControl
             if (result == null)
                 result = new ClientResult("Unknown result");
             
-            launch.Value(result.Message, 1, result.Result.ToProgressState(ProgressState.Finish));
+            launch.Value(result.Message, 1, result.Result.ToProgressState(ProgressState.Done));
 
             _ManualUpdateLaunchBegin();
 
@@ -229,7 +229,7 @@ public partial class ClientService : BaseService, IClientService, IClientControl
             , (destId == null ? NullDest : destId.ToString()), ")"));
 
         using var operation = OperationLog.StartFinish($"Client{_launchMergeRecordsOp}");
-        using var launch = new ClientUpdater(LaunchSequence, _appendActionLogItem, ClientProcessType.Process, false);
+        using var launch = new ClientUpdater(LaunchSequence, _appendActionLogItem, ClientProcessType.User, false);
         using var sequence = new ClientSequence(this, progress, ClientProgressType.User, "Merge");
         using var outer = new ClientUpdater(sequence, 0);
         
@@ -258,7 +258,7 @@ public partial class ClientService : BaseService, IClientService, IClientControl
                 if (count == 0)
                     throw new ClientTraceException("No sources specified");
 
-                outer.Count($"Merging {count} {ModelResources.CheckPluralEntityType(count).Record.Lower} for {ModelResources.EntityType.Athlete.Lower} {destId.Info}", count);
+                outer.Count($"Merging {count} {ModelResources.CheckPluralEntityType(count).Record.Lower} for {ModelResources.EntityType.Athlete.Lower} {destId}", count);
                 var index = 0;
                 
                 foreach (var sourceId in sourceIds)
@@ -274,15 +274,15 @@ public partial class ClientService : BaseService, IClientService, IClientControl
                     if (sourceId == destId)
                         throw new ClientTraceException("Same source and destination");
 
-                    outer.Update($"From {++index} of {count} - {ModelResources.EntityType.Athlete.Lower} {sourceId.Info} --> {ModelResources.EntityType.Athlete.Lower} {destId.Info} with {count} {ModelResources.CheckPluralEntityType(count).Record.Lower}");
+                    outer.Update($"From {++index} of {count} - {ModelResources.EntityType.Athlete.Lower} {sourceId} --> {ModelResources.EntityType.Athlete.Lower} {destId} with {count} {ModelResources.CheckPluralEntityType(count).Record.Lower}");
 
                     await _taskMergeAthletes(destId, sourceId, cancel, outer, ClientService.LaunchFlag.Internal).ConfigureAwait(false);
 
                     outer.Success($"Successful {index} of {count} - {ModelResources.EntityType.Athlete.Lower} {sourceId} --> {ModelResources.EntityType.Athlete.Lower} {destId}");
                 }
 
-                result = new ClientResult(ClientResultType.Success,
-                    $"Successfully merged {count} {ModelResources.CheckPluralEntityType(count).Record.Lower} for {ModelResources.EntityType.Athlete.Lower} {destId.Info}");
+                result = new ClientResult(ClientResultType.Ok,
+                    $"Successfully merged {count} {ModelResources.CheckPluralEntityType(count).Record.Lower} for {ModelResources.EntityType.Athlete.Lower} {destId}");
             }
         }
         catch (Exception e)
@@ -294,7 +294,7 @@ public partial class ClientService : BaseService, IClientService, IClientControl
         if (result == null)
             result = new ClientResult("Unknown result");
             
-        launch.Value(result.Message, 1, result.Result.ToProgressState(ProgressState.Finish));
+        launch.Value(result.Message, 1, result.Result.ToProgressState(ProgressState.Done));
 
         _ManualUpdateLaunchBegin();
 
@@ -351,9 +351,9 @@ public partial class ClientService : BaseService, IClientService, IClientControl
             // Attributes and a note are merged into the destination and saved before any records
             // move, so a failure later still leaves the destination holding the merged profile
             // data.
-            dest.Attributes.MergeAttributes(source.Attributes);
+            dest.Attributes.MergeAttributes(source.Attributes, true);
             dest.AppendNote($"Merged from {source.InfoName} on {DateTime.Now.ToCompactString()}");
-            (await _launchModifyEntity(dest, EntityPart.Record, null, flags).ConfigureAwait(false))?.ThrowIfError();
+            (await _launchModifyEntity(dest, EntityParts.All, null, flags).ConfigureAwait(false))?.ThrowIfError();
             updater?.Information(
                 $"Merged from {ModelResources.EntityType.Athlete.Lower} {source.InfoName} into {ModelResources.EntityType.Athlete.Lower} {dest.InfoName}");
 
@@ -394,7 +394,7 @@ public partial class ClientService : BaseService, IClientService, IClientControl
 
             cancel?.CheckCancel("_taskMergeAthletes");
             recording.Athlete = destLink;
-            (await _launchModifyEntity(recording, EntityPart.Record, null, flags).ConfigureAwait(false))?.ThrowIfError();
+            (await _launchModifyEntity(recording, EntityParts.All, null, flags).ConfigureAwait(false))?.ThrowIfError();
 
             updater?.Information($"Changed ownership of {ModelResources.EntityType.Recording.Lower} - {recording.InfoName}");
         }
@@ -414,7 +414,7 @@ public partial class ClientService : BaseService, IClientService, IClientControl
 
             cancel?.CheckCancel("_taskMergeAthletes");
             sourceTest.Athlete = destLink;
-            (await _launchModifyEntity(sourceTest, EntityPart.Record, null, flags).ConfigureAwait(false))?.ThrowIfError();
+            (await _launchModifyEntity(sourceTest, EntityParts.All, null, flags).ConfigureAwait(false))?.ThrowIfError();
 
             updater?.Information($"Changed ownership of {ModelResources.EntityType.Test.Lower} - {sourceTest.InfoName}");
         }

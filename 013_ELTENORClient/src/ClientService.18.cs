@@ -279,7 +279,7 @@ namespace ELTENOR.Client
             }
 
             // A single Owner update is raised after every list has been cleared.
-            Update?.Invoke(this, new UpdateEventArgs(EntityTypeFlag.Owner, EntityTypeFlag.None));
+            Update?.Invoke(this, new UpdateEventArgs(EntityTypeFlag.AttributeValue, EntityTypeFlag.None));
         }
 
         private EntityId _FindLocalId(EntityId masterId)
@@ -373,7 +373,7 @@ namespace ELTENOR.Client
                     case EntityType.Recording:
                         // Recordings get a fixed small weight, which always works out to count 24.
                         return ((item as Recording) != null ? 100 : -1);
-                    case EntityType.Jump:
+                    case EntityType.Test:
                         if (!(item is Jump jt))
                         {
                             return -1;

@@ -119,7 +119,7 @@ namespace ELTENOR.Client
             // A missing record stays null instead of being copied.
             if (value == null)
                 return null;
-            return value.CopyRecord<T>(EntityPart.Copy);
+            return value.CopyRecord<T>(EntityParts.All);
         }
 
         /// <summary>
@@ -157,7 +157,7 @@ namespace ELTENOR.Client
             if (observable != null && (target == null || target == observable))
                 _FillTarget(observable,
                     ids,
-                    EntityType.AttributeTypeRecord,
+                    EntityType.AttributeType,
                     () => _cache?.GetVisibleAttributeTypes().Select(v => AttributeTypeExtra.FromModel(this, v)),
                     id => AttributeTypeExtra.FromModel(this, _cache?.GetVisibleRecord<ELTENOR.Model.AttributeType>(id)),
                     loaded, false
@@ -168,7 +168,7 @@ namespace ELTENOR.Client
                 if (target == null || target == value.Value)
                     _FillTarget(value.Value,
                         ids,
-                        EntityType.AttributeTypeRecord,
+                        EntityType.AttributeType,
                         () => _cache?.GetVisibleAttributeTypesByScope(value.Key.Item1, value.Key.Item2).Select(v => AttributeTypeExtra.FromModel(this, v)),
                         id => AttributeTypeExtra.FromModel(this, _cache?.GetVisibleRecord<ELTENOR.Model.AttributeType>(id)?.Filter(e => e.Scope == value.Key.Item1 && (!value.Key.Item2 || _cache.IsAttributeTypeUsed(e.EntityId)))),
                         loaded, false
@@ -190,7 +190,7 @@ namespace ELTENOR.Client
             if (observable != null && (target == null || target == observable))
                 _FillTarget(observable,
                     ids,
-                    EntityType.AttributeValueRecord,
+                    EntityType.AttributeValue,
                     () => _cache?.GetVisibleAttributeValues().Select(v => AttributeValueExtra.FromModel(this, v)),
                     id => AttributeValueExtra.FromModel(this, _cache?.GetVisibleRecord<ELTENOR.Model.AttributeValue>(id)),
                     loaded, false
@@ -201,7 +201,7 @@ namespace ELTENOR.Client
                 if (target == null ||  target == value.Value)
                     _FillTarget(value.Value,
                         ids,
-                        EntityType.AttributeValueRecord,
+                        EntityType.AttributeValue,
                         () => _cache?.GetVisibleAttributeValuesByTypeId(value.Key.Item1, value.Key.Item2).Select(v => AttributeValueExtra.FromModel(this, v)),
                         id => AttributeValueExtra.FromModel(this, _cache?.GetVisibleRecord<ELTENOR.Model.AttributeValue>(id)?.Filter(e => e.TypeId == value.Key.Item1 && (!value.Key.Item2 || _cache.IsAttributeValueUsed(e.EntityId)))),
                         loaded, false);
@@ -252,7 +252,7 @@ namespace ELTENOR.Client
             if (observable != null && (target == null || target == observable))
                 _FillTarget(observable,
                     ids,
-                    EntityType.Jump,
+                    EntityType.Test,
                     () => _cache?.GetVisibleTests(),
                     id => _cache?.GetVisibleRecord<ELTENOR.Model.Jump>(id),
                     loaded, true);
@@ -262,7 +262,7 @@ namespace ELTENOR.Client
                 if (target == null ||  target == value.Value)
                     _FillTarget(value.Value,
                         ids,
-                        EntityType.Jump,
+                        EntityType.Test,
                         () => _cache?.GetVisibleTestsByAthleteId(value.Key),
                         id => _cache?.GetVisibleRecord<ELTENOR.Model.Jump>(id)?.Filter(e => e.AthleteId == value.Key),
                         loaded, true);
@@ -272,7 +272,7 @@ namespace ELTENOR.Client
                 if (target == null ||  target == value.Value.Item1)
                     _FillTarget(value.Value.Item1,
                         ids, 
-                        EntityType.Jump,
+                        EntityType.Test,
                         () => _cache?.GetVisibleTestsByAthleteIds(value.Value.Item2.AthleteIds),
                         id => _cache?.GetVisibleRecord<ELTENOR.Model.Jump>(id)?.Filter(e => ClientCache.FilterTestByAthleteIds(e, value.Value.Item2.AthleteIds)),
                         loaded, true);
@@ -291,7 +291,7 @@ namespace ELTENOR.Client
                 if (target == null ||  target == value.Value.Item1)
                     _FillTarget(value.Value.Item1,
                         ids, 
-                        EntityType.Jump,
+                        EntityType.Test,
                         () => _cache?.GetVisibleTestRecordingsByAthleteIds(value.Value.Item2.AthleteIds),
                         id => _cache?.GetVisibleTestRecordingByJumpId(id)?.Filter(e => ClientCache.FilterTestByAthleteIds(e.Item, value.Value.Item2.AthleteIds)),
                         loaded, true);
@@ -306,12 +306,12 @@ namespace ELTENOR.Client
         {
             // Fill list of hidden entities
             var observable = _ObservableHiddenEntities(false);
-            // Hidden entities span all entity types, so EntityType.Unknown is passed and an id
+            // Hidden entities span all entity types, so EntityType.None is passed and an id
             // counts only while its action in the cache is marked hidden.
             if (observable != null && (target == null || target == observable))
                 _FillTarget(observable,
                     ids,
-                    EntityType.Unknown, 
+                    EntityType.None, 
                     () => _cache?.FindHidden(),
                     id => _cache?.GetAction(id)?.Filter(a => a.IsHidden)?.Value,
                     loaded, true);
@@ -390,15 +390,15 @@ namespace ELTENOR.Client
                 // falls through to the id map.
                 switch (context.Type)
                 {
-                    case ClientTranslateType.Owned:
+                    case ClientTranslateType.Owner:
                         // Each step of this chain can yield null (no cache, no entity, no owner),
                         // and any null sends the lookup back to the id map.
                         destId = _cache?.GetEntity(importContext.DestId)?.Owner?.EntityId;
                         break;
-                    case ClientTranslateType.Linked:
+                    case ClientTranslateType.Link:
                         destId = _cache?.GetRecord<Jump>(importContext.DestId)?.Recording?.EntityId;
                         break;
-                    case ClientTranslateType.Importable:
+                    case ClientTranslateType.Self:
                         destId = importContext.DestId;
                         break;
                 }

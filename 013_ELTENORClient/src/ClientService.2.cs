@@ -208,14 +208,14 @@ namespace ELTENOR.Client
             // This launcher is kept only for its scope. The transfer uses the launcher passed in.
             using (CreateLauncher("_taskDemandRemoveData"))
             {
-                using (var launch = new ClientUpdater(BackgroundSequence, _appendActionLogItem, ClientProcessType.Unload, true))
+                using (var launch = new ClientUpdater(BackgroundSequence, _appendActionLogItem, ClientProcessType.RemoveData, true))
                 {
                     using (var outer = new ClientUpdater(OuterSequence))
                     {
                         using (var counter = CreateLocalUpdater())
                         using (var localUpdater = CreateLocalUpdater())
                         {
-                            using (BulkOperation())
+                            using (BulkOperation(false))
                             {
                                 try
                                 {
@@ -273,7 +273,7 @@ namespace ELTENOR.Client
                                     {
                                         ClientTransferResult result = await _outerActions(context, transfer, localProvider, outer, localUpdater, true, "Removing local data",
                                             "Removed local data", "Failed to remove local data", launch, true, "remove action").ConfigureAwait(false);
-                                        _UpdateCache(result, localUpdater, ClientProcessType.Unload); // No locking - collecting requests
+                                        _UpdateCache(result, localUpdater, ClientProcessType.RemoveData); // No locking - collecting requests
                                         // Records that failed inside the transfer are taken off
                                         // the ok count. For example, 5 retrieved with 2 errors
                                         // leaves 3, which gives the partial warning below.
@@ -340,9 +340,9 @@ namespace ELTENOR.Client
                     ClientTransferInput result = new ClientTransferInput(sourceType)
                     {
                         IsIncludeErrors = true,
-                        Delegates = new ClientTransferInputDelegates(ClientProcessType.Unload)
+                        Delegates = new ClientTransferInputDelegates(ClientProcessType.RemoveData)
                         {
-                            DataErrorAction = ClientTransferErrorAction.Stop,
+                            DataErrorAction = ClientTransferErrorAction.Error,
                             Handled = _LocalSaveAction,
                             Failed = _LocalFailed,
                         }
@@ -386,7 +386,7 @@ namespace ELTENOR.Client
                             {
                                 okcount++;
                                 alreadycount++;
-                                updater?.Information($"Data already removed for {cacheEntity?.GetInfo(EntityInfoFlag.Type)}", 1, ProgressLogged.Verbose);
+                                updater?.Information($"Data already removed for {cacheEntity?.GetInfo(EntityInfoFlag.Type)}", 1, ProgressLogged.Default);
                                 continue;
                             }
                             // Loaded data is unloaded from the cache first, so that the local copy
@@ -409,7 +409,7 @@ namespace ELTENOR.Client
 
                             // No problem
                             result.AddInput(_cache,
-                                new ClientActionInput(eid, UpdateType.All, cacheEntity.CopyEntity(EntityPart.Data)), null, false);
+                                new ClientActionInput(eid, UpdateType.None, cacheEntity.CopyEntity(EntityPart.Data), null), null, false);
 
                             // Counted as ok here. The transfer's own errors are subtracted by the
                             // caller.
@@ -600,7 +600,7 @@ namespace ELTENOR.Client
             int unloadcount = 0;
             EntityId actionEntityId = null;
             Func<ProgressState, string, int, ClientProcessType, ClientActionLogItem> actionOutput = (state, message, grouper, process) =>
-                _appendActionLogItem(state, message, grouper, process, actionEntityId);
+                _appendActionLogItem(state, message, grouper, process, actionEntityId, null);
 
             using (CreateLauncher("_taskDemandUnload"))
             {
@@ -657,7 +657,7 @@ namespace ELTENOR.Client
                                     {
                                         okcount++;
                                         alreadycount++;
-                                        outer.Information($"Data already unloaded for {cacheEntity?.GetInfo(EntityInfoFlag.Type)}", 1, ProgressLogged.Verbose);
+                                        outer.Information($"Data already unloaded for {cacheEntity?.GetInfo(EntityInfoFlag.Type)}", 1, ProgressLogged.Default);
                                         continue;
                                     }
                                     // Protected data is skipped, not reported as an error, and

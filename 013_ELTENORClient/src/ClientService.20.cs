@@ -18,6 +18,15 @@ namespace ELTENOR.Client
     {
         private sealed partial class ey
         {
+            public ClientService arm;
+            public IClientProvider sourceProvider;
+            public IProgressUpdater sourceUpdater;
+            public Analyser analyser;
+            public ClientImportOptions options;
+            public ClientCache importCache;
+            public ClientCacheIdMultiMap importIdMap;
+            public Func<EntityId, IClientTranslate, EntityId> _findDestIdLocked;
+
             internal IDisposable BeginLoadData(ICancel context, int actionCount, int preCreateCount, int loadDataCount)
             {
                 int num = loadDataCount;
@@ -65,7 +74,7 @@ namespace ELTENOR.Client
                     }
                     // Copy the jump with every part except Data, so reanalysis fills fresh data on
                     // the copy and the original stays intact as the fallback in the catch below.
-                    Jump jump2 = jump.CopyRecord(EntityPart.All ^ EntityPart.Data);
+                    Jump jump2 = jump.CopyRecord(EntityParts.All ^ EntityPart.Data);
                     analyser.ReanalyseJump(recording.GetDataPoints(true), recording, jump2);
                     AnalysisReport report = analyser.Report;
                     if (report == null)
@@ -84,7 +93,7 @@ namespace ELTENOR.Client
                     {
                         // Records the reanalysis outcome on the import context so the action log
                         // can report it; any exception below overwrites it with Error.
-                        importContext.Reanalysed = ((!report.HasMessages) ? ClientResultType.Success : ClientResultType.Warning);
+                        importContext.Reanalysed = ((!report.HasMessages) ? ClientResultType.Ok : ClientResultType.Warning);
                     }
                     if (report.HasMessages)
                     {
@@ -114,7 +123,7 @@ namespace ELTENOR.Client
                 List<Attribute> oldAttributes = null;
                 ClientResult<IEntity> result;
                 IDisposable disposable;
-                if (value != null && value.Entity.MatchFlag(EntityTypeFlag.Athlete | EntityTypeFlag.Jump))
+                if (value != null && value.Entity.MatchFlag(EntityTypeFlag.Athlete | EntityTypeFlag.Test))
                 {
                     // Snapshot the cached record's attributes under the cache lock and deep-copy
                     // them, because the update below can replace or change the cached instance.
@@ -126,9 +135,9 @@ namespace ELTENOR.Client
                             Athlete record = arm._cache?.GetRecord<Athlete>(EntityId.FromValue(EntityType.Athlete, translatedId));
                             oldAttributes = record?.Attributes.Select((Attribute a) => a.DeepCopy()).ToList();
                         }
-                        else if (value.Entity == EntityType.Jump)
+                        else if (value.Entity == EntityType.Test)
                         {
-                            Jump record = arm._cache?.GetRecord<Jump>(EntityId.FromValue(EntityType.Jump, translatedId));
+                            Jump record = arm._cache?.GetRecord<Jump>(EntityId.FromValue(EntityType.Test, translatedId));
                             oldAttributes = record?.Attributes.Select((Attribute a) => a.DeepCopy()).ToList();
                         }
                     }
@@ -243,21 +252,21 @@ namespace ELTENOR.Client
                 if (dest.IsError)
                 {
                     itx?.Add(dest);
-                    ClientActionLogItem item = arm._appendActionLogItem(src, dest, ClientProcessType.Deferred, sourceId, destId, 0, 0);
-                    arm._notifyActionLogItem(item, ClientProcessType.Deferred, false, false);
+                    ClientActionLogItem item = arm._appendActionLogItem(src, dest, ClientProcessType.Import, sourceId, destId, 0, 0);
+                    arm._notifyActionLogItem(item, ClientProcessType.Import, false, false);
                     return null;
                 }
                 using (arm._cacheLocker.Lock())
                 {
                     // The cache action runs before the log entry and the import-cache update, all
                     // under one lock so readers never see a partial state.
-                    arm._ProcessCacheAction(itx, dest, ClientProcessType.Deferred);
+                    arm._ProcessCacheAction(itx, dest, ClientProcessType.Import);
                     if (src == null)
                     {
                         return null;
                     }
-                    ClientActionLogItem item2 = arm._appendActionLogItem(src, dest, ClientProcessType.Deferred, sourceId, destId, 0, 0);
-                    arm._notifyActionLogItem(item2, ClientProcessType.Deferred, false, false);
+                    ClientActionLogItem item2 = arm._appendActionLogItem(src, dest, ClientProcessType.Import, sourceId, destId, 0, 0);
+                    arm._notifyActionLogItem(item2, ClientProcessType.Import, false, false);
                     // Without a source id there is no import-cache entry to relink, so processing
                     // stops after logging.
                     if (sourceId == null)
@@ -269,7 +278,7 @@ namespace ELTENOR.Client
                     {
                         return null;
                     }
-                    ISync sync = dest.BuildSync(SyncType.Action);
+                    ISync sync = dest.BuildSync(SyncType.Upload);
                     // A removal in the source stays a removal; any other update is replayed as
                     // Updated against the stored action.
                     UpdateType update = ((!src.Update.IsRemoved()) ? UpdateType.Updated : UpdateType.Removed);
@@ -302,8 +311,8 @@ namespace ELTENOR.Client
                 ClientImportContext clientImportContext = clientActionContext as ClientImportContext;
                 EntityId sourceId = clientImportContext?.SourceId;
                 EntityId destId = clientImportContext?.DestId ?? dest?.EntityId;
-                ClientActionLogItem item = arm._appendActionLogItem(src, dest, ClientProcessType.Deferred, sourceId, destId, 0, 0);
-                arm._notifyActionLogItem(item, ClientProcessType.Deferred, false, false);
+                ClientActionLogItem item = arm._appendActionLogItem(src, dest, ClientProcessType.Import, sourceId, destId, 0, 0);
+                arm._notifyActionLogItem(item, ClientProcessType.Import, false, false);
                 return null;
             }
 

@@ -23,7 +23,7 @@ namespace ELTENOR.Client
         /// Update main permissions
         /// </summary>
         /// <param name="outer"></param>
-        private async void _UpdatePermissions(IProgressUpdater outer)
+        private async void _UpdatePermissions(IProgressUpdater outer, ClientSyncResult _permissionUpdates, LorreTra.ClientModel.Interfaces.IClientContext context, IClientProvider localProvider)
         {
             // Saves the current progress text so it can be restored at the end, after the
             // temporary "Updating" message.
@@ -100,7 +100,7 @@ namespace ELTENOR.Client
         /// <param name="immediate"></param>
         public async Task<JumpRecording> LoadJumpAsync(Guid jumpId, RegisterType register, bool immediate)
         {
-            EntityId testId = EntityId.FromValue(EntityType.Jump, jumpId);
+            EntityId testId = EntityId.FromValue(EntityType.Test, jumpId);
             if (testId == null)
                 return null;
 
@@ -128,7 +128,7 @@ namespace ELTENOR.Client
         /// <param name="immediate"></param>
         public async Task<IList<Jump>> LoadJumpsAsync(IEnumerable<Guid> jumpIds, RegisterType register, bool immediate)
         {
-            var result = await _DemandLoadEntityDatasAsync(jumpIds.Select(id => EntityId.FromValue(EntityType.Jump, id)).ToList(), register, immediate).ConfigureAwait(false);
+            var result = await _DemandLoadEntityDatasAsync(jumpIds.Select(id => EntityId.FromValue(EntityType.Test, id)).ToList(), register, immediate).ConfigureAwait(false);
             // As with recordings, items of another type are dropped, and a failure gives an empty
             // list.
             return result?.Value?.Select(e => e as Jump)?.Where(j => j != null)?.ToList() ?? new List<Jump>();
@@ -170,7 +170,7 @@ namespace ELTENOR.Client
                         if (cacheEntity == null)
                             throw new LorreTra.ClientModel.ClientException(entityId.Entity.ToValueString() + " not found");
 
-                        retrieveResults.Add((cacheEntity.IsLoaded() ? _RegisterRecord(cacheEntity.CopyEntity(_LoadOuterCount) as ILoadableEntity, register) : null));
+                        retrieveResults.Add((cacheEntity.IsLoaded() ? _RegisterRecord(cacheEntity.CopyEntity((EntityPart)_LoadOuterCount) as ILoadableEntity, register) : null));
                     }
                 }
                 // If every entry was already loaded, the result comes straight from the cache and
@@ -231,7 +231,7 @@ namespace ELTENOR.Client
                             var entity = _cache?.GetVisibleEntity(entityId) as ILoadableEntity;
                             if (entity == null)
                                 throw new LorreTra.ClientModel.ClientException(entityId.Entity.ToValueString() + " not found");
-                            var retrieveResult = entity.CopyEntity(_LoadOuterCount) as ILoadableEntity;
+                            var retrieveResult = entity.CopyEntity((EntityPart)_LoadOuterCount) as ILoadableEntity;
                             // Protection is released only after the copy has been taken.
                             _RemoveCacheProtectData(entityId, ProtectDataReasonFlag.Loading, false);
                             // Removed from the set so the catch block does not release this

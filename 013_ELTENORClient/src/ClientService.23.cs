@@ -21,11 +21,11 @@ namespace ELTENOR.Client {
 		/// the success and failure paths end by calling _updateActivations, so activation state is
 		/// refreshed either way.
 		/// </summary>
-		private async Task<ClientResult> Activate(IClientContext context,
+		private async Task<ClientResult> _outerConnectLicence(IClientContext context,
 			IClientProvider provider,
-			ClientLocation location,
 			IProgressUpdater parentOuter,
-			IProgressUpdater updater) {
+			IProgressUpdater updater,
+			ClientLocation location) {
 			using var outerConnectLicence = CreateLauncher("_outerConnectLicence");
 			using var outerUpdater = parentOuter.Snapshot(1);
 			Protector localControl = null;
@@ -66,19 +66,19 @@ namespace ELTENOR.Client {
 
 				var daysToExpiry = localControl.DaysToExpiry;
 				var flags = localControl.Flags;
-				_setCurrentActivation(new ActivationUpdate(canActivate: true, isValid: true,
+				_setCurrentActivation(new ActivationUpdate(isChecked: true, isActivated: true,
 					daysToExpiry: daysToExpiry,
 					flags: flags,
-					systemId: systemId, fingerPrint: fingerPrint,
+					key: systemId, keyInfo: fingerPrint,
 					activation: activation));
 				// The current activation is set before the provider test, so a provider rejection
 				// still leaves a valid state recorded until the catch block overwrites it with
 				// isValid false.
 				if (provider != null) {
-					(await provider.TestActivationAsync(new ActivationUpdate(canActivate: true, isValid: true,
+					(await provider.TestActivationAsync(new ActivationUpdate(isChecked: true, isActivated: true,
 						daysToExpiry: daysToExpiry,
 						flags: flags,
-						systemId: systemId, fingerPrint: fingerPrint,
+						key: systemId, keyInfo: fingerPrint,
 						activation: activation)).ConfigureAwait(false)).ThrowIfError();
 				}
 
@@ -92,23 +92,23 @@ namespace ELTENOR.Client {
 						daysToExpiry == 1 ? "" : "s"), 1);
 				}
 
-				await _updateActivations(context: context, provider: provider, parentOuter: outerUpdater, updater: updater).ConfigureAwait(false);
+				await _updateActivations(context: context, provider: provider, outer: outerUpdater, updater: updater).ConfigureAwait(false);
 				result = LorreTra.ClientModel.ClientResult.Ok;
 			} catch (Exception ex) {
 				ClientService.Trace.TraceExceptionFullMessage(ex);
 				// If recording the invalid state also throws, that second exception replaces the
 				// first one in the reported result.
 				try {
-					_setCurrentActivation(new ActivationUpdate(canActivate: true, isValid: false,
+					_setCurrentActivation(new ActivationUpdate(isChecked: true, isActivated: false,
 						daysToExpiry: localControl?.DaysToExpiry ?? 0,
 						flags: localControl?.Flags ?? 0,
-						systemId: systemId, fingerPrint: fingerPrint,
+						key: systemId, keyInfo: fingerPrint,
 						activation: activation));
 				} catch (Exception ex2) {
 					ex = ex2;
 				}
 
-				await _updateActivations(context: context, provider: provider, parentOuter: outerUpdater, updater: updater).ConfigureAwait(false);
+				await _updateActivations(context: context, provider: provider, outer: outerUpdater, updater: updater).ConfigureAwait(false);
 				outerUpdater.Exception("Failed activation", ex);
 				result = new LorreTra.ClientModel.ClientResult(ex);
 			}

@@ -42,7 +42,7 @@ namespace ELTENOR.Client
 			// Download actions for these ids are judged against the pending local change. The
 			// first action per id wins, so an id is never listed twice.
 			Dictionary<EntityId, UpdateType> deleteActions = txUpResult?.Actions
-				.Where((a) => a.EntityId != null && (a.IsRemovedOrHidden || a.Update.IsModified() || a.Update == UpdateType.Reinstate))
+				.Where((a) => a.EntityId != null && (a.IsRemovedOrHidden || a.Update.IsModified() || a.Update == UpdateType.Unhidden))
 				.ToDictionaryDistinct(k => k.EntityId, e => e.Update);
 
 			ClientTransferInput txDownResult = _DownloadMerge(
@@ -112,19 +112,19 @@ namespace ELTENOR.Client
 			outer.Information(
 				$"Merged main and local {datatype} - " +
 				$"{downloadCount} download action{(downloadCount == 1 ? "" : "s")}" +
-				(downloadCount == 0 ? "" : $" ({txDownResult.GetInfo()})") +
+				(downloadCount == 0 ? "" : $" ({txDownResult})") +
 				(mergeCount > 0 ? $" - {mergeCount} merge action{(mergeCount == 1 ? "" : "s")}" : "") +
 				(unhideCount > 0 ? $" - {unhideCount} reinstatement action{(unhideCount == 1 ? "" : "s")}" : "") +
 				" - " +
 				$"{uploadCount} upload action{(uploadCount == 1 ? "" : "s")}" +
-				(uploadCount == 0 ? "" : $" ({txUpResult.GetInfo()})"), 1
+				(uploadCount == 0 ? "" : $" ({txUpResult})"), 1
 			);
 
 			_updateCacheInfo();
 
 			// The pending-upload flag is persisted only when both workspace and admin entities are
 			// in this sync.
-			bool setIsUploadPending = entities.MatchAll(EntityTypeFlag.eWorkspace | EntityTypeFlag.eAdmin);
+			bool setIsUploadPending = entities.MatchAll(EntityTypeFlags.CoreData | EntityTypeFlags.CoreData);
 			if (uploadCount > 0) _persistIsUploadPending(setIsUploadPending, true);
 
 			// Tests not yet uploaded are backed up after the id merges, so they still point at the
@@ -159,7 +159,7 @@ namespace ELTENOR.Client
 					// fetched again next time.
 					if (_syncDownloadErrors.IsError) tokens.IsSaveable = false;
 
-					_UpdateCache(txDown, localUpdater, ClientProcessType.SyncDownload, EntityTypeFlag.eNone);
+					_UpdateCache(txDown, localUpdater, ClientProcessType.Download, EntityTypeFlag.None);
 					outer.Skip();
 					result = txDown.Result;
 				}
@@ -298,11 +298,9 @@ namespace ELTENOR.Client
 
 				// Item1 is the combined token set and Item2 tells whether the save worked.
 				Tuple<ClientCacheTokens, bool> saveResult = await _updateTokens(
-					context,
 					localProvider, localUpdater,
-					tokens, localTokens,
-					entities,
-					addInfo
+					tokens, entities, localTokens,
+					false, !addInfo
 				).ConfigureAwait(false);
 
 				if (saveResult.Item2)

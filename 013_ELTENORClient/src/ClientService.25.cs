@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using LorreTra.ClientModel;
+using LorreTra.ClientModel.Interfaces;
 using ELTENOR.Library;
 using ELTENOR.Library.Interfaces;
 using ELTENOR.Model;
@@ -15,21 +16,21 @@ namespace ELTENOR.Client;
 public partial class ClientService : BaseService, IClientService, IClientControl, IClientStatus, INotifyPropertyChanged, IClientPermission, IClientAccess, IClientRegister, IDisposable
 {
     // Update from the main provider, and push any local changes to the main provider
-    private async Task<ClientResult> _taskUpdate(ICancel context, EntityTypeFlag entities, string tokensName, bool updatedPermissions, ILauncher launcher)
+    private async Task<ClientResult> _taskUpdate(IClientContext context, EntityTypeFlag entities, string tokensName, bool updatedPermissions, IClientLauncher launcher)
     {
         ClientCache masterCache = null;
         ClientCacheTokens tokens = null;
 
-        using (ILauncher taskLauncher = CreateLauncher($"_taskUpdate (<{entities}>, {tokensName}{(updatedPermissions ? ", Updated-Permissions" : "")})"))
+        using (IClientLauncher taskLauncher = CreateLauncher($"_taskUpdate (<{entities}>, {tokensName}{(updatedPermissions ? ", Updated-Permissions" : "")})"))
         using (var updater = new ClientUpdater(BackgroundSequence))
         using (var outer = new ClientUpdater(OuterSequence))
         using (IProgressUpdater mainUpdater = CreateMainUpdater())
         using (IProgressUpdater localUpdater = CreateLocalUpdater())
-        using (new DisposeAction(_localUpdateDone))
-        using (new DisposeAction(_mainUpdateDone))
+        using (new DisposeAction(() => masterCache?.Dispose()))
+        using (new DisposeAction(() => _returnCacheTokens(tokensName, tokens)))
         {
-            var permissionChange      = entities.MatchAll(EntityTypeFlag.Permission);
-            var testAthleteSyncEnable = IsAthleteTestSyncEnabled && entities.MatchAll(EntityTypeFlag.TestAthlete | EntityTypeFlag.Test);
+            var permissionChange      = entities.MatchAll(EntityTypeFlags.CoreData);
+            var testAthleteSyncEnable = IsAthleteTestSyncEnabled && entities.MatchAll(EntityTypeFlag.Test);
             var entitySingularNameCap = entities.DataName("data");
 
             try
@@ -108,7 +109,7 @@ public partial class ClientService : BaseService, IClientService, IClientControl
                             smainResult = await mainProvider.Update(mainUpdater, ClientSyncInput.BuildIncremental(tokens.Holder, entities, isDropped, false, testSyncAthleteIds)).ConfigureAwait(false);
                     }
                     else
-                        smainResult = new ClientSyncResult(EntitySourceType.Stored) { Tokens = tokens.Holder ?? new TokenHolder(Token.FromULong("TestsStored", 0, true)) };
+                        smainResult = new ClientSyncResult(EntitySourceType.Local) { Tokens = tokens.Holder ?? new TokenHolder(Token.FromULong("TestsStored", 0, true)) };
 
                     // Checked before the error is thrown so a reconnect can still be detected from
                     // a failed fetch.
@@ -148,17 +149,18 @@ public partial class ClientService : BaseService, IClientService, IClientControl
 
                     // Upload errors and the effective permissions are applied before the local
                     // changes reach the cache.
-                    ClientTransferResult frLocal = PermissionFilter(_syncUploadErrors?.FilterTransferResult(slocResult) ?? slocResult, EffectivePermissions).Result;
+                    ClientTransferResult frLocal = PermissionFilter(_syncUploadErrors?.FilterTransferResult(slocResult, false) ?? slocResult, EffectivePermissions).Item1;
 
                     context.CheckCancel(nameof(_taskUpdate));
 
-                    _UpdateCache(frLocal, localUpdater, updatedPermissions ? ClientProcessType.SyncPlan : ClientProcessType.Sync);
+                    _UpdateCache(frLocal, localUpdater, updatedPermissions ? ClientProcessType.PermissionUpdate : ClientProcessType.Synchronise);
 
+                    Action notifyAthletePermissionChanged = () => _UpdatePermissions(outer, smainResult, context, localProvider);
                     Action notifyPermissionChanged = localPermissionChange ? notifyAthletePermissionChanged : null;
                     
                     // Only sync or permission changes on either side justify a full two-way sync;
                     // otherwise just the tokens are saved.
-                    if ((smainResult.Changes.MatchOne(EntityTypeFlag.Sync | EntityTypeFlag.Permission) || slocResult.Changes.MatchOne(EntityTypeFlag.Sync | EntityTypeFlag.Permission)))
+                    if (smainResult.Count > 0 || smainResult.HasPermissionUpdates || slocResult.Count > 0 || slocResult.HasPermissionUpdates)
                     {
                         outer.Count($"Detected {entitySingularNameCap} updates", _UpdateOuterCount + (localPermissionChange ? 1 : 0));
 
@@ -175,7 +177,7 @@ public partial class ClientService : BaseService, IClientService, IClientControl
                             ? EffectivePermissions.BuildPermissions(MasterPermissions, smainResult.IsPermissionAbsolute, smainResult.PermissionUpdates)
                             : MasterPermissions;
                             
-                        var frMainAll = PermissionFilter(smxr, mainEffectivePermissions, EffectivePermissions, _findLocalIdLocked).Result;
+                        var frMainAll = PermissionFilter(smxr, mainEffectivePermissions, EffectivePermissions, _findLocalIdLocked).Item1;
 
                         if (smainResult.Count > 0)
                             outer.Information($"Updates from main {entitySingularNameCap} - {frMainAll.ResultInfo}");
@@ -191,16 +193,16 @@ public partial class ClientService : BaseService, IClientService, IClientControl
                         
                         // A separate stored cache holds the filtered main actions so the sync can
                         // compare them with local changes without touching the live cache.
-                        masterCache = new ClientCache(EntitySourceType.Stored, null, null, ShowAttributes, null);
-                        masterCache.ProcessActions(frMainAll.Actions, mainUpdater, ClientProcessType.Sync);
+                        masterCache = new ClientCache(EntitySourceType.Local, null, null, ShowAttributes, null);
+                        masterCache.ProcessActions(frMainAll.Actions, mainUpdater, ClientProcessType.Synchronise);
 
                         // Runs after the master cache is built and before the sync, so uploads see
                         // the same filtered local result.
                         await _taskSyncPreloadUpload(context, outer, frLocal, localProvider, localUpdater).ConfigureAwait(false);
                         
-                        var r = await _taskSync(context, outer, entities, tokensName, entitySingularNameCap, tokens, localTokens, frMainAll, frLocal, 
-                                                mainProvider, mainUpdater, localProvider, localUpdater, false, false, launcher, 
-                                                updater, notifyPermissionChanged).ConfigureAwait(false);
+                        var r = await _taskSync(context, frMainAll, frLocal, tokens, localTokens, entities, tokensName,
+                                                localProvider, mainProvider, notifyPermissionChanged, outer, localUpdater, mainUpdater,
+                                                updater, false, entitySingularNameCap, launcher).ConfigureAwait(false);
                         r?.ThrowIfError();
                         
                         // Releasing these references early lets large transfer results be
@@ -226,7 +228,7 @@ public partial class ClientService : BaseService, IClientService, IClientControl
                     // Athlete test tokens are saved locally only when at least one of them
                     // changed.
                     if (testAthleteSyncEnable && _testSyncTokenCache.UpdateSyncTokens(testSyncAthleteIds, smainResult.Tokens) != 0)
-                        await _saveTestSyncAthleteTokens(testSyncAthleteIds, localProvider).ConfigureAwait(false);
+                        await _saveTestSyncAthleteTokens(localProvider, testSyncAthleteIds).ConfigureAwait(false);
                     
                     localTokens = null;
                     slocResult = null;
@@ -282,9 +284,9 @@ public partial class ClientService : BaseService, IClientService, IClientControl
                     // Build effective permissions
                     EffectivePermissions localEffectivePermissions = localPermissionChange ? EffectivePermissions.BuildPermissions(EffectivePermissions, result.IsPermissionAbsolute, result.PermissionUpdates) : EffectivePermissions;
 
-                    ClientTransferResult fr = PermissionFilter(result, localEffectivePermissions).Result;
+                    ClientTransferResult fr = PermissionFilter(result, localEffectivePermissions).Item1;
 
-                    if (result.Changes.MatchOne(EntityTypeFlag.Sync | EntityTypeFlag.Permission))
+                    if (result.Count > 0 || result.HasPermissionUpdates)
                     {
                         outer.Count($"Detected {entitySingularNameCap} updates", 3 + (localPermissionChange ? 1 : 0));
 
@@ -298,10 +300,10 @@ public partial class ClientService : BaseService, IClientService, IClientControl
                         context.CheckCancel(nameof(_taskUpdate));
 
                         outer.Update($"Updating {entitySingularNameCap} cache");
-                        _UpdateCache(frf, connUpdater, updatedPermissions ? ClientProcessType.SyncPlan : ClientProcessType.Sync);
+                        _UpdateCache(frf, connUpdater, updatedPermissions ? ClientProcessType.PermissionUpdate : ClientProcessType.Synchronise);
                         outer.Information($"Updated {entitySingularNameCap} cache");
 
-                        _notifyCacheChanges(cnc, connUpdater, mainLocalConn.Location.IsService ? ClientProcessType.SyncService : ClientProcessType.LoadService);
+                        _notifyCacheChanges(cnc, connUpdater, mainLocalConn.Location.IsService ? ClientProcessType.Synchronise : ClientProcessType.Load);
                     }
                     else if (localPermissionChange)
                     {
@@ -337,7 +339,7 @@ public partial class ClientService : BaseService, IClientService, IClientControl
 
                 // Success is reported only while the outer progress is still alive.
                 if (outer.IsAlive)
-                    outer.Success($"Updated {entitySingularNameCap} - Now has {_GetCacheInfo(ClientCacheInfoFlag.Info, entities: entities)}");
+                    outer.Success($"Updated {entitySingularNameCap} - Now has {_GetCacheInfo(ClientCacheInfoFlag.Info, individualEntities: entities)}");
 
                 outer.Sync();
 

@@ -54,7 +54,9 @@ namespace ELTENOR.Client
             LoginRequired,
             AutoOffline,
             WorkOffline,
-            NoLocalOnline
+            NoLocalOnline,
+            NoLocalOffline,
+            NoConnect
         }
 
         private enum CacheEntityUpdateFlag
@@ -67,7 +69,8 @@ namespace ELTENOR.Client
             Update = 1,
             DataLoading = 2,
             DataLoaded = 4,
-            DataUnloaded = 8
+            DataUnloaded = 8,
+            DataLoadingFailed = 16
         }
 
         private async Task<Tuple<ClientCacheTokens, bool>> _updateTokens(IClientProvider localProvider, IProgressUpdater localUpdater, ClientCacheTokens tokens, EntityTypeFlag entities, TokenHolder localTokens, bool getLocalTokens, bool? isQuiet)
@@ -120,7 +123,7 @@ namespace ELTENOR.Client
             // entity.
             if (id == null) return false; // Missing entity - will search cache and fail there.
             // Ids that are not tags always return true.
-            if (id.Entity != EntityType.Tag) return true; // Not a tag - ignore temp tags.
+            if (id.Entity != EntityType.AttributeValue) return true; // Not a tag - ignore temp tags.
 
             // When errors is true the id is not recorded.
             if (errors()) return false;
@@ -299,7 +302,7 @@ namespace ELTENOR.Client
             Int32 totalRecordingsExported,
             Int32 totalRecordingExportsFailed) : base(
                 totalJumpsFailed < totalJumpsSaved && totalRecordingsFailed < totalRecordingsSaved
-                ? ClientResultType.Success
+                ? ClientResultType.Ok
                 : ClientResultType.Error,
                 msg)
         {
@@ -509,24 +512,24 @@ namespace ELTENOR.Client
 
             // Progress-only updates go to the progress trace and never to the log source. Action
             // is logged only for Active or All, and so are unlisted states.
-            if (hasInfo && logged != ProgressLogged.Progress)
+            if (hasInfo && logged != ProgressLogged.No)
             {
                 var log = $"{Name} - {info}";
 
                 switch (data.State)
                 {
-                    case ProgressState.Action when logged == ProgressLogged.Active || logged == ProgressLogged.All:
+                    case ProgressState.Active when logged == ProgressLogged.Yes || logged == ProgressLogged.Stack:
                         ClientTrace.LogSource.TraceAction(log);
                         break;
-                    case ProgressState.Action:
+                    case ProgressState.Active:
                         break;
-                    case ProgressState.Information:
+                    case ProgressState.Info:
                         ClientTrace.LogSource.TraceInformation(log);
                         break;
                     case ProgressState.Success:
                         ClientTrace.LogSource.TraceSuccess(log);
                         break;
-                    case ProgressState.Failed:
+                    case ProgressState.Error:
                         ClientTrace.LogSource.TraceError(log);
                         break;
                     case ProgressState.Warning:
@@ -536,7 +539,7 @@ namespace ELTENOR.Client
                         ClientTrace.LogSource.TraceCancel(log);
                         break;
                     default:
-                        if (logged == ProgressLogged.Active || logged == ProgressLogged.All)
+                        if (logged == ProgressLogged.Yes || logged == ProgressLogged.Stack)
                         {
                             ClientTrace.LogSource.TraceInformation(log);
                         }
@@ -628,7 +631,7 @@ namespace ELTENOR.Client
 
             if (progress != null)
             {
-                _setProgress(ProgressLogged.Progress, progress);
+                _setProgress(ProgressLogged.No, progress);
             }
 
             if (hasProgress)
@@ -656,7 +659,7 @@ namespace ELTENOR.Client
             return true;
         }
 
-        public void Count(string info, Int32 count = 1, ProgressState? progressState = null, ProgressLogged logged = ProgressLogged.None)
+        public void Count(string info, Int32 count = 1, ProgressState? progressState = null, ProgressLogged logged = ProgressLogged.Default)
         {
             bool hasUpdate;
             ClientSequenceData progress = null;
@@ -677,7 +680,7 @@ namespace ELTENOR.Client
                 // meaning count was zero or negative and nothing was counted before; otherwise
                 // Action.
                 var state = progressState == null
-                    ? (_liveData.Count == 0 ? ProgressState.Start : ProgressState.Action)
+                    ? (_liveData.Count == 0 ? ProgressState.Initial : ProgressState.Active)
                     : progressState.Value;
                 if (state != _liveData.State)
                 {
@@ -685,7 +688,7 @@ namespace ELTENOR.Client
                     hasUpdate = true;
                 }
 
-                if (logged == ProgressLogged.Active || logged == ProgressLogged.All)
+                if (logged == ProgressLogged.Yes || logged == ProgressLogged.Stack)
                 {
                     hasUpdate = true;
                 }
@@ -710,7 +713,7 @@ namespace ELTENOR.Client
             }
         }
 
-        public void Value(string info, Int32 value = 1, ProgressState? progressState = null, ProgressLogged logged = ProgressLogged.None)
+        public void Value(string info, Int32 value = 1, ProgressState? progressState = null, ProgressLogged logged = ProgressLogged.Default)
         {
             bool hasUpdate;
             ClientSequenceData progress = null;
@@ -735,8 +738,8 @@ namespace ELTENOR.Client
                     ? (info == null && (!done || !_liveData.State.IsContinueable())
                         ? _liveData.State
                         : (done
-                            ? ProgressState.Complete
-                            : ProgressState.Progress))
+                            ? ProgressState.Done
+                            : ProgressState.Value))
                     : progressState.Value;
                 if (check != _liveData.State)
                 {
@@ -744,7 +747,7 @@ namespace ELTENOR.Client
                     hasUpdate = true;
                 }
 
-                if (logged == ProgressLogged.Active || logged == ProgressLogged.All)
+                if (logged == ProgressLogged.Yes || logged == ProgressLogged.Stack)
                 {
                     hasUpdate = true;
                 }
@@ -774,10 +777,10 @@ namespace ELTENOR.Client
             // A full stack trace is written only when the exception chain carries one; otherwise
             // the failure is logged as Active.
             var logged = ex != null && ex.ContainsIsStackTrace()
-                ? ProgressLogged.All
-                : ProgressLogged.Active;
+                ? ProgressLogged.Stack
+                : ProgressLogged.Yes;
 
-            if (logged == ProgressLogged.All)
+            if (logged == ProgressLogged.Stack)
             {
                 var exceptions = ex.ToList();
                 foreach (var exception in exceptions)
@@ -796,7 +799,7 @@ namespace ELTENOR.Client
                     : (info + " - " + exceptionMessage));
             // A cancel exception is recorded as Cancel, and every other exception as Failed.
             Value(message, value,
-                ex != null && ex.IsCancel() ? ProgressState.Cancel : ProgressState.Failed,
+                ex != null && ex.IsCancel() ? ProgressState.Cancel : ProgressState.Error,
                 logged);
             return message;
         }
@@ -808,7 +811,7 @@ namespace ELTENOR.Client
         /// <param name="progressState">Overrides Changes ProgressState if not null.</param>
         /// <param name="logged">Changes the logged state for this state change.</param>
         /// <returns>Old Info and State as a Tuple for reverting, if updated.</returns>
-        public object Update(string info, ProgressState? progressState = null, ProgressLogged logged = ProgressLogged.None)
+        public object Update(string info, ProgressState? progressState = null, ProgressLogged logged = ProgressLogged.Default)
         {
             var update = false;
             ClientSequenceData progress = null;
@@ -885,7 +888,7 @@ namespace ELTENOR.Client
                 progress = _liveData.Copy();
             }
 
-            _setProgress(ProgressLogged.Progress, progress);
+            _setProgress(ProgressLogged.No, progress);
             Service.UpdateProgress(this);
         }
 
@@ -913,7 +916,7 @@ namespace ELTENOR.Client
                 progress = _liveData.Copy();
             }
 
-            _setProgress(ProgressLogged.Progress, progress);
+            _setProgress(ProgressLogged.No, progress);
             Service.UpdateProgress(this);
         }
 

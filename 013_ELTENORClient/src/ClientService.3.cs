@@ -55,11 +55,11 @@ namespace ELTENOR.Client
 					(await launcher.LockBulkMutex(ClientServiceBulkMutexType.Action).ConfigureAwait(false)).ThrowIfError();
 					(await launcher.LockMutex(_importMutex).ConfigureAwait(false)).ThrowIfError();
 
-					launch.Count("Importing from '" + EnumUtils.ToValueString(srcLocation.Type, "") + "' to '" + EnumUtils.ToValueString(destLocation.Type, "") + "'", 1, null, ProgressLogged.Logged);
+					launch.Count("Importing from '" + EnumUtils.ToValueString(srcLocation.Type, "") + "' to '" + EnumUtils.ToValueString(destLocation.Type, "") + "'", 1, null, ProgressLogged.Yes);
 					// The total of 13 steps is the two steps of the connection phase plus the
 					// 9-step snapshot taken in _taskImport plus later steps; changing the number
 					// of Skip, Success or Information calls changes this count.
-					outer.Count("Importing", 13, null, ProgressLogged.None);
+					outer.Count("Importing", 13, null, ProgressLogged.Default);
 
 					if (!IsLiveAvailable || LiveProvider == null)
 						throw new ClientException("Cannot import with no destination connection");
@@ -128,25 +128,25 @@ namespace ELTENOR.Client
 		/// </summary>
 		private async Task<Attribute> _taskImportCreateAttribute(IClientLauncher launcher, IClientContext context, IClientProvider destProvider, IProgressUpdater destUpdater, AttributeScope scope, string typeName, string valueName)
 		{
-			ISync csync = Sync.Build(SyncType.Immediate, null);
+			ISync csync = Sync.Build(SyncType.Upload, null);
 
-			AttributeType attributeType = GetAttributeTypeByName(scope, typeName, RegisterType.None);
+			AttributeType attributeType = GetAttributeTypeByName(scope, typeName, RegisterType.No);
 			if (attributeType == null)
 			{
 				ClientResult<ClientActionResult> typeResult = await _taskAction(launcher, context, destProvider, null, destUpdater,
-					new ClientActionInput(null, UpdateType.Add, new AttributeType(Guid.NewGuid(), scope, typeName, false), csync, EntityPart.All, null, false),
+					new ClientActionInput(null, UpdateType.Created, new AttributeType(Guid.NewGuid(), scope, typeName, false), csync, EntityParts.All, null, false),
 					ClientProcessType.Import, true).ConfigureAwait(false);
 				// The created entity is copied, so the attribute does not keep a reference to the
 				// action result.
-				attributeType = typeResult.Value?.Value?.CopyEntity(EntityPart.All) as AttributeType;
+				attributeType = typeResult.Value?.Value?.CopyEntity(EntityParts.All) as AttributeType;
 			}
 			if (attributeType == null)
 				return null;
 
 			ClientResult<ClientActionResult> valueResult = await _taskAction(launcher, context, destProvider, null, destUpdater,
-				new ClientActionInput(null, UpdateType.Add, new AttributeValue(Guid.NewGuid(), attributeType.Id, valueName), csync, EntityPart.All, null, false),
+				new ClientActionInput(null, UpdateType.Created, new AttributeValue(Guid.NewGuid(), attributeType.Id, valueName), csync, EntityParts.All, null, false),
 				ClientProcessType.Import, true).ConfigureAwait(false);
-			AttributeValue attributeValue = valueResult.Value?.Value?.CopyEntity(EntityPart.All) as AttributeValue;
+			AttributeValue attributeValue = valueResult.Value?.Value?.CopyEntity(EntityParts.All) as AttributeValue;
 			if (attributeValue == null)
 				return null;
 
@@ -187,7 +187,7 @@ namespace ELTENOR.Client
 			using (IProgressUpdater outer = parentOuter.Snapshot(9))
 			using (IProgressUpdater destUpdater = CreateProviderUpdater(destProvider, 0))
 			using (ClientUpdater droppedUpdater = new ClientUpdater(LaunchSequence, 0))
-			using (new DisposeAction(() => _ImportReleaseCache(importCache, importIdMap)))
+			using (new DisposeAction(() => _ReleaseImport(importCache, importIdMap)))
 			{
 				ClientTransferResult tx = null;
 				try
@@ -205,7 +205,7 @@ namespace ELTENOR.Client
 					if (csvService != null)
 					{
 						context.CheckCancel("_taskImport");
-						outer.Update("Setting CSV paths", null, ProgressLogged.None);
+						outer.Update("Setting CSV paths", null, ProgressLogged.Default);
 						ClientLocation sourceLocation = sourceProvider.Location;
 						List<string> csvPaths = sourceLocation != null && sourceLocation.IsCsvRecordings ? sourceLocation.CsvPaths : null;
 						csvService.SetPaths(csvPaths);
@@ -214,7 +214,7 @@ namespace ELTENOR.Client
 						// any earlier setting.
 						useCsv = csvPaths != null && csvPaths.Count > 0;
 						if (useCsv)
-							outer.Information(string.Format("Using {0} CSV path{1} - {2}", csvPaths.Count, csvPaths.Count == 1 ? "" : "s", string.Join(", ", csvPaths)), 1, ProgressLogged.Logged);
+							outer.Information(string.Format("Using {0} CSV path{1} - {2}", csvPaths.Count, csvPaths.Count == 1 ? "" : "s", string.Join(", ", csvPaths)), 1, ProgressLogged.Yes);
 						else
 							outer.Warning("Not using CSV file lookup", 1);
 					}
@@ -222,27 +222,27 @@ namespace ELTENOR.Client
 						outer.Skip(1);
 
 					context.CheckCancel("_taskImport");
-					outer.Update("Loading import data", null, ProgressLogged.None);
-					ClientSyncResult loadResult = await sourceProvider.Load(sourceUpdater, ClientSyncInput.BuildAll(EntityTypeFlag.Import, true, false, null)).ConfigureAwait(false);
+					outer.Update("Loading import data", null, ProgressLogged.Default);
+					ClientSyncResult loadResult = await sourceProvider.Load(sourceUpdater, ClientSyncInput.BuildAll(EntityTypeFlags.AllData, true, false, null)).ConfigureAwait(false);
 					loadResult.Result.ThrowIfError();
 					if (sourceUpdater != null && sourceUpdater.IsEmpty)
-						sourceUpdater.Update("No loading status", ProgressState.Skip, ProgressLogged.None);
+						sourceUpdater.Update("No loading status", ProgressState.Skip, ProgressLogged.Default);
 					outer.Success("Loaded import data", 1);
 
 					importIdMap = new ClientCacheIdMultiMap();
 					importCache = new ClientCache(EntitySourceType.Import, _cache?.Access?.Locker, null, ShowAttributes, null);
 					importState?.SetDirectInfo(_GetDirectCacheInfo(importCache));
 
-					outer.Update("Updating import cache", null, ProgressLogged.None);
+					outer.Update("Updating import cache", null, ProgressLogged.Default);
 					_UpdateImport(loadResult, importCache, importIdMap, sourceUpdater, importState);
-					outer.Information("Updated import cache", 1, ProgressLogged.Logged);
+					outer.Information("Updated import cache", 1, ProgressLogged.Yes);
 
 					context.CheckCancel("_taskImport");
-					outer.Update("Merging main and import data", null, ProgressLogged.None);
+					outer.Update("Merging main and import data", null, ProgressLogged.Default);
 					ClientTransferInput importInput = _ImportMerge(destType, loadResult, importCache, importIdMap, options, sourceProvider, sourceUpdater, launcher);
 					int ucount = importInput?.Count ?? 0;
 					outer.Information(string.Format("Merged main and import data - {0} import action{1}{2}", ucount, ucount == 1 ? "" : "s",
-						ucount == 0 ? "" : " (" + importInput.GetInfo(true, ClientTransferInfoFlag.Summary, ", ", false, "action") + ")"), 1, ProgressLogged.Logged);
+						ucount == 0 ? "" : " (" + importInput.GetInfo(true, ClientTransferInfoFlag.Info, ", ", false, "action") + ")"), 1, ProgressLogged.Yes);
 					importState?.SetDirectInfo(_GetDirectCacheInfo(importCache));
 					_updateCacheInfo();
 
@@ -252,7 +252,7 @@ namespace ELTENOR.Client
 						List<ClientActionInput> recordingActions = importInput.Actions.Where(a => a.Value is Recording).ToList();
 						if (recordingActions.Count > 0)
 						{
-							outer.Update("Checking for CSV file recording matches", null, ProgressLogged.None);
+							outer.Update("Checking for CSV file recording matches", null, ProgressLogged.Default);
 							Func<Guid, IProgressUpdater, Task<Recording>> loadRecording = (id, updater) => _ImportLoadRecording(context, sourceProvider, sourceUpdater, id, updater);
 							Dictionary<Guid, object> csvMatches = await csvService.MatchRecordings(
 								recordingActions.Where(a => a.Value.IsGenerated).Select(_ImportGetSourceRecordingId).Where(id => id != Guid.Empty),
@@ -284,7 +284,7 @@ namespace ELTENOR.Client
 							int ignoredCount = recordingActions.Count - generatedCount;
 							outer.Information(string.Format("Found {0} CSV file match{1} for {2} generated recording{3}{4}",
 								matchCount, matchCount == 1 ? "" : "es", generatedCount, generatedCount == 1 ? "" : "s",
-								ignoredCount == 0 ? "" : string.Format(" ({0} v2 recording{1} ignored)", ignoredCount, ignoredCount == 1 ? "" : "s")), 1, ProgressLogged.Logged);
+								ignoredCount == 0 ? "" : string.Format(" ({0} v2 recording{1} ignored)", ignoredCount, ignoredCount == 1 ? "" : "s")), 1, ProgressLogged.Yes);
 						}
 						else
 							outer.Skip(1);
@@ -295,7 +295,7 @@ namespace ELTENOR.Client
 					if (options.IsManualChoice && options.ManualFilterTaskDelegate != null)
 					{
 						context.CheckCancel("_taskImport");
-						outer.Update("Performing manual item selection", null, ProgressLogged.None);
+						outer.Update("Performing manual item selection", null, ProgressLogged.Default);
 						Task<ClientTransferInput> manualTask = options.ManualFilterTaskDelegate(importInput, options);
 						if (manualTask != null)
 						{
@@ -311,8 +311,8 @@ namespace ELTENOR.Client
 						int manualCount = importInput?.Count ?? 0;
 						outer.Information(string.Format("Manual selection of {0} item{1}{2} from {3} import action{4}",
 							manualCount, manualCount == 1 ? "" : "s",
-							manualCount == 0 ? "" : " (" + importInput.GetInfo(true, ClientTransferInfoFlag.Summary, ", ", false, "action") + ")",
-							ucount, ucount == 1 ? "" : "s"), 1, ProgressLogged.Logged);
+							manualCount == 0 ? "" : " (" + importInput.GetInfo(true, ClientTransferInfoFlag.Info, ", ", false, "action") + ")",
+							ucount, ucount == 1 ? "" : "s"), 1, ProgressLogged.Yes);
 						// From here on the count reflects the manual choice; zero skips the apply
 						// step.
 						ucount = manualCount;
@@ -350,9 +350,9 @@ namespace ELTENOR.Client
 								}
 							}
 							if (options.AthleteAttributeType != null && options.AthleteAttributeValue != null)
-								options.AthleteAttributes.Add(new Attribute(options.AthleteAttributeType.CopyRecord(EntityPart.All), options.AthleteAttributeValue.CopyRecord(EntityPart.All)));
+								options.AthleteAttributes.Add(new Attribute(options.AthleteAttributeType.CopyRecord(EntityParts.All), options.AthleteAttributeValue.CopyRecord(EntityParts.All)));
 							if (options.TestAttributeType != null && options.TestAttributeValue != null)
-								options.TestAttributes.Add(new Attribute(options.TestAttributeType.CopyRecord(EntityPart.All), options.TestAttributeValue.CopyRecord(EntityPart.All)));
+								options.TestAttributes.Add(new Attribute(options.TestAttributeType.CopyRecord(EntityParts.All), options.TestAttributeValue.CopyRecord(EntityParts.All)));
 
 							tx = await _outerActions(context, importInput, destProvider, outer, destUpdater, false, "Importing changes", "Imported changes", "Failed to import changes", droppedUpdater, false, "import action", true, null).ConfigureAwait(false);
 							_UpdateCache(tx, destUpdater, ClientProcessType.Import, EntityTypeFlag.None);

@@ -32,138 +32,20 @@ namespace ELTENOR.Client
                 options = new ClientImportOptions();
             }
 
-            // The analyser exists only when reanalysis is requested. A null analyser means ids are
-            // translated with the caller's owner alone.
+            // The analyser exists only when reanalysis is requested; loaded jumps are then
+            // reanalysed before they are imported.
             var analyser = options.IsReanalyse ? new Analyser() : null;
 
             Func<EntityId, IClientTranslate, EntityId> _findDestIdLocked = (sourceId, owner) =>
             {
-                // When no owner is given and reanalysis is on, ids are translated through an owner
-                // built from the analyser and both caches. Otherwise the given owner, possibly
-                // null, is passed through.
-                return _findDestIdFromSourcesDestsLocked(sourceId, (owner == null && analyser != null) ? AnalyserOwner.FromAnalyser(analyser, importCache, _cache) : owner);
+                // The translate context's destination is tried first, then the import id map.
+                return _FindDestIdLocked(sourceId, owner, importIdMap);
             };
+            var closure = new ey { arm = this, sourceProvider = sourceProvider, sourceUpdater = sourceUpdater, analyser = analyser, options = options, importCache = importCache, importIdMap = importIdMap, _findDestIdLocked = _findDestIdLocked };
 
-            Func<ICancel, int, int, int, IDisposable> uploadStart = (context, dataSize, updateCount, deleteCount) => { return StartModifySize(context, dataSize, updateCount, deleteCount, blipMutex); };
             // Only a start token that is an IProgressUpdater is synced. Any other token from
             // uploadStart is ignored when the upload stops.
             Action<ICancel, IDisposable> uploadStop = (context, start) => { (start as IProgressUpdater)?.Sync(); };
-
-            Func<ICancel, ClientActionInput, ILoadableEntity, IDisposable, Task<ClientResult<Tuple<ILoadableEntity, bool>>>> uploadLoadData = async (context, input, item, start) =>
-            {
-                // Loads one item from the source provider. The result must be the same entity type
-                // as the requested item, either as an IEntity or an ILoadableEntity. Anything else
-                // becomes an error result.
-                ClientResult<object> loadResult = await LoadEntityOrResultOrAttribute(context, sourceProvider, sourceUpdater, (IEntity)item, 1).ConfigureAwait(false);
-                if (loadResult.IsError)
-                {
-                    return new ClientResult<Tuple<ILoadableEntity, bool>>(loadResult.ToError());
-                }
-                else if (loadResult.Value is IEntity loadedEntity && loadedEntity.Entity == item.Entity)
-                {
-                    // The false in the tuple is passed on unchanged to the transfer pipeline.
-                    return loadResult.Derived<Tuple<ILoadableEntity, bool>>(Tuple.Create((ILoadableEntity)loadedEntity, false));
-                }
-                else if (loadResult.Value is ILoadableEntity loadedLoadable && loadedLoadable.Entity == item.Entity)
-                {
-                    return loadResult.Derived<Tuple<ILoadableEntity, bool>>(Tuple.Create(loadedLoadable, false));
-                }
-                else if (loadResult.Value is null)
-                {
-                    return new ClientResult<Tuple<ILoadableEntity, bool>>(new ClientException($"No data loaded from {sourceProvider.SourceType}"));
-                }
-                else
-                {
-                    return new ClientResult<Tuple<ILoadableEntity, bool>>(new ClientException($"Wrong data loaded from {sourceProvider.SourceType}"));
-                }
-            };
-
-            // Per-item translate step, run under the cache lock. It queues inserts or updates on
-            // tx for every master id mapped to the loaded item. It always returns an empty result;
-            // the queued inputs are the real output.
-            Func<ICancel, UpdateType, Guid, IEntity, ISync, IClientActionContext, ClientResult<IEntity>> uploadTranslate = (context, action, localId, loadedItem, prevItem, clientContext) =>
-            {
-                using (_cacheLocker.Lock())
-                {
-                    // Get or lookup master ids
-                    IReadOnlyList<EntityId> masterIds = importIdMap.FindMainIds(loadedItem?.EntityId) ?? new List<EntityId>();
-                    EntityId masterFirstId = masterIds.FirstOrDefault();
-                    var mastersToUse = masterIds.ToList();
-
-                    // With no mapped master id, one null entry forces a single pass that inserts
-                    // the item as new.
-                    if (mastersToUse.Count == 0)
-                    {
-                        mastersToUse.Add(null);
-                    }
-
-                    ClientResult<IEntity> result = new ClientResult<IEntity>();
-
-                    foreach (EntityId masterIdToUse in mastersToUse)
-                    {
-                        // The first master id, or the single null entry, is the primary target.
-                        // Further masters are used only when IsUseMultiDest is set.
-                        bool isPrimaryMaster = (masterFirstId == null || masterIdToUse == masterFirstId);
-                        if (!isPrimaryMaster && !options.IsUseMultiDest)
-                        {
-                            continue;
-                        }
-
-                        var masterCached = _cache?.GetAction(masterIdToUse);
-                        var otherLocalIdsToAdd = importIdMap.FindLocalOtherIds(loadedItem?.EntityId); // refinement - only add those that aren't in the master data
-
-                        if (masterCached?.Value == null)
-                        {
-                            // The master was removed locally. It is re-created only when
-                            // IsUploadRemoved allows it; otherwise the item is dropped for this
-                            // master.
-                            if (masterCached?.IsRemoved == true && !options.IsUploadRemoved)
-                            {
-                                continue;
-                            }
-
-                            ClientImportContext importContext = new ClientImportContext(loadedItem?.EntityId, otherLocalIdsToAdd, masterIdToUse, masterIds);
-
-                            // For a photo, the destination athlete's existing photo action is
-                            // queued first. Its placeholder owner then points at the translated
-                            // athlete id.
-                            if (loadedItem.Entity == EntityType.AthleteMedia && loadedItem is AthleteMedia loadedMedia && loadedMedia.IsPhoto && _findDestIdLocked(loadedMedia.Athlete?.EntityId, new ClientTranslateOwner(importContext)) is EntityId destAthleteId)
-                            {
-                                if (_cache?.GetAthleteMediaPhotoAction(destAthleteId?.Id ?? Guid.Empty) is ClientActionResult mediaAction)
-                                {
-                                    ISync destActionSync = mediaAction.SourceSync(destType, true);
-                                    EntityPlaceholder destActionValue = mediaAction.Value?.ToPlaceholder();
-                                    destActionValue.Owner = EntityLink.FromTranslate(destAthleteId);
-
-                                    ClientTransferOutput sub = tx.AddInput(new ClientActionInput(mediaAction.EntityId, UpdateType.Update, destActionValue, destActionSync, clientContext: importContext), _cache);
-                                }
-                            }
-
-                            // Inserts always get a fresh sync time instead of the source's time.
-                            ISync sourceSync = Sync.Build(SyncType.Now);  // always freshen up the modified time
-                            ClientActionInput input = new ClientActionInput(null, UpdateType.Insert, loadedItem.CopyEntity((EntityPart)_LoadOuterCount), sourceSync, clientContext: importContext);
-                            ClientTransferOutput add = tx.AddInput(input, _cache);
-                        }
-                        else
-                        {
-                            // The master already exists. It is updated only if IsUploadExisting is
-                            // set and the cached entity allows modification.
-                            if (!options.IsUploadExisting || masterCached.Entity.IsModifyDisabled())
-                            {
-                                continue;
-                            }
-
-                            ISync destActionSync = masterCached.SourceSync(destType, true);
-                            ClientImportContext importContext = new ClientImportContext(loadedItem?.EntityId, otherLocalIdsToAdd, masterIdToUse, masterIds);
-
-                            ClientActionInput input = new ClientActionInput(masterIdToUse, UpdateType.Update, loadedItem.CopyEntity((EntityPart)_LoadOuterCount), destActionSync, clientContext: importContext);
-                            ClientTransferOutput update = tx.AddInput(input, _cache);
-                        }
-                    }
-
-                    return result;
-                }
-            };
 
             ClientTransferInput txInput = new ClientTransferInput(destType)
             {
@@ -171,17 +53,17 @@ namespace ELTENOR.Client
                 IsRetryEnabled = true,
                 Delegates = new ClientTransferInputDelegates(ClientProcessType.Import)
                 {
-                    Start = uploadStart,
+                    Start = closure.BeginLoadData,
                     Stop = uploadStop,
 
-                    LoadData = uploadLoadData,
+                    LoadData = closure.LoadItemAsync,
                     IsParallelLoadData = sourceProvider?.IsParallelQuery == true,
 
-                    Translate = uploadTranslate,
+                    Translate = closure.UpdateTranslated,
                     TranslateId = _findDestIdLocked,
 
-                    Handled = _HandledAction,
-                    Failed = _FailedAction,
+                    Handled = closure.ProcessDeferredResult,
+                    Failed = closure.LogDeferredResult,
                 },
             };
 
@@ -273,13 +155,13 @@ namespace ELTENOR.Client
                                         destActionValue.Owner = EntityLink.FromTranslate(sourceAthleteId, null, destActionValue.Owner);
                                     }
 
-                                    ClientTransferExtensions.AddInput(txInput, _cache, new ClientActionInput(mediaAction.EntityId, UpdateType.Upsert, destActionValue, destActionSync, (EntityPart)_LoadOuterCount, importContext), _TranslateById);
+                                    ClientTransferExtensions.AddInput(txInput, _cache, new ClientActionInput(mediaAction.EntityId, UpdateType.Updated, destActionValue, destActionSync, (EntityPart)_LoadOuterCount, importContext), closure.BuildImportContext);
                                 }
                             }
 
-                            ISync sourceSync = Sync.Build(SyncType.Now);  // always freshen up the modified time
-                            ClientActionInput input = new ClientActionInput(null, UpdateType.Insert, loaded.CopyEntity((EntityPart)_LoadOuterCount), sourceSync, (EntityPart)_LoadOuterCount, importContext);
-                            ClientTransferExtensions.AddInput(txInput, _cache, input, _TranslateById);
+                            ISync sourceSync = Sync.Build(SyncType.Upload);  // always freshen up the modified time
+                            ClientActionInput input = new ClientActionInput(null, UpdateType.Created, loaded.CopyEntity((EntityPart)_LoadOuterCount), sourceSync, (EntityPart)_LoadOuterCount, importContext);
+                            ClientTransferExtensions.AddInput(txInput, _cache, input, closure.BuildImportContext);
                         }
                         else
                         {
@@ -293,8 +175,8 @@ namespace ELTENOR.Client
                             ISync destActionSync = masterCached.SourceSync(destType, true);
                             ClientImportContext importContext = new ClientImportContext(sourceId, otherLocalIdsToAdd, masterIdToUse, masterIds);
 
-                            ClientActionInput input = new ClientActionInput(masterIdToUse, UpdateType.Update, loaded.CopyEntity((EntityPart)_LoadOuterCount), destActionSync, (EntityPart)_LoadOuterCount, importContext);
-                            ClientTransferExtensions.AddInput(txInput, _cache, input, _TranslateById);
+                            ClientActionInput input = new ClientActionInput(masterIdToUse, UpdateType.Updated, loaded.CopyEntity((EntityPart)_LoadOuterCount), destActionSync, (EntityPart)_LoadOuterCount, importContext);
+                            ClientTransferExtensions.AddInput(txInput, _cache, input, closure.BuildImportContext);
                         }
 
                         // Continue if a record was upserted
@@ -325,7 +207,7 @@ namespace ELTENOR.Client
 
                     outer.Count($"Finding {entityId}", 1);
 
-                    ClientQueryInput input = ClientQueryInput.Build(entityId: entityId, isActionSupported: false, isGenerated: isGenerated);
+                    ClientQueryInput input = ClientQueryInput.Build(entityId: entityId, isLoadData: false, isGenerated: isGenerated, isEmbeddedActions: false);
 
                     ClientQueryResult result = await _taskQuery(context, provider, updater, input).ConfigureAwait(false);
                     IEntity test = result.Single?.Value;
@@ -365,7 +247,7 @@ namespace ELTENOR.Client
             // disposes nothing, and _taskQuery builds its updater from preUpdater.
             using (IProgressUpdater updater = preUpdater == null ? (providerUpdater?.Snapshot() ?? CreateProviderUpdater(provider)) : null)
             {
-                ClientQueryInput input = ClientQueryInput.Build(entityId: entityId, isActionSupported: true, isGenerated: isGenerated, isRawExtractedData: isRawExtractedData, isFallbackExtractedData: isFallbackExtractedData);
+                ClientQueryInput input = ClientQueryInput.Build(entityId: entityId, isLoadData: true, isGenerated: isGenerated, isEmbeddedActions: true, isRawExtractedData: isRawExtractedData, isFallbackExtractedData: isFallbackExtractedData);
 
                 ClientQueryResult result = await _taskQuery(context, provider, updater, input, preUpdater).ConfigureAwait(false);
                 ILoadableEntity value = result.Single?.Value as ILoadableEntity;
@@ -402,11 +284,10 @@ namespace ELTENOR.Client
 
         internal Task<IList<HistoryResult>> GetAthleteHistoryResultsAsync(Guid athleteId, JumpType jumpType, ResultTerm resultTerm, int topN, DateTime fromDate, DateTime? toDate, ResultLimb? trialLimb, double? jumpParam, List<Guid> jumpAttributeValueIds)
         {
-            // Task.Run moves the query off the caller's synchronization context.
-            return Task.Run(async () =>
-            {
-                return await _taskQueryAthleteHistoryResults(GetCreateContext(), LiveProvider, athleteId, jumpType, resultTerm, topN, fromDate, toDate, trialLimb, jumpParam, jumpAttributeValueIds).ConfigureAwait(false);
-            });
+            // Task.Run moves the query off the caller's synchronization context; the athlete's
+            // matching results are downloaded first (HistoryQuery).
+            var query = new HistoryQuery { service = this, athleteId = athleteId, jumpType = jumpType, resultTerm = resultTerm, topN = topN, fromDate = fromDate, toDate = toDate, trialLimb = trialLimb, jumpParam = jumpParam, jumpAttributeValueIds = jumpAttributeValueIds };
+            return Task.Run(query.QueryAsync);
         }
 
         private async Task<IList<HistoryResult>> _taskQueryAthleteHistoryResults(IClientContext context, IClientProvider provider, Guid athleteId, JumpType jumpType, ResultTerm resultTerm, int topN, DateTime fromDate, DateTime? toDate, ResultLimb? trialLimb, double? jumpParam, List<Guid> jumpAttributeValueIds)
@@ -491,7 +372,7 @@ namespace ELTENOR.Client
                 }
                 catch (Exception ex)
                 {
-                    return new ClientQueryResult(provider?.SourceType ?? EntitySourceType.App, input) { Result = new ClientResult(ex) };
+                    return new ClientQueryResult(provider?.SourceType ?? EntitySourceType.Local, input) { Result = new ClientResult(ex) };
                 }
             }
         }
@@ -627,14 +508,14 @@ namespace ELTENOR.Client
                 return null;
             }
 
-            ClientTransferInput downloadInput = new ClientTransferInput(EntitySourceType.Network)
+            ClientTransferInput downloadInput = new ClientTransferInput(EntitySourceType.Master)
             {
                 IsIncludeErrors = true,
-                Delegates = new ClientTransferInputDelegates(ClientProcessType.Get)
+                Delegates = new ClientTransferInputDelegates(ClientProcessType.Download)
                 {
                     LoadData = _LocalSaveLoadTranslateMasterData,
                     IsParallelLoadData = MasterProvider?.IsParallelQuery == true,
-                    DataErrorAction = ClientTransferErrorAction.Throw,
+                    DataErrorAction = ClientTransferErrorAction.Error,
 
                     Handled = _LocalSaveAction,
                     Failed = _LocalFailed,
@@ -661,7 +542,7 @@ namespace ELTENOR.Client
                     // Only StartDate and IsDataOnVault are copied into the placeholder, and
                     // Sync.Keep leaves the sync time unchanged. The data itself comes later from
                     // LoadData.
-                    ClientTransferExtensions.AddInput(downloadInput, _cache, new ClientActionInput(entityId, UpdateType.Update, current.CopyEntity((EntityPart)(EntityPart.StartDate | EntityPart.IsDataOnVault)), Sync.Keep, (EntityPart)UPDATE_TIMER_RESET), null);
+                    ClientTransferExtensions.AddInput(downloadInput, _cache, new ClientActionInput(entityId, UpdateType.Updated, current.CopyEntity((EntityPart)(EntityPart.Members | EntityPart.Data)), Sync.Keep, (EntityPart)UPDATE_TIMER_RESET), null);
                 }
             }
 

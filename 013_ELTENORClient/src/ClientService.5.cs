@@ -1,6 +1,5 @@
 using LorreTra.ClientModel;
 using ELTENOR.Core;
-using ELTENOR.Core.Entity;
 using ELTENOR.Library;
 using ELTENOR.Library.Interfaces;
 using ELTENOR.Model;
@@ -33,7 +32,7 @@ namespace ELTENOR.Client
         {
             // A removal carries no target identity, so the copy gets an empty id whatever the
             // caller passed.
-            if (update == UpdateType.Remove)
+            if (update == UpdateType.Removed)
             {
                 translatedId = Guid.Empty;
             }
@@ -80,7 +79,7 @@ namespace ELTENOR.Client
                             }
                             return new ClientResult<IEntity>(translatedTrial);
                         }
-                    case EntityType.Jump:
+                    case EntityType.Test:
                         {
                             var jump = value as Jump;
                             if (jump == null)
@@ -139,7 +138,7 @@ namespace ELTENOR.Client
                             {
                                 using (translatedAccess.Locker?.Lock())
                                 {
-                                    var recording = translatedAccess.GetEntity(translatedJump.Recording?.EntityId, EntityPart.Basic, RegisterType.None) as Recording;
+                                    var recording = translatedAccess.GetEntity(translatedJump.Recording?.EntityId, EntityParts.Basic, RegisterType.No) as Recording;
                                     if (recording != null)
                                     {
                                         translatedJump.Metadata.UpdateFromRecording(recording);
@@ -190,7 +189,7 @@ namespace ELTENOR.Client
                                         // Placeholder and conflict syncs are not passed on to the
                                         // embedded trials; every other sync type is recorded
                                         // against the source trial id.
-                                        if (sync.Type != SyncType.Placeholder && sync.Type != SyncType.Conflict)
+                                        if (sync.Type != SyncType.Keep && sync.Type != SyncType.Change)
                                         {
                                             syncJump.EnsureSync(translatedTrial.EntityId, Sync.Build(sync.Type, trial.EntityId, sync.Tag, sync.DateTime));
                                         }
@@ -207,7 +206,7 @@ namespace ELTENOR.Client
                             translatedJump.DataState = translateDataState(jump.DataState);
                             if (!full)
                             {
-                                return new ClientResult<IEntity>(ClientResultType.Partial, "Partial " + ModelResources.PluralEntityType.TestTagValue.Lower, translatedJump);
+                                return new ClientResult<IEntity>(ClientResultType.Warning, "Partial " + ModelResources.PluralEntityType.TestTagValue.Lower, translatedJump);
                             }
                             return new ClientResult<IEntity>(translatedJump);
                         }
@@ -262,7 +261,7 @@ namespace ELTENOR.Client
                             }
                             if (!full)
                             {
-                                return new ClientResult<IEntity>(ClientResultType.Partial, "Partial " + ModelResources.PluralEntityType.AthleteGroup.Lower, translatedAthlete);
+                                return new ClientResult<IEntity>(ClientResultType.Warning, "Partial " + ModelResources.PluralEntityType.AthleteGroup.Lower, translatedAthlete);
                             }
                             return new ClientResult<IEntity>(translatedAthlete);
                         }
@@ -364,11 +363,11 @@ namespace ELTENOR.Client
             {
                 return null;
             }
-            var txMerge = new ClientTransferInput(EntitySourceType.Remote)
+            var txMerge = new ClientTransferInput(EntitySourceType.Master)
             {
                 IsRetryEnabled = true,
                 IsFilterDuplicates = true,
-                Delegates = new ClientTransferInputDelegates(ClientProcessType.Sync)
+                Delegates = new ClientTransferInputDelegates(ClientProcessType.Upload)
                 {
                     Start = _UploadStart,
                     Stop = _UploadStop,
@@ -391,7 +390,7 @@ namespace ELTENOR.Client
                 {
                     continue;
                 }
-                if (localAction.Entity == EntityType.Access)
+                if (localAction.Entity == EntityType.None)
                 {
                     continue;
                 }
@@ -418,11 +417,11 @@ namespace ELTENOR.Client
                 // The update type stored on the value wins over the one on the action, but an
                 // action whose own type is Unknown is skipped as well.
                 var update = value?.Info?.Update ?? localAction.Update;
-                if (update == UpdateType.Unknown)
+                if (update == UpdateType.None)
                 {
                     continue;
                 }
-                if (localAction.Update == UpdateType.Unknown)
+                if (localAction.Update == UpdateType.None)
                 {
                     continue;
                 }
@@ -438,8 +437,8 @@ namespace ELTENOR.Client
                 {
                     continue;
                 }
-                var isHideOrSwap = ((update == UpdateType.Update) || (update == UpdateType.Remove) ||
-                    (update == UpdateType.Hide) || (update == UpdateType.Swap));
+                var isHideOrSwap = ((update == UpdateType.Updated) || (update == UpdateType.Removed) ||
+                    (update == UpdateType.Hidden) || (update == UpdateType.Updated));
                 if ((!isRemoved) && (!isHideOrSwap) && (!isPartialSync))
                 {
                     continue;
@@ -461,15 +460,15 @@ namespace ELTENOR.Client
                         {
                             continue;
                         }
-                        var syncCreate = Sync.Build(SyncType.Local, sync);
-                        var input = new ClientActionInput(entityId, UpdateType.Create,
-                            EntityExtensions.ToPlaceholder(value), syncCreate, EntityPart.Outer);
+                        var syncCreate = Sync.Build(SyncType.Keep, sync);
+                        var input = new ClientActionInput(entityId, UpdateType.Created,
+                            EntityExtensions.ToPlaceholder(value), syncCreate, EntityParts.Core);
                         txMerge.AddInput(null, input);
                     }
                     continue;
                 }
                 // Hides are skipped for ids the download has just unhidden.
-                if (update == UpdateType.Hide)
+                if (update == UpdateType.Hidden)
                 {
                     if (sync.IsValid && ((unhiddenIds == null) || (!unhiddenIds.Contains(localEntityId))) &&
                         (_checkSyncUploadRemoveId(localEntityId)) && (localEntityId.Entity != EntityType.Recording))
@@ -493,17 +492,17 @@ namespace ELTENOR.Client
                                     {
                                         continue;
                                     }
-                                    var syncCreate = Sync.Build(SyncType.Local, action.Sync);
+                                    var syncCreate = Sync.Build(SyncType.Keep, action.Sync);
                                     var attr = action.Value as AttributeValue;
-                                    var input = new ClientActionInput(entId, UpdateType.Create,
-                                        attr?.ToPlaceholder(), syncCreate, EntityPart.Outer);
+                                    var input = new ClientActionInput(entId, UpdateType.Created,
+                                        attr?.ToPlaceholder(), syncCreate, EntityParts.Core);
                                     txMerge.AddInput(null, input);
                                 }
                             }
                         }
-                        var syncMain = Sync.Build(SyncType.Local, sync);
-                        var inputMain = new ClientActionInput(entityId, UpdateType.Create,
-                            EntityExtensions.ToPlaceholder(value), syncMain, EntityPart.Outer);
+                        var syncMain = Sync.Build(SyncType.Keep, sync);
+                        var inputMain = new ClientActionInput(entityId, UpdateType.Created,
+                            EntityExtensions.ToPlaceholder(value), syncMain, EntityParts.Core);
                         txMerge.AddInput(null, inputMain);
                     }
                     continue;
@@ -521,25 +520,25 @@ namespace ELTENOR.Client
                 }
                 // An entity with no server id, or one whose sync says it was removed, is sent as a
                 // removal.
-                if ((update == UpdateType.Remove) || (entityId == null) || (sync.Type == SyncType.Removed))
+                if ((update == UpdateType.Removed) || (entityId == null) || (sync.Type == SyncType.Upload))
                 {
                     if (_UploadCheckDownloadOwnerDeletions(localAction, downloadOwnerDeletions, uploadFilteredCreations))
                     {
                         // Without a server id there is no sync to reuse, so the removal goes up
                         // with a fresh local sync.
-                        var syncRemove = Sync.Build(SyncType.Local, entityId == null ? null : sync);
-                        var toRemove = new ClientActionInput(entityId, UpdateType.Remove,
-                            value.CopyEntity(EntityPart.Outer), syncRemove, EntityPart.Outer);
+                        var syncRemove = Sync.Build(SyncType.Keep, entityId == null ? null : sync);
+                        var toRemove = new ClientActionInput(entityId, UpdateType.Removed,
+                            value.CopyEntity(EntityParts.Core), syncRemove, EntityParts.Core);
                         txMerge.AddInput(null, toRemove);
                     }
                     continue;
                 }
                 // A partial sync uploads only the PartialOuter part of the entity.
-                var isPartial = sync.Type == SyncType.SyncPartial;
-                var syncUpdate = Sync.Build(SyncType.Local, sync);
-                var toUpdate = new ClientActionInput(entityId, UpdateType.Update,
-                    value.CopyEntity(EntityPart.Outer), syncUpdate,
-                    isPartial ? EntityPart.PartialOuter : EntityPart.Outer);
+                var isPartial = sync.Type == SyncType.Change;
+                var syncUpdate = Sync.Build(SyncType.Keep, sync);
+                var toUpdate = new ClientActionInput(entityId, UpdateType.Updated,
+                    value.CopyEntity(EntityParts.Core), syncUpdate,
+                    isPartial ? EntityParts.Core : EntityParts.Core);
                 txMerge.AddInput(null, toUpdate);
             }
             if (ClientTrace.IsTraceSync)

@@ -101,7 +101,7 @@ namespace ELTENOR.Client
 
         private SemaphoreSlim _updateMutex = new SemaphoreSlim(1, 1);
 
-        private readonly ILogger _log = Log.ForContext<ClientService>();
+        private readonly ILogger _log = Serilog.Log.ForContext<ClientService>();
 
         SemaphoreSlim _locationMutex = new SemaphoreSlim(1, 1);
         /// <summary>
@@ -407,10 +407,10 @@ namespace ELTENOR.Client
                     {
                         return null;
                     }
-                    var keyDate = subDetailsRegKey.GetDateTime(nameof(Activation.KeyDate), DateTime.MinValue);
-                    var keyInfo = subDetailsRegKey.GetString(nameof(Activation.KeyInfo), "");
-                    var code = subDetailsRegKey.GetString(nameof(Activation.Code), "");
-                    DateTime? codeDate = (code.IsEmptyOrWhiteSpace()) ? null : (DateTime?)subDetailsRegKey.GetDateTime(nameof(Activation.CodeDate), DateTime.MinValue);
+                    var keyDate = subDetailsRegKey.GetDateTime(nameof(ELTENOR.Model.Activation.KeyDate), DateTime.MinValue);
+                    var keyInfo = subDetailsRegKey.GetString(nameof(ELTENOR.Model.Activation.KeyInfo), "");
+                    var code = subDetailsRegKey.GetString(nameof(ELTENOR.Model.Activation.Code), "");
+                    DateTime? codeDate = (code.IsEmptyOrWhiteSpace()) ? null : (DateTime?)subDetailsRegKey.GetDateTime(nameof(ELTENOR.Model.Activation.CodeDate), DateTime.MinValue);
                     if (codeDate == DateTime.MinValue)
                     {
                         codeDate = null;
@@ -526,90 +526,6 @@ namespace ELTENOR.Client
         }
 
         /// <summary>
-        /// Perform a transaction with the webserver to check the license, create an assignment if need be, submit any start-up session data and synhronize the device key.
-        /// </summary>
-        /// <param name="parentOuter"></param>
-        /// <returns></returns>
-        private async Task<ClientResult> _outerConnectLicence(IClientContext context, IClientProvider provider, IProgressUpdater parentOuter, IProgressUpdater updater, ClientLocation location)
-        {
-            // The whole licence check runs as a single outer update with a timeout. Errors
-            // gathered in the context's error report abort it before the fleet step and before the
-            // location step.
-            return await parentOuter.AddOuterUpdateWithTimeout(async (updates) =>
-            {
-                try
-                {
-                    ServerState serverState = null;
-
-                    try
-                    {
-                        var main_state = await provider.Authenticate(context.Authenticator, updater);
-
-                        // When authentication fails, the server is still asked for its state,
-                        // because the client needs that information to continue.
-                        if (main_state.IsError)
-                        {
-                            // Expect the server at least to provide __some__ response, the client needs information from that response.
-                            var server_state = await provider.ServerState(main_state.PrefixMessage("Failed to obtain server state", ": ")).ConfigureAwait(false);
-                            // With no server state at all, the public status endpoint is used
-                            // instead, and unknown subscription or fleet states are logged.
-                            if (server_state == null || server_state.ServerState == null)
-                            {
-                                var state = await GetServerStatus(updater).ConfigureAwait(false);
-                                if (state.SubscriptionState == SubscriptionState.Unknown)
-                                {
-                                    Trace.TraceWarning($"Subscription state unknown: {main_state.Exception.CompositeMessage(" - ")}");
-                                    state = new ServerState(subscriptionState: state.SubscriptionState, fleetState: state.FleetState, requiredVersion: state.RequiredVersion);
-                                }
-                                if (state.FleetState == FleetState.Unknown)
-                                {
-                                    Trace.TraceWarning($"Fleet state unknown: {main_state.Exception.CompositeMessage(" - ")}");
-                                    state = new ServerState(subscriptionState: state.SubscriptionState, fleetState: state.FleetState, requiredVersion: state.RequiredVersion);
-                                }
-                                serverState = state;
-                            }
-                            else
-                            {
-                                // The server gave a state, so any error it carries is raised here
-                                // and reported through updates.
-                                server_state.ThrowIfError();
-                            }
-                        }
-                        else
-                        {
-                            main_state.ThrowIfErrorOrNoValue();
-                            // Activations delivered with the server state are merged before the
-                            // fleet is loaded.
-                            await _UpdateActivationsFromServerState(main_state.Value, updater);
-                            serverState = main_state.Value;
-                        }
-                    }
-                    catch (Exception ex)
-                    {
-                        updates.Exception("Failed to determine server state", ex);
-                    }
-                    context.ErrorReport.ThrowIfError();
-
-                    ClientConnectState fleet_result = await _UpdateFleetInfo(context, provider, updates, serverState.FleetState).ConfigureAwait(false);
-
-                    context.ErrorReport.ThrowIfError();
-
-                    // The location is set whether or not a fleet was loaded. The fleet name
-                    // replaces this status text only when a fleet was found.
-                    updates.ShowStatus = _setRemoteDatabaseLocation(fleet_result?.Fleet, location);
-                    if (fleet_result != null)
-                    {
-                        updates.ShowStatus = $"Loaded fleet '{fleet_result.Fleet.Name}'";
-                    }
-                }
-                catch (Exception)
-                {
-                    throw;
-                }
-            }, this);
-        }
-
-        /// <summary>
         /// The offline path is the online check with no provider, updater or location.
         /// </summary>
         private Task<ClientResult> _outerOfflineLicence(IClientContext context, IProgressUpdater parentOuter)
@@ -626,41 +542,41 @@ namespace ELTENOR.Client
             // Returns NotSet when there is no cache.
             using (_cacheLocker.Lock())
             {
-                return _cache?.Access.SourceType ?? EntitySourceType.NotSet;
+                return _cache?.Access.SourceType ?? EntitySourceType.None;
             }
         }
 
         #region Entity Access
         /// <summary>
-        /// Entities are copied at EntityPart.Outer while the cache lock is held, so callers receive
+        /// Entities are copied at EntityParts.Core while the cache lock is held, so callers receive
         /// detached copies. _RegisterRecord then records each copy according to register.
         /// </summary>
         internal IEntity GetEntity(EntityId entityId, RegisterType register)
         {
             using (_cacheLocker.Lock())
             {
-                return _RegisterRecord(_cache?.GetEntity(entityId)?.CopyEntity(EntityPart.Outer), register);
+                return _RegisterRecord(_cache?.GetEntity(entityId)?.CopyEntity(EntityParts.Core), register);
             }
         }
 
         /// <summary>
         /// Same as GetEntity, but only entities the cache treats as visible are returned.
         /// </summary>
-        internal IEntity GetVisibleEntity(EntityId entityId, RegisterType register)
+        internal IEntity GetVisibleEntity(EntityId entityId, RegisterType register = RegisterType.No)
         {
             using (_cacheLocker.Lock())
             {
-                return _RegisterRecord(_cache?.GetVisibleEntity(entityId)?.CopyEntity(EntityPart.Outer), register);
+                return _RegisterRecord(_cache?.GetVisibleEntity(entityId)?.CopyEntity(EntityParts.Core), register);
             }
         }
         #endregion
 
         #region Athlete Access
-        internal Athlete GetAthlete(Guid id, RegisterType register)
+        internal Athlete GetAthlete(Guid id, RegisterType register = RegisterType.No)
         {
             using (_cacheLocker.Lock())
             {
-                return _RegisterRecord(_cache?.GetVisibleRecord<Athlete>(EntityType.Athlete, id)?.CopyRecord(EntityPart.Outer), register);
+                return _RegisterRecord(_cache?.GetVisibleRecord<Athlete>(EntityType.Athlete, id)?.CopyRecord(EntityParts.Core), register);
             }
         }
 
@@ -686,7 +602,7 @@ namespace ELTENOR.Client
             using (_cacheLocker.Lock())
             {
                 var entityId = _idCache?.FindLocalId(EntityId.FromValue(EntityType.Athlete, sourceId));
-                return _RegisterRecord(_cache?.GetVisibleRecord<Athlete>(entityId)?.CopyRecord(EntityPart.Outer), register);
+                return _RegisterRecord(_cache?.GetVisibleRecord<Athlete>(entityId)?.CopyRecord(EntityParts.Core), register);
             }
         }
 
@@ -695,7 +611,7 @@ namespace ELTENOR.Client
             using (_cacheLocker.Lock())
             {
                 var athlete = _findAthleteByName(name);
-                return _RegisterRecord(athlete?.CopyRecord(EntityPart.Outer), register);
+                return _RegisterRecord(athlete?.CopyRecord(EntityParts.Core), register);
             }
         }
 
@@ -708,7 +624,7 @@ namespace ELTENOR.Client
             IList<Athlete> results = new Collection<Athlete>();
             using (_cacheLocker.Lock())
             {
-                results.CopyRecordsFrom(_cache?.GetVisibleAthletes(), EntityPart.Outer);
+                results.CopyRecordsFrom(_cache?.GetVisibleAthletes(), EntityParts.Core);
                 return _RegisterRecords(results, register);
             }
         }
@@ -731,7 +647,7 @@ namespace ELTENOR.Client
         {
             using (_cacheLocker.Lock())
             {
-                return _RegisterRecord(_cache?.GetVisibleRecord<AthleteMedia>(EntityType.AthleteMedia, id)?.CopyRecord(EntityPart.Outer), register);
+                return _RegisterRecord(_cache?.GetVisibleRecord<AthleteMedia>(EntityType.AthleteMedia, id)?.CopyRecord(EntityParts.Core), register);
             }
         }
         #endregion

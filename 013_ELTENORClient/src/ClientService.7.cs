@@ -1,6 +1,5 @@
 using LorreTra.ClientModel;
 using ELTENOR.Core;
-using ELTENOR.Core.Modules.Server;
 using ELTENOR.Library;
 using ELTENOR.Model;
 using Serilog;
@@ -235,13 +234,12 @@ namespace ELTENOR.Client
                 var result = await this._DemandLoadEntityDatasAsync(
                     entityIds,
                     register,
-                    immediate,
-                    null)
+                    immediate)
                     .ConfigureAwait(false);
 
                 // Records returned by the demand load are appended after those already copied from
                 // the cache.
-                result?.Value?.OfType<Recording>()?.CopyRecordsTo(results, (EntityPart)_LoadOuterCount);
+                results.CopyRecordsFrom(result?.Value?.OfType<Recording>() ?? Enumerable.Empty<Recording>(), (EntityPart)_LoadOuterCount);
             }
 
             // Registration happens here, outside the cache lock, once both cached and loaded
@@ -249,7 +247,7 @@ namespace ELTENOR.Client
             return this._RegisterRecords(results, register);
         }
 
-        internal IList<Recording> GetRecordingsByAthleteId(Guid athleteId, RegisterType register)
+        internal IList<Recording> GetRecordingsByAthleteId(Guid athleteId, RegisterType register = RegisterType.No)
         {
             var results = new Collection<Recording>();
             using ( _cacheLocker.Lock() )
@@ -294,7 +292,7 @@ namespace ELTENOR.Client
         {
             using ( _cacheLocker.Lock() )
             {
-                var test = this._cache?.GetVisibleRecord<Jump>(EntityType.Jump, id)
+                var test = this._cache?.GetVisibleRecord<Jump>(EntityType.Test, id)
                     ?.CopyRecord((EntityPart)_LoadOuterCount);
 
                 return this._RegisterRecord(test, register);
@@ -306,8 +304,8 @@ namespace ELTENOR.Client
             // The cache is consulted only when the Inner flag is set. The outer query runs only
             // when the cache gave nothing and the Outer flag is set. The register argument is
             // applied only on the cache path; the outer value is returned as it comes back.
-            var test          = from.HasFlag(EntityFromType.Inner) ? this.GetTest(id, register) : null;
-            if ( test != null || !from.HasFlag(EntityFromType.Outer) )
+            var test          = from.HasFlag(EntityFromType.Cache) ? this.GetTest(id, register) : null;
+            if ( test != null || !from.HasFlag(EntityFromType.Source) )
                 return test;
 
             // The context comes from GetCreateContext on every outer call, and the query goes to
@@ -317,7 +315,7 @@ namespace ELTENOR.Client
                 await _outerQueryGet(
                     context,
                     this.LiveProvider,
-                    EntityId.FromValue(EntityType.Jump, id),
+                    EntityId.FromValue(EntityType.Test, id),
                     true)
                     .ConfigureAwait(false);
 
@@ -331,7 +329,7 @@ namespace ELTENOR.Client
         internal async Task<Jump?> LoadTestAsync(Guid id, RegisterType register, bool immediate)
         {
             var result = await this._DemandLoadEntityDataAsync(
-                EntityId.FromValue(EntityType.Jump, id),
+                EntityId.FromValue(EntityType.Test, id),
                 register,
                 immediate)
                 .ConfigureAwait(false);
@@ -352,7 +350,7 @@ namespace ELTENOR.Client
             }
         }
 
-        internal IList<Jump> GetTestsByIds(IEnumerable<Guid> jumpIds, RegisterType register)
+        internal IList<Jump> GetTestsByIds(IEnumerable<Guid> jumpIds, RegisterType register = RegisterType.No)
         {
             var results = new Collection<Jump>();
             using ( _cacheLocker.Lock() )
@@ -381,7 +379,7 @@ namespace ELTENOR.Client
             // A null id sequence becomes an empty list, which skips the demand load. Ids that
             // produce no EntityId are filtered out.
             var entityIds =
-                jumpIds?.Select(id => EntityId.FromValue(EntityType.Jump, id))
+                jumpIds?.Select(id => EntityId.FromValue(EntityType.Test, id))
                     .Where(eid => eid != null)
                     .ToList()
                 ?? new List<EntityId>();
@@ -391,19 +389,18 @@ namespace ELTENOR.Client
                 var result = await this._DemandLoadEntityDatasAsync(
                     entityIds,
                     register,
-                    immediate,
-                    null)
+                    immediate)
                     .ConfigureAwait(false);
 
                 // Records returned by the demand load are appended after those already copied from
                 // the cache.
-                result?.Value?.OfType<Jump>()?.CopyRecordsTo(results, (EntityPart)_LoadOuterCount);
+                results.CopyRecordsFrom(result?.Value?.OfType<Jump>() ?? Enumerable.Empty<Jump>(), (EntityPart)_LoadOuterCount);
             }
 
             return this._RegisterRecords(results, register);
         }
 
-        internal IList<Jump> GetTestsByAthleteId(Guid athleteId, RegisterType register)
+        internal IList<Jump> GetTestsByAthleteId(Guid athleteId, RegisterType register = RegisterType.No)
         {
             var results = new Collection<Jump>();
             using ( _cacheLocker.Lock() )
@@ -471,9 +468,9 @@ namespace ELTENOR.Client
         {
             // Force a full load of the athlete's Test records, so that the whole set
             // is cached before querying for the number of matching tests.
-            await this._TestLoadAsync(new()
+            await this._TestLoadAsync(new List<EntityId>()
             {
-                EntityId.FromValue(EntityType.AthleteId, athleteId),
+                EntityId.FromValue(EntityType.Athlete, athleteId),
             }, false)
             .ConfigureAwait(false);
 
@@ -503,7 +500,7 @@ namespace ELTENOR.Client
             {
                 // Tests are loaded one at a time, in order, without registration, so each await
                 // completes before the next id is read.
-                var test = await LoadTestAsync(testIds[itest], RegisterType.None, false);
+                var test = await LoadTestAsync(testIds[itest], RegisterType.No, false);
                 if( test.JumpType.PossibleLimb != PossibleLimbs.Both )
                 {
                     max_both = Math.Max( max_both, test.Trials.Count );
@@ -521,7 +518,7 @@ namespace ELTENOR.Client
                 }
                 // Progress is reported before the loop index advances. With 4 tests it reports 0,
                 // 0.25, 0.5 and 0.75, then 1.0 after the loop.
-                progress?.UpdateProgress( (double)itest / (double)ntests );
+                progress?.UpdateProgress( (double)itest / (double)ntests, "" );
                 // Cancellation is checked only after a test has been processed. The maxima
                 // gathered so far are still returned rather than discarded.
                 if( cancelToken.IsCancellationRequested )
@@ -554,7 +551,7 @@ namespace ELTENOR.Client
         {
             using ( _cacheLocker.Lock() )
             {
-                var recording = this._cache?.GetVisibleTestRecordingByJumpId(EntityId.FromValue(EntityType.Jump, jumpId))
+                var recording = this._cache?.GetVisibleTestRecordingByJumpId(EntityId.FromValue(EntityType.Test, jumpId))
                     ?.CopyRecord((EntityPart)_LoadOuterCount);
 
                 return this._RegisterRecord(recording, register);
@@ -563,7 +560,7 @@ namespace ELTENOR.Client
 
         internal async Task<JumpRecording> LoadTestRecordingAsync(Guid jumpId, RegisterType register, bool immediate)
         {
-            var jumpEntityId = EntityId.FromValue(EntityType.Jump, jumpId);
+            var jumpEntityId = EntityId.FromValue(EntityType.Test, jumpId);
             // Both a null jump id and a null recording id end the call with null, before any load
             // is attempted.
             if ( jumpEntityId == null )
@@ -573,10 +570,10 @@ namespace ELTENOR.Client
             if ( recordingEntityId == null )
                 return null;
 
-            return await this.LoadTestRecordingAsync(jumpEntityId, recordingEntityId, register, immediate);
+            return await this.LoadJumpAsync(jumpId, register, immediate);
         }
 
-        public IList<JumpRecording> GetTestRecordings(IEnumerable<Guid> jumpIds, RegisterType register = RegisterType.Infrastructure)
+        public IList<JumpRecording> GetTestRecordings(IEnumerable<Guid> jumpIds, RegisterType register = RegisterType.Basic)
         {
             var results = new Collection<JumpRecording>();
             using ( _cacheLocker.Lock() )
@@ -599,7 +596,7 @@ namespace ELTENOR.Client
             jumpIds?.ForEach(
                 jumpId =>
                 {
-                    var jumpEntityId = EntityId.FromValue(EntityType.Jump, jumpId);
+                    var jumpEntityId = EntityId.FromValue(EntityType.Test, jumpId);
                     if ( jumpEntityId == null )
                         return;
 
@@ -691,7 +688,7 @@ namespace ELTENOR.Client
             using ( _cacheLocker.Lock() )
             {
                 // The permissions helper reads the cache while this lock is held.
-                return ClientService._PermissionsHelper.GetAthleteAttributeValueIds(entityId, this._cache);
+                return this._PermissionsHelper.GetAthleteAttributeValueIds(entityId, this._cache);
             }
         }
 

@@ -7,11 +7,8 @@ using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
 
 using LorreTra.ClientModel;
-using LorreTra.ClientModel.Data;
 using ELTENOR.Model;
 using ELTENOR.Library;
-using ELTENOR.Library.Data;
-using ELTENOR.Core.Extensions;
 using ELTENOR.Evaluation;
 using Serilog;
 using Serilog.Core;
@@ -122,7 +119,7 @@ namespace ELTENOR.Client
             if (!ClientTrace.IsTraceReport) { return; }
             using (_cacheLocker.Lock())
             {
-                string cacheSummary = _cache?.GetInfo(ClientCacheInfoFlag.All, ", ", EntityTypeFlag.ClientCacheTypes);
+                string cacheSummary = _cache?.GetInfo(ClientCacheInfoFlag.All, ", ", EntityTypeFlags.AllData);
                 Trace.TraceVerbose("Cache Report - " + (cacheSummary.IsEmptyOrWhiteSpace() ? "None" : cacheSummary));
                 string registerSummary = _RegisteredEntitiesReport();
                 Trace.TraceVerbose("Register Report - " + (registerSummary.IsEmptyOrWhiteSpace() ? "None" : registerSummary));
@@ -166,7 +163,7 @@ namespace ELTENOR.Client
                 switch (sourceType)
                 {
                     case EntitySourceType.Local:
-                    case EntitySourceType.Remote:
+                    case EntitySourceType.Master:
                     case EntitySourceType.Offline:
                         break;
                     default:
@@ -208,14 +205,14 @@ namespace ELTENOR.Client
                 _ActivationsClear();
                 _DemandClear();
                 _TestLoaderClear(true);
-                _ResetManualUpdateLaunching(suppressChanged: false);
+                _ResetManualUpdateLaunching(false);
             }
             _CleanCache();
             _ResetObservables();
             _ClearRegisteredEntities();
         }
 
-        private string _GetCacheInfo(ClientCacheInfoFlag flags, string joiner = ", ", EntityTypeFlag individualEntities = EntityTypeFlag.ClientCacheTypes)
+        private string _GetCacheInfo(ClientCacheInfoFlag flags, string joiner = ", ", EntityTypeFlag individualEntities = EntityTypeFlags.AllData)
         {
             using (_cacheLocker.Lock())
             {
@@ -228,42 +225,7 @@ namespace ELTENOR.Client
         {
             using (_cacheLocker.Lock())
             {
-                return directCache?.GetInfo(ClientCacheInfoFlag.Display, ", ", EntityTypeFlag.ClientCacheTypes) ?? "No Cache";
-            }
-        }
-
-        /// <summary>
-        /// Load order matters. Evaluation startup runs in the background while config versions,
-        /// non-result entities and squad groups load. It is awaited only before results, which load
-        /// last from the local source. Any dropped step returns at once with its own result.
-        /// </summary>
-        private async Task<ClientResult> _LoadCacheAll(IClientLauncher launcher, LorreTra.ClientModel.Interfaces.IClientContext context, IProgressUpdater parentOuter)
-        {
-            using (launcher)
-            using (IProgressUpdater outer = parentOuter?.CreateLocalUpdater(ClientEntities.AllCachedEntities.Count()))
-            {
-                try
-                {
-                    IProgressUpdater dummy = outer != null ? outer.CreateLocalUpdater(0) : null;
-                    // The zero-sized updater is ticked when evaluation startup finishes, so
-                    // progress reflects it without adding weight.
-                    Task<ClientResult> evalTask = Task.Factory.StartNew(() => { CoreEvaluation.Container.Startup(); }).Derived().Then<ClientResult>((r) => { dummy?.LocalUpdate(0); return r; });
-                    _loadConfigVersions(launcher, (EntityTypeFlag.ConfigEntityTypes & ~EntityTypeFlag.Athletes), null);
-                    ClientResult cacheResult = await _loadCacheNonResults(launcher, context, (EntityTypeFlag.ClientCacheEntityTypes & ~EntityTypeFlag.Results), EntityTypeFlag.None, (EntityTypeFlag.Athletes), false, null, false, outer).ConfigureAwait(false);
-                    if (cacheResult.IsDropped) { return cacheResult; }
-                    IClientProvider localProvider = launcher.GetEntitySourceType(EntitySourceType.Local);
-                    ClientResult squadroupsResult = await _loadCacheAllSquadGroups(launcher, context, localProvider, false, null, outer).ConfigureAwait(false);
-                    if (squadroupsResult.IsDropped) { return squadroupsResult; }
-                    ClientResult evalResult = await evalTask;
-                    if (!evalResult.IsOk) { return evalResult; }
-                    ClientResult resultsResult = await _loadCacheResults(launcher, context, EntityTypeFlag.Results, null, false, EntitySourceType.Local, false).ConfigureAwait(false);
-                    if (resultsResult.IsDropped) { return resultsResult; }
-                    outer.LocalUpdate(0);
-                    try { CheckPromptCache(); } finally { outer.LocalUpdate(1); }
-                    // On success the squad group result is returned, not the results result.
-                    return squadroupsResult;
-                }
-                catch (Exception ex) { return new ClientResult(ex); }
+                return directCache?.GetInfo(ClientCacheInfoFlag.Display, ", ", EntityTypeFlags.AllData) ?? "No Cache";
             }
         }
 
@@ -281,11 +243,11 @@ namespace ELTENOR.Client
                 bool updatedPermissions = _updatePermissions;
                 if (updatedPermissions) { _updatePermissions = false; }
                 _CleanCache();
-                ClientResult coreResult = await _taskUpdate(launcher, context, (EntityTypeFlag.ClientCacheEntityTypes & ~EntityTypeFlag.Results & ~EntityTypeFlag.Teams), CoreTokensName, updatedPermissions).ConfigureAwait(false);
+                ClientResult coreResult = await _taskUpdate(context, (EntityTypeFlags.AllData & ~EntityTypeFlags.TestData & ~EntityTypeFlag.None), CoreTokensName, updatedPermissions, launcher).ConfigureAwait(false);
                 CheckPromptCache();
                 ClientResult cresult = coreResult.Derived();
                 if (!Config.IsIgnoreDropped) { if (cresult.IsDropped) { return cresult; } }
-                ClientResult testsResult = await _taskUpdate(launcher, context, (EntityTypeFlag.Tests | EntityTypeFlag.Results | EntityTypeFlag.Teams), TestTokensName, updatedPermissions).ConfigureAwait(false);
+                ClientResult testsResult = await _taskUpdate(context, (EntityTypeFlag.Test | EntityTypeFlags.TestData | EntityTypeFlag.None), TestTokensName, updatedPermissions, launcher).ConfigureAwait(false);
                 CheckPromptCache();
                 ClientResult tresult = testsResult.Derived();
                 if (!Config.IsIgnoreDropped) { if (tresult.IsDropped) { return tresult; } }
@@ -322,52 +284,6 @@ namespace ELTENOR.Client
         }
 
         /// <summary>
-        /// Gathers the visible folder and squad group records named by each athlete's sync token
-        /// into one composite, which is saved under a single shared name. Ids whose records are not
-        /// visible are left out.
-        /// </summary>
-        private async Task<ClientResult> _saveTestSyncAthleteTokens(IEnumerable<EntityId> athleteIds, IClientProvider localProvider)
-        {
-            using (CreateLauncher())
-            using (IProgressUpdater localUpdater = CreateLocalUpdater())
-            {
-                CompositeEntity<AttributeValue> folders = new CompositeEntity<AttributeValue>();
-                CompositeEntity<Result> squadgroups = new CompositeEntity<Result>();
-                foreach (EntityId athleteId in athleteIds)
-                {
-                    TestSyncToken token = _testSyncTokenCache.GetSyncToken(athleteId);
-                    if (token == null) { continue; }
-                    if (token.FolderId != null)
-                    {
-                        AttributeValue folder = _cache?.GetVisibleRecord<AttributeValue>(token.FolderId, EntityType.AttributeValue);
-                        if (folder != null) { folders.AddOrSet(folder); }
-                    }
-                    if (token.SquadGroupId != null)
-                    {
-                        Result squadgroup = _cache?.GetVisibleRecord<Result>(token.SquadGroupId, EntityType.Result);
-                        if (squadgroup != null) { squadgroups.AddOrSet(squadgroup); }
-                    }
-                }
-                // When no records were found nothing is cached or saved.
-                if (folders.Count == 0 && squadgroups.Count == 0) { return ClientResult.Ok; }
-                folders.FetchCompositeParents();
-                squadgroups.FetchCompositeParents();
-                Tokens tokens = new Tokens(_cache?.Access.SourceSyncToken) { Composite = folders.Merge(squadgroups) };
-                string name = _syncTokenCacheName;
-                try
-                {
-                    // The tokens go into the cache before they are written to the local provider.
-                    _cache?.Caching(localProvider.SourceType, tokens, name);
-                    if (ClientTrace.IsTraceSync) { Trace.TraceVerbose("Saved sync tokens cache - " + tokens.InfoName); }
-                    await _saveTokens(localProvider, localUpdater, name, tokens).ConfigureAwait(false);
-                    if (ClientTrace.IsTraceSync) { Trace.TraceVerbose("Saved sync tokens data - " + tokens.Document); }
-                    return ClientResult.Ok;
-                }
-                catch (Exception ex) { return new ClientResult(ex); }
-            }
-        }
-
-        /// <summary>
         /// For example, an athlete whose Id is 42 maps to "Tests-42".
         /// </summary>
         private static string _getTestSyncAthleteTokensName(EntityId athleteId) { return "Tests-" + athleteId.Id.ToString(); }
@@ -376,7 +292,7 @@ namespace ELTENOR.Client
         {
             try
             {
-                ClientResult testsResult = await _taskUpdate(launcher, context, (EntityTypeFlag.Tests | EntityTypeFlag.Results | EntityTypeFlag.Teams), TestTokensName, false).ConfigureAwait(false);
+                ClientResult testsResult = await _taskUpdate(context, (EntityTypeFlag.Test | EntityTypeFlags.TestData | EntityTypeFlag.None), TestTokensName, false, launcher).ConfigureAwait(false);
                 CheckPromptCache();
                 return testsResult.Derived();
             }
@@ -419,9 +335,9 @@ namespace ELTENOR.Client
             if (AthleteTestsLoaded == null || actions == null) { return; }
             // Only live jumps and recordings with an athlete id are counted. The same athlete can
             // appear more than once here.
-            var ids = actions.Where((a) => { return !a.IsRemoved && (a.Value is Jump || a.Value is Recording); }).Select((a) => { return a.Entity == EntityType.Jump ? ((Jump)a.Value).AthleteId : ((Recording)a.Value).AthleteId; }).Where((id) => { return id != null; }).ToList();
+            var ids = actions.Where((a) => { return !a.IsRemoved && (a.Value is Jump || a.Value is Recording); }).Select((a) => { return a.Entity == EntityType.Test ? ((Jump)a.Value).AthleteId : ((Recording)a.Value).AthleteId; }).Where((id) => { return id != null; }).ToList();
             if (ids.Count == 0) { return; }
-            AthleteTestsLoaded?.Invoke(this, new EntityIdHashSetEventArgs(ids));
+            AthleteTestsLoaded?.Invoke(this, new EntityIdHashSetEventArgs(ids.Select(id => EntityId.FromValue(EntityType.Athlete, id))));
         }
 
         private void _UpdateAthleteRemoved(IEnumerable<ClientActionResult> actions)

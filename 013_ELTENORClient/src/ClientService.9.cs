@@ -194,7 +194,7 @@ namespace ELTENOR.Client
                 // The caller's disconnect check may veto the change; null then means "not
                 // attempted", unlike true or false from the launch. A copy is passed so the
                 // handler cannot alter the caller's location.
-                if (!await _CheckDisconnect(wantOnline ? ((location?.IsService ?? false) ? ClientDisconnectReason.ServiceMode : ClientDisconnectReason.DeviceMode) : ClientDisconnectReason.Offline, location?.DeepCopy()))
+                if (!await _CheckDisconnect(wantOnline ? ((location?.IsService ?? false) ? ClientDisconnectReason.ConnectOnline : ClientDisconnectReason.Connect) : ClientDisconnectReason.Offline, location?.DeepCopy()))
                     return null;
 
                 _NotifyDisconnectAccepted("ChangeLocation", wantOnline, ConnectLocation, location);
@@ -234,7 +234,7 @@ namespace ELTENOR.Client
             {
                 // Keeps the current location and only changes the online mode; reasons differ from
                 // ChangeLocation so the handler can tell the two apart.
-                if (!await _CheckDisconnect(wantOnline ? ClientDisconnectReason.ConnectMode : ClientDisconnectReason.DisconnectMode, ConnectLocation?.DeepCopy()))
+                if (!await _CheckDisconnect(wantOnline ? ClientDisconnectReason.Online : ClientDisconnectReason.Offline, ConnectLocation?.DeepCopy()))
                     return null;
 
                 _NotifyDisconnectAccepted("ChangeOnlineMode", wantOnline, ConnectLocation, ConnectLocation);
@@ -426,7 +426,7 @@ namespace ELTENOR.Client
             _setLastError(string.IsNullOrWhiteSpace(message) ? null : message, appendActionLog, false, true);
         }
 
-        public Task<ClientResult<IEntity>> CreateEntity(IEntity entity, EntityPart part = EntityPart.All, IProgressBarUpdate progress = null)
+        public Task<ClientResult<IEntity>> CreateEntity(IEntity entity, EntityPart part = EntityParts.All, IProgressBarUpdate progress = null)
         {
             // The launch runs on the thread pool so the caller's context is never blocked by the
             // work.
@@ -436,7 +436,7 @@ namespace ELTENOR.Client
             });
         }
 
-        public Task<ClientResult<IEntity>> ModifyEntity(IEntity entity, EntityPart part = EntityPart.All, IProgressBarUpdate progress = null)
+        public Task<ClientResult<IEntity>> ModifyEntity(IEntity entity, EntityPart part = EntityParts.All, IProgressBarUpdate progress = null)
         {
             return Task.Run(async () =>
             {
@@ -530,7 +530,7 @@ namespace ELTENOR.Client
 
         private async Task<bool> UpdateTestSyncAthletes(IEnumerable<EntityId> athleteIds, TestSyncAthletesOption testSyncAthletesOption)
         {
-            if (!IsAthleteTestSyncEnabled || testSyncAthletesOption == TestSyncAthletesOption.Null)
+            if (!IsAthleteTestSyncEnabled || testSyncAthletesOption == TestSyncAthletesOption.NoChange)
                 return false;
 
             // Only athlete ids are kept, mapped to main ids where one is known, so local and main

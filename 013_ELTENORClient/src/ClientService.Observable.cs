@@ -70,13 +70,13 @@ namespace ELTENOR.Client
                 _PromptAthletes(null, updates.Where(id => id.Entity == EntityType.Athlete), false);
             }
 
-            if (loaded.MatchOne(EntityTypeFlag.Media))
+            if (loaded.MatchOne(EntityTypeFlags.Media))
             {
                 _PromptAthleteMedia(null, null, true);
             }
-            else if (updated.MatchOne(EntityTypeFlag.Media) && updates != null)
+            else if (updated.MatchOne(EntityTypeFlags.Media) && updates != null)
             {
-                _PromptAthleteMedia(null, updates.Where(id => id.Entity == EntityType.Media), false);
+                _PromptAthleteMedia(null, updates.Where(id => id.Entity == EntityType.TestMedia), false);
             }
 
             if (loaded.MatchOne(EntityTypeFlag.AttributeType))
@@ -117,15 +117,15 @@ namespace ELTENOR.Client
                 _PromptTestRecordings(null, updates.Where(id => id.Entity == EntityType.Test), false);
             }
 
-            if (loaded.MatchOne(EntityTypeFlag.SyncMask))
+            if (loaded.MatchOne(EntityTypeFlags.AllData))
             {
                 _PromptHidden(null, null, true);
             }
-            else if (updated.MatchOne(EntityTypeFlag.SyncMask) && updates != null)
+            else if (updated.MatchOne(EntityTypeFlags.AllData) && updates != null)
             {
                 // Hidden items span several entity types, so the filter matches against the sync
                 // mask flags rather than a single entity type.
-                _PromptHidden(null, updates.Where(id => id.Entity.MatchFlag(EntityTypeFlag.SyncMask)), false);
+                _PromptHidden(null, updates.Where(id => id.Entity.MatchFlag(EntityTypeFlags.AllData)), false);
             }
 
             // Only types whose update flags pass HasUpdateFlag are reported to listeners; a type
@@ -518,7 +518,7 @@ namespace ELTENOR.Client
                     // the user may have activated due to a query, so make sure UI knows by resetting
                     collection.NotifyCollectionReset();
                 }
-                RegisterEntities(collection, RegisterType.View);
+                RegisterEntities(collection, RegisterType.Basic);
                 return;
             }
 
@@ -556,7 +556,7 @@ namespace ELTENOR.Client
                 // Only newly added items are registered for view; the full refill path registers
                 // the whole collection instead.
                 collection.AddRange(additions);
-                RegisterEntities(additions, RegisterType.View);
+                RegisterEntities(additions, RegisterType.Basic);
             }
         }
 

@@ -5,9 +5,6 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using LorreTra.ClientModel;
 using LorreTra.ClientModel.Interfaces;
-using LorreTra.ClientModel.Json;
-using LorreTra.ClientModel.Protocol;
-using ELTENOR.Core.Interfaces;
 using ELTENOR.Library;
 using ELTENOR.Library.Interfaces;
 using ELTENOR.Model;
@@ -75,6 +72,7 @@ namespace ELTENOR.Client
                 false,
                 true,
                 true,
+                true,
                 true
             );
         }
@@ -119,17 +117,17 @@ namespace ELTENOR.Client
         )
         {
             var transfer =
-                new ClientTransferInput(EntitySourceType.Sync)
+                new ClientTransferInput(EntitySourceType.Master)
                 {
-                    ShowProgress = ClientTransferShowProgress.None,
+                    ShowProgress = ClientTransferShowProgress.No,
                 };
             transfer.Add(
                 new ClientActionInput(
                     src.Value?.EntityId,
-                    UpdateType.UploadPreCreate,
+                    UpdateType.Created,
                     src.Value,
-                    Sync.Build(SyncType.UploadPreCreate, id),
-                    EntityPart.Outer
+                    Sync.Build(SyncType.Creating, id, null, DateTime.MinValue),
+                    EntityParts.Core
                 )
             );
             var oresult = await _outerActions(
@@ -186,14 +184,14 @@ namespace ELTENOR.Client
             ClientProcessType process
         )
         {
-            var sinner = dest.Update == UpdateType._Outer ? null : start as IProgressUpdater;
+            var sinner = dest.Update == UpdateType.None ? null : start as IProgressUpdater;
             tx?.Add(dest);
             // Creates and modifications carry their local id in the source value. For other
             // updates the local id is looked up from the remote id through the translation map,
             // and it can be null.
             var uploadId =
                 src != null
-                && (src.Update == UpdateType.Create || src.Update.IsModified())
+                && (src.Update == UpdateType.Created || src.Update.IsModified())
                     ? src.Value?.EntityId
                     : _findLocalIdLocked(dest.EntityId, TranslateSync);
             var remoteId = dest.EntityId;
@@ -227,21 +225,21 @@ namespace ELTENOR.Client
             }
 
             // Got local uploaded real id, update local cache with final synced data
-            var oinput = new ClientTransferInput(EntitySourceType.Sync)
+            var oinput = new ClientTransferInput(EntitySourceType.Master)
             {
-                Delegates = new ClientTransferInputDelegates(ClientProcessType._Outer)
+                Delegates = new ClientTransferInputDelegates(ClientProcessType.Synchronise)
                 {
                     Handled = _UploadSyncAction,
                     Failed = _LocalFailed,
                 },
-                ShowProgress = ClientTransferShowProgress.None,
+                ShowProgress = ClientTransferShowProgress.No,
             };
-            var sync = dest.BuildSync(SyncType.UploadSynced);
+            var sync = dest.BuildSync(SyncType.Uploaded);
             using (_cacheLocker.Lock())
             {
                 // Removals become Delete and everything else becomes UploadPreCreate; this choice
                 // applies both to the cache update and to any fallback input.
-                var uupdate = src.Update.IsRemoved() ? UpdateType.Delete : UpdateType.UploadPreCreate;
+                var uupdate = src.Update.IsRemoved() ? UpdateType.Removed : UpdateType.Created;
                 var cacheAction = _cache?.GetAction(uploadId);
                 if (cacheAction != null)
                 {
@@ -252,7 +250,7 @@ namespace ELTENOR.Client
                     // start and drop off tasks to respond correctly - they poll.
                     if (cacheAction.Value is ILoadableEntity loadable)
                     {
-                        loadable.SetAvailable(DataState.Generated);
+                        loadable.SetAvailable(DataState.Generated, true);
                         _UpdateRegisteredEntity(
                             uploadId,
                             CacheEntityUpdateFlag.Update
@@ -267,10 +265,10 @@ namespace ELTENOR.Client
                         oinput.Add(
                             new ClientActionInput(
                                 uploadId,
-                                UpdateType.Remove,
+                                UpdateType.Removed,
                                 (cacheAction.Value ?? dest.Value)?.ToPlaceholder(),
                                 sync,
-                                EntityPart.Outer
+                                EntityParts.Core
                             )
                         );
                         // Note: remove recording unloads so need to download before that in `_UploadSyncAction`
@@ -293,7 +291,7 @@ namespace ELTENOR.Client
                         cacheAction.Result,
                         cacheAction.Context
                     );
-                    _cache?.ProcessAction(localSync, ClientProcessType._Outer);
+                    _cache?.ProcessAction(localSync, ClientProcessType.Synchronise);
                     _idCache?.MapLocalAction(localSync);
                 }
 
@@ -306,7 +304,7 @@ namespace ELTENOR.Client
                             uupdate,
                             (cacheAction?.Value ?? src.Value)?.ToPlaceholder(),
                             sync,
-                            EntityPart.Outer
+                            EntityParts.Core
                         )
                     );
             }
@@ -359,7 +357,7 @@ namespace ELTENOR.Client
             // Need to download after local unload
             if (
                 dest != null
-                && dest.Entity == EntityType.RecordingData
+                && dest.Entity == EntityType.Recording
                 && IsRemoveRecordingData
             )
                 _DemandRemoveDataLocked(
@@ -387,12 +385,12 @@ namespace ELTENOR.Client
                 return null;
             // The progress updater is used only when a result exists and is not an _Outer action,
             // so outer steps are never counted against the upload total.
-            var sinner = dest == null || dest.Update == UpdateType._Outer ? null : start as IProgressUpdater;
+            var sinner = dest == null || dest.Update == UpdateType.None ? null : start as IProgressUpdater;
             if (dest != null)
                 tx?.Add(dest);
             var uploadId =
                 src != null
-                && (src.Update == UpdateType.Create || src.Update.IsModified())
+                && (src.Update == UpdateType.Created || src.Update.IsModified())
                     ? src.Value?.EntityId
                     : dest != null
                         ? _findLocalIdLocked(dest.EntityId, TranslateSync)
@@ -412,7 +410,7 @@ namespace ELTENOR.Client
             // Only a failed Create, whose sync carries an entity id and whose server response is
             // not an HTTP 409 Conflict, is written back locally as UploadSynced; any other failure
             // only logs and skips one progress step.
-            if (src != null && src.Update == UpdateType.Create)
+            if (src != null && src.Update == UpdateType.Created)
                 // Check not concurrently deleted explicitly (in which case should already be locally tracked)
                 if (
                     src.Sync?.EntityId != null
@@ -421,18 +419,18 @@ namespace ELTENOR.Client
                     != true
                 )
                 {
-                    var oinput = new ClientTransferInput(EntitySourceType.Sync)
+                    var oinput = new ClientTransferInput(EntitySourceType.Master)
                     {
-                        Delegates = new ClientTransferInputDelegates(ClientProcessType._Outer)
+                        Delegates = new ClientTransferInputDelegates(ClientProcessType.Synchronise)
                         {
                             Handled = _UploadFailedSyncAction,
                             Failed = _LocalFailed,
                         },
-                        ShowProgress = ClientTransferShowProgress.None,
+                        ShowProgress = ClientTransferShowProgress.No,
                     };
                     // The sync is built with no id, unlike the success path, which builds it from
                     // the server result.
-                    var sync = Sync.Build(SyncType.UploadSynced);
+                    var sync = Sync.Build(SyncType.Uploaded);
                     using (_cacheLocker.Lock())
                     {
                         var cacheAction = _cache?.GetAction(uploadId);
@@ -440,14 +438,15 @@ namespace ELTENOR.Client
                         {
                             var localSync = new ClientActionResult(
                                 cacheAction.EntityId,
-                                UpdateType.UploadSynced,
+                                UpdateType.Sync,
                                 cacheAction.Value,
                                 cacheAction.Tag,
                                 cacheAction.ModifiedDate,
                                 cacheAction.CreatedDate,
                                 cacheAction.LegacyId,
                                 sync,
-                                src.Part
+                                src.Part,
+                                false
                             );
                             // Processed as Upload rather than _Outer, unlike the success path, so
                             // the cache sees it as part of the upload pass.
@@ -460,10 +459,10 @@ namespace ELTENOR.Client
                         oinput.Add(
                             new ClientActionInput(
                                 uploadId,
-                                UpdateType.UploadSynced,
+                                UpdateType.Sync,
                                 cacheAction?.Value ?? src.Value?.ToPlaceholder(),
                                 sync,
-                                EntityPart.Outer
+                                EntityParts.Core
                             )
                         );
                     }
@@ -582,9 +581,9 @@ namespace ELTENOR.Client
             else if (!tokens.IsSaveable || requireChecked && !tokens.IsChecked)
                 return Tuple.Create(tokens, false);
 
-            var input = new ClientTransferInput(EntitySourceType.Sync)
+            var input = new ClientTransferInput(EntitySourceType.Master)
             {
-                ShowProgress = ClientTransferShowProgress.None,
+                ShowProgress = ClientTransferShowProgress.No,
             };
             // Tokens with an id are updated and those without one are created. When isQuiet is
             // null, only updates are quiet.
@@ -592,10 +591,10 @@ namespace ELTENOR.Client
             input.Add(
                 new ClientActionInput(
                     tokens.EntityId,
-                    isUpdate ? UpdateType.Update : UpdateType.Create,
+                    isUpdate ? UpdateType.Updated : UpdateType.Created,
                     tokens.Tokens,
                     null,
-                    EntityPart.Outer,
+                    EntityParts.Core,
                     null,
                     isQuiet ?? isUpdate
                 )

@@ -18,11 +18,11 @@ namespace ELTENOR.Client
         {
             // Nothing to preload unless the download touches a work-type entity; Skip keeps the
             // progress count balanced.
-            if (tx1.Changes.MatchOne(EntityTypeExtensions.EntityTypeWorkTypesFlag) == false) { outer.Skip(); return; }
+            if (tx1.Changes.MatchOne(EntityTypeFlags.AllData) == false) { outer.Skip(); return; }
 
-            // Collects ids of received actions whose entity type carries the DataParent.Load flag;
+            // Collects ids of received actions whose entity type can load data;
             // null ids are dropped so the set holds only loadable local targets.
-            var ids = tx1.Actions.Select(a => a.EntityId).Where(id => id != null && id.Entity.MatchFlag(DataParent.Load)).ToHash();
+            var ids = tx1.Actions.Select(a => a.EntityId).Where(id => id != null && id.Entity.CanLoadData()).ToHash();
             // Test actions also need their recording loaded locally, so the recording id inside a
             // received Jump is added even when the test itself is not flagged for loading.
             ids.AddRange(tx1.Actions.Where(a => a.Entity == EntityType.Test).Select(a => (a.Value as Jump)?.Recording?.EntityId).Where(id => id != null));
@@ -34,7 +34,7 @@ namespace ELTENOR.Client
             if (ids.Count > 0)
             {
                 // Ordered by dependency so parents load before the records that refer to them.
-                var input = ClientSyncInput.BuildRemote(ids.OrderBy(id => id.Entity.DependencyOrder()).ToList(), EntityTypeExtensions.EntityTypeWorkTypesFlag);
+                var input = ClientSyncInput.BuildRemote(ids.OrderBy(id => id.Entity.DependencyOrder()).ToList(), EntityTypeFlags.AllData);
                 outer.Update("Loading download-relevant local records" + input.Things);
 
                 var result = (await localProvider.Load(localUpdater, input).ConfigureAwait(false));
@@ -43,8 +43,8 @@ namespace ELTENOR.Client
 
                 // Loaded records go into the cache as received data, so the later apply step can
                 // resolve the incoming changes against them.
-                _UpdateCache(tx3, localUpdater, ClientProcessType.Receive);
-                outer.Value("Loaded download-relevant local records" + input.Things + " - " + tx3.ResultInfo, updateType: tx3.Result.Result.ToProgressState(), values: 1);
+                _UpdateCache(tx3, localUpdater, ClientProcessType.Load);
+                outer.Value("Loaded download-relevant local records" + input.Things + " - " + tx3.ResultInfo, 1, tx3.Result.Result.ToProgressState());
             }
             else
             {
@@ -54,7 +54,7 @@ namespace ELTENOR.Client
 
         private async Task _taskSyncPreloadUpload(IClientContext context, IProgressUpdater outer, ClientTransferResult tx2, IClientProvider localProvider, IProgressUpdater localUpdater)
         {
-            if (tx2.Changes.MatchOne(EntityTypeExtensions.EntityTypeWorkTypesFlag) == false) { outer.Skip(); return; }
+            if (tx2.Changes.MatchOne(EntityTypeFlags.AllData) == false) { outer.Skip(); return; }
 
             var ids = tx2.Actions.Where(a =>
             {
@@ -75,15 +75,15 @@ namespace ELTENOR.Client
 
             if (ids.Count > 0)
             {
-                var input = ClientSyncInput.BuildLocal(ids.ToList(), EntityTypeExtensions.EntityTypeWorkTypesFlag);
+                var input = ClientSyncInput.BuildLocal(ids.ToList(), EntityTypeFlags.AllData);
                 outer.Update("Loading upload-relevant local records" + input.Things);
 
                 var result = (await localProvider.Load(localUpdater, input).ConfigureAwait(false));
                 var tx3 = PermissionFilter(result).Item1;
                 ((ICancel)context).CheckCancel("_taskSyncPreloadUpload");
 
-                _UpdateCache(tx3, localUpdater, ClientProcessType.Receive);
-                outer.Value("Loaded upload-relevant local records" + input.Things + " - " + tx3.ResultInfo, updateType: tx3.Result.Result.ToProgressState(), values: 1);
+                _UpdateCache(tx3, localUpdater, ClientProcessType.Load);
+                outer.Value("Loaded upload-relevant local records" + input.Things + " - " + tx3.ResultInfo, 1, tx3.Result.Result.ToProgressState());
             }
             else
             {
@@ -133,7 +133,7 @@ namespace ELTENOR.Client
                         {
                             try
                             {
-                                var athlete = GetAthlete(athleteId.Id, RegisterType.Athlete);
+                                var athlete = GetAthlete(athleteId.Id, RegisterType.Basic);
 
                                 if (athlete == null) { throw new ClientException("Cannot find " + ELTENOR.Model.ModelResources.EntityType.Athlete.Lower); }
 
@@ -155,7 +155,7 @@ namespace ELTENOR.Client
                                 athlete.AppendNote("Backup " + ELTENOR.Model.ModelResources.EntityType.Athlete.Lower + ", created for containment of " + ELTENOR.Model.ModelResources.PluralEntityType.Test.Lower + " and "
                                                    + ELTENOR.Model.ModelResources.PluralEntityType.Recording.Lower + " that were not uploaded before removal of the master " + ELTENOR.Model.ModelResources.EntityType.Athlete.Lower + " record.", true);
 
-                                var result = await _launchCreateEntity(athlete, DataPart.Basic | DataPart.Note, flags: flags).ConfigureAwait(false);
+                                var result = await _launchCreateEntity(athlete, EntityParts.Basic | EntityPart.Members, progress: null, flags: flags).ConfigureAwait(false);
                                 result.ThrowIfErrorOrNoValue();
 
                                 // Moves the non-uploaded recordings and tests from the removed
@@ -274,7 +274,7 @@ namespace ELTENOR.Client
 
             foreach (var action in txList)
             {
-                if (action.IsError == true || action.Update == UpdateType.Failed) { continue; }
+                if (action.IsError == true || action.Update == UpdateType.None) { continue; }
 
                 var id = action.EntityId;
 

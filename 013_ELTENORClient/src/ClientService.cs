@@ -50,7 +50,7 @@ namespace ELTENOR.Client
 					}
 					if (entity.IsLoaded()) {
 						return new ClientResult<ILoadableEntity>(
-							_RegisterRecord(entity.CopyEntity(EntityPart.Load) as ILoadableEntity, register));
+							_RegisterRecord(entity.CopyEntity(EntityPart.Data) as ILoadableEntity, register));
 					}
 					// The record is marked protected before the lock is released, so sync cannot
 					// drop it between this check and the load. From here on, every path must
@@ -81,7 +81,7 @@ namespace ELTENOR.Client
 
 					// The copy is taken before the Loading protection is removed, so the returned
 					// record cannot lose its data to a sync that runs after the lock is released.
-					IEntity copy = entity.CopyEntity(EntityPart.Load);
+					IEntity copy = entity.CopyEntity(EntityPart.Data);
 					_RemoveCacheProtectData(entityId, ProtectDataReasonFlag.Loading, false);
 					protect = false;
 					if (!entity.IsLoaded()) {
@@ -263,7 +263,7 @@ namespace ELTENOR.Client
 					} catch (Exception exception) {
 						completion?.TrySetException(exception);
 						background?.Exception("Failed to load record data", exception);
-						_setLastError("Data load error - " + exception.CompositeMessage(), background: false);
+						_setLastError("Data load error - " + exception.CompositeMessage(), appendActionLog: false);
 						return new ClientResult(exception);
 					}
 				}
@@ -277,7 +277,7 @@ namespace ELTENOR.Client
 					return;
 				}
 				entity.SetLoading(loadingDataState);
-				_UpdateRegisteredEntity(entityId, loadingDataState == DataState.LoadFailed ? CacheEntityUpdateFlag.DataLoadingFailed :
+				_UpdateRegisteredEntity(entityId, loadingDataState == DataState.LoadingFailed ? CacheEntityUpdateFlag.DataLoadingFailed :
 					loadingDataState == DataState.Loading ? CacheEntityUpdateFlag.DataLoading : CacheEntityUpdateFlag.Update);
 			}
 		}
@@ -292,7 +292,7 @@ namespace ELTENOR.Client
 			int loadcount = 0;
 			EntityId actionEntityId = null;
 			Func<ProgressState, string, int, LorreTra.ClientModel.ClientProcessType, ClientActionLogItem> notifyfunc =
-				(state, message, grouper, process) => _appendActionLogItem(state, message, grouper, process, entityId: actionEntityId);
+				(state, message, grouper, process) => _appendActionLogItem(state, message, grouper, process, localId: actionEntityId, masterId: null);
 
 			using (var launcher = CreateLauncher("_taskDemandLoad")) {
 				using (var background = new ClientUpdater(BackgroundSequence, 0)) {
@@ -309,7 +309,7 @@ namespace ELTENOR.Client
 								}
 								context.CheckCancel("_taskDemandLoad");
 								string things = loadIds.TypeCountString();
-								background.Count("Loading data for " + things, 1, logged: ProgressLogged.Summary);
+								background.Count("Loading data for " + things, 1, logged: ProgressLogged.Yes);
 								// The count is loadcount + 1: one step for each record plus one
 								// for the final completion step.
 								outer.Count("Loading data for " + things, loadcount + 1);
@@ -334,7 +334,7 @@ namespace ELTENOR.Client
 											// is reported as ignored, not failed.
 											okcount++;
 											unavailablecount++;
-											outer.Information($"Ignored loading data for removed {entityId}", count: 1, logged: ProgressLogged.Summary);
+											outer.Information($"Ignored loading data for removed {entityId}", value: 1, logged: ProgressLogged.Yes);
 											continue;
 										}
 										thing = entity.GetInfo(EntityInfoFlag.Type);
@@ -342,7 +342,7 @@ namespace ELTENOR.Client
 										if (entity.IsLoaded()) {
 											okcount++;
 											alreadycount++;
-											outer.Information("Data already loaded for " + thing, count: 1, logged: ProgressLogged.Always);
+											outer.Information("Data already loaded for " + thing, value: 1, logged: ProgressLogged.Yes);
 											// Protection is added even for records already loaded,
 											// so the reason that came with the request is still
 											// applied to the cached record.
@@ -372,10 +372,10 @@ namespace ELTENOR.Client
 									// missing, is an error or a removal, or returns a different
 									// entity type from the one requested.
 									if (action == null || action.IsError || action.IsRemoved || result == null || result.Entity != entityId.Entity) { // load failed
-										outer.Error("Failed to load data for " + thing + " - " + (action?.Message ?? "not found") + message, count: 1);
-										_setEntityLoading(entityId, DataState.Failed);
+										outer.Error("Failed to load data for " + thing + " - " + (action?.Message ?? "not found") + message, value: 1);
+										_setEntityLoading(entityId, DataState.LoadingFailed);
 									} else { // new data loaded
-										_UpdateCache(tx, updater, LorreTra.ClientModel.ClientProcessType.ModelUpdate);
+										_UpdateCache(tx, updater, LorreTra.ClientModel.ClientProcessType.Direct);
 
 										// find new record as requested (may have changed reference)
 										RateLimitedPromptCache();
@@ -385,7 +385,7 @@ namespace ELTENOR.Client
 											// object for this id.
 											ILoadableEntity entityx = _cache?.GetVisibleEntity(entityId) as ILoadableEntity;
 											if (entityx == null) {
-												outer.Error("Failed to load data for " + thing + " - not found", count: 1);
+												outer.Error("Failed to load data for " + thing + " - not found", value: 1);
 												// This path does not add to okcount, so it is
 												// counted as a failure in the summary.
 												continue;
@@ -393,19 +393,19 @@ namespace ELTENOR.Client
 											thing = entityx.GetInfo(EntityInfoFlag.Type);
 											if (entityx.IsLoaded()) {
 												okcount++;
-												outer.Value("Loaded data for " + thing + message, count: 1);
+												outer.Value("Loaded data for " + thing + message, value: 1);
 												entityx.SetLoading(DataState.None);
 												_UpdateRegisteredEntity(entityId, CacheEntityUpdateFlag.DataLoaded);
 											} else {
-												outer.Error("Failed to access loaded data for " + thing + message, count: 1);
-												entityx.SetLoading(DataState.Failed);
+												outer.Error("Failed to access loaded data for " + thing + message, value: 1);
+												entityx.SetLoading(DataState.LoadingFailed);
 												_UpdateRegisteredEntity(entityId, CacheEntityUpdateFlag.Update);
 											}
 										}
 									}
 								}
 								actionEntityId = null;
-								outer.Value("Completed loading data for " + things, count: 1);
+								outer.Value("Completed loading data for " + things, value: 1);
 								outer.Sync();
 								string messageend = (alreadycount > 0 || unavailablecount > 0 ? " (" : "") +
 									(alreadycount > 0 ? alreadycount + " already loaded" : "") + (alreadycount > 0 && unavailablecount > 0 ? ", " : "") +
@@ -415,15 +415,15 @@ namespace ELTENOR.Client
 								// loaded and 1 unavailable, the result is Success with " (2
 								// already loaded, 1 unavailable)".
 								if (okcount == loadcount && okcount == unavailablecount) {
-									background.Information("Ignored unavailable data for " + things, count: 1, logged: ProgressLogged.Summary);
+									background.Information("Ignored unavailable data for " + things, value: 1, logged: ProgressLogged.Yes);
 								} else if (okcount == loadcount && okcount == alreadycount + unavailablecount) {
-									background.Information("Already loaded data for " + things + (unavailablecount > 0 ? " (" + unavailablecount + " unavailable)" : ""), count: 1, logged: ProgressLogged.Summary);
+									background.Information("Already loaded data for " + things + (unavailablecount > 0 ? " (" + unavailablecount + " unavailable)" : ""), value: 1, logged: ProgressLogged.Yes);
 								} else if (okcount == loadcount) {
-									background.Success("Loaded data for " + things + messageend, count: 1);
+									background.Success("Loaded data for " + things + messageend, value: 1);
 								} else if (okcount == 0) {
-									background.Error("Failed to load data for " + things + messageend, count: 1);
+									background.Error("Failed to load data for " + things + messageend, value: 1);
 								} else {
-									background.Warning($"Loaded data for {okcount} of {loadcount} records - " + things + messageend, count: 1);
+									background.Warning($"Loaded data for {okcount} of {loadcount} records - " + things + messageend, value: 1);
 								}
 								return ClientResult.Ok;
 							} catch (Exception exception) {

@@ -30,7 +30,7 @@ namespace ELTENOR.Client
 						break;
 					}
 
-				case EntityType.Jump:
+				case EntityType.Test:
 					{
 						Jump jump = finder.GetEntity(entityId) as Jump;
 						if (jump == null)
@@ -118,7 +118,7 @@ namespace ELTENOR.Client
 						return (translatedPermissions == null || translate == null || !translate.IsTranslated ? effectivePermissions : translatedPermissions).CheckAttributes(attributes, ReadTestPermission);
 					}
 
-				case EntityType.Jump:
+				case EntityType.Test:
 					{
 						// Passes the athlete id when present, otherwise the recording id, matching
 						// the fallback in the lookup above.
@@ -191,11 +191,11 @@ namespace ELTENOR.Client
 			}
 		}
 
-		public Permission ReadAthletePermission { get; set; } = Permission.AthleteRead;
+		public Permission ReadAthletePermission { get; set; } = Permission.ReadAthlete;
 
 		/// <summary>
 		/// Reading test data requires both flags, so athlete read alone is not enough.
 		/// </summary>
-		public Permission ReadTestPermission { get; set; } = Permission.AthleteRead | Permission.TestRead;
+		public Permission ReadTestPermission { get; set; } = Permission.ReadAthlete | Permission.ReadTest;
 	}
 }

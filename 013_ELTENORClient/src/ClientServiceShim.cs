@@ -130,12 +130,12 @@ namespace ELTENOR.Client
             return Task.FromResult(true);
         }
 
-        public Task<AttributeType> GetAttributeTypeAsync(Guid typeId, RegisterType register = RegisterType.None)
+        public Task<AttributeType> GetAttributeTypeAsync(Guid typeId, RegisterType register = RegisterType.No)
         {
             return ClientService.AttributeTypes.GetByIdAsync(typeId, register);
         }
 
-        public Task<AttributeValue> GetAttributeValueAsync(Guid valueId, RegisterType register = RegisterType.None)
+        public Task<AttributeValue> GetAttributeValueAsync(Guid valueId, RegisterType register = RegisterType.No)
         {
             return ClientService.AttributeValues.GetByIdAsync(valueId, register);
         }
@@ -143,7 +143,7 @@ namespace ELTENOR.Client
         public async Task<Guid> GetAttributeValueIdByNameAsync(Guid attributeTypeId, string name)
         {
             var result =
-                await ClientService.AttributeValues.GetByNameAsync(attributeTypeId, name, RegisterType.None)
+                await ClientService.AttributeValues.GetByNameAsync(attributeTypeId, name, RegisterType.No)
                 .ConfigureAwait(false);
             // If no value has that name, this returns Guid.Empty instead of null or an exception,
             // so callers must check for the empty id.
@@ -154,14 +154,14 @@ namespace ELTENOR.Client
         {
             var result =
                 await ClientService.AttributeValues
-                .GetByNamesAsync(scope, attributeTypeName, attributeValueName, RegisterType.None);
+                .GetByNamesAsync(scope, attributeTypeName, attributeValueName, RegisterType.No);
             return result?.Id ?? Guid.Empty;
         }
 
         public async Task<Guid> GetAttributeTypeIdByNameAsync(AttributeScope scope, string name)
         {
             var result =
-                await ClientService.AttributeTypes.GetByNameAsync(scope, name, RegisterType.None)
+                await ClientService.AttributeTypes.GetByNameAsync(scope, name, RegisterType.No)
                 .ConfigureAwait(false);
             // A missing type gives Guid.Empty, as with the value lookups above.
             return result?.Id ?? Guid.Empty;
@@ -195,7 +195,7 @@ namespace ELTENOR.Client
         /// <summary>
         /// loadData picks a full load over a plain get; both pass the same register mode.
         /// </summary>
-        public Task<Recording> GetRecordingByIdAsync(Guid recordingId, bool loadData = false, RegisterType register = RegisterType.None)
+        public Task<Recording> GetRecordingByIdAsync(Guid recordingId, bool loadData = false, RegisterType register = RegisterType.No)
         {
             if (loadData)
             {
@@ -204,7 +204,7 @@ namespace ELTENOR.Client
             return ClientService.Recordings.GetByIdAsync(recordingId, register);
         }
 
-        public Task<IList<Recording>> GetRecordingsByIdAsync(List<Guid> recordingIds, bool loadData = false, RegisterType register = RegisterType.None)
+        public Task<IList<Recording>> GetRecordingsByIdAsync(List<Guid> recordingIds, bool loadData = false, RegisterType register = RegisterType.No)
         {
             if (loadData)
             {
@@ -213,7 +213,7 @@ namespace ELTENOR.Client
             return ClientService.Recordings.GetCollectionByIdsAsync(recordingIds, register);
         }
 
-        public async Task<Tuple<IList<EvaluationResultContainer>, IList<JumpRecording>>> GetResultsForJumpsAsync(IEnumerable<Guid> jumpIds, RegisterType register = RegisterType.None)
+        public async Task<Tuple<IList<EvaluationResultContainer>, IList<JumpRecording>>> GetResultsForJumpsAsync(IEnumerable<Guid> jumpIds, RegisterType register = RegisterType.No)
         {
             var result =
                 await ClientService.TestRecordings.LoadCollectionByIdsAsync(jumpIds, register).ConfigureAwait(false);
@@ -244,7 +244,7 @@ namespace ELTENOR.Client
         /// <summary>
         /// With loadTrialResults set, the from source is ignored; it applies only to the plain get.
         /// </summary>
-        public Task<Jump> GetJumpByIdAsync(Guid jumpId, bool loadTrialResults = false, RegisterType register = RegisterType.None, EntityFromType from = EntityFromType.Cache)
+        public Task<Jump> GetJumpByIdAsync(Guid jumpId, bool loadTrialResults = false, RegisterType register = RegisterType.No, EntityFromType from = EntityFromType.Cache)
         {
             if (loadTrialResults)
             {
@@ -253,7 +253,7 @@ namespace ELTENOR.Client
             return ClientService.Tests.GetByIdAsync(jumpId, register, from);
         }
 
-        public Task<JumpRecording> GetJumpRecordingByIdAsync(Guid jumpId, bool loadData = false, RegisterType register = RegisterType.None)
+        public Task<JumpRecording> GetJumpRecordingByIdAsync(Guid jumpId, bool loadData = false, RegisterType register = RegisterType.No)
         {
             if (loadData)
             {
@@ -262,7 +262,7 @@ namespace ELTENOR.Client
             return ClientService.TestRecordings.GetByIdAsync(jumpId, register);
         }
 
-        public Task<Jump> GetJumpWithResultsAsync(Guid jumpId, RegisterType register = RegisterType.None)
+        public Task<Jump> GetJumpWithResultsAsync(Guid jumpId, RegisterType register = RegisterType.No)
         {
             return ClientService.Tests.LoadByIdAsync(jumpId, register);
         }
@@ -277,7 +277,7 @@ namespace ELTENOR.Client
             return ClientService.Tests.CountMaxTrialsInTestsAsync(jumpIds, progress, cancelToken);
         }
 
-        public Task<IList<Jump>> GetJumpsByIdAsync(List<Guid> selectedJumpIds, bool loadTrialResults = false, RegisterType register = RegisterType.None)
+        public Task<IList<Jump>> GetJumpsByIdAsync(List<Guid> selectedJumpIds, bool loadTrialResults = false, RegisterType register = RegisterType.No)
         {
             if (loadTrialResults)
             {
@@ -286,7 +286,7 @@ namespace ELTENOR.Client
             return ClientService.Tests.GetCollectionByIdsAsync(selectedJumpIds, register);
         }
 
-        public Task<IList<JumpRecording>> GetJumpRecordingsByIdAsync(List<Guid> jumpIds, bool loadData = false, RegisterType register = RegisterType.None)
+        public Task<IList<JumpRecording>> GetJumpRecordingsByIdAsync(List<Guid> jumpIds, bool loadData = false, RegisterType register = RegisterType.No)
         {
             if (loadData)
             {
@@ -304,7 +304,7 @@ namespace ELTENOR.Client
         public async Task<Guid> AddAthleteAsync(Athlete newAthlete)
         {
             var result =
-                await ClientService.Athletes.CreateAsync(newAthlete, EntityPart.All)
+                await ClientService.Athletes.CreateAsync(newAthlete, EntityParts.All)
                 .ConfigureAwait(false);
             result.ThrowIfErrorOrNoValue();
             return result.Value.Id;
@@ -350,7 +350,7 @@ namespace ELTENOR.Client
         public async Task<Guid> AddAttributeTypeAsync(AttributeType attributeType)
         {
             var result =
-                await ClientService.AttributeTypes.CreateAsync(attributeType, EntityPart.All)
+                await ClientService.AttributeTypes.CreateAsync(attributeType, EntityParts.All)
                 .ConfigureAwait(false);
             result.ThrowIfErrorOrNoValue();
             return result.Value.Id;
@@ -359,7 +359,7 @@ namespace ELTENOR.Client
         public async Task<Guid> AddAttributeValueAsync(AttributeValue attributeValue)
         {
             var result =
-                await ClientService.AttributeValues.CreateAsync(attributeValue, EntityPart.All)
+                await ClientService.AttributeValues.CreateAsync(attributeValue, EntityParts.All)
                 .ConfigureAwait(false);
             result.ThrowIfErrorOrNoValue();
             return result.Value.Id;
@@ -367,21 +367,21 @@ namespace ELTENOR.Client
 
         public async Task UpdateAthleteAsync(Athlete athlete)
         {
-            var result = await ClientService.Athletes.ModifyAsync(athlete, EntityPart.All).ConfigureAwait(false);
+            var result = await ClientService.Athletes.ModifyAsync(athlete, EntityParts.All).ConfigureAwait(false);
             result.ThrowIfErrorOrNoValue();
             return;
         }
 
         public async Task UpdateAttributeTypeAsync(AttributeType type)
         {
-            var result = await ClientService.AttributeTypes.ModifyAsync(type, EntityPart.All).ConfigureAwait(false);
+            var result = await ClientService.AttributeTypes.ModifyAsync(type, EntityParts.All).ConfigureAwait(false);
             result.ThrowIfErrorOrNoValue();
             return;
         }
 
         public async Task UpdateAttributeValueAsync(AttributeValue value)
         {
-            var result = await ClientService.AttributeValues.ModifyAsync(value, EntityPart.All).ConfigureAwait(false);
+            var result = await ClientService.AttributeValues.ModifyAsync(value, EntityParts.All).ConfigureAwait(false);
             result.ThrowIfErrorOrNoValue();
         }
 
@@ -449,7 +449,7 @@ namespace ELTENOR.Client
         public async Task<Guid> AddJumpAsync(Jump jump)
         {
             var result =
-                await ClientService.Tests.CreateAsync(jump, EntityPart.All)
+                await ClientService.Tests.CreateAsync(jump, EntityParts.All)
                 .ConfigureAwait(false);
             result.ThrowIfErrorOrNoValue();
             return result.Value.Id;
@@ -497,12 +497,12 @@ namespace ELTENOR.Client
             return Tuple.Create(result.Metadata.DateOfRecording, result.Weight);
         }
 
-        public Task<Athlete> GetAthleteByIdAsync(Guid athleteId, RegisterType register = RegisterType.None)
+        public Task<Athlete> GetAthleteByIdAsync(Guid athleteId, RegisterType register = RegisterType.No)
         {
             return ClientService.Athletes.GetByIdAsync(athleteId, register);
         }
 
-        public Task<Athlete> GetAthleteBySourceIdAsync(Guid sourceId, RegisterType register = RegisterType.None)
+        public Task<Athlete> GetAthleteBySourceIdAsync(Guid sourceId, RegisterType register = RegisterType.No)
         {
             return ClientService.Athletes.GetBySourceIdAsync(sourceId, register);
         }
@@ -512,7 +512,7 @@ namespace ELTENOR.Client
             return ClientService.Athletes.GetNameByIdAsync(athleteId);
         }
 
-        public Task<Athlete> GetAthleteByNameAsync(string name, RegisterType register = RegisterType.None)
+        public Task<Athlete> GetAthleteByNameAsync(string name, RegisterType register = RegisterType.No)
         {
             return ClientService.Athletes.GetByNameAsync(name, register);
         }

@@ -1,6 +1,5 @@
 using LorreTra.ClientModel;
 using LorreTra.ClientModel.Interfaces;
-using LorreTra.ClientModel.Providers;
 using LorreTra.ClientModel.Requests;
 using ELTENOR.Evaluation;
 using ELTENOR.ImportExport;
@@ -33,38 +32,6 @@ namespace ELTENOR.Client
     {
         #region Tasks - Private - Data
 
-        private async Task<LorreTra.ClientModel.ClientResult<Tuple<EntityId, bool>>> _launchDeleteEntity(IEntity entity, IProgressBarUpdate progress, LaunchFlag flags)
-        {
-            // A null entity returns an empty result rather than an error, so callers treat it as
-            // nothing to delete.
-            if (entity == null)
-            {
-                // This doesn't remove the cache entry [non-fatal]
-                return new LorreTra.ClientModel.ClientResult<Tuple<EntityId, bool>>();
-            }
-            else if (entity.EntityId == null)
-            {
-                // This doesn't remove the cache entry [non-fatal]
-                return new LorreTra.ClientModel.ClientResult<Tuple<EntityId, bool>>("Invalid id");
-            }
-
-            // Read before the action runs, because the entity state may change once the delete is
-            // applied; the flag is returned with the id.
-            var all = entity.GetValue().GetExtendedFlag(ExtendedFlags.SourceDelete);
-            // The id is copied so the returned id stays the same whatever the delete does to the
-            // entity's own id.
-            var deleteId = entity.EntityId.ShallowCopy(true);
-            var actionDelete = new ClientActionInput(deleteId, UpdateType.Deleted, entity,
-                                                     Sync.Build(SyncType.Delete, null), EntityPart.None);
-            var result = await _launchAction(actionDelete, progress, flags).ConfigureAwait(false);
-            if (result.IsError)
-            {
-                return result.Derived<Tuple<EntityId, bool>>();
-            }
-
-            return new LorreTra.ClientModel.ClientResult<Tuple<EntityId, bool>>(new Tuple<EntityId, bool>(deleteId, all), ClientResultType.Success);
-        }
-
         private async Task<LorreTra.ClientModel.ClientResult<IEntity>> _launchUnhideEntity(IEntity entity, IProgressBarUpdate progress, LaunchFlag flags)
         {
             // Unhiding applies the current attribute display setting before the entity is sent.
@@ -78,7 +45,7 @@ namespace ELTENOR.Client
 
             // Unhide reuses the entity's existing source sync instead of building a new one.
             var sync = _findSourceSync(entity);
-            var action = new ClientActionInput(entity.EntityId, UpdateType.Unhidden, entity, sync, EntityPart.Value);
+            var action = new ClientActionInput(entity.EntityId, UpdateType.Unhidden, entity, sync, EntityPart.Members);
             var result = await _launchAction(action, progress, flags).ConfigureAwait(false);
             // Yields the entity held in the action result, or null when the action failed or
             // returned no value.
@@ -127,7 +94,7 @@ namespace ELTENOR.Client
                 // during the recursion is skipped.
                 seen.Add(childId);
 
-                var child = GetEntity(childId, RegisterType.None);
+                var child = GetEntity(childId, RegisterType.No);
                 if (child != null)
                 {
                     if (useUnhide)
@@ -138,7 +105,7 @@ namespace ELTENOR.Client
                     }
                     else
                     {
-                        await _launchModifyEntity(child, EntityPart.Value, null, LaunchFlag.Internal).ConfigureAwait(false);
+                        await _launchModifyEntity(child, EntityPart.Members, null, LaunchFlag.Internal).ConfigureAwait(false);
                     }
                 }
             }
@@ -257,14 +224,14 @@ namespace ELTENOR.Client
                         throw new ClientException("Invalid input");
                     }
 
-                    info = input.GetInfo();
+                    info = input.ToString();
                     launch?.Count("Executing " + info, 1);
 
                     var result = await _outerActions(context, input, provider, null, 
                                                      updater,
                                                      false, 
                                                      "Executing actions", "Executed actions", "Failed to execute actions",
-                                                     droppedUpdater, (parentLaunch == null)).ConfigureAwait(false);
+                                                     droppedUpdater, (parentLaunch == null), "action").ConfigureAwait(false);
                     // The cache is updated before the error check so that actions which did
                     // succeed in a partly failed transfer are still recorded.
                     _UpdateCache(result, updater, process);
@@ -278,10 +245,10 @@ namespace ELTENOR.Client
                         throw new ClientException("Unmatched result");
                     }
 
-                    info = result.GetInfo(false);
+                    info = result.GetInfo(false, ClientTransferInfoFlag.AllBase);
                     launch?.Success("Successfully executed " + info, 1);
 
-                    return new LorreTra.ClientModel.ClientResult<ClientActionResult>(actionResult, ClientResultType.Success);
+                    return new LorreTra.ClientModel.ClientResult<ClientActionResult>(actionResult, ClientResultType.Ok);
                 }
                 catch (Exception e)
                 {
@@ -317,7 +284,7 @@ namespace ELTENOR.Client
                         Handled = _LocalAction,
                         Failed = _LocalFailed
                     },
-                    ShowProgress = ClientTransferShowProgress.ActionsAndBlipOnly // Locals should be fast - no return sync update
+                    ShowProgress = ClientTransferShowProgress.No // Locals should be fast - no return sync update
                 };
 
                 if (action != null)
@@ -372,7 +339,7 @@ namespace ELTENOR.Client
                         throw new ClientException("Invalid input");
                     }
 
-                    info = input.GetInfo(true, ClientTransferInfoFlag.Default, " - ", true, "command");
+                    info = input.GetInfo(true, ClientTransferInfoFlag.AllBase, " - ", true, "command");
                     launch.Count("Executing " + info, 1);
 
                     var result = await _outerActions(context, input, provider, null, 
@@ -384,7 +351,7 @@ namespace ELTENOR.Client
                     _UpdateCache(result, updater, ClientProcessType.Update);
                     result.Result.ThrowIfError();
 
-                    info = result.GetInfo(false, ClientTransferInfoFlag.Default, " - ", true, "command");
+                    info = result.GetInfo(false, ClientTransferInfoFlag.AllBase, " - ", true, "command");
                     launch.Success("Successfully executed " + info, 1);
                     // Commands always start a manual update on success; unlike _launchAction there
                     // is no internal or bulk case here.
@@ -425,7 +392,7 @@ namespace ELTENOR.Client
                         Handled = _LocalAction,
                         Failed = _LocalFailed
                     },
-                    ShowProgress = ClientTransferShowProgress.ActionsAndBlipOnly // Locals - no return sync update
+                    ShowProgress = ClientTransferShowProgress.No // Locals - no return sync update
                 };
                 // Each line is one command of the form "action entity name [extra...]", split on
                 // spaces or tabs; lines with fewer than three parts, unknown actions or entities,
@@ -445,11 +412,11 @@ namespace ELTENOR.Client
 
                     // Basic decode
                     var updateType = (cmdAction.EQNoCase("a") || cmdAction.EQNoCase("c") ||
-                                      cmdAction.EQNoCase("add") || cmdAction.EQNoCase("create")) ? UpdateType.Added :
+                                      cmdAction.EQNoCase("add") || cmdAction.EQNoCase("create")) ? UpdateType.Created :
                                      (cmdAction.EQNoCase("m") || cmdAction.EQNoCase("mod") ||
                                       cmdAction.EQNoCase("modify")) ? UpdateType.Modified :
                                      (cmdAction.EQNoCase("d") || cmdAction.EQNoCase("r") || cmdAction.EQNoCase("del") ||
-                                      cmdAction.EQNoCase("delete") || cmdAction.EQNoCase("remove")) ? UpdateType.Deleted : UpdateType.None;
+                                      cmdAction.EQNoCase("delete") || cmdAction.EQNoCase("remove")) ? UpdateType.Removed : UpdateType.None;
                     if (updateType == UpdateType.None)
                     {
                         continue;
@@ -480,7 +447,7 @@ namespace ELTENOR.Client
                     // Only a plain add creates a new entity with an empty Guid; "aa" and "avo"
                     // adds resolve an existing item and go through the existing-item path, so
                     // entityId is set for them.
-                    if ((updateType == UpdateType.Added) &&
+                    if ((updateType == UpdateType.Created) &&
                         !isAddAthleteAttribute &&
                         !isAvo)
                     {
@@ -493,7 +460,7 @@ namespace ELTENOR.Client
                                 entity = athlete;
                                 break;
                             case EntityType.AttributeType:
-                                entity = new AttributeType(Guid.Empty, AttributeScope.PerAthlete, value, true);
+                                entity = new AttributeType(Guid.Empty, AttributeScope.Athlete, value, true);
                                 break;
                             case EntityType.AttributeValue:
                                 // Attribute values need a type name and a value name, so four
@@ -517,7 +484,7 @@ namespace ELTENOR.Client
                                 continue;
                         }
 
-                        sync = Sync.Build(SyncType.Add, null);
+                        sync = Sync.Build(SyncType.Creating, null);
                     }
                     else
                     {
@@ -532,10 +499,10 @@ namespace ELTENOR.Client
                             case EntityType.Athlete:
                                 // A copy is used so edits to the command's entity never change the
                                 // cached record.
-                                entity = _findAthleteByName(value)?.CopyEntity(EntityPart.All);
+                                entity = _findAthleteByName(value)?.CopyEntity(EntityParts.All);
                                 break;
                             case EntityType.AttributeType:
-                                entity = _findAttributeTypeByName(value)?.CopyEntity(EntityPart.All);
+                                entity = _findAttributeTypeByName(value)?.CopyEntity(EntityParts.All);
                                 break;
                             case EntityType.AttributeValue:
                                 if (split.Length < 4)
@@ -549,7 +516,7 @@ namespace ELTENOR.Client
                                     continue;
                                 }
 
-                                entity = _findAttributeValueByName(type.Id, split[3])?.CopyEntity(EntityPart.All);
+                                entity = _findAttributeValueByName(type.Id, split[3])?.CopyEntity(EntityParts.All);
                                 valueIndex = 4;
                                 break;
                             default:
@@ -605,11 +572,11 @@ namespace ELTENOR.Client
                                 }
 
                                 Athlete updateAthlete;
-                                entity = updateAthlete = (entity as Athlete).CopyRecord(EntityPart.All);
+                                entity = updateAthlete = (entity as Athlete).CopyRecord(EntityParts.All);
                                 // A delete removes only the athlete's link to the value; the value
                                 // itself stays, and a zero removal count means the athlete never
                                 // had it, so the line is skipped.
-                                if (updateType == UpdateType.Deleted)
+                                if (updateType == UpdateType.Removed)
                                 {   // Remove Value instead - i.e. may remain as cached value
                                     if (updateAthlete.RemoveAttributeValue(attributeValue.Id) == 0)
                                     {   // No match
@@ -619,8 +586,8 @@ namespace ELTENOR.Client
                                 else
                                 {
                                     updateAthlete.Attributes.Add(
-                                        new Model.Attribute(copyAttribute.CopyRecord(EntityPart.All),
-                                        attributeValue.CopyRecord(EntityPart.All)));
+                                        new Model.Attribute(copyAttribute.CopyRecord(EntityParts.All),
+                                        attributeValue.CopyRecord(EntityParts.All)));
                                 }
 
                                 // Switch to modify - i.e. the athlete is changed
@@ -657,7 +624,7 @@ namespace ELTENOR.Client
                                 entity = new AttributeValue(entityId.Id, newType.Id, value2.Name);
                             }
                         }
-                        else if (updateType == UpdateType.Deleted)
+                        else if (updateType == UpdateType.Removed)
                         {
                         }
                         else
@@ -673,7 +640,7 @@ namespace ELTENOR.Client
                             switch (entityType)
                             {
                                 case EntityType.Athlete:
-                                    entity = (entity as Athlete).CopyRecord(EntityPart.All);
+                                    entity = (entity as Athlete).CopyRecord(EntityParts.All);
                                     (entity as Athlete).SetCombinedName(updateValue, false);
                                     break;
                                 case EntityType.AttributeType:
@@ -705,9 +672,9 @@ namespace ELTENOR.Client
                     // any entity that reaches it; a new entity carries a null id and is matched by
                     // the cache as an added item.
                     if ((entityId != null) ||  // Not new - assume authenticity verified
-                        (updateType == UpdateType.Added))
+                        (updateType == UpdateType.Created))
                     {   // Add - might be clone - i.e. linked existing with same id
-                        var action = new ClientActionInput(entityId, updateType, entity, sync, EntityPart.All);
+                        var action = new ClientActionInput(entityId, updateType, entity, sync, EntityParts.All);
                         // Permission is checked per command, and one refused command throws, so
                         // the whole batch is abandoned rather than partly applied.
                         if (!_CheckActionPermission(action))

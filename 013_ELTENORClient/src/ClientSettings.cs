@@ -57,7 +57,7 @@ namespace ELTENOR.Client
             // duplicates and the reused location moves to the top.
             RemoveHistory(Current, false);
             // A copy is stored, so later changes to Current do not change history entries.
-            History.Insert(0, Current.DeepCopySome());
+            History.Insert(0, Current.DeepCopySome(true, false, false));
             // History keeps at most the 10 newest locations; the oldest are dropped from the end.
             while (History.Count > 10)
             {
@@ -98,7 +98,7 @@ namespace ELTENOR.Client
         public ClientSettings DeepCopy()
         {
             var copy = new ClientSettings();
-            Current.DeepCopyTo(copy.Current);
+            Current.DeepCopyTo(copy.Current, true, true, true);
             foreach (var item in History)
             {
                 copy.History.Add(item.DeepCopy());

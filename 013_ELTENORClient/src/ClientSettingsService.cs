@@ -107,7 +107,7 @@ namespace ELTENOR.Client
 
                 case ClientStateEnum.Connecting:
                 case ClientStateEnum.Connected:
-                case ClientStateEnum.Reconnecting:
+                case ClientStateEnum.Online:
                     _SaveOfflineMode(false);
                     break;
 
@@ -312,11 +312,11 @@ namespace ELTENOR.Client
 
             var location = settings.Current;
 
-            if (location == null || location.Type == ClientLocationType.Unspecified)
+            if (location == null || location.Type == ClientLocationType.None)
             {
                 location = new ClientLocation()
                 {
-                    Type = ClientLocationType.Local,
+                    Type = ClientLocationType.MelvoZoDatabase,
                     CsvPath = isCsvsAllowed ? insertCsvPath : "",
                     IsCsvRecordings = false,
                     IsGeneratedRecordings = false,

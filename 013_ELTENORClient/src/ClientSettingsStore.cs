@@ -252,7 +252,7 @@ namespace ELTENOR.Client
                 }
                 try {
                     var location = new ClientLocation();
-                    location.Type = key.GetEnum<ClientLocationType>("Type", ClientLocationType.Unspecified);
+                    location.Type = key.GetEnum<ClientLocationType>("Type", ClientLocationType.None);
                     location.FilePath = key.GetString("FilePath", string.Empty);
                     location.DatabaseName = key.GetString("DatabaseName", string.Empty);
                     location.Server = key.GetString("Server", string.Empty);
@@ -264,7 +264,7 @@ namespace ELTENOR.Client
                     // password. Only if that rewrite fails is the password cleared and the error
                     // reported.
                     try {
-                        pwd = pwd.DecryptPassword();
+                        pwd = StringUtils.DecryptPassword(pwd);
                     }
                     catch (Exception ex) {
                         Trace.TraceExceptionFullMessage(ex);

@@ -265,7 +265,7 @@ namespace ELTENOR.Client
                     // Only the master mapping is dropped here: the local key, the attempt count
                     // and IsRemoved stay, so a later failure under the local key keeps counting
                     // from the same attempt.
-                    if(dest.Update == UpdateType.NoNetWriteSkip)
+                    if(dest.Update == UpdateType.Existed)
                     {
                         // remove associated record
                         // any - either local, or master, or both

@@ -79,5 +79,7 @@ namespace ELTENOR.Client
         public static bool IsTracePermission => TraceFlags.HasFlag(ClientTraceFlag.Permission);
 
         public static bool IsTraceSync => TraceFlags.HasFlag(ClientTraceFlag.Sync);
+
+        public static bool IsTraceUpdateTimer => TraceFlags.HasFlag(ClientTraceFlag.UpdateTimer);
     }
 }

@@ -33,6 +33,8 @@ namespace ELTENOR.Client
 
         Sync = 1 << 18,
 
+        UpdateTimer = 1 << 19,
+
         /// <summary>
         /// Debug leaves out CacheContainment, CacheLinkage, Registered, LogEmbedded, Progress and
         /// SequenceActivation.

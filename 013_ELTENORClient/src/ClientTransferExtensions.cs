@@ -34,7 +34,7 @@ namespace ELTENOR.Client
                 foreach (var dependant in cache.GetAttributeValueActionsByTypeId(action.Id))
                 {
                     ISync dependantSync = dependant.SourceSync(cache.Access.SourceType, false);
-                    input.AddInput(cache, new ClientActionInput(dependant.EntityId, UpdateType.Delete, (dependant.Value as AttributeValue)?.ToPlaceholder(), dependantSync, EntityPart.All, localToContext?.Invoke(dependant.EntityId)), localToContext, true, true);
+                    input.AddInput(cache, new ClientActionInput(dependant.EntityId, UpdateType.Removed, (dependant.Value as AttributeValue)?.ToPlaceholder(), dependantSync, EntityParts.All, localToContext?.Invoke(dependant.EntityId)), localToContext, true, true);
                 }
             }
 
@@ -43,7 +43,7 @@ namespace ELTENOR.Client
             if (insertUnhideParents)
 
             {
-                if (action.Update == UpdateType.Create || action.Update == UpdateType.Modify)
+                if (action.Update == UpdateType.Created || action.Update == UpdateType.Modified)
                 {
                     // Reversed so that, going by the order the cache returns them in, the nearest
                     // parent is inserted last, just before the action. AddUnhidden stops a parent
@@ -53,7 +53,7 @@ namespace ELTENOR.Client
                         ISync hiddenSync = hidden.SourceSync(cache.Access.SourceType, false);
                         // Inserts pass insertDepends false, so unhiding a parent never pulls in
                         // delete actions.
-                        input.AddInput(cache, new ClientActionInput(hidden.EntityId, UpdateType.Insert, hidden.Value?.ToPlaceholder(), hiddenSync, EntityPart.All, localToContext?.Invoke(hidden.EntityId)), null, false, true);
+                        input.AddInput(cache, new ClientActionInput(hidden.EntityId, UpdateType.Created, hidden.Value?.ToPlaceholder(), hiddenSync, EntityParts.All, localToContext?.Invoke(hidden.EntityId)), null, false, true);
 
                         //~~
 

@@ -55,7 +55,7 @@ namespace ELTENOR.Client
                     return;
 
                 // Recorded before the call so that Unlink can see whether the last state reported
-                // was Stopped.
+                // was a cancel.
                 _runState = state;
 
                 var item = run(state, info, 0, process);
@@ -69,14 +69,14 @@ namespace ELTENOR.Client
             };
         }
 
-        private ProgressState _runState = ProgressState.Running;
+        private ProgressState _runState = ProgressState.Active;
 
         protected override void Unlink()
         {
-            // The closing detail line goes out only if a log group was started and the run ended
-            // in Stopped.
-            if (RunGrouper != 0 && _runState == ProgressState.Stopped)
-                Run?.Invoke(ProgressState.Detail, "Operation stopped");
+            // The closing detail line goes out only if a log group was started and the run was
+            // stopped (cancelled).
+            if (RunGrouper != 0 && _runState == ProgressState.Cancel)
+                Run?.Invoke(ProgressState.Info, "Operation stopped");
 
             base.Unlink();
         }

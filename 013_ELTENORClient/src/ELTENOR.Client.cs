@@ -1,21 +1,8 @@
-using EvaluationOutputData = ELTENOR.Evaluation.SprintEvaluationOutputData;
 using LorreTra.ClientModel;
-using LorreTra.ClientModel.Constants;
 using LorreTra.ClientModel.Events;
-using LorreTra.ClientModel.HTTP;
 using LorreTra.ClientModel.Interfaces;
-using ELTENOR.Client.ApiRequests;
-using ELTENOR.Client.ApiRequests.BulkDataManagement;
-using ELTENOR.Client.Commands;
-using ELTENOR.Client.DTO;
-using ELTENOR.Client.Errors;
-using ELTENOR.Client.Historic;
-using ELTENOR.Client.Serialization;
-using ELTENOR.Client.View;
-using ELTENOR.Evaluation.Calculations;
 using ELTENOR.ImportExport;
 using ELTENOR.Library;
-using ELTENOR.Library.DataManagement;
 using ELTENOR.Library.Interfaces;
 using ELTENOR.Library.Utils;
 using ELTENOR.Model;
@@ -29,7 +16,6 @@ using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
-using Events = ELTENOR.Sample.Events;
 
 namespace ELTENOR.Client
 {
@@ -58,8 +44,8 @@ namespace ELTENOR.Client
 
 						// Merge location options
 						ClientLocation mainLocation = (location ?? new ClientLocation()),
-							localLocation = (mainLocation.IsBackupAvailable && (IsLocalCopyNeeded ?? (mainLocation.IsBackupWanted || !wantOnline)) && mainLocation.GetServiceRefs() != null ? (!mainLocation.IsLogin ? new ClientLocation() { Type = ClientLocationType.OfflineFile } :  // Load from serviceRefs
-								new ClientLocation() { Type = ClientLocationType.OfflineApplication, User = mainLocation.User, Pwd = mainLocation.Pwd }) : new ClientLocation());
+							localLocation = (mainLocation.IsBackupAvailable && (IsLocalCopyNeeded ?? (mainLocation.IsBackupWanted || !wantOnline)) && mainLocation.GetServiceRefs() != null ? (!mainLocation.IsLogin ? new ClientLocation() { Type = ClientLocationType.Offline } :  // Load from serviceRefs
+								new ClientLocation() { Type = ClientLocationType.OfflineLogin, User = mainLocation.User, Pwd = mainLocation.Pwd }) : new ClientLocation());
 						// An empty location (IsNone) means no local copy; hasLocal is cleared
 						// again later if the local copy had to be dropped.
 						bool hasLocal = !localLocation.IsNone;
@@ -129,7 +115,7 @@ namespace ELTENOR.Client
 								// OnlineCacheable is requested only when a local copy exists, so
 								// the online source may feed the cache. The re-connect further
 								// down falls back to plain Online when the local copy fails.
-								ClientResult initialiseresult = await _providerInitialise(mainProvider, mainUpdater, (hasLocal ? EntitySourceType.OnlineCacheable : EntitySourceType.Online)).ConfigureAwait(false);
+								ClientResult initialiseresult = await _providerInitialise(mainProvider, mainUpdater, (hasLocal ? EntitySourceType.Master : EntitySourceType.Master)).ConfigureAwait(false);
 								if (!initialiseresult.IsOk && initialiseresult.IsMessage)
 									onlineMessage = initialiseresult.Message;
 								// The server path may differ from the configured one, and the
@@ -144,7 +130,7 @@ namespace ELTENOR.Client
 								if (!initialiseresult.IsError)
 								{
 									_setOnlineState(ClientStateEnum.Connected);
-									outer.Success("Connected to " + mainLocation.GetInfo(), 1);
+									outer.Success("Connected to " + mainLocation.GetInfo(ClientLocationInfoFlag.Description), 1);
 									// The cache is created from the provider's reported source
 									// type, which may differ from the one requested.
 									_CreateCache(mainProvider.SourceType);
@@ -259,8 +245,8 @@ namespace ELTENOR.Client
 							}
 							else
 							{
-								_setOnlineState(loginNotSet ? ClientStateEnum.LoginRequired : ClientStateEnum.Unused);
-								mainUpdater?.Update(loginNotSet ? "Login not attempted" : "Unused data source", ProgressState.Idle, ProgressLogged.Show);
+								_setOnlineState(loginNotSet ? ClientStateEnum.LoginRequired : ClientStateEnum.None);
+								mainUpdater?.Update(loginNotSet ? "Login not attempted" : "Unused data source", ProgressState.None, ProgressLogged.Yes);
 								outer.Skip(3);
 							}
 
@@ -315,7 +301,7 @@ namespace ELTENOR.Client
 								}
 								// Offline is used when there is no online provider, and
 								// OfflineCache when the local copy backs a working online one.
-								ClientResult initialiseresult = await _providerInitialise(mainProvider, localUpdater, (MainProvider == null ? EntitySourceType.Offline : EntitySourceType.OfflineCache)).ConfigureAwait(false);
+								ClientResult initialiseresult = await _providerInitialise(mainProvider, localUpdater, (MainProvider == null ? EntitySourceType.Offline : EntitySourceType.Offline)).ConfigureAwait(false);
 								if (!initialiseresult.IsOk && initialiseresult.IsMessage)
 									localMessage = initialiseresult.Message;
 								if (localOffline != null)
@@ -341,7 +327,7 @@ namespace ELTENOR.Client
 								if (!initialiseresult.IsError)
 								{
 									_setLocalState(ClientStateEnum.Connected);
-									outer.Success("Connected to " + localLocation.GetInfo(), 1);
+									outer.Success("Connected to " + localLocation.GetInfo(ClientLocationInfoFlag.Description), 1);
 									if (localLocation.Type.IsOffline())
 									{
 										if (localLocation.IsRefillSync)
@@ -445,8 +431,8 @@ namespace ELTENOR.Client
 							}
 							else
 							{
-								_setLocalState(loginNotSet ? ClientStateEnum.LoginRequired : ClientStateEnum.Unused);
-								localUpdater?.Update(loginNotSet ? "Login not attempted" : "Unused data source", ProgressState.Idle, ProgressLogged.Log);
+								_setLocalState(loginNotSet ? ClientStateEnum.LoginRequired : ClientStateEnum.None);
+								localUpdater?.Update(loginNotSet ? "Login not attempted" : "Unused data source", ProgressState.None, ProgressLogged.Yes);
 								outer.Skip(3);
 							}
 
@@ -454,7 +440,7 @@ namespace ELTENOR.Client
 							context.CheckCancel("_outerConnect");
 
 							// Re-connect if Local failed and online wants Sync
-							if (attemptLocal && LocalProvider == null && MainProvider != null && MainProvider.SourceType == EntitySourceType.OnlineCacheable)
+							if (attemptLocal && LocalProvider == null && MainProvider != null && MainProvider.SourceType == EntitySourceType.Master)
 							{
 								// Clearing hasLocal makes the result report NoLocalOnline and
 								// disables switching modes.
@@ -462,7 +448,7 @@ namespace ELTENOR.Client
 								_ResetPermissions();
 								_ResetCache();
 								// Re-open
-								outer.Count("Re-connecting to " + mainLocation.Description, 2, ProgressState.Warning, ProgressLogged.Show);
+								outer.Count("Re-connecting to " + mainLocation.Description, 2, ProgressState.Warning, ProgressLogged.Yes);
 								IClientProvider mainProvider = MainProvider;
 								MainProvider = null;
 								_setOnlineState(ClientStateEnum.Disconnecting);
@@ -472,7 +458,7 @@ namespace ELTENOR.Client
 								mainOnline = mainProvider?.GetOnline();
 								// Storage must be initialised again for the reopened provider.
 								isMainOnlineStorageInitialised = false;
-								ClientResult reinitialiseresult = await _providerInitialise(mainProvider, mainUpdater, EntitySourceType.Online).ConfigureAwait(false);
+								ClientResult reinitialiseresult = await _providerInitialise(mainProvider, mainUpdater, EntitySourceType.Master).ConfigureAwait(false);
 								if (!reinitialiseresult.IsOk && reinitialiseresult.IsMessage)
 									onlineMessage = reinitialiseresult.Message;
 								string path = mainProvider?.Location?.ActualPath;  // Get path that was actually used for server - used to re-construct the location so the local path is relative to the server path
@@ -484,7 +470,7 @@ namespace ELTENOR.Client
 								if (!reinitialiseresult.IsError)
 								{
 									_setOnlineState(ClientStateEnum.Connected);
-									outer.Success("Re-connected to " + mainLocation.GetInfo(), 1);
+									outer.Success("Re-connected to " + mainLocation.GetInfo(ClientLocationInfoFlag.Description), 1);
 									_CreateCache(mainProvider.SourceType);
 									// Login
 									if (mainProvider.IsLoginRequired)
@@ -550,13 +536,13 @@ namespace ELTENOR.Client
 							{
 								// Local is unavailable
 								mainError = string.Format("Local location is unavailable for {0}", mainLocation);
-								outer.Update(mainError, ProgressState.Error, ProgressLogged.Hide);
+								outer.Update(mainError, ProgressState.Error, ProgressLogged.No);
 							}
 							else if (!attemptOnline && !hasLocal && !loginNotSet)  // Not login-related, tell user to see config
 							{
 								// No location
 								mainError = "No location specified";
-								outer.Update(mainError, ProgressState.Error, ProgressLogged.Hide);
+								outer.Update(mainError, ProgressState.Error, ProgressLogged.No);
 							}
 							else
 								mainError = (!string.IsNullOrWhiteSpace(mainError) ? mainError : (!string.IsNullOrWhiteSpace(localError) ? localError : null));
@@ -581,22 +567,22 @@ namespace ELTENOR.Client
 							_setIsShowAthleteHeight(mainLocation.IsLocal || isAthleteNameSplit == true);
 							// Precedence is licence failure, then login failure or missing login,
 							// then connected or not.
-							_setServiceState(licenceFailed ? ClientStateEnum.LicenceRequired : (loginFailed || loginNotSet ? ClientStateEnum.LoginRequired : (isConnected ? ClientStateEnum.Working : ClientStateEnum.NotConnected)));
+							_setServiceState(licenceFailed ? ClientStateEnum.LicenceRequired : (loginFailed || loginNotSet ? ClientStateEnum.LoginRequired : (isConnected ? ClientStateEnum.Working : ClientStateEnum.Disconnected)));
 							_updateCacheInfo();
-							_setIsUploadPending(null, null);
+							_setIsUploadPending(null, null, false);
 							_setLastError(mainError);
 
 							// Result
 							if (licenceFailed)
 								return new ClientResult<ConnectResultType>((string.IsNullOrWhiteSpace(mainError) ? "Activation code required" : mainError) + " - Please contact LorreTra to obtain an activation code", ConnectResultType.Activation);
 							else if (loginNotSet)
-								return new ClientResult<ConnectResultType>(ClientResultType.Message, string.IsNullOrWhiteSpace(mainError) ? "Login required" : mainError, ConnectResultType.LoginRequired);
+								return new ClientResult<ConnectResultType>(ClientResultType.Warning, string.IsNullOrWhiteSpace(mainError) ? "Login required" : mainError, ConnectResultType.LoginRequired);
 							else if (loginFailed)
 								return new ClientResult<ConnectResultType>(string.IsNullOrWhiteSpace(mainError) ? "Login required" : mainError, ConnectResultType.LoginFailed);
 							else if (isConnected && wasAutoOffline && wantOnline)
-								return new ClientResult<ConnectResultType>(ClientResultType.Message, mainError, ConnectResultType.AutoOffline);
+								return new ClientResult<ConnectResultType>(ClientResultType.Warning, mainError, ConnectResultType.AutoOffline);
 							else if (isConnected && (!wasAutoOffline) && attemptLocal && !hasLocal)
-								return new ClientResult<ConnectResultType>(ClientResultType.Message, mainError, ConnectResultType.NoLocalOnline);
+								return new ClientResult<ConnectResultType>(ClientResultType.Warning, mainError, ConnectResultType.NoLocalOnline);
 							else if (isConnected)
 								return new ClientResult<ConnectResultType>(ConnectResultType.Connected);
 							else

@@ -49,7 +49,7 @@ namespace ELTENOR.Client
         entity.FullName,
         entity.Owner,
         entity.Info,
-        (entity as ILoadableEntity)?.DataState ?? DataState.Complete,
+        (entity as ILoadableEntity)?.DataState ?? DataState.Loaded,
         (entity as IEmbeddedParentEntity)?.EmbeddedCount ?? 0,
         entity.IsGenerated);
       placeholder.SetAccess(entity.Access, true);

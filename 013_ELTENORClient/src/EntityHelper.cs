@@ -34,7 +34,7 @@ namespace ELTENOR.Client
                     // A recording with no athlete fails; the athlete link is required here.
                     return topRecord?.Athlete != null && test(topRecord.Athlete);
 
-                case EntityType.Jump:
+                case EntityType.Test:
                     Jump topJump = value as Jump;
                     // Both the athlete and the recording link must exist and pass; either missing
                     // fails the whole jump.
@@ -50,7 +50,7 @@ namespace ELTENOR.Client
                     // and only a present one must satisfy the test.
                     return topAthlete?.Photo == null || test(topAthlete.Photo);
 
-                case EntityType.Attribute:
+                case EntityType.AttributeValue:
                     AttributeValue topAttributev = value as AttributeValue;
                     return topAttributev?.Type != null && test(topAttributev.Type);
 
@@ -96,7 +96,7 @@ namespace ELTENOR.Client
                     }
                     return result;
 
-                case EntityType.Jump:
+                case EntityType.Test:
                     Jump topJump = value as Jump;
                     if (topJump != null)
                     {
@@ -121,7 +121,7 @@ namespace ELTENOR.Client
                     topAthlete.Photo?.AddInto(result);
                     return result;
 
-                case EntityType.Attribute:
+                case EntityType.AttributeValue:
                     AttributeValue topAttributev = value as AttributeValue;
                     if (!(value is AttributeValue))
                         break;
@@ -217,7 +217,7 @@ namespace ELTENOR.Client
 
                     break;
 
-                case EntityType.Jump:
+                case EntityType.Test:
                     Jump topJumpX = x as Jump;
                     Jump topJumpY = y as Jump;
                     if (topJumpX == null || topJumpY == null)
@@ -290,7 +290,7 @@ namespace ELTENOR.Client
                         return lenX < lenY ? -1 : 1;
                     }
 
-                case EntityType.Attribute:
+                case EntityType.AttributeValue:
                     AttributeValue topAttributevX = x as AttributeValue;
                     AttributeValue topAttributevY = y as AttributeValue;
                     if (topAttributevX == null || topAttributevY == null)
@@ -387,7 +387,7 @@ namespace ELTENOR.Client
 
                     break;
 
-                case EntityType.Jump:
+                case EntityType.Test:
                     Jump topJumpX = x as Jump;
                     Jump topJumpY = y as Jump;
                     if (topJumpX == null || topJumpY == null)
@@ -406,8 +406,8 @@ namespace ELTENOR.Client
                     if (nameJ.NENoCase(nameJY))
                         return false;
 
-                    var recDataX = topJumpX.Recording?.GetRecord(EntityPart.Data);
-                    var recDataY = topJumpY.Recording?.GetRecord(EntityPart.Data);
+                    var recDataX = topJumpX.Recording?.GetRecord(EntityPart.Data, RegisterType.No);
+                    var recDataY = topJumpY.Recording?.GetRecord(EntityPart.Data, RegisterType.No);
 
                     // A jump without recording data can never be matched as a duplicate, because
                     // its parent recording must also agree.
@@ -563,7 +563,7 @@ namespace ELTENOR.Client
 
                     break;
 
-                case EntityType.Attribute:
+                case EntityType.AttributeValue:
                     AttributeValue topAttributevX = x as AttributeValue;
                     AttributeValue topAttributevY = y as AttributeValue;
                     if (topAttributevX == null || topAttributevY == null)
@@ -574,8 +574,8 @@ namespace ELTENOR.Client
 
                     // An attribute matches only if both resolve their type record and that type
                     // agrees on scope and name.
-                    var tyX = topAttributevX.Type?.GetRecord(EntityPart.Type);
-                    var tyY = topAttributevY.Type?.GetRecord(EntityPart.Type);
+                    var tyX = topAttributevX.Type?.GetRecord(EntityPart.Members, RegisterType.No);
+                    var tyY = topAttributevY.Type?.GetRecord(EntityPart.Members, RegisterType.No);
 
                     if (tyX == null || tyY == null)
                         return false;

@@ -9,9 +9,9 @@ namespace ELTENOR.Client
     {
         /// <summary>
         /// Flag indicating whether the instance is
-        /// <see cref="EntitySourceType.SyncMain" />
+        /// <see cref="EntitySourceType.Master" />
         /// or
-        /// <see cref="EntitySourceType.SyncIncremental" />
+        /// <see cref="EntitySourceType.Master" />
         /// .
         /// </summary>
         /// <param name="type">
@@ -22,15 +22,15 @@ namespace ELTENOR.Client
         /// </returns>
         public static bool IsSync(this EntitySourceType type)
         {
-            // True only for the two sync values; every other source type gives false.
-            return type == EntitySourceType.SyncIncremental || type == EntitySourceType.SyncMain;
+            // True only for the master source; every other source type gives false.
+            return type == EntitySourceType.Master;
         }
 
         /// <summary>
         /// Flag indicating whether the instance is
-        /// <see cref="EntitySourceType.SingleMain" />
+        /// <see cref="EntitySourceType.Master" />
         /// or
-        /// <see cref="EntitySourceType.SingleIncremental" />
+        /// <see cref="EntitySourceType.Master" />
         /// .
         /// </summary>
         /// <param name="type">
@@ -41,15 +41,15 @@ namespace ELTENOR.Client
         /// </returns>
         public static bool IsSingle(this EntitySourceType type)
         {
-            // True only for the two single values; every other source type gives false.
-            return type == EntitySourceType.SingleIncremental || type == EntitySourceType.SingleMain;
+            // True only for the master source; every other source type gives false.
+            return type == EntitySourceType.Master;
         }
 
         /// <summary>
         /// Flag indicating whether the instance is
-        /// <see cref="EntitySourceType.SyncMain" />
+        /// <see cref="EntitySourceType.Master" />
         /// or
-        /// <see cref="EntitySourceType.SingleMain" />
+        /// <see cref="EntitySourceType.Master" />
         /// .
         /// </summary>
         /// <param name="type">
@@ -60,18 +60,18 @@ namespace ELTENOR.Client
         /// </returns>
         public static bool IsMain(this EntitySourceType type)
         {
-            return type == EntitySourceType.SyncMain || type == EntitySourceType.SingleMain;
+            return type == EntitySourceType.Master;
         }
 
         /// <summary>
         /// Flag indicating whether the instance is
-        /// <see cref="EntitySourceType.SyncMain" />
+        /// <see cref="EntitySourceType.Master" />
         /// or
-        /// <see cref="EntitySourceType.SyncIncremental" />
+        /// <see cref="EntitySourceType.Master" />
         /// or
-        /// <see cref="EntitySourceType.SingleMain" />
+        /// <see cref="EntitySourceType.Master" />
         /// or
-        /// <see cref="EntitySourceType.SingleIncremental" />
+        /// <see cref="EntitySourceType.Master" />
         /// .
         /// </summary>
         /// <param name="type">
@@ -82,12 +82,9 @@ namespace ELTENOR.Client
         /// </returns>
         public static bool IsIncremental(this EntitySourceType type)
         {
-            // Despite the name, this is true for all four sync and single values, main or
-            // incremental; it is false only for other source types.
-            return type == EntitySourceType.SingleIncremental ||
-                   type == EntitySourceType.SyncIncremental ||
-                   type == EntitySourceType.SyncMain ||
-                   type == EntitySourceType.SingleMain;
+            // Despite the name, this is true for the master source, main or incremental; it is
+            // false only for other source types.
+            return type == EntitySourceType.Master;
         }
     }
 }

@@ -13,17 +13,17 @@ namespace ELTENOR.Client
         /// <summary>
         /// register defaults to Lookup, applied when the athlete is found.
         /// </summary>
-        Task<Athlete> GetByIdAsync(Guid id, RegisterType register = RegisterType.Lookup);
+        Task<Athlete> GetByIdAsync(Guid id, RegisterType register = RegisterType.Basic);
 
         Task<string> GetNameByIdAsync(Guid id);
 
         /// <summary>
         /// Looks up by source id, which is separate from the athlete's own id.
         /// </summary>
-        Task<Athlete> GetBySourceIdAsync(Guid sourceId, RegisterType register = RegisterType.Lookup);
+        Task<Athlete> GetBySourceIdAsync(Guid sourceId, RegisterType register = RegisterType.Basic);
 
-        Task<Athlete> GetByNameAsync(string name, RegisterType register = RegisterType.Lookup);
+        Task<Athlete> GetByNameAsync(string name, RegisterType register = RegisterType.Basic);
 
-        Task<IList<Athlete>> GetCollectionAsync(RegisterType register = RegisterType.Lookup);
+        Task<IList<Athlete>> GetCollectionAsync(RegisterType register = RegisterType.Basic);
     }
 }

@@ -10,9 +10,9 @@ namespace ELTENOR.Client
     /// </summary>
     public interface IClientAccessAthleteMedia : IClientAccessEntity<AthleteMedia, AthleteMedia>
     {
-        Task<AthleteMedia> LoadByIdAsync(Guid id, RegisterType register = RegisterType.Lookup, bool immediate = false);
+        Task<AthleteMedia> LoadByIdAsync(Guid id, RegisterType register = RegisterType.Basic, bool immediate = false);
 
-        Task<IList<AthleteMedia>> GetCollectionAsync(RegisterType register = RegisterType.Lookup);
+        Task<IList<AthleteMedia>> GetCollectionAsync(RegisterType register = RegisterType.Basic);
     }
 
 }

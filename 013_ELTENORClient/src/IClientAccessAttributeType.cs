@@ -12,14 +12,14 @@ namespace ELTENOR.Client
     /// </summary>
     public interface IClientAccessAttributeType : IClientAccessEntity<AttributeType, AttributeTypeExtra>
     {
-        Task<AttributeType> GetByIdAsync(Guid id, RegisterType register = RegisterType.Lookup);
+        Task<AttributeType> GetByIdAsync(Guid id, RegisterType register = RegisterType.Basic);
 
         /// <summary>
         /// Names are matched within a scope, so the same name may occur in different scopes.
         /// </summary>
-        Task<AttributeType> GetByNameAsync(AttributeScope scope, string name, RegisterType register = RegisterType.Lookup);
+        Task<AttributeType> GetByNameAsync(AttributeScope scope, string name, RegisterType register = RegisterType.Basic);
 
-        Task<IList<AttributeType>> GetCollectionAsync(AttributeScope scope, RegisterType register = RegisterType.Lookup);
+        Task<IList<AttributeType>> GetCollectionAsync(AttributeScope scope, RegisterType register = RegisterType.Basic);
 
         /// <summary>
         /// isFilterUnused defaults to false, so by default unused types are included.

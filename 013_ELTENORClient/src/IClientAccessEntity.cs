@@ -17,9 +17,9 @@ namespace ELTENOR.Client
         /// <summary>
         /// part defaults to Full; progress may be null when no progress display is wanted.
         /// </summary>
-        Task<ClientResult<T>> CreateAsync(T entity, EntityPart part = EntityPart.Full, IProgressBarUpdate progress = null);
+        Task<ClientResult<T>> CreateAsync(T entity, EntityPart part = EntityParts.All, IProgressBarUpdate progress = null);
 
-        Task<ClientResult<T>> ModifyAsync(T entity, EntityPart part = EntityPart.Full, IProgressBarUpdate progress = null);
+        Task<ClientResult<T>> ModifyAsync(T entity, EntityPart part = EntityParts.All, IProgressBarUpdate progress = null);
 
         /// <summary>
         /// Result carries the deleted entity's id and a boolean outcome.

@@ -12,7 +12,7 @@ namespace ELTENOR.Client
     {
         ObservableCollectionEx<IEntity> GetObservableCollection();
 
-        Task<IList<IEntity>> GetCollectionAsync(RegisterType register = RegisterType.Lookup);
+        Task<IList<IEntity>> GetCollectionAsync(RegisterType register = RegisterType.Basic);
         
     }
 

@@ -15,17 +15,17 @@ namespace ELTENOR.Client
         /// <summary>
         /// from defaults to Database, choosing the source the test is read from.
         /// </summary>
-        Task<Jump> GetByIdAsync(Guid id, RegisterType register = RegisterType.Lookup, EntityFromType from = EntityFromType.Database);
+        Task<Jump> GetByIdAsync(Guid id, RegisterType register = RegisterType.Basic, EntityFromType from = EntityFromType.Source);
 
-        Task<Jump> LoadByIdAsync(Guid id, RegisterType register = RegisterType.LoadLookup, bool immediate = false);
+        Task<Jump> LoadByIdAsync(Guid id, RegisterType register = RegisterType.Basic, bool immediate = false);
 
-        Task<IList<Jump>> GetCollectionAsync(RegisterType register = RegisterType.Lookup);
+        Task<IList<Jump>> GetCollectionAsync(RegisterType register = RegisterType.Basic);
 
-        Task<IList<Jump>> GetCollectionByIdsAsync(IEnumerable<Guid> jumpIds, RegisterType register = RegisterType.Lookup);
+        Task<IList<Jump>> GetCollectionByIdsAsync(IEnumerable<Guid> jumpIds, RegisterType register = RegisterType.Basic);
          
-        Task<IList<Jump>> LoadCollectionByIdsAsync(IEnumerable<Guid> jumpIds, RegisterType register = RegisterType.LoadLookup, bool immediate = false);
+        Task<IList<Jump>> LoadCollectionByIdsAsync(IEnumerable<Guid> jumpIds, RegisterType register = RegisterType.Basic, bool immediate = false);
         
-        Task<Jump> GetLastByAthleteIdAsync(Guid athleteId, RegisterType register = RegisterType.Lookup);
+        Task<Jump> GetLastByAthleteIdAsync(Guid athleteId, RegisterType register = RegisterType.Basic);
 
         Task<int> GetCountByAthleteIdAsync(Guid athleteId);
 

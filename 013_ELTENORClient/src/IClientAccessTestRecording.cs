@@ -12,13 +12,13 @@ namespace ELTENOR.Client
     /// </summary>
     public interface IClientAccessTestRecording : IClientAccessEntity<JumpRecording, JumpRecording>
     {
-        Task<JumpRecording> GetByIdAsync(Guid jumpId, RegisterType register = RegisterType.Lookup);
+        Task<JumpRecording> GetByIdAsync(Guid jumpId, RegisterType register = RegisterType.Basic);
 
-        Task<JumpRecording> LoadByIdAsync(Guid jumpId, RegisterType register = RegisterType.LoadLookup, bool immediate = false);
+        Task<JumpRecording> LoadByIdAsync(Guid jumpId, RegisterType register = RegisterType.Basic, bool immediate = false);
 
-        Task<IList<JumpRecording>> GetCollectionByIdsAsync(IEnumerable<Guid> jumpIds, RegisterType register = RegisterType.Lookup);
+        Task<IList<JumpRecording>> GetCollectionByIdsAsync(IEnumerable<Guid> jumpIds, RegisterType register = RegisterType.Basic);
 
-        Task<IList<JumpRecording>> LoadCollectionByIdsAsync(IEnumerable<Guid> jumpIds, RegisterType register = RegisterType.LoadLookup, bool immediate = false);
+        Task<IList<JumpRecording>> LoadCollectionByIdsAsync(IEnumerable<Guid> jumpIds, RegisterType register = RegisterType.Basic, bool immediate = false);
 
         /// <summary>
         /// Returns the collection at once together with the task that fills it, so callers can bind

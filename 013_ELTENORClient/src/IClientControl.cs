@@ -68,9 +68,9 @@ namespace ELTENOR.Client
         /// </summary>
         IDisposable BulkOperation(Boolean updateAfter);
 
-        Task<ClientResult<IEntity>> CreateEntity(IEntity entity, EntityPart part = EntityPart.Full, IProgressBarUpdate progress = null);
+        Task<ClientResult<IEntity>> CreateEntity(IEntity entity, EntityPart part = EntityParts.All, IProgressBarUpdate progress = null);
 
-        Task<ClientResult<IEntity>> ModifyEntity(IEntity entity, EntityPart part = EntityPart.Full, IProgressBarUpdate progress = null);
+        Task<ClientResult<IEntity>> ModifyEntity(IEntity entity, EntityPart part = EntityParts.All, IProgressBarUpdate progress = null);
 
         Task<ClientResult<Tuple<EntityId, Boolean>>> DeleteEntity(IEntity entity, IProgressBarUpdate progress = null);
 

@@ -3,7 +3,6 @@ using LorreTra.ClientModel;
 using ELTENOR.Model;
 using System.Collections.Generic;
 using System.Linq;
-using LorreTra.ClientModel.EngineModel;
 using ELTENOR.Library;
 
 namespace ELTENOR.Client

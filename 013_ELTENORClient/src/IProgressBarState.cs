@@ -12,7 +12,7 @@ namespace ELTENOR.Client
         /// Gets the progress bar state.
         /// </summary>
         /// <remarks>
-        /// <see cref="ProgressState.Ignore"/> should be ignored as it's
+        /// <see cref="ProgressState.Skip"/> should be ignored as it's
         /// the internal non-displayed state that is not officially active or available
         /// for use.
         /// </remarks>

@@ -21,7 +21,7 @@ namespace ELTENOR.Client
         void Update(ProgressState state, int count, int value, string info);
 
         /// <summary>
-        /// Clear the progress as though the state was <see cref="ProgressState.Idle"/>.
+        /// Clear the progress as though the state was <see cref="ProgressState.None"/>.
         /// </summary>
         /// <remarks>
         /// The <see cref="ProgressState.Exit"/> should be ignored and it can't

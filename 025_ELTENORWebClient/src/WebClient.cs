@@ -25,7 +25,7 @@ namespace ELTENOR.WebClient
         private WebClientOnline _online;
         private WebClientConnectionApiService ConnectionApiService { get; set; }
         private WebClientLorreTraApiService ApiService { get; set; }
-        private ISettings Settings { get; set; } = new FileSettings("C:\\Users\\SampleUser\\Temp");
+        private ISettings Settings { get; set; } = new ClientSharedSettings();
 
         private IApiAuthenticationContext ApiAuthenticationContext { get; set; }
         private IApiConfigService ApiConfigService { get; set; }
@@ -49,7 +49,7 @@ namespace ELTENOR.WebClient
 
             ApiConfigService = new ApiConfigService(settings);
 
-            ApiClientFactory apiClientFactory = new ApiClientFactory(Utils.AppInfo.Info);
+            ApiClientFactory apiClientFactory = new ApiClientFactory(Library.Utils.AppInfo.Info);
 
             ApiAuthenticationContext = new ApiAuthenticationContext();
 
@@ -66,7 +66,7 @@ namespace ELTENOR.WebClient
             Location = webClientLocation.ClientLocation;
 
             // ignore certificates for Server "LOCALHOST"
-            ApiClientFactory.IgnoreCertificateValidationFailures = Location?.Type == ClientLocationType.Server;
+            ApiClientFactory.IgnoreCertificateValidationFailures = Location?.Type == ClientLocationType.CustomerWebService;
 
             // configure...
             IApiState apiState = new ApiState(apiAuthentication, ApiAuthenticationContext, identityFactory, webClientLocation, config, trace);     
@@ -142,7 +142,7 @@ namespace ELTENOR.WebClient
         }
 
         public Task<ClientResult<bool?>> IsAthleteNameSplit(IProgressUpdater updater) => Task.FromResult(new ClientResult<bool?>(true));
-        public EntitySourceType SourceType => ApiService?.SourceType ?? EntitySourceType.Unknown;
+        public EntitySourceType SourceType => ApiService?.SourceType ?? EntitySourceType.None;
 
         private bool IsReadOnly => ApiService?.IsReadOnly ?? false;
 
@@ -150,10 +150,10 @@ namespace ELTENOR.WebClient
         public bool IsLoginRequired => true;
         public async Task<ClientResult> IsAvailable(IProgressUpdater updater) => ConnectionApiService == null ? new ClientResult("API not available") : await ConnectionApiService.IsAvailable(updater, Cancel).ConfigureAwait(false);
                 
-        public async Task<ClientResult<(Guid uid, Token refresh)>> Login(IProgressUpdater updater)
+        public async Task<ClientResult<(Guid userId, Token token)>> Login(IProgressUpdater updater)
         {
             if (ConnectionApiService == null)
-                return new ClientResult<(Guid uid, Token refresh)>("API not available");
+                return new ClientResult<(Guid userId, Token token)>("API not available");
             var result = await ConnectionApiService.Login(updater, Cancel).ConfigureAwait(false);
             return result.Derived((ApiAuthenticationContext.UserId, Token.FromString("LoginRefresh", ApiAuthenticationContext?.RefreshToken)));
         }
@@ -184,7 +184,7 @@ namespace ELTENOR.WebClient
         public override string ToString()
         {
             string source = (Location?.ToString() ?? "WebClient");
-            return (SourceType==EntitySourceType.Unknown?"":$"{EnumUtils.ToValueString(SourceType, "")} - ") + source + (IsReadOnly ? " - ReadOnly" : "");
+            return (SourceType==EntitySourceType.None?"":$"{EnumUtils.ToValueString(SourceType, "")} - ") + source + (IsReadOnly ? " - ReadOnly" : "");
         }
 
         private void Unlink()

@@ -13,6 +13,7 @@ using LorreTra.ApiServices.Interfaces;
 using LorreTra.ApiServices.Requests;
 using LorreTra.ApiServices.Services;
 using LorreTra.ApiServices.Strategy;
+using LorreTra.ApiServices.Entities;
 using LorreTra.ClientModel;
 using Dto = LorreTra.ApiServices.Dto;
 
@@ -96,7 +97,7 @@ namespace ELTENOR.WebClient
                     {
                         // The total is count + 1 so that the closing "Performed N actions" value
                         // after the loop has a slot of its own; each action reports one step.
-                        updater?.Count($"Performing {count} action{(count == 1 ? "" : "s")}", count + 1, null, ProgressLogged.DataOnly);
+                        updater?.Count($"Performing {count} action{(count == 1 ? "" : "s")}", count + 1, null, ProgressLogged.No);
                     }
                 }
 
@@ -106,7 +107,7 @@ namespace ELTENOR.WebClient
                 }
 
                 var delegates = input.Delegates;
-                var processType = delegates?.Process ?? ClientProcessType.Default;
+                var processType = delegates?.Process ?? ClientProcessType.None;
                 var preAction = delegates?.PreAction;
                 var handled = delegates?.Handled;
                 var failed = delegates?.Failed;
@@ -125,7 +126,7 @@ namespace ELTENOR.WebClient
 
                     // Per-action progress detail is used when it is asked for, or when the setting
                     // is Auto and the batch holds more than one action.
-                    ClientTransferActionProgress actionProgress = (input.ShowProgress == ClientTransferShowProgress.Detail || (input.ShowProgress == ClientTransferShowProgress.Auto && count > 1)) ? new ClientTransferActionProgress(input, true) : null;
+                    ClientTransferActionProgress actionProgress = (input.ShowProgress == ClientTransferShowProgress.Yes || (input.ShowProgress == ClientTransferShowProgress.Auto && count > 1)) ? new ClientTransferActionProgress(input, true) : null;
 
                     Dictionary<EntityId, Tag> tagSyncs = new Dictionary<EntityId, Tag>();
 
@@ -275,7 +276,7 @@ namespace ELTENOR.WebClient
 
                         if (extracts != null && extracts.IsError)
                         {
-                            updater?.Update(extracts.Message, ProgressState.Error, ProgressLogged.Normal);
+                            updater?.Update(extracts.Message, ProgressState.Error, ProgressLogged.Default);
                         }
 
                         // Unless dropped results are ignored, a dropped action or local result
@@ -307,11 +308,11 @@ namespace ELTENOR.WebClient
 
                 if (count != 1 && !isProgressExternal)
                 {
-                    updater?.Value($"Performed {count} actions", 1, ProgressState.Custom, ProgressLogged.DataOnly);
+                    updater?.Value($"Performed {count} actions", 1, ProgressState.Custom, ProgressLogged.No);
                 }
                 updater?.Sync();
 
-                output.Result = new ClientResult(ClientResultType.Success, $"Performed {count} action{(count == 1 ? "" : "s")}");
+                output.Result = new ClientResult(ClientResultType.Ok, $"Performed {count} action{(count == 1 ? "" : "s")}");
 
                 return output;
             }
@@ -339,7 +340,7 @@ namespace ELTENOR.WebClient
         /// <returns>Task with query result (never null).</returns>
         public async Task<ClientQueryResult> Query(IProgressUpdater updater, ClientQueryInput input, IApiRequestContext requestContext)
         {
-            string actionInfo = input?.GetInfo() ?? "query";
+            string actionInfo = input?.GetInfo(ClientQueryInfoFlag.InputInfo) ?? "query";
 
             ClientQueryResult outputResult = new ClientQueryResult(SourceType, input);
 
@@ -350,7 +351,7 @@ namespace ELTENOR.WebClient
                     throw new ApiTraceException("Invalid query");
                 }
 
-                if (input.Query != ClientQueryType.List && input.Query != ClientQueryType.Identified)
+                if (input.Query != ClientQueryType.EntityType && input.Query != ClientQueryType.EntityId)
                 {
                     throw new ApiTraceException($"{input.Query.ToValueString()} not supported");
                 }
@@ -359,19 +360,19 @@ namespace ELTENOR.WebClient
                 {
                     if (updater.IsAlive)
                     {
-                        updater.Update($"Performing {actionInfo}", null, ProgressLogged.DataOnly);
+                        updater.Update($"Performing {actionInfo}", null, ProgressLogged.No);
                     }
                     else
                     {
-                        updater.Count($"Performing {actionInfo}", 1, null, ProgressLogged.DataOnly);
+                        updater.Count($"Performing {actionInfo}", 1, null, ProgressLogged.No);
                     }
                 }
 
-                if (input.Query == ClientQueryType.Identified)
+                if (input.Query == ClientQueryType.EntityId)
                 {
-                    // Note the inversion: EmbeedActions is set when embedded actions are not asked
+                    // Note the inversion: Embedded is set when embedded actions are not asked
                     // for.
-                    var convFlags = (input.IsEmbeddedActions ? ConvEntityFlags.None : ConvEntityFlags.EmbeedActions) | (input.IsLoadData ? ConvEntityFlags.LoadData : ConvEntityFlags.None);
+                    var convFlags = (input.IsEmbeddedActions ? ConvEntityFlags.None : ConvEntityFlags.Embedded) | (input.IsLoadData ? ConvEntityFlags.Data : ConvEntityFlags.None);
 
                     // A missing entity ID falls back to Guid.Empty and is still sent to the
                     // server.
@@ -446,9 +447,9 @@ namespace ELTENOR.WebClient
                             throw new ApiTraceException($"{input.Entity.ToValueString()} ID query not supported");
                     }
                 }
-                else if (input.Query == ClientQueryType.List)
+                else if (input.Query == ClientQueryType.EntityType)
                 {
-                    var convFlags = (input.IsEmbeddedActions ? ConvEntityFlags.None : ConvEntityFlags.EmbeedActions);
+                    var convFlags = (input.IsEmbeddedActions ? ConvEntityFlags.None : ConvEntityFlags.Embedded);
 
                     switch (input.Entity)
                     {
@@ -474,7 +475,7 @@ namespace ELTENOR.WebClient
 
                 // The progress state follows the result, so an error from a data fetch shows here
                 // even though the query returned.
-                updater?.Value($"Performed {outputResult.GetInfo()}", 1, outputResult.Result.Result.ToProgressState(), ProgressLogged.Normal);
+                updater?.Value($"Performed {outputResult.GetInfo(ClientQueryInfoFlag.ResultInfo)}", 1, outputResult.Result.Result.ToProgressState(), ProgressLogged.Default);
 
                 return outputResult;
             }
@@ -556,7 +557,7 @@ namespace ELTENOR.WebClient
                         throw new ApiTraceException($"{action.Entity.ToValueString()} unsupported");
                 }
 
-                return new ClientResult<List<ClientActionResult>>(extractResults, ClientResultType.Success);
+                return new ClientResult<List<ClientActionResult>>(extractResults, ClientResultType.Ok);
             }
             catch (Exception exception)
             {
@@ -589,14 +590,14 @@ namespace ELTENOR.WebClient
 
                 return new ClientActionResult(
                     trial.EntityId,
-                    UpdateType.New,
+                    UpdateType.Created,
                     trial,
                     action.Tag,
                     action.ModifiedDate,
                     action.CreatedDate,
                     null,
                     action.Sync,
-                    EntityPart.All,
+                    EntityParts.All,
                     false,
                     null,
                     action.Context
@@ -619,7 +620,7 @@ namespace ELTENOR.WebClient
             var e = conv(dto, flags);
             var extracts = extract?.Invoke(dto, flags, e);
             // The legacy ID is built with the converted entity's type.
-            var output = new ClientActionResult(e.EntityId, UpdateType.Server, e, Tag.FromString(dto?.ETag), dto?.LastModified, dto?.Created, EntityId.FromValue(e.Entity, dto?.LegacyId));
+            var output = new ClientActionResult(e.EntityId, UpdateType.Sync, e, Tag.FromString(dto?.ETag), dto?.LastModified, dto?.Created, EntityId.FromValue(e.Entity, dto?.LegacyId), null, EntityPart.Members, true);
             if (extracts != null)
             {
                 output.EnsureEmbeddedActions().AddRange(extracts);

@@ -109,7 +109,8 @@ namespace LorreTra.ApiServices.Services
          {
             ClientLocationType.StagingWebService => _stagingSetupTask,
             ClientLocationType.DevelopmentWebService     => _devSetupTask,
-            _                          => _productionSetupTask
+            ClientLocationType.WebService => _productionSetupTask,
+            _                          => null
          };
 
          // A finished or missing task means the earlier attempt is over (or was skipped), so a new

@@ -1627,7 +1627,7 @@ namespace LorreTra.ApiServices.Services
             // Only new-record and update-record actions are supported. Removals return above, and
             // any other update type throws.
             var create = (action.Update == UpdateType.Created);
-            if (!create && (action.Update != UpdateType.Updated))
+            if (!create && (action.Update != UpdateType.Updated) && (action.Update != UpdateType.Modified))
                 throw new ApiTraceException($"{action.Update.ToValueString("Input")} action is not supported");
 
             // SPECIAL: We are using either NOTHING as the input or minimal sync info (with LEGACY ID mapping) as an update so get full updates from database
