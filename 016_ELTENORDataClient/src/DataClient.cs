@@ -112,7 +112,7 @@ namespace ELTENOR.DataClient
             return TaskUtils.FromFunc(() =>
             {
                 using (_locker.Lock())
-                    return new ClientResult<IList<Activation>>(DB.GetActivations(), ClientResultType.Success);
+                    return new ClientResult<IList<Activation>>(DB.GetActivations(), ClientResultType.Ok);
             });
         }
 
@@ -147,7 +147,7 @@ namespace ELTENOR.DataClient
         public override string ToString()
         {
             string locString = Location?.ToString() ?? "DatabaseClient";
-            return $"{(SourceType == EntitySourceType.Unknown ? "" : SourceType.ToValueString("") + " - ")}" +
+            return $"{(SourceType == EntitySourceType.None ? "" : SourceType.ToValueString("") + " - ")}" +
                    $"{locString}{(IsReadOnly ? " - ReadOnly" : "")}";
         }
 
@@ -161,10 +161,10 @@ namespace ELTENOR.DataClient
             return TaskUtils.FromFunc(() => { return _IsAthleteNameSplit(updater); });
         }
 
-        public bool IsLoginRequired => Location.Type == ClientLocationType.Server || Location.Type == ClientLocationType.OfflineLogin;
+        public bool IsLoginRequired => Location.Type == ClientLocationType.DatabaseService || Location.Type == ClientLocationType.OfflineLogin;
         public bool IsMultiTeam => false;
 
-        public Task<ClientResult<(Guid teamId, Token security)>> Login(IProgressUpdater updater)
+        public Task<ClientResult<(Guid userId, Token token)>> Login(IProgressUpdater updater)
         {
             return TaskUtils.FromFunc(() => { return _Login(updater); });
         }
@@ -288,24 +288,24 @@ namespace ELTENOR.DataClient
 
                 switch (location.Type)
                 {
-                    case ClientLocationType.LocalLorreTra1:
+                    case ClientLocationType.MelvoZoDatabase:
                         _settings.SetLocalDatabase(Database.MELVOZO_DATABASE_FILENAME);
                         // Every concrete location type only sets the database path and then
-                        // continues into the shared Offline and Hosted block, which does the
+                        // continues into the shared None and Dummy block, which does the
                         // connection work.
-                        goto case ClientLocationType.Offline;
-                    case ClientLocationType.LocalPreclient:
+                        goto case ClientLocationType.None;
+                    case ClientLocationType.PreClientDatabase:
                         _settings.SetLocalDatabase(Database.PRECLIENT_DATABASE_FILENAME);
-                        goto case ClientLocationType.Offline;
-                    case ClientLocationType.OfflineCreate:
-                    case ClientLocationType.LocalLorreTra2:
+                        goto case ClientLocationType.None;
+                    case ClientLocationType.UserDatabaseFile:
+                    case ClientLocationType.LoadDatabaseFile:
                         _settings.SetLocalDatabase(location.FilePath);
-                        goto case ClientLocationType.Offline;
-                    case ClientLocationType.Server:
+                        goto case ClientLocationType.None;
+                    case ClientLocationType.DatabaseService:
                         _settings.SetServerDatabase(location.Server, location.DatabaseName, location.User, location.Pwd.EncryptPassword());
-                        goto case ClientLocationType.Offline;
+                        goto case ClientLocationType.None;
                     case ClientLocationType.OfflineLogin:
-                    case ClientLocationType.OfflineUpdate:
+                    case ClientLocationType.Offline:
                         // Offline login and update depend on GetOffline having created the offline
                         // helper first. Without it, initialisation fails.
                         if (_offline == null)
@@ -314,9 +314,9 @@ namespace ELTENOR.DataClient
                         if (string.IsNullOrWhiteSpace(location.FilePath))
                             throw new DataClientException("Unspecified offline file path");
                         _settings.SetLocalDatabase(location.FilePath);
-                        goto case ClientLocationType.Offline;
-                    case ClientLocationType.Offline:
-                    case ClientLocationType.Hosted:
+                        goto case ClientLocationType.None;
+                    case ClientLocationType.None:
+                    case ClientLocationType.Dummy:
                     {
                         string file = _settings.DatabaseName;
                         isInfo = file.IsEmptyOrWhiteSpace() ? "" : $" - {file}";
@@ -382,7 +382,7 @@ namespace ELTENOR.DataClient
                         // When a v1 location has no file but a preclient file sits in the same
                         // folder, read-only mode opens the preclient file directly. Otherwise it
                         // is copied into place as the v1 file.
-                        if (location.Type == ClientLocationType.LocalLorreTra1 &&
+                        if (location.Type == ClientLocationType.MelvoZoDatabase &&
                             !file.IsEmptyOrWhiteSpace() && !File.Exists(file))
                         {
                             string attempt = Path.Combine(Path.GetDirectoryName(file), Database.PRECLIENT_DATABASE_FILENAME);
@@ -418,7 +418,7 @@ namespace ELTENOR.DataClient
                         if (isReadOnly && !file.IsEmptyOrWhiteSpace() && File.Exists(file))
                         {
                             string antoherfile = file.ReplaceFilePathExtension("-copy-" +
-                                Base32.ToBase32String(Guid.NewGuid(), false).Left(8) + ".sdf");
+                                Base32.ToBase32String(Guid.NewGuid(), false).Left(8) + Database.DATABASE_FILE_EXTN);
                             if (File.Exists(antoherfile))
                             {
                                 updater?.Information($"Copy file already exists - {antoherfile}", 1);
@@ -456,22 +456,22 @@ namespace ELTENOR.DataClient
 
                         switch (location.Type)
                         {
-                            case ClientLocationType.Offline:
-                            case ClientLocationType.Hosted:
+                            case ClientLocationType.None:
+                            case ClientLocationType.Dummy:
                                
-                                // Offline and Hosted on their own do not use a database. The
+                                // None and Dummy on their own do not use a database. The
                                 // connection is discarded and the location is still returned as a
                                 // success.
                                 updater?.Warning($"Database is unused{isInfo}", 3);
 
                                 db.Availability -= Db_Availability;
                                 db.Dispose();
-                                return new ClientResult<ClientLocation>(location, ClientResultType.Success);
+                                return new ClientResult<ClientLocation>(location, ClientResultType.Ok);
 
-                            case ClientLocationType.OfflineCreate:
-                            case ClientLocationType.LocalLorreTra1:
-                            case ClientLocationType.LocalPreclient:
-                            case ClientLocationType.LocalLorreTra2:
+                            case ClientLocationType.UserDatabaseFile:
+                            case ClientLocationType.MelvoZoDatabase:
+                            case ClientLocationType.PreClientDatabase:
+                            case ClientLocationType.LoadDatabaseFile:
                             {
                                 try
                                 {
@@ -487,7 +487,7 @@ namespace ELTENOR.DataClient
                             }
                                 break;
                                 
-                            case ClientLocationType.Server:
+                            case ClientLocationType.DatabaseService:
                             {
                                 try
                                 {
@@ -502,7 +502,7 @@ namespace ELTENOR.DataClient
                                 break;
 
                             case ClientLocationType.OfflineLogin:
-                            case ClientLocationType.OfflineUpdate:
+                            case ClientLocationType.Offline:
                                 {
                                     try
                                     {
@@ -529,7 +529,7 @@ namespace ELTENOR.DataClient
                         _ok = true;
                         _database = db;
                         updater?.Success($"Initialised database{isInfo}");
-                        return new ClientResult<ClientLocation>(location, ClientResultType.Success);
+                        return new ClientResult<ClientLocation>(location, ClientResultType.Ok);
                     }
                 }
 
@@ -600,7 +600,7 @@ namespace ELTENOR.DataClient
 
         /// <summary>
         /// The last database availability state is recorded, and each known state is forwarded as
-        /// the matching client state. Unknown is never forwarded.
+        /// the matching client state. None is never forwarded.
         /// </summary>
         private void Db_Availability(object sender, DatabaseAvailabilityStateEventArgs e)
         {
@@ -608,25 +608,19 @@ namespace ELTENOR.DataClient
 
             switch (e.NewState)
             {
-                case DatabaseAvailabilityState.Disconnecting:
-                    _setState(ClientStateEnum.Disconnecting);
-                    break;
-                case DatabaseAvailabilityState.Disconnected:
+                case DatabaseAvailabilityState.Closed:
                     _setState(ClientStateEnum.Disconnected);
                     break;
-                case DatabaseAvailabilityState.Connecting:
+                case DatabaseAvailabilityState.Checking:
                     _setState(ClientStateEnum.Connecting);
                     break;
-                case DatabaseAvailabilityState.Connected:
+                case DatabaseAvailabilityState.Opened:
                     _setState(ClientStateEnum.Connected);
                     break;
-                case DatabaseAvailabilityState.Available:
-                    _setState(ClientStateEnum.Available);
+                case DatabaseAvailabilityState.Failed:
+                    _setState(ClientStateEnum.Error);
                     break;
-                case DatabaseAvailabilityState.Unavailable:
-                    _setState(ClientStateEnum.Unavailable);
-                    break;
-                case DatabaseAvailabilityState.Unknown:
+                case DatabaseAvailabilityState.None:
                 default:
                     break;
             }
@@ -700,7 +694,7 @@ namespace ELTENOR.DataClient
             }
         }
 
-        private ClientResult<(Guid teamId, Token security)> _Login(IProgressUpdater updater)
+        private ClientResult<(Guid userId, Token token)> _Login(IProgressUpdater updater)
         {
             try
             {
@@ -747,15 +741,15 @@ namespace ELTENOR.DataClient
 
                     updater?.Success($"Logged in as {Location.User}");
                  
-                    return new ClientResult<(Guid teamId, Token security)>();
+                    return new ClientResult<(Guid userId, Token token)>();
                 }
 
-                return new ClientResult<(Guid teamId, Token security)>();
+                return new ClientResult<(Guid userId, Token token)>();
             }
             catch (Exception ex)
             {
                 updater?.Exception((Location.Type == ClientLocationType.OfflineLogin ? "Offline" : "Database") + " login failed", ex);
-                return new ClientResult<(Guid teamId, Token security)>(ex);
+                return new ClientResult<(Guid userId, Token token)>(ex);
             }
         }
 
@@ -795,7 +789,7 @@ namespace ELTENOR.DataClient
             Tag tag = info.Tag;
             // A record without a tag is skipped unless it is a ClearData update, which needs no
             // tag.
-            if (tag == null && info.Update != UpdateType.ClearData)
+            if (tag == null && info.Update != UpdateType.DataRemoved)
                 return null;
 
             switch (entity.Entity)
@@ -828,7 +822,7 @@ namespace ELTENOR.DataClient
             // On load the update type is turned into its loaded form. Records are never flagged
             // for extraction here, since trials are handled through IsTrialsDefined.
             return new ClientActionResult(id, isLoad ? info.Update.GetLoaded() : info.Update, entity,
-                tag, info.ModifiedDate, info.CreatedDate, null, info.Sync, EntityPart.All, true, null,
+                tag, info.ModifiedDate, info.CreatedDate, null, info.Sync, EntityParts.All, true, null,
                 null, false, null);
         }
 
@@ -847,8 +841,8 @@ namespace ELTENOR.DataClient
 
             // Hub loads and updates skip records marked Remote. Each skipped record is reported as
             // an error line and is not counted, which later produces the "Only loaded" warning.
-            bool isFiltered = (SourceType == EntitySourceType.HubLoad || SourceType == EntitySourceType.HubUpdate) &&
-                               info.Update == UpdateType.Remote;
+            bool isFiltered = SourceType == EntitySourceType.Master &&
+                               info.Update == UpdateType.Sync;
 
             // Actionify the record.
             ClientActionResult action = _EntityToAction(entity, info, isLoad && !isFiltered , allDates);
@@ -898,8 +892,8 @@ namespace ELTENOR.DataClient
                 if (input == null)
                     throw new DataClientTraceException("Invalid input");
 
-                bool wantCore = input.Entities.MatchAll(EntityTypeFlag.CoreData);
-                bool wantTests = input.Entities.MatchAll(EntityTypeFlag.TestData);
+                bool wantCore = input.Entities.MatchAll(EntityTypeFlags.CoreData);
+                bool wantTests = input.Entities.MatchAll(EntityTypeFlags.TestData);
                 Token lastToken = wantCore ? tokenHoldersIn?.CoreStored : (wantTests ? tokenHoldersIn?.TestsStored : null);
 
                 // Report count Compile things.
@@ -958,7 +952,7 @@ namespace ELTENOR.DataClient
                     {
                         tx.PermissionUpdates = new List<EffectivePermission>
                         {
-                            new EffectivePermission(Permission.All, null, DateTime.Now)
+                            new EffectivePermission(Permissions.All, null, DateTime.Now)
                         };
                     }
                     tx.IsPermissionAbsolute = true;
@@ -975,29 +969,29 @@ namespace ELTENOR.DataClient
                 DatabaseEntityQueryInput queryInput;
                 switch (input.Type)
                 {
-                    case ClientSyncInputType.RequestTokens:
+                    case ClientSyncInputType.Incremental:
                         queryInput = DatabaseEntityQueryInput.BuildIncremental((long)(hasTokens ? ulong.MaxValue : lastToken.ULongValue), input.Entities);
                         break;
 
-                    case ClientSyncInputType.RequestAll:
-                    case ClientSyncInputType.RequestRelevant:
-                    case ClientSyncInputType.RequestPermission:
+                    case ClientSyncInputType.All:
+                    case ClientSyncInputType.TokenRequest:
+                    case ClientSyncInputType.Permission:
                         queryInput = DatabaseEntityQueryInput.BuildAll(input.Entities);
                         break;
 
-                    case ClientSyncInputType.RequestAthletes:
+                    case ClientSyncInputType.Athletes:
                         queryInput = DatabaseEntityQueryInput.BuildAthletes(input.AthleteIds?.Where(id => id != null).Select(id => id.Id).ToList(), input.Entities);
                         break;
 
-                    case ClientSyncInputType.RequestTests:
+                    case ClientSyncInputType.Tests:
                         queryInput = DatabaseEntityQueryInput.BuildTests(input.TestIds?.Where(id => id != null).Select(id => id.Id).ToList(), input.Entities);
                         break;
 
-                    case ClientSyncInputType.RequestRemote:
+                    case ClientSyncInputType.Remote:
                         queryInput = DatabaseEntityQueryInput.BuildRemote(input.RemoteIds?.Where(id => id != null).ToList(), input.Entities);
                         break;
 
-                    case ClientSyncInputType.RequestLocal:
+                    case ClientSyncInputType.Local:
                         queryInput = DatabaseEntityQueryInput.BuildLocal(input.LocalIds?.Where(id => id != null).ToList(), input.Entities);
                         break;
 
@@ -1068,7 +1062,7 @@ namespace ELTENOR.DataClient
                 }
                 CheckCancel(); 
 
-                string tx2 = tx.GetInfo(false, ClientTransferInfoFlag.DataStamp, ", ", false, info2);
+                string tx2 = tx.GetInfo(false, ClientTransferInfoFlag.Info, ", ", false, info2);
 
                 if (count1 > 0)
                 {
@@ -1134,7 +1128,7 @@ namespace ELTENOR.DataClient
 
             // Only Merge actions on these six entity types have a bulk add routine; see the switch
             // in _BulkAction. Tokens and every other update type always go through _Action.
-            if (action.Update == UpdateType.Merge)
+            if (action.Update == UpdateType.Updated)
             {
                 if (type != EntityType.AttributeValue && type != EntityType.AttributeType && type != EntityType.Athlete &&
                     type != EntityType.Recording && type != EntityType.Test && type != EntityType.AthleteMedia)
@@ -1234,7 +1228,7 @@ namespace ELTENOR.DataClient
                     if (writeCount == 1)
                         updater?.Count(null);
                     else if (writeCount != 0)
-                        updater?.Count($"Performing {writeCount} action{(writeCount == 1 ? "" : "s")}", writeCount + 1, null, ProgressLogged.Log);
+                        updater?.Count($"Performing {writeCount} action{(writeCount == 1 ? "" : "s")}", writeCount + 1, null, ProgressLogged.Yes);
                 }
 
                 // The read-only check comes after the progress count is set up, so a rejected
@@ -1257,8 +1251,8 @@ namespace ELTENOR.DataClient
                     using (new DisposeAction(() => { delegates?.Stop?.Invoke(clientCancel, start); }))
                     {
 
-                        ClientTransferActionProgress progress = input.ShowProgress == ClientTransferShowProgress.Debug ||
-                                                                (input.ShowProgress == ClientTransferShowProgress.IfMultiple && 
+                        ClientTransferActionProgress progress = input.ShowProgress == ClientTransferShowProgress.Yes ||
+                                                                (input.ShowProgress == ClientTransferShowProgress.Auto && 
                                                                  actionCount > 1)
                                                                     ? new ClientTransferActionProgress(input, true, false)
                                                                     : null;
@@ -1369,10 +1363,10 @@ namespace ELTENOR.DataClient
                     }
                 }
                 if (writeCount != 1 && writeCount != 0 && !isAlive)
-                    updater?.Value($"Performed {writeCount} actions", 1, ProgressState.Percentage, ProgressLogged.Log);
+                    updater?.Value($"Performed {writeCount} actions", 1, ProgressState.Value, ProgressLogged.Yes);
                 updater?.Sync(null);
                 
-                tx.Result = new ClientResult(ClientResultType.Success, $"Performed {actionCount} action{(actionCount == 1 ? "" : "s")}");
+                tx.Result = new ClientResult(ClientResultType.Ok, $"Performed {actionCount} action{(actionCount == 1 ? "" : "s")}");
                 return tx;
             }
             catch (Exception ex)
@@ -1389,7 +1383,7 @@ namespace ELTENOR.DataClient
             IProgressUpdater updater, ClientTransferInputDelegates delegates, ICancel clientCancel, 
             IClientActionProgress progress, IDisposable start, ref Exception innerException, ref int fail)
         {
-            ClientProcessType process = delegates?.Process ?? ClientProcessType.Normal;
+            ClientProcessType process = delegates?.Process ?? ClientProcessType.None;
             Func<ICancel, ClientActionInput, ClientActionResult, ClientTransferResult, IDisposable, 
                     ClientProcessType, Task<ClientResult>> handled = delegates?.Handled;
             Func<ICancel, ClientActionInput, ClientActionResult, ClientTransferResult, IDisposable, 
@@ -1445,7 +1439,7 @@ namespace ELTENOR.DataClient
                                 $"{actionResult.GetProgressInfo(true, progress)}{(handledResult.IsMessage ? $" - {handledResult.Message}" : "")}", 
                                 handledResult.Exception);
                         else
-                            updater.Value($"{actionResult.GetProgressInfo(true, progress)}", 1, result.IsWarning ? ProgressState.Warning : ProgressState.Percentage); 
+                            updater.Value($"{actionResult.GetProgressInfo(true, progress)}", 1, result.IsWarning ? ProgressState.Warning : ProgressState.Value); 
 
                         if (actionResult.AffectedAfter != null)
                             foreach (var affected in actionResult.AffectedAfter)
@@ -1498,7 +1492,7 @@ namespace ELTENOR.DataClient
             // A failed embedded extraction is reported as an abort line but does not count as an
             // action failure.
             if (embeddedResult != null && embeddedResult.IsError)
-                updater?.Update(embeddedResult.Message, ProgressState.Abort, ProgressLogged.Both);
+                updater?.Update(embeddedResult.Message, ProgressState.Cancel, ProgressLogged.Yes);
 
             return handledResult;
         }
@@ -1600,7 +1594,7 @@ namespace ELTENOR.DataClient
 
         private AthleteMedia _getAthleteMedia(Guid id, GetEntityFlags flags)
         {
-            return DB.GetAthleteMediaById(id, flags.HasFlag(GetEntityFlags.Data));
+            return DB.GetAthleteMediaById(id, flags.HasFlag(GetEntityFlags.Data), EntityLinkRequest.Id);
         }
 
         private Guid _addAthleteMedia(AthleteMedia record, EntityPart part, ISync sync)
@@ -1625,7 +1619,7 @@ namespace ELTENOR.DataClient
 
         private Recording _getRecording(Guid id, GetEntityFlags flags)
         {
-            return DB.GetRecordingById(id, flags.HasFlag(GetEntityFlags.Data), EntityLinkRequest.None, out _, false, false, false);
+            return DB.GetRecordingById(id, flags.HasFlag(GetEntityFlags.Data), EntityLinkRequest.Id, out _, false, false, false);
         }
 
         private Guid _addRecording(Recording record, EntityPart part, ISync sync)
@@ -1680,7 +1674,7 @@ namespace ELTENOR.DataClient
             // GetEntityFlags.Embedded asks for trials and Data asks for stored data. None returns
             // a bare record, as used for the existence check in _Action<T>.
             bool isTrials = flags.HasFlag(GetEntityFlags.Embedded);
-            return _wrapTest(DB.GetJumpById(id, isTrials, flags.HasFlag(GetEntityFlags.Data)), isTrials, isTrials);
+            return _wrapTest(DB.GetJumpById(id, isTrials, flags.HasFlag(GetEntityFlags.Data), EntityLinkRequest.Id), isTrials, isTrials);
         }
 
         private Guid _addTest(Jump record, EntityPart part, ISync sync)
@@ -1702,7 +1696,7 @@ namespace ELTENOR.DataClient
         {
             // TESTCHANGES lorretra 3 can receive sync.Type Jump and Import. For Jump: Test updated on Lorretra-Hub and we need the fresh update.
             // For import: Client needs to import a Test that is synced later
-            DB.DeleteJump(id, record, sync, affected, sync == null || (sync.Type != SyncType.Jump && sync.Type != SyncType.Import));
+            DB.DeleteJump(id, record, sync, affected, sync == null || (sync.Type != SyncType.Change && sync.Type != SyncType.Import));
         }
 
         private Tokens _getTokens(Guid id, GetEntityFlags flags)
@@ -1778,7 +1772,7 @@ namespace ELTENOR.DataClient
             
             var translater = delegates?.Translate;
             if (translater == null)
-                return new ClientResult<T>(srcRecord, ClientResultType.Success);
+                return new ClientResult<T>(srcRecord, ClientResultType.Ok);
 
             ClientResult<IEntity> result = translater(cancel, action.Update, action.Id, srcRecord, action.Sync, action.Context);
             if (result.IsError)
@@ -1813,7 +1807,7 @@ namespace ELTENOR.DataClient
 
             // A delete of a record that no longer exists is not an error. del is skipped, and a
             // result is still built from whatever the data update table holds for the id.
-            if (updateType == UpdateType.Delete)
+            if (updateType == UpdateType.Removed)
             {
                 // If there is an oldRecord we pass that as well as the can be attachments and embedded entities...
                 if (!(action.Value is T record))
@@ -1830,11 +1824,11 @@ namespace ELTENOR.DataClient
 
             // Hide and Show only flip the visibility flag in the data update table. The entity
             // itself is not rewritten, and a missing row is an error.
-            if (updateType == UpdateType.Hide || updateType == UpdateType.Show)
+            if (updateType == UpdateType.Hidden || updateType == UpdateType.Unhidden)
             {
                 using (_locker.Lock())
                 {
-                    if (!DB.SetDataUpdateShowHide(updateType == UpdateType.Hide, action.Entity, id, sync))
+                    if (!DB.SetDataUpdateShowHide(updateType == UpdateType.Unhidden, action.Entity, id, sync))
                         throw new DataClientTraceException($"{action.Entity.ToValueString()} doesn't exist");
                 }
 
@@ -1865,9 +1859,9 @@ namespace ELTENOR.DataClient
             if (!(action.Value is T srcRecord))
                 throw new DataClientTraceException("Invalid source record");
 
-            // UpdateType.Data marks a data removal. It skips loading and, when a removedata
+            // UpdateType.DataRemoved marks a data removal. It skips loading and, when a removedata
             // routine exists (only Recording supplies one), calls it instead of mod.
-            bool isRemove = updateType == UpdateType.Data;
+            bool isRemove = updateType == UpdateType.DataRemoved;
 
             // Check to see if data part of srcRecord needs to be loaded. Delegate LoadData will!
 
@@ -1892,7 +1886,7 @@ namespace ELTENOR.DataClient
                         // dropped result (unless dropped results are ignored) or a cancelled
                         // result is thrown, and other errors are carried forward as
                         // loadableResult.
-                        if (delegates.DataErrorAction == ClientTransferErrorAction.Cancel || 
+                        if (delegates.DataErrorAction == ClientTransferErrorAction.Error || 
                             (result != null && (!Config.IsIgnoreDropped && result.IsDropped || result.IsCancelled)))
                             result?.ThrowIfError();
                         T record = null;
@@ -1905,7 +1899,7 @@ namespace ELTENOR.DataClient
                         // With QuietSkip and nothing loaded, the unloaded source record is kept
                         // and saved without its data. Under any other error action a null load
                         // result leads to the exception below.
-                        if (record != null || delegates.DataErrorAction != ClientTransferErrorAction.QuietSkip)
+                        if (record != null || delegates.DataErrorAction != ClientTransferErrorAction.Ignore)
                             loadable2 = record as ILoadableEntity;
 
                         if (result != null && !result.IsOk)
@@ -1914,21 +1908,21 @@ namespace ELTENOR.DataClient
 
                     if (loadable2 == null)
                         throw new DataClientException($"Unable to load {action.Entity.ToValueString()} record");
-                    if (!loadable2.IsLoaded() && delegates.DataErrorAction == ClientTransferErrorAction.Cancel)
+                    if (!loadable2.IsLoaded() && delegates.DataErrorAction == ClientTransferErrorAction.Error)
                         throw new DataClientException($"Unable to load {action.Entity.ToValueString()} data");
                     if (loadable2.IsLoaded())
                     {
                         // The loaded data is merged into a full copy of the source record, so the
                         // caller's input object is not modified.
-                        srcRecord = srcRecord.CopyEntity(EntityPart.All) as T;
+                        srcRecord = srcRecord.CopyEntity(EntityParts.All) as T;
                         loadable = srcRecord as ILoadableEntity;
                         if (loadable == null)
                             throw new DataClientException(
                                 $"Unable to copy source {action.Entity.ToValueString()} record for merging data");
-                        if (!loadable.MergeLoad(loadable2, true) && delegates.DataErrorAction == ClientTransferErrorAction.Cancel)
+                        if (!loadable.MergeLoad(loadable2, true) && delegates.DataErrorAction == ClientTransferErrorAction.Error)
                             throw new DataClientException($"Unable to merge loaded {action.Entity.ToValueString()} data");
                         if (cloneSensor)
-                            loadable.CopyFromEntity(loadable2, EntityPart.CloneSensor);
+                            loadable.CopyFromEntity(loadable2, EntityPart.Data);
                     }
                 }
             }
@@ -1985,7 +1979,7 @@ namespace ELTENOR.DataClient
                 return null;
             // A delete reports type Delete, whatever the update table holds, and returns the old
             // record, since reading it back by id would no longer find it.
-            UpdateType type = isRemoved ? UpdateType.Delete : update.Update;
+            UpdateType type = isRemoved ? UpdateType.Removed : update.Update;
             IEntity entity;
             if (type.IsRemoved())
                 entity = oldRecord;
@@ -1995,7 +1989,7 @@ namespace ELTENOR.DataClient
             // Entities read from the database may lack Info, so it is filled from the update row.
             // An existing Info is left untouched.
             if (entity != null && entity.Info == null)
-                entity.Info = new EntityInfo(type, update.Tag, update.Sync, update.CreatedDate, update.ModifiedDate);
+                entity.Info = new EntityInfo(type, update.Tag, update.Sync, update.CreatedDate, update.ModifiedDate, null);
 
             // A record fetched back without its data takes the data that was just saved, so the
             // caller does not need a second read.
@@ -2018,12 +2012,12 @@ namespace ELTENOR.DataClient
             if (update == null)
                 return null;
 
-            EntityInfo info = new EntityInfo(update.Update, update.Tag, update.Sync, update.CreatedDate, update.ModifiedDate); 
+            EntityInfo info = new EntityInfo(update.Update, update.Tag, update.Sync, update.CreatedDate, update.ModifiedDate, null); 
             EntityPlaceholder entity = new EntityPlaceholder(update.Entity, update.Id, update.Name, update.FullName, 
-                EntityLink.FromId(update.Owner), info, update.DataState);
+                EntityLink.FromId(update.Owner), info, update.DataState, 0, false);
 
             return new ClientActionResult(EntityId.FromValue(update.Entity, update.Id), update.Update, entity, update.Tag, update.ModifiedDate, 
-                update.CreatedDate, null, update.Sync, EntityPart.All, false, null, context, isQuiet);
+                update.CreatedDate, null, update.Sync, EntityParts.All, false, null, context, isQuiet);
         }
 
         private ClientResult<List<ClientActionResult>> _ExtractEmbedded(ClientActionResult action)
@@ -2049,7 +2043,7 @@ namespace ELTENOR.DataClient
                 // When the sync supports map changes, its count is set to the number of embedded
                 // results, and each embedded entity receives a sync entry.
                 if (!(action.Sync is ISyncMapMod sync))
-                    return new ClientResult<List<ClientActionResult>>(results, ClientResultType.Success);
+                    return new ClientResult<List<ClientActionResult>>(results, ClientResultType.Ok);
 
                 if (results != null && results.Count > 0)
                 {
@@ -2057,7 +2051,7 @@ namespace ELTENOR.DataClient
                     foreach (ClientActionResult result in results)
                         sync.EnsureSync(result.EntityId, result.Sync);
                 }
-                return new ClientResult<List<ClientActionResult>>(results, ClientResultType.Success);
+                return new ClientResult<List<ClientActionResult>>(results, ClientResultType.Ok);
             }
             catch (Exception ex)
             {
@@ -2074,7 +2068,7 @@ namespace ELTENOR.DataClient
             if (jump.Trials.Count == 0)
                 return null;
             List<ClientActionResult> results = jump.Trials.Select(trial => _getAction(trial.EntityId, 
-                (id, em) => trial, trial, null, EntityPart.All, null, false, null, false)).Where(result => result != null).ToList();
+                (id, em) => trial, trial, null, EntityParts.All, null, false, null, false)).Where(result => result != null).ToList();
             // Trials are removed from the test after they become separate results, so they are not
             // sent twice: once embedded and once as actions. An empty trial list returns null
             // rather than an empty list.
@@ -2089,7 +2083,7 @@ namespace ELTENOR.DataClient
                 throw new DataClientTraceException("Invalid bulk operation list");
 
             ClientActionInput action1 = actions[0];
-            if (action1 == null || action1.Update != UpdateType.Merge)
+            if (action1 == null || action1.Update != UpdateType.Updated)
                 throw new DataClientTraceException("Invalid bulk operation actions");
 
             switch (action1.Entity)
@@ -2169,9 +2163,9 @@ namespace ELTENOR.DataClient
                 if (updater != null)
                 {
                     if (updater.IsAlive)
-                        updater.Update("Performing " + info, null, ProgressLogged.Log);
+                        updater.Update("Performing " + info, null, ProgressLogged.Yes);
                     else
-                        updater.Count("Performing " + info, 1, null, ProgressLogged.Log);
+                        updater.Count("Performing " + info, 1, null, ProgressLogged.Yes);
                 }
 
                 using (_locker.Lock())
@@ -2190,7 +2184,7 @@ namespace ELTENOR.DataClient
                             }
                             break;
 
-                        case ClientQueryType.Type:
+                        case ClientQueryType.EntityType:
                             switch (input.Entity)
                             {
                                 case EntityType.Tokens:
@@ -2202,11 +2196,11 @@ namespace ELTENOR.DataClient
                             }
                             break;
 
-                        case ClientQueryType.Id:
+                        case ClientQueryType.EntityId:
                             switch (input.Entity)
                             {
                                 case EntityType.Recording:
-                                    result.Tx = _QueryResult(DB.GetRecordingById(input.EntityId.Id, input.IsLoadData, EntityLinkRequest.None,
+                                    result.Tx = _QueryResult(DB.GetRecordingById(input.EntityId.Id, input.IsLoadData, EntityLinkRequest.Id,
                                         out Exception error, true, input.IsRawExtractedData, input.IsFallbackExtractedData), null);
                                     // A recording that loads with an extraction error is returned
                                     // with a warning instead of failing the query.
@@ -2218,11 +2212,11 @@ namespace ELTENOR.DataClient
                                     Func<Jump, List<ClientActionResult>> extract = null;
                                     if (input.IsEmbeddedActions)
                                         extract = _ExtractEmbeddedTest; 
-                                    result.Tx = _QueryResult(DB.GetJumpById(input.EntityId.Id, true, input.IsLoadData), extract);
+                                    result.Tx = _QueryResult(DB.GetJumpById(input.EntityId.Id, true, input.IsLoadData, EntityLinkRequest.Id), extract);
                                     break;
 
                                 case EntityType.AthleteMedia:
-                                    result.Tx = _QueryResult(DB.GetAthleteMediaById(input.EntityId.Id, input.IsLoadData), null);
+                                    result.Tx = _QueryResult(DB.GetAthleteMediaById(input.EntityId.Id, input.IsLoadData, EntityLinkRequest.Id), null);
                                     break;
 
                                 default:
@@ -2245,7 +2239,7 @@ namespace ELTENOR.DataClient
                             }
                             break;
 
-                        case ClientQueryType.Results:
+                        case ClientQueryType.HistoryResults:
                             // Results queries need an athlete owner id.
                             if (input.OwnerId == null || input.OwnerId.Entity != EntityType.Athlete)
                                 throw new DataClientTraceException($"History results query needs an {ModelResources.EntityType.Athlete.Lower} owner");
@@ -2268,7 +2262,7 @@ namespace ELTENOR.DataClient
                 }
 
                 // Report.
-                updater?.Value($"Performed {result.GetInfo(ClientQueryInfoFlag.Capital | ClientQueryInfoFlag.All)}", 1, result.Result.Result.ToProgressState(), ProgressLogged.Both);
+                updater?.Value($"Performed {result.GetInfo(ClientQueryInfoFlag.Capital | ClientQueryInfoFlag.AllResult)}", 1, result.Result.Result.ToProgressState(), ProgressLogged.Yes);
 
                 return result;
             }
@@ -2290,8 +2284,8 @@ namespace ELTENOR.DataClient
             // are left null.
             DatabaseUpdate dataUpdate = DB.GetDataUpdate(result.EntityId);
             List<ClientActionResult> embedded = extract == null ? (List<ClientActionResult>)null : extract(result);
-            ClientActionResult actionResult = new ClientActionResult(result.EntityId, UpdateType.Select, result, dataUpdate?.Tag, 
-                dataUpdate?.ModifiedDate, dataUpdate?.CreatedDate, null, dataUpdate?.Sync, EntityPart.All, false, null);
+            ClientActionResult actionResult = new ClientActionResult(result.EntityId, UpdateType.Queried, result, dataUpdate?.Tag, 
+                dataUpdate?.ModifiedDate, dataUpdate?.CreatedDate, null, dataUpdate?.Sync, EntityParts.All, false, null);
             if (embedded != null)
             {
                 actionResult.EnsureEmbeddedActions().AddRange(embedded);

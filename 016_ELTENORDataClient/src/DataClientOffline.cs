@@ -116,7 +116,7 @@ namespace ELTENOR.DataClient
         {
             // For example, a service ref of "abc" gives AppInfo.ValidAppId followed by
             // "OfflineData-abc.sdf".
-            return AppInfo.ValidAppId + "OfflineData-" + serviceRef + ".sdf";
+            return AppInfo.ValidAppId + "OfflineData-" + serviceRef + Database.DATABASE_FILE_EXTN;
         }
 
         private void FindOffline(ClientLocation onlineLocation, out string serviceRef, out string filePath)
@@ -184,7 +184,7 @@ namespace ELTENOR.DataClient
                 }
 
                 Trace?.TraceVerbose("DataClientOffline " + serviceRef + ": Checking database");
-                using (var database = new Database(EntitySourceType.File, null, null))
+                using (var database = new Database(EntitySourceType.Import, null, null))
                 {
                     database.Settings = databaseSettings;
                     // The database is opened unshared, only to read its credential tokens, and is
@@ -245,7 +245,7 @@ namespace ELTENOR.DataClient
                             {
                                 // The file stores the login hashed, so the account login is hashed
                                 // the same way before the two are compared.
-                                if (user.String == StringUtils.Hash(location.User, "HASH_KEY_PLACEHOLDER", "HASH_SALT_PLACEHOLDER"))
+                                if (user.String == StringUtils.Hash(location.User, "{USER_SALT_1}", "{USER_SALT_2}"))
                                 {
                                     Trace?.TraceVerbose("DataClientOffline " + serviceRef + ": User-login match");
                                     return true;

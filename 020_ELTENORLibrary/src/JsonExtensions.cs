@@ -52,6 +52,62 @@ namespace ELTENOR.Library
         }
 
         /// <summary>
+        /// Writes the value, or a JSON null when it has none.
+        /// </summary>
+        public static void WriteNullableProperty<T>(this JsonWriter writer, string name, T? value) where T : struct
+        {
+            writer.WritePropertyName(name);
+            if (value.HasValue)
+                writer.WriteValue((object)value.Value);
+            else
+                writer.WriteNull();
+        }
+
+        /// <summary>
+        /// The property's value; null when it is written as null, def when it is missing or not
+        /// convertible to T.
+        /// </summary>
+        public static T? ReadNullableProperty<T>(this JToken token, string name, T? def = null) where T : struct
+        {
+            JToken value = token?[name];
+            if (value == null)
+                return def;
+            if (value.Type == JTokenType.Null)
+                return null;
+            try
+            {
+                return value.ToObject<T>();
+            }
+            catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is ArgumentException || ex is JsonException || ex is OverflowException)
+            {
+                return def;
+            }
+        }
+
+        /// <summary>
+        /// As ReadEnumProperty, but a missing or unreadable value is reported to onError, whose
+        /// result is returned.
+        /// </summary>
+        public static T ReadEnumPropertyWithErrorHandler<T>(this JToken token, string name, Func<T> onError, bool ignoreCase = false) where T : struct
+        {
+            JToken value = token?[name];
+            if (value != null)
+            {
+                if (value.Type == JTokenType.Integer)
+                {
+                    object number = Enum.ToObject(typeof(T), value.Value<long>());
+                    if (IsMember((T)number))
+                        return (T)number;
+                }
+                else if (value.Type == JTokenType.String && Enum.TryParse(value.Value<string>(), ignoreCase, out T result) && IsMember(result))
+                {
+                    return result;
+                }
+            }
+            return onError();
+        }
+
+        /// <summary>
         /// A declared member, or for a [Flags] enum a combination of declared members (whose name
         /// then reads "A, B" rather than a number).
         /// </summary>

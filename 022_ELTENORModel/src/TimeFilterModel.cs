@@ -21,6 +21,35 @@ namespace ELTENOR.Model
             _type = type;
         }
 
+        /// <summary>
+        /// A copy of source (its type, duration and dates); a null source gives the default filter.
+        /// </summary>
+        public TimeFilterModel(TimeFilterModel source)
+        {
+            CopyFrom(source);
+        }
+
+        /// <summary>
+        /// Takes the type, duration and dates of source through the setters, so each change is
+        /// notified; a null source changes nothing.
+        /// </summary>
+        public void CopyFrom(TimeFilterModel source)
+        {
+            if (source == null) return;
+            Type = source.Type;
+            Duration = source.Duration;
+            Start = source.Start;
+            End = source.End;
+        }
+
+        /// <summary>
+        /// The same type, duration and dates as other.
+        /// </summary>
+        public bool IsSame(TimeFilterModel other)
+        {
+            return other != null && Type == other.Type && Duration == other.Duration && Start == other.Start && End == other.End;
+        }
+
         public TimeFilterType Type
         {
             get { return _type; }

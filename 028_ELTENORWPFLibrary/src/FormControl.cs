@@ -6,9 +6,10 @@ namespace ELTENOR.WPFLibrary
     /// <summary>
     /// A form: a list of rows (FormControlItem), each showing its content beside a label. The
     /// form's flags and styles are read by its rows; the attached Label, Info, IsShown,
-    /// ShowDelay, HideDelay and IsStretch are set on a row or on the element it holds.
+    /// ShowDelay, HideDelay and IsStretch are set on a row or on the element it holds. Its rows
+    /// are ListBoxItems, so it is a ListBox: a row can be selected (SelectedItem).
     /// </summary>
-    public class FormControl : ItemsControl
+    public class FormControl : ListBox
     {
         public static readonly DependencyProperty IsShowThinLabelsProperty = DependencyProperty.Register(
             "IsShowThinLabels", typeof(bool), typeof(FormControl), new FrameworkPropertyMetadata(default(bool)));

@@ -42,6 +42,15 @@ namespace ELTENOR.WPFLibrary
         }
 
         /// <summary>
+        /// The first descendant of type T (as FindVisualChild), or null before the element's
+        /// template is applied.
+        /// </summary>
+        public static T GetVisualDescendantByType<T>(this DependencyObject element) where T : DependencyObject
+        {
+            return FindVisualChild<T>(element);
+        }
+
+        /// <summary>
         /// The first descendant of type T, searched level by level.
         /// </summary>
         public static T FindVisualChild<T>(DependencyObject parent) where T : DependencyObject
