@@ -92,11 +92,11 @@ namespace ELTENOR.WPFClientLibrary
                 // to avoid order defined in enum
                 var a = new List<ClientImportFilterEntity>()
                 {
-                    ClientImportFilterEntity.None,
-                    ClientImportFilterEntity.TestType,
-                    ClientImportFilterEntity.Users,
-                    ClientImportFilterEntity.Teams,
-                    ClientImportFilterEntity.Forces,
+                    ClientImportFilterEntity.All,
+                    ClientImportFilterEntity.Media,
+                    ClientImportFilterEntity.Athletes,
+                    ClientImportFilterEntity.Attributes,
+                    ClientImportFilterEntity.Recordings,
                     ClientImportFilterEntity.Tests,
                 };
 
@@ -118,7 +118,7 @@ namespace ELTENOR.WPFClientLibrary
                     ClientImportFilterResultType.Error,
                     ClientImportFilterResultType.Warning,
                     ClientImportFilterResultType.Success,
-                    ClientImportFilterResultType.None,
+                    ClientImportFilterResultType.All,
                 };
 
                 return a;

@@ -10,17 +10,17 @@ namespace ELTENOR.WPFClientLibrary
 		public ClientDataMigratorSourceTeamSelectContentViewModel(ClientDataMigratorViewModel wizard) : base(wizard)
 		{
 			SourceClientSettingsViewModel = new ClientSettingsViewModel(
-				app: null,
-				mainWindowViewModel: null,
-				isp: null,
+				clientSettingsService: null,
+				clientService: null,
+				consoleService: null,
 				dialogService: wizard.DialogService,
 				flags: ClientSettingsViewModelFlag.None,
 				types: ClientSettingsViewModelTypes.EngineerLogin,
-				resetOptions: null
+				uploadCommand: null
 			);
 			// Seeds the login form from the migrator's source location, copying selection,
 			// username and full name.
-			MigratorService.SourceLocation.DeepCopyTo(SourceClientSettingsViewModel.Settings.Current, isSelected: true, username: true, fullName: true);
+			MigratorService.SourceLocation.DeepCopyTo(SourceClientSettingsViewModel.Settings.Current, copyPwd: true, copyLicence: true, copyCsv: true);
 			SourceClientSettingsViewModel.Settings.Current.PropertyChanged += Current_PropertyChanged;
 		}
 		protected override void Unlink()

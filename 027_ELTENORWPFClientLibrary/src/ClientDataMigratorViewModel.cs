@@ -34,8 +34,8 @@ namespace ELTENOR.WPFClientLibrary
     private TabDirection GetDirection(ClientDataMigratorPageType from, ClientDataMigratorPageType to)
     {
       if ((from == to) || (from == ClientDataMigratorPageType.None) || (to == ClientDataMigratorPageType.None)) return TabDirection.None;
-      if (to.IsSidePage()) return TabDirection.Side;
-      if (from.IsSidePage()) return TabDirection.OutSide;
+      if (to.IsSidePage()) return TabDirection.Down;
+      if (from.IsSidePage()) return TabDirection.Up;
       if (to <= from) return TabDirection.Left;
       return TabDirection.Right;
     }
@@ -252,7 +252,7 @@ namespace ELTENOR.WPFClientLibrary
       {
         MigratorService.Options.IsManualChoice = true;
         MigratorService.Options.IsSelectAll = true;
-        MigratorService.Location.Type = LorreTra.ClientModel.ClientLocationType.Driveybase;
+        MigratorService.Location.Type = LorreTra.ClientModel.ClientLocationType.MelvoZoDatabase;
       }
 
       // Set after the defaults so the IsAdvancedMode guard in the setter applies.

@@ -85,7 +85,7 @@ namespace ELTENOR.WPFClientLibrary
 
             ClientSettingsViewModel = new ClientSettingsViewModel(ClientSettingsService,
                                                                   ClientService,
-                                                                  analyticsService: null,
+                                                                  consoleService: null,
                                                                   dialogService,
                                                                   ClientSettingsViewModelFlag.BasicLogin,
                                                                   ClientSettingsViewModelTypes.BasicLogin);
@@ -94,7 +94,7 @@ namespace ELTENOR.WPFClientLibrary
             ClientSettingsViewModel.PropertyChanged += ClientSettingsViewModel_PropertyChanged;
             AdvancedModeCommand = new RelayCommand(() =>
                                                 {
-                                                    ClientSettingsViewModel.Flags = advancedFlags & ~ClientSettingsViewModelFlag.DateSettings & ~ClientSettingsViewModelFlag.LogSettings;
+                                                    ClientSettingsViewModel.Flags = advancedFlags & ~ClientSettingsViewModelFlag.DateSettings & ~ClientSettingsViewModelFlag.Console;
                                                     ClientSettingsViewModel.Types = AdvancedTypes;
 
                                                     // Both names are passed as one comma-separated

@@ -5,8 +5,6 @@ using LorreTra.ClientModel;
 using ELTENOR.Client;
 using ELTENOR.Library;
 
-using Environment = ELTENOR.Client.Environment;
-
 namespace ELTENOR.WPFClientLibrary
 {
     /// <summary>
@@ -52,7 +50,13 @@ namespace ELTENOR.WPFClientLibrary
         BasicLogin = Login | Detail,
         Import = Location | CsvEnabled | Licence,
         ConfigLogin = Login | History | Location | SyncLocal | SyncOptions | Console | ShowLicence,
-        All = Connection | Progress | Error | History | Location | SyncLocal | SyncOptions | Submit | ShowSubmit | Console | CsvEnabled | CsvOptionEnabled | Licence | ShowLicence | AutoLogout
+        All = Connection | Progress | Error | History | Location | SyncLocal | SyncOptions | Submit | ShowSubmit | Console | CsvEnabled | CsvOptionEnabled | Licence | ShowLicence | AutoLogout,
+
+        /// <summary>
+        /// Date settings: no part of this view reads it, so it stays out of All; the login screen
+        /// masks it off (ClientLoginViewModel).
+        /// </summary>
+        DateSettings = 1 << 16
     }
 
     /// <summary>

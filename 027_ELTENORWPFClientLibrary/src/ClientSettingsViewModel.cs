@@ -63,9 +63,9 @@ namespace ELTENOR.WPFClientLibrary {
 			// The list is built before a default type is picked, so an undefined location falls
 			// back to the first type this screen allows.
 			_UpdateLocationTypes(false);
-			if (Settings.Current.Type == ClientLocationType.Undefined) {
+			if (Settings.Current.Type == ClientLocationType.None) {
 				Settings.Current.Type =
-					LocationTypes?.FirstOrDefault() ?? ClientLocationType.Undefined;
+					LocationTypes?.FirstOrDefault() ?? ClientLocationType.None;
 			}
 
 			ShowHistoryCommand = new RelayCommand(() => { IsHistory = true; });
@@ -146,7 +146,7 @@ namespace ELTENOR.WPFClientLibrary {
 				case "ServiceState":
 					// A licence that is found to be invalid forces the licence panel open. Nothing
 					// in this handler closes it again.
-					if (ClientService.ServiceState == ClientStateEnum.LicenceInvalid) {
+					if (ClientService.ServiceState == ClientStateEnum.LicenceRequired) {
 						IsLicenceUpdate = true;
 					}
 					OnPropertiesChanged("IsLicenceRequired,IsLicenceShown");
@@ -605,10 +605,10 @@ namespace ELTENOR.WPFClientLibrary {
 
 		/// <summary>
 		/// The list holds the types allowed by Types in a fixed order, plus the forced type. If
-		/// force is not one of the listed types, for example LegacyDatabase, it is added at the
+		/// force is not one of the listed types, for example PreClientDatabase, it is added at the
 		/// end, so the current location always appears in the list.
 		/// </summary>
-		private List<ClientLocationType> _BuildLocationTypes(ClientLocationType force = ClientLocationType.Undefined) {
+		private List<ClientLocationType> _BuildLocationTypes(ClientLocationType force = ClientLocationType.None) {
 			List<ClientLocationType> types = new List<ClientLocationType>();
 
 			if (force == ClientLocationType.WebService || _HasType(ClientSettingsViewModelTypes.WebService)) {
@@ -623,8 +623,8 @@ namespace ELTENOR.WPFClientLibrary {
 			if (force == ClientLocationType.CustomerWebService || _HasType(ClientSettingsViewModelTypes.CustomerWebService)) {
 				types.Add(ClientLocationType.CustomerWebService);
 			}
-			if (force == ClientLocationType.LocalDatabase || _HasType(ClientSettingsViewModelTypes.MelvoZoDatabase)) {
-				types.Add(ClientLocationType.LocalDatabase);
+			if (force == ClientLocationType.MelvoZoDatabase || _HasType(ClientSettingsViewModelTypes.MelvoZoDatabase)) {
+				types.Add(ClientLocationType.MelvoZoDatabase);
 			}
 			if (force == ClientLocationType.UserDatabaseFile || _HasType(ClientSettingsViewModelTypes.UserDatabaseFile)) {
 				types.Add(ClientLocationType.UserDatabaseFile);
@@ -635,7 +635,7 @@ namespace ELTENOR.WPFClientLibrary {
 			if (force == ClientLocationType.DatabaseService || _HasType(ClientSettingsViewModelTypes.DatabaseService)) {
 				types.Add(ClientLocationType.DatabaseService);
 			}
-			if (force != ClientLocationType.Undefined && !types.Contains(force)) {
+			if (force != ClientLocationType.None && !types.Contains(force)) {
 				types.Add(force);
 			}
 
@@ -662,13 +662,13 @@ namespace ELTENOR.WPFClientLibrary {
 				return ClientSettingsViewModelTypes.UserDatabaseFile;
 			case ClientLocationType.LoadDatabaseFile:
 				return ClientSettingsViewModelTypes.LoadDatabaseFile;
-			case ClientLocationType.LegacyDatabase:
+			case ClientLocationType.PreClientDatabase:
 				return ClientSettingsViewModelTypes.PreClientDatabase;
-			case ClientLocationType.LocalDatabase:
+			case ClientLocationType.MelvoZoDatabase:
 				return ClientSettingsViewModelTypes.MelvoZoDatabase;
 			case ClientLocationType.TestService:
 				return ClientSettingsViewModelTypes.TestService;
-			case ClientLocationType.Other:
+			case ClientLocationType.Dummy:
 				return ClientSettingsViewModelTypes.Other;
 			default:
 				return ClientSettingsViewModelTypes.None;
@@ -907,9 +907,9 @@ namespace ELTENOR.WPFClientLibrary {
 		public bool IsLicenceAvailable =>
 			IsLicenceFlag && !IsHistoryShown && LicenceLocation != null && !Settings.Current.LicenceKey.IsEmptyOrWhiteSpace() && Equals(LicenceLocation, Settings.Current);
 		public bool IsLicenceRequired =>
-			IsLicenceAvailable && ClientService.ServiceState == ClientStateEnum.LicenceInvalid;
+			IsLicenceAvailable && ClientService.ServiceState == ClientStateEnum.LicenceRequired;
 		public bool IsLicenceShown =>
-			IsLicenceAvailable && (IsLicenceUpdate || ClientService.ServiceState == ClientStateEnum.LicenceInvalid);
+			IsLicenceAvailable && (IsLicenceUpdate || ClientService.ServiceState == ClientStateEnum.LicenceRequired);
 
 		#endregion
 
@@ -931,7 +931,7 @@ namespace ELTENOR.WPFClientLibrary {
 					activationUpdate.Code.IsEmptyOrWhiteSpace() &&
 					activationUpdate.IsChecked
 				) ||
-				ClientService?.ServiceState == ClientStateEnum.LicenceInvalid;
+				ClientService?.ServiceState == ClientStateEnum.LicenceRequired;
 		}
 
 		#endregion

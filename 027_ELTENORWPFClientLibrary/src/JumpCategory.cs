@@ -86,7 +86,7 @@ namespace ELTENOR.WPFClientLibrary
         public static JumpCategory FromJumpType(JumpType jumpType)
         {
             // Null jump types and undefined test classes all fall into the shared Select group.
-            return (jumpType?.TestClass ?? TestClass.Undefined) == TestClass.Undefined ? Select : new JumpCategory(jumpType.TestClass);
+            return (jumpType?.TestClass ?? TestClass.Unclassified) == TestClass.Unclassified ? Select : new JumpCategory(jumpType.TestClass);
         }
     }
     public class JumpTypeSelectViewModel : GroupSelectIdViewModel<JumpType, string, JumpCategory>

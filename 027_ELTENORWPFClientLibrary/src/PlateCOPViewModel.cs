@@ -527,26 +527,26 @@ namespace ELTENOR.WPFClientLibrary
                         SetTextBorderStyleResourceKey("COPLabelBorderStyle")?.SetTextStyleResourceKey("COPLabelTextBlockStyle")?.
                         SetTextOpacitySizes(TextOpaqueSize, TextTransparentSize, plateInfo.OuterX.Range, plateInfo.OuterY.Range)?.
                         SetTextPosition(IsShowLeft ? plateInfo.OuterX.Lower : plateInfo.OuterX.Upper, plateInfo.OuterY.Lower)?.
-                        SetTextAlignment(IsShowLeft ? RightOrTop : LeftOrBottom, Below), // Bottom Left, Right
+                        SetTextAlignment(IsShowLeft ? Above : Below, Below), // Bottom Left, Right
                     // Medial
                     PlateVisualFactory.CreateText()?.SetText("Medial")?.
                         SetTextBorderStyleResourceKey("COPLabelBorderStyle")?.SetTextStyleResourceKey("COPLabelTextBlockStyle")?.
                         SetTextOpacitySizes(TextOpaqueSize, TextTransparentSize, plateInfo.OuterX.Range, plateInfo.OuterY.Range)?.
                         SetTextPosition(IsShowLeft ? plateInfo.OuterX.Upper : plateInfo.OuterX.Lower, plateInfo.OuterY.Lower)?.
-                        SetTextAlignment(IsShowLeft ? LeftOrBottom : RightOrTop, Below), // Bottom Right, Left
+                        SetTextAlignment(IsShowLeft ? Below : Above, Below), // Bottom Right, Left
                     // Anterior
                     PlateVisualFactory.CreateText()?.SetText("Anterior")?.
                         SetTextBorderStyleResourceKey("COPLabelRotatedBorderStyle")?.SetTextStyleResourceKey("COPLabelTextBlockStyle")?.
                         SetTextOpacitySizes(TextOpaqueSize, TextTransparentSize, plateInfo.OuterX.Range, plateInfo.OuterY.Range)?.
                         SetTextPosition(IsShowLeft ? plateInfo.OuterX.Lower : plateInfo.OuterX.Upper, plateInfo.OuterY.Upper)?.
-                        SetTextAlignment(IsShowLeft ? LeftOrBottom : RightOrTop, Below)?. // Top Right, Left
+                        SetTextAlignment(IsShowLeft ? Below : Above, Below)?. // Top Right, Left
                         SetTextAngle(IsShowLeft ? -90 : 90),
                     // Posterior
                     PlateVisualFactory.CreateText()?.SetText("Posterior")?.
                         SetTextBorderStyleResourceKey("COPLabelRotatedBorderStyle")?.SetTextStyleResourceKey("COPLabelTextBlockStyle")?.
                         SetTextOpacitySizes(TextOpaqueSize, TextTransparentSize, plateInfo.OuterX.Range, plateInfo.OuterY.Range)?.
                         SetTextPosition(IsShowLeft ? plateInfo.OuterX.Lower : plateInfo.OuterX.Upper, plateInfo.OuterY.Lower)?.
-                        SetTextAlignment(IsShowLeft ? LeftOrBottom : RightOrTop, Above)?. // Bottom Right, Left
+                        SetTextAlignment(IsShowLeft ? Below : Above, Above)?. // Bottom Right, Left
                         SetTextAngle(IsShowLeft ? -90 : 90) // Bottom Right, Left
                     );
             _leftEllipse = IsShowLeft && IsShowEllipse ? 

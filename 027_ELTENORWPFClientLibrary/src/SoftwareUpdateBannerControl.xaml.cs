@@ -54,12 +54,12 @@ namespace ELTENOR.WPFClientLibrary
 		{
 			if (UpdateAvailable != null)
 			{
-				banner.InfoText = string.Format(Resources.UPDATE_AVAILABLE_INFO_TEXT, AppInfo.Info.AppName);
+				banner.InfoText = string.Format(Properties.Resources.UPDATE_AVAILABLE_INFO_TEXT, AppInfo.Info.AppName);
 				_Show();
 			}
 			else
 			{
-				banner.InfoText = Resources.NO_UPDATE_AVAILABLE_INFO_TEXT;
+				banner.InfoText = Properties.Resources.NO_UPDATE_AVAILABLE_INFO_TEXT;
 				_Hide();
 			}
 		}

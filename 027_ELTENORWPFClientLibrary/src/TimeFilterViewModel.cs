@@ -18,9 +18,9 @@ namespace ELTENOR.WPFClientLibrary
 			TimeFilterType.ThisWeek,
 			TimeFilterType.ThisMonth,
 			TimeFilterType.ThisYear,
-			TimeFilterType.All,
-			TimeFilterType.DaysDurationAgo,
-			TimeFilterType.TimeDurationAgo,
+			TimeFilterType.None,
+			TimeFilterType.Days,
+			TimeFilterType.Duration,
 		};
 		TimeSpan _TimeDuration;
 		public TimeSpan TimeDuration
@@ -81,10 +81,10 @@ namespace ELTENOR.WPFClientLibrary
 			// The other one keeps its zero default until the fallback below replaces it.
 			switch (Model.Type)
 			{
-				case TimeFilterType.TimeDurationAgo:
+				case TimeFilterType.Duration:
 					TimeDuration = Model.Duration;
 					break;
-				case TimeFilterType.DaysDurationAgo:
+				case TimeFilterType.Days:
 					DaysDuration = Model.Duration;
 					break;
 			}
@@ -110,10 +110,10 @@ namespace ELTENOR.WPFClientLibrary
 					// kind is copied into the model so it takes effect at once.
 					switch (Model.Type)
 					{
-						case TimeFilterType.TimeDurationAgo:
+						case TimeFilterType.Duration:
 							Model.Duration = TimeDuration;
 							break;
-						case TimeFilterType.DaysDurationAgo:
+						case TimeFilterType.Days:
 							Model.Duration = DaysDuration;
 							break;
 					}
