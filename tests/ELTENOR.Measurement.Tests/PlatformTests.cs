@@ -55,6 +55,19 @@ namespace ELTENOR.Measurement.Tests
         }
 
         [Fact]
+        public void SetupProviders_KeepsTheLorreTraPluginOnlyWithItsFlag()
+        {
+            var plugins = Directory.CreateDirectory(Path.Combine(_dir, "Plugins")).FullName;
+            File.Copy(typeof(LorreTra.LorreTraProvider.LorreTraPlatformProvider).Assembly.Location, Path.Combine(plugins, "LorreTra.LorreTraProvider.dll"));
+
+            Platform.SetupProviders(plugins, (ushort)ProviderFlag.Embedded);
+            Assert.Empty(Platform.GetProviders());
+
+            Platform.SetupProviders(plugins, 16);
+            Assert.IsType<LorreTra.LorreTraProvider.LorreTraPlatformProvider>(Assert.Single(Platform.GetProviders()));
+        }
+
+        [Fact]
         public void InitializeAll_CombinesTheProviders_AndPassesTheirSamplesAndActionsOn()
         {
             // Kistler over its DataServer stand-in, whose plates all read DataServer.Readings.
