@@ -60,10 +60,10 @@ namespace JumpDemoPlus
         protected override void OnStartup(StartupEventArgs e)
         {
             Support.OpenLogFile(
-              traceFileName: "LorreTraJump",
-              traceOptions: TraceOptions.DateTime | TraceOptions.ThreadId,
-              maxFileSize: 31,
-              maxOldFiles: 10);
+              logName: "LorreTraJump",
+              options: TraceOptions.DateTime | TraceOptions.ThreadId,
+              keepDays: 31,
+              minCount: 10);
             Support.AddLogFileListenerSource(
                 "JumpDemoPlus",
                 "ELTENOR.Client",

@@ -83,27 +83,27 @@ namespace Leaderboard
           // Each hotkey replaces the whole flag set rather than adding to it.
           ClientTrace.TraceFlags = ClientTraceFlag.All;
           break;
-        // ClientEvent and AppTestCheckpoint (CTRL+SHIFT+R)
+        // Client state and test loading (CTRL+SHIFT+R)
         case Key.R:
           ClientTrace.TraceFlags =
-            ClientTraceFlag.AppTestCheckpoint |
-            ClientTraceFlag.ClientEvent |
-            ClientTraceFlag.TakeOffData |
-            ClientTraceFlag.ForcePlateData | // We also the raw data for recording
-            ClientTraceFlag.OleMessage; // and ole data
+            ClientTraceFlag.DemandQueue |
+            ClientTraceFlag.State |
+            ClientTraceFlag.LogEmbedded |
+            ClientTraceFlag.LogEmbedded | // We also the raw data for recording
+            ClientTraceFlag.Mutex; // and ole data
           break;
         // Debug mode (CTRL+SHIFT+D)
         case Key.D:
           ClientTrace.TraceFlags =
-            ClientTraceFlag.TakeOffData |
-            ClientTraceFlag.ForcePlateData |
-            ClientTraceFlag.ClientEvent |
-            ClientTraceFlag.SqlFinalUpdate |
-            ClientTraceFlag.WebClientCall |
-            ClientTraceFlag.AppLogin |
-            ClientTraceFlag.DataImportProgress |
-            ClientTraceFlag.AppTestCheckpoint |
-            ClientTraceFlag.OleMessage;
+            ClientTraceFlag.LogEmbedded |
+            ClientTraceFlag.LogEmbedded |
+            ClientTraceFlag.State |
+            ClientTraceFlag.CachePostProcessing |
+            ClientTraceFlag.Sync |
+            ClientTraceFlag.Control |
+            ClientTraceFlag.Progress |
+            ClientTraceFlag.DemandQueue |
+            ClientTraceFlag.Mutex;
           break;
         // Toggle extended mode (CTRL+SHIFT+E)
         case Key.E:

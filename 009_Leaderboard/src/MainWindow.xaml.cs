@@ -28,7 +28,7 @@ namespace Leaderboard
 
 			// This default is set after InitializeComponent because it writes to named chart
 			// controls. Saved settings replace it once the client connects.
-			_SetResultToTrack(new JumpTypeCMJ(), new ResultTerm(Results.GetResultDefinition(Result.JumpHeight),ResultLimb.NotSet), null, null);
+			_SetResultToTrack(new JumpTypeCMJ(), new ResultTerm(Results.GetResultDefinition(Result.JUMP_HEIGHT),ResultLimb.Both), null, null);
 
 			Loaded += MainWindow_Loaded;
 			Closing += MainWindow_Closing;
@@ -129,7 +129,7 @@ namespace Leaderboard
 			}
 
 			if (null != jump_type && null != res_term) _SetResultToTrack(jump_type, res_term, attrib_value, history);			
-			else _SetResultToTrack(new JumpTypeCMJ(), new ResultTerm(Results.GetResultDefinition(Result.JumpHeight), ResultLimb.NotSet), null, history);
+			else _SetResultToTrack(new JumpTypeCMJ(), new ResultTerm(Results.GetResultDefinition(Result.JUMP_HEIGHT), ResultLimb.Both), null, history);
 		}
 
 		void _SaveSettings()
@@ -230,10 +230,10 @@ namespace Leaderboard
 		async void _UpdateState()
 		{
 			var state = this.ViewModel.ClientService.ServiceState;
-            if (state == ClientStateEnum.Connected || 
-                state == ClientStateEnum.InSync || 
-                state == ClientStateEnum.Uploading || 
-                state == ClientStateEnum.UploadPending)
+            if (state == ClientStateEnum.Local || 
+                state == ClientStateEnum.Online || 
+                state == ClientStateEnum.Working || 
+                state == ClientStateEnum.Offline)
 			{
                 // Settings are loaded once per connected spell. The first update after loading, or
                 // after coming back online, is forced.
@@ -258,7 +258,7 @@ namespace Leaderboard
 			var state = this.ViewModel.ClientService.ServiceState;
             // Only jump changes trigger a refresh, and only in these three states. The download is
             // requested before the refresh.
-            if ((state == ClientStateEnum.Connected || state == ClientStateEnum.InSync || state == ClientStateEnum.Uploading) && e.Updated.MatchOne(EntityTypeFlag.Jump))
+            if ((state == ClientStateEnum.Local || state == ClientStateEnum.Online || state == ClientStateEnum.Working) && e.Updated.MatchOne(EntityTypeFlag.Test))
 			{
 				this.ViewModel.DownloadTestService.RequestDownload();
 				_UpdateAsync(false);
@@ -417,7 +417,7 @@ namespace Leaderboard
 
             // The day board counts from local midnight today. The other board uses the history
             // range.
-            await DayLeaderboard.SetLeadersAsync(db, await db.GetLeaderboardAsync(_jumpTypeToTrack, _resultToTrack, attrib_id: attrib_id, top_n: topN, dayStart: DateTime.Now.Date));
+            await DayLeaderboard.SetLeadersAsync(db, await db.GetLeaderboardAsync(_jumpTypeToTrack, _resultToTrack, athleteAttributeValueId: attrib_id, topN: topN, fromDate: DateTime.Now.Date, toDate: null));
 			await AllTimeLeaderboard.SetLeadersAsync(db, await db.GetLeaderboardAsync(_jumpTypeToTrack, _resultToTrack, attrib_id, topN, _historyStart, _historyEnd));
 
             DayLeaderboard.HighlightJumpId = lastJumpId;
@@ -479,7 +479,7 @@ namespace Leaderboard
                 return;
 			}
 
-            await this.ViewModel.ClientService.LoadAthleteTests(new List<EntityId> { EntityId.FromValue(EntityType.Athlete, athleteId) });
+            await this.ViewModel.ClientService.LoadAthleteTests(new List<EntityId> { EntityId.FromValue(EntityType.Athlete, athleteId) }, TestSyncAthletesOption.NoChange);
 
 			var history = await db.GetAthleteHistoryResultsAsync(athleteId, _jumpTypeToTrack, _resultToTrack, 100, _historyStart, _historyEnd);
 			var histId = history?.FirstItem()?.JumpId ?? Guid.Empty;
@@ -497,7 +497,7 @@ namespace Leaderboard
 				histId = jumpId;
 			}
 
-			var jump = Guid.Empty == histId ? null : await db.GetJumpByIdAsync(histId, true, register: RegisterType.All);
+			var jump = Guid.Empty == histId ? null : await db.GetJumpByIdAsync(histId, true, register: RegisterType.State);
 			if (null != jump) 
 			{
 				var rec = jump.Metadata.Recorded.ToLocalTime();
@@ -521,15 +521,15 @@ namespace Leaderboard
 
 			var info = "";
 			info += (selected ? " Selected " + ModelResources.EntityType.Athlete.Capital + ": " : " Last Active " + ModelResources.EntityType.Athlete.Capital + ": ") + jump.Metadata.JumpAthlete.Name;
-			info += _AppendBestResult(jump, Result.JumpHeight);
-			info += _AppendBestResult(jump, Result.BodyWeight);
-			info += _AppendBestResult(jump, Result.RSIMod);
-			info += _AppendBestResult(jump, Result.DataPeakConcentricForce);
-			info += _AppendBestResult(jump, Result.DataPeakLandingForce);
+			info += _AppendBestResult(jump, Result.JUMP_HEIGHT);
+			info += _AppendBestResult(jump, Result.BODY_MASS);
+			info += _AppendBestResult(jump, Result.RSI_MODIFIED);
+			info += _AppendBestResult(jump, Result.PEAK_CONCENTRIC_FORCE);
+			info += _AppendBestResult(jump, Result.PEAK_LANDING_FORCE);
 			return info;
 		}
 
-		string _AppendBestResult(Jump jump, Result result, ResultLimb limbs = ResultLimb.NotSet)
+		string _AppendBestResult(Jump jump, Result result, ResultLimb limbs = ResultLimb.Both)
 		{
 			var res = jump.Trials.BestResult(result, limbs);
 			if (null == res) return "";
@@ -599,6 +599,8 @@ namespace Leaderboard
 		private void MainWindow_Closed(Object sender, EventArgs e)
 		{
 			_StopMonitoring();
+			// Disposed after monitoring stops, which still reads the view model's services.
+			ViewModel.Dispose();
 		}
 
 		#endregion

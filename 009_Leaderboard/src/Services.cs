@@ -157,7 +157,7 @@ namespace Leaderboard
 
             DownloadTestService = new ClientDownloadTestService(ClientService);
 
-            ClientSettingsService.LoadLocation(false);
+            ClientSettingsService.LoadLocation(false, null);
 
             // Assigned last because Init uses it as the already-initialised marker.
             DataShim = new ClientServiceShim(ClientService, DispatcherService);

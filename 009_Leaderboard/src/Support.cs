@@ -70,6 +70,14 @@ namespace Leaderboard
         }
 
         /// <summary>
+        /// Writes what the trace file holds so far, e.g. before a fatal error closes the program.
+        /// </summary>
+        public static void FlushLogFile()
+        {
+            ELTENOR.Core.Support.FlushLogFile();
+        }
+
+        /// <summary>
         /// Runs in reverse order of OpenLogFile. The locker report and the goodbye line are written
         /// while the trace file is still open, and Log.CloseAndFlush runs last to flush buffered
         /// Serilog sinks.

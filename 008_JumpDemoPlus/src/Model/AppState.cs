@@ -479,7 +479,7 @@ namespace JumpDemoPlus.Model
 				}
 				else
 					str = State.ToValueString();
-				if (ClientService.ServiceState == ClientStateEnum.Status || ClientService.ServiceState == ClientStateEnum.Detect)
+				if (ClientService.ServiceState == ClientStateEnum.Loading || ClientService.ServiceState == ClientStateEnum.Connecting)
 				{
 					if (!str.IsEmptyOrWhiteSpace())
 						str += " - ";
@@ -564,7 +564,7 @@ namespace JumpDemoPlus.Model
 				context.ClearData();
 		}
 
-		public void SetAthlete(Athlete athlete)
+		public void SetAthlete(Athlete athlete = null)
 		{ foreach (var context in Contexts)
 				context.Athlete = athlete;
 		}

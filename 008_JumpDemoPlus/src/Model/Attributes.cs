@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ELTENOR.Library;
 using ELTENOR.Model;
+using Attribute = ELTENOR.Model.Attribute;
 
 namespace JumpDemoPlus.Model {
     public class Attributes : BindableBase, IDeepCopyable<Attributes> {
@@ -38,10 +39,10 @@ namespace JumpDemoPlus.Model {
                 if (type == null || value == null || value.TypeId != type.Id)
                     return false;
                 Type = copy
-                    ? type?.CopyRecord(EntityPart.All)
+                    ? type?.CopyRecord(EntityParts.All)
                     : type;
                 Value = copy
-                    ? value?.CopyRecord(EntityPart.All)
+                    ? value?.CopyRecord(EntityParts.All)
                     : value;
                 return true;
             }

@@ -185,7 +185,7 @@ namespace JumpDemoPlus.Model
             {
                 // Only non-null test-attribute ids are kept. An empty list becomes null, and a new
                 // list always counts as a change, so history is re-registered.
-                var list = value?.Where(id => id != null && id.Entity == EntityType.TestAttribute).ToList().NullIfEmpty();
+                var list = value?.Where(id => id != null && id.Entity == EntityType.AttributeValue).ToList().NullIfEmpty();
                 if (!SetPropertyOnReferenceChange(ref _TestAttributes, list)) {  return; }
 
                 if (IsUnlinked) { return; }
@@ -238,7 +238,7 @@ namespace JumpDemoPlus.Model
         private bool _updateTrialLimb()
         {
             var oldLimb = TrialLimb;
-            TrialLimb = Trial != null ? Trial.Limb : ResultLimb.Neither;
+            TrialLimb = Trial != null ? Trial.Limb : ResultLimb.None;
             return TrialLimb != oldLimb;
         }
 
@@ -313,6 +313,7 @@ namespace JumpDemoPlus.Model
         private bool _IsCurrentResultLeft;
         public ResultTerm ResultTerm => Chart?.Src.ResultTerm;
         public bool IsResultLeftLimb => ResultTerm?.ResultLimb == ResultLimb.Left;
+        public bool IsResultAsymmetry => ResultTerm?.ResultLimb == ResultLimb.Asymmetry;
 
         private double _Quality(EvaluationResult res, EvaluationResult mid, EvaluationResult elower, EvaluationResult eupper)
         {
@@ -323,7 +324,7 @@ namespace JumpDemoPlus.Model
         public static double? Quality(EvaluationResult res, EvaluationResult mid, EvaluationResult elower, EvaluationResult eupper)
         {
             if (res == null || mid == null || elower == null || eupper == null) { return null; }
-            return Quality(res.ResultValue, mid.ResultValue, elower.ResultValue, eupper.ResultValue, res.ResultUnit == ELTENOR.Model.UnitType.Number);
+            return Quality(res.ResultValue, mid.ResultValue, elower.ResultValue, eupper.ResultValue, res.ResultUnit == ELTENOR.Model.UnitType.NoUnit);
         }
 
         /// <summary>
@@ -759,7 +760,7 @@ namespace JumpDemoPlus.Model
             if (_Jump != null) { _JumpType = _Jump.JumpType; }
             _Trial = trial;
             _Rep = rep;
-            _TestAttributes = testAttributes?.Where(id => id != null && id.Entity == EntityType.TestAttribute).ToList().NullIfEmpty();
+            _TestAttributes = testAttributes?.Where(id => id != null && id.Entity == EntityType.AttributeValue).ToList().NullIfEmpty();
             Cache = cache;
             _IsCurrentResultLeft = IsResultLeftLimb;
             _updateTitle();

@@ -339,7 +339,7 @@ namespace JumpDemoPlus.Model
 				return;
 			}
 
-			jump.Attributes.MergeAttributes(GetLoadedAttributes().OrderBy(a => a, new AttributeNameComparer()));
+			jump.Attributes.MergeAttributes(GetLoadedAttributes().OrderBy(a => a, new AttributeNameComparer()), true);
 		}
 
 		public int PlatformMultiplexIndex
@@ -875,8 +875,8 @@ namespace JumpDemoPlus.Model
 				return;
 			}
 
-			var start = trial.ItemData.ResultContainer.FindResult(JumpResult.CMJRepeatStart, ResultLimb.None, trial.RepeatIdx);
-			var end = trial.ItemData.ResultContainer.FindResult(JumpResult.CMJRepeatEnd, ResultLimb.None, trial.RepeatIdx);
+			var start = trial.ItemData.ResultContainer.FindResult(Result.REPEAT_START, ResultLimb.Both, trial.RepeatIdx);
+			var end = trial.ItemData.ResultContainer.FindResult(Result.REPEAT_END, ResultLimb.Both, trial.RepeatIdx);
 			if (start == null || end == null)
 			{
 				return;

@@ -85,7 +85,7 @@ namespace JumpDemoPlus.Model
 		/// Combined means both limbs, so only a non-Combined limb counts as a limb-specific
 		/// detection.
 		/// </summary>
-		public bool IsDetectLimb => DetectLimb != ResultLimb.Combined;
+		public bool IsDetectLimb => DetectLimb != ResultLimb.Both;
 
 		public string Name => this.GetInfo(true, false, true, false, false, null, false);
 

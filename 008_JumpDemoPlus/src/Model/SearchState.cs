@@ -57,9 +57,9 @@ namespace JumpDemoPlus.Model
 
 		public AttributeValueExtra AttributeValue => Value as AttributeValueExtra;
 		/// <summary>
-		/// Wrong or missing values fall back to Gender.Unknown and 0 rather than throwing.
+		/// Wrong or missing values fall back to Gender.NotKnown and 0 rather than throwing.
 		/// </summary>
-		public Gender GenderValue => Value is Gender ? (Gender)Value : Gender.Unknown;
+		public Gender GenderValue => Value is Gender ? (Gender)Value : Gender.NotKnown;
 		public int IntValue => Value is int ? (int)Value : 0;
 
 		public bool IsNone => Type == null || Type.Type == AthleteSearchTypeEnum.None;
@@ -100,9 +100,9 @@ namespace JumpDemoPlus.Model
 			// Each resource key is also passed as its own fallback, so a missing resource shows
 			// the key text.
 			if (IsNone)
-				return NoneString.GetResourceString(NoneString);
+				return StringUtils.GetResourceString(NoneString, NoneString);
 			if (Value == null)
-				return string.Format(EmptyString.GetResourceString(EmptyString), Type.ToString());
+				return string.Format(StringUtils.GetResourceString(EmptyString, EmptyString), Type.ToString());
 			if (IsAttribute)
 				return AttributeValue.Name;
 			if (Type.Type == AthleteSearchTypeEnum.Gender)
@@ -114,7 +114,7 @@ namespace JumpDemoPlus.Model
 				// Month text is looked up per number, for example month 3 uses key
 				// "AthleteSearchValue_Month_3".
 				string str = MonthPreString + IntValue.ToString();
-				return str.GetResourceString(str);
+				return StringUtils.GetResourceString(str, str);
 			}
 			return Type.ToString();
 		}

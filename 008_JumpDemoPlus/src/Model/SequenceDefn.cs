@@ -47,7 +47,7 @@ namespace JumpDemoPlus.Model
 			// this constructor.
 			_Items.Add(new SequenceDefnItem(_Dashboard));
 		}
-		public SequenceDefn(Dashboard dashboard, string name, Guid id, Attributes attributes, SequenceDefnItem item)
+		public SequenceDefn(Dashboard dashboard, string name, Guid id, Attributes attributes, SequenceDefnItem item = null)
 		{
 			_Dashboard = dashboard;
 			Id = id;
@@ -243,14 +243,14 @@ namespace JumpDemoPlus.Model
 				_UpdateDetectJumpTypeParam();
 			}
 		}
-		public bool IsDetectLimb => DetectLimb != ResultLimb.Combined;
+		public bool IsDetectLimb => DetectLimb != ResultLimb.Both;
 
 		public string Name => this.GetInfo(false, true, false, null, false);
 
 		/// <summary>
 		/// Default means auto-detect with Combined limb; the parameter value is not checked.
 		/// </summary>
-		public bool IsDefault => DetectJumpTypeId == null && DetectLimb == ResultLimb.Combined;
+		public bool IsDefault => DetectJumpTypeId == null && DetectLimb == ResultLimb.Both;
 
 		public SequenceDefnItem(Dashboard dashboard)
 		{

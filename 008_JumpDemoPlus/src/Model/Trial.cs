@@ -58,6 +58,10 @@ namespace JumpDemoPlus.Model
 
 	public class TrialSelectCollection : SelectableItemCollection<TrialSelect>
 	{
+		/// <summary>
+		/// The collection's own property changes (SelectedCount ...), public for its listeners.
+		/// </summary>
+		public new event PropertyChangedEventHandler PropertyChanged { add { base.PropertyChanged += value; } remove { base.PropertyChanged -= value; } }
 	}
 
 	/// <summary>
@@ -287,7 +291,7 @@ namespace JumpDemoPlus.Model
 				if (!Jump.JumpType.IsRepeatTest) return null;
 				// The repeat count is read from the Combined limb regardless of which limb the
 				// trial used.
-				return ItemData.ResultContainer?.FindResult(Result.EvaluationRepeatNum, ResultLimb.Combined);
+				return ItemData.ResultContainer?.FindResult(Result.REPEAT_COUNT, ResultLimb.Both);
 			}
 		}
 

@@ -38,6 +38,12 @@ namespace JumpDemoPlus.Model
 	public class SaveableItemCollection<T> : SelectableItemCollection<T>
 		where T : ISaveableItem, ISelectableItem, INotifyPropertyChanged
 	{
+		/// <summary>
+		/// The collection's own property changes (SaveableCount, IsSaveable ...), public for its
+		/// listeners.
+		/// </summary>
+		public new event PropertyChangedEventHandler PropertyChanged { add { base.PropertyChanged += value; } remove { base.PropertyChanged -= value; } }
+
 		protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
 		{
 			base.OnCollectionChanged(e);

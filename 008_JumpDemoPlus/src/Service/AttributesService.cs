@@ -116,8 +116,8 @@ namespace JumpDemoPlus.Service
                 // Without force, nothing is fetched when every set is already loaded.
                 if (TestAttributes.All(a => a.IsLoaded)) return;
             }
-            var types = (await ClientService.AttributeTypes.GetCollectionAsync(AttributeScope.Source, RegisterType.Static)).ToDictionary(v => v.EntityId);
-            var values = (await ClientService.AttributeValues.GetCollectionAsync(AttributeScope.Source, RegisterType.Static)).
+            var types = (await ClientService.AttributeTypes.GetCollectionAsync(AttributeScope.None, RegisterType.Basic)).ToDictionary(v => v.EntityId);
+            var values = (await ClientService.AttributeValues.GetCollectionAsync(AttributeScope.None, RegisterType.Basic)).
                          Select(v => Tuple.Create(types.FindValue(EntityId.FromValue(EntityType.AttributeType, v.TypeId)), v));
             foreach (var attributes in TestAttributes)
             {
@@ -126,8 +126,8 @@ namespace JumpDemoPlus.Service
                 {
                     // Registers loaded types and values as dynamic so the server keeps them
                     // updated.
-                    ClientService.RegisterEntity(item.Type, RegisterType.Dynamic);
-                    ClientService.RegisterEntity(item.Value, RegisterType.Dynamic);
+                    ClientService.RegisterEntity(item.Type, RegisterType.Data);
+                    ClientService.RegisterEntity(item.Value, RegisterType.Data);
                 }
             }
         }

@@ -107,8 +107,8 @@ namespace JumpDemoPlus.Service
         /// Default used when the settings file carries no source, so ToJT always has a result and
         /// limb to look up.
         /// </summary>
-        public DashboardItemJson    SingleSource      { get; set; } = new DashboardItemJson {Result = ELTENOR.Model.Result.AvgAvgForce, Limb = ELTENOR.Model.ResultLimb.Both};
-        public DashboardItemJson    LeaderboardSource { get; set; } = new DashboardItemJson {Result = ELTENOR.Model.Result.AvgAvgForce, Limb = ELTENOR.Model.ResultLimb.Both};
+        public DashboardItemJson    SingleSource      { get; set; } = new DashboardItemJson {Result = ELTENOR.Model.Result.AVERAGE_FORCE, Limb = ELTENOR.Model.ResultLimb.Both};
+        public DashboardItemJson    LeaderboardSource { get; set; } = new DashboardItemJson {Result = ELTENOR.Model.Result.AVERAGE_FORCE, Limb = ELTENOR.Model.ResultLimb.Both};
 
         public List<DashboardItemJson>  DashboardList   { get; set; }
         public List<DashboardChartJson> DashboardChart  { get; set; }

@@ -260,9 +260,9 @@ namespace JumpDemoPlus.Service
                 writer.WriteProperty("DetectJumpTypeId", item.DetectJumpTypeId);
                 writer.WriteNullableProperty("JumpParamValue", item.JumpParamValue);
                 writer.WriteProperty("DetectLimb", item.DetectLimb.ToString());
-                // Each inner list is filtered to ids of the EnumSpecificValue entity type. Ids of
+                // Each inner list is filtered to ids of the AttributeValue entity type. Ids of
                 // any other type are silently dropped from the file.
-                WriteJsonEntityIdListList(writer, "TestAttributeValueIds", item.TestAttributeValueIds, EntityType.EnumSpecificValue);
+                WriteJsonEntityIdListList(writer, "TestAttributeValueIds", item.TestAttributeValueIds, EntityType.AttributeValue);
                 writer.WriteEndObject();
             }
 
@@ -339,7 +339,7 @@ namespace JumpDemoPlus.Service
                 writer.WriteProperty("Id", item.Id);
                 writer.WriteProperty("Name", item.Name);
                 WriteJsonSequenceDefnItemsList(writer, "Items", item.Items);
-                WriteJsonEntityIdListList(writer, "TestAttributeValueIds", item.TestAttributeValueIds, EntityType.EnumSpecificValue);
+                WriteJsonEntityIdListList(writer, "TestAttributeValueIds", item.TestAttributeValueIds, EntityType.AttributeValue);
                 writer.WriteEndObject();
             }
 
@@ -617,7 +617,7 @@ namespace JumpDemoPlus.Service
                 if (jitem is JObject jobj)
                 {
                     var item = new JumpOptionsItemJson();
-                    item.TestAttributeValueIds = this.ReadJsonEntityIdListList(jobj, "TestAttributeValueIds", EntityType.EnumSpecificValue);
+                    item.TestAttributeValueIds = this.ReadJsonEntityIdListList(jobj, "TestAttributeValueIds", EntityType.AttributeValue);
                     item.DetectJumpTypeId = jobj.ReadProperty<String>("DetectJumpTypeId", item.DetectJumpTypeId);
                     item.JumpParamValue = jobj.ReadNullableProperty<Double>("JumpParamValue", item.JumpParamValue);
                     item.DetectLimb = jobj.ReadEnumProperty<ResultLimb>("DetectLimb", item.DetectLimb, true);
@@ -659,7 +659,7 @@ namespace JumpDemoPlus.Service
                 // Each value must convert to a Guid. ToObject throws on a value that does not, and
                 // that exception escapes ReadJson, failing the whole load rather than just this
                 // entry.
-                var value = EntityId.FromValue<Guid>(entityType, jval.ToObject<Guid>());
+                var value = EntityId.FromValue(entityType, jval.ToObject<Guid>());
                 if (value != null)
                 {
                     list.Add(value);
@@ -701,7 +701,7 @@ namespace JumpDemoPlus.Service
                     sequence.Id = jobj.ReadProperty<Guid>("Id", sequence.Id);
                     sequence.Name = jobj.ReadProperty<String>("Name", sequence.Name);
                     sequence.Items = ReadJsonSequenceDefnItemsList(jobj, "Items");
-                    sequence.TestAttributeValueIds = this.ReadJsonEntityIdListList(jobj, "TestAttributeValueIds", EntityType.EnumSpecificValue);
+                    sequence.TestAttributeValueIds = this.ReadJsonEntityIdListList(jobj, "TestAttributeValueIds", EntityType.AttributeValue);
 
                     list.Add(sequence);
                 }

@@ -293,6 +293,9 @@ namespace JumpDemoPlus.Service
         public IPlatformName PlatformName { get; }
 
         public DataServicePlatformItem[] PlatformList { get; private set; }
+
+        /// <inheritdoc />
+        public List<IPlatformProvider> Providers => ELTENOR.Measurement.Platform.GetProviders();
         /// <summary>
         /// The list always starts with the "Auto" entry (-1), then one entry per configured
         /// platform count.
@@ -301,7 +304,7 @@ namespace JumpDemoPlus.Service
         {
             var items = new List<DataServicePlatformItem>();
 
-            items.Add(new DataServicePlatformItem(-1, "Auto", true));
+            items.Add(new DataServicePlatformItem(-1, "Auto", true, null));
 
             for (var index = 0; index < _ConfigService.Config.PlatformCount; index++)
             {
@@ -1341,9 +1344,9 @@ namespace JumpDemoPlus.Service
             if (platform != null)
             {
                 _VirtualPlatform = platform as VirtualPlatform;
-                // Initialisation is forced for all but the monitor, and state handling is on only
-                // for live hardware.
-                _TaskPlatform = new PlatformTask(platform, forceInit: type != DataServicePlatformEnum.Monitor, enableState: type == DataServicePlatformEnum.Platform);                               
+                // A file platform is owned by the task and disposed with it; only live hardware is
+                // zeroed when it is initialised.
+                _TaskPlatform = new PlatformTask(platform, disposable: type == DataServicePlatformEnum.File, autoZero: type == DataServicePlatformEnum.Platform);                               
 
                 var rawplatform = _TaskPlatform.RawPlatform;
 
@@ -1617,7 +1620,7 @@ namespace JumpDemoPlus.Service
         private void _Platform_PausedRecording(object sender, PausedRecordingEventArgs e)
         {
             var type = PlatformType;
-            var action = e.Paused ? DataServiceActionEnum.Paused : DataServiceActionEnum.Resumed;
+            var action = e.Paused ? DataServiceActionEnum.Paused : DataServiceActionEnum.Unpaused;
             Dispatcher.BeginInvoke(new Action(() => Action?.Invoke(this, new DataServiceActionEventArgs(action, type, -1))));
         }
         
@@ -1860,7 +1863,7 @@ namespace JumpDemoPlus.Service
         private void AcceptWeight(double weight, int platformIdx)
         {
             // A weight of zero or less is sent as a null result.
-            var result = (weight <= 0) ? null : new WeightResult(WeightResultTypeEnum.Accepted, null, null, weight, movingAverage: 0, detectionAccuracy: 100, detectedPointsFraction: 0);
+            var result = (weight <= 0) ? null : new WeightResult(WeightResultTypeEnum.Accepted, null, null, weight, asymmetry: 0, progress: 100, instability: 0);
 
             Dispatcher.BeginInvoke(new Action(() => WeightUpdate?.Invoke(this, new DataServiceWeightResultEventArgs(platformIdx, result))));
         }
@@ -1983,7 +1986,7 @@ namespace JumpDemoPlus.Service
             if (recording == null || dataPoints == null)
                 return;
 
-            var srcRecording = recording.CopyRecord(EntityPart.AllSensorsRefs);
+            var srcRecording = recording.CopyRecord(EntityPart.Data);
             var dataBuffer = dataPoints;
 
             using (LiveJumpMonitor jumpDetector = new LiveJumpMonitor(platformIdx))

@@ -56,6 +56,11 @@ namespace JumpDemoPlus.Service
 		DataServicePlatformItem[] PlatformList { get; }
 
 		/// <summary>
+		/// The platform providers loaded from the plug-ins; changes are raised as "Providers".
+		/// </summary>
+		List<IPlatformProvider> Providers { get; }
+
+		/// <summary>
 		/// Contexts are backed by virtual platforms that are added or removed at a given index;
 		/// each method returns the resulting count.
 		/// </summary>

@@ -20,7 +20,7 @@ namespace JumpDemoPlus.Service
         /// <summary>
         /// Both the progress error state and the plain error state count as errors.
         /// </summary>
-        public bool IsError => State == ProgressState.ProgressError || State == ProgressState.Error;
+        public bool IsError => State == ProgressState.Error || State == ProgressState.Error;
         public bool IsWarning => State == ProgressState.Warning;
         public string ShortInfo => $"{Type} Message Box '{Title}'";
         public List<MessageContextButton> Buttons { get; }

@@ -162,14 +162,14 @@ namespace JumpDemoPlus.View
           {
             return;
           }
-          ClientTrace.TraceFlags = ClientTraceFlag.DeviceEssentials;
+          ClientTrace.TraceFlags = ClientTraceFlag.Debug;
           break;
         case Key.R:
           if (!shift)
           {
             return;
           }
-          ClientTrace.TraceFlags = ClientTraceFlag.MedianReadEssentials; ;
+          ClientTrace.TraceFlags = ClientTraceFlag.Release; ;
           break;
         case Key.V:
           if (!shift)

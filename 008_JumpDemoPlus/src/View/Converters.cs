@@ -125,7 +125,6 @@ namespace JumpDemoPlus.View
           return RemoveStyle;
         case MessageContextButtonTypeEnum.Link:
           return LinkStyle;
-        case MessageContextButtonTypeEnum.None:
         default:
           return DialogStyle;
       }

@@ -31,6 +31,8 @@ using ELTENOR.WPFLibrary;
 using static ELTENOR.Library.EnumUtils;
 using static ELTENOR.Library.StringExtensions;
 using static ELTENOR.Library.TaskUtils;
+using AppStateService = JumpDemoPlus.Service.AppStateService;
+using IAppStateService = JumpDemoPlus.Service.IAppStateService;
 
 namespace JumpDemoPlus.ViewModel
 {
@@ -743,7 +745,7 @@ namespace JumpDemoPlus.ViewModel
         {
             if (AppState.IsLive || DataService.IsRecording || NavigateService.OverlayView == OverlayViewTypeEnum.Starting)
             {
-                NavigateService.ShowMessage(CommandService, "Warning", "Recording Active", "Please stop recording before closing the application.", ProgressState.Cancel, messageOnTop: true);
+                NavigateService.ShowMessage(CommandService, "Warning", "Recording Active", "Please stop recording before closing the application.", ProgressState.Cancel);
             }
             else
             {
@@ -792,7 +794,7 @@ namespace JumpDemoPlus.ViewModel
             AppStateService.IsClosing = true;
 
             ClientService.CheckDisconnect = null;
-            await ClientService.Disconnect();
+            await ClientService.Disconnect(false);
             if (NavigateService == null)
             {
                 return;
@@ -810,7 +812,7 @@ namespace JumpDemoPlus.ViewModel
         {
             if (ClientService == null || NavigateService == null)
             {
-                return true.FromBool();
+                return FromBool(true);
             }
 
             if (location == null)
@@ -834,7 +836,7 @@ namespace JumpDemoPlus.ViewModel
                 // with no reason, or when going online to the same active team.
                 if ((!hasPending && (!(locationCached || cached) || reason == ClientDisconnectReason.Logout || reason == ClientDisconnectReason.None || (locationActive && reason.IsOnline()))))
                 {
-                    return true.FromBool();
+                    return FromBool(true);
                 }
             }
 
@@ -869,7 +871,7 @@ namespace JumpDemoPlus.ViewModel
                 }
                 else
                 {
-                    return true.FromBool();
+                    return FromBool(true);
                 }
             }
             else if (locationCached || (locationActive && cached))
@@ -979,7 +981,7 @@ namespace JumpDemoPlus.ViewModel
             var infos = context.RecordedPlatformIndexes.Select(i => DataService.GetPlatformInfo(i, true)).Where(i => i != null).ToList();
             if (infos.Count == 0)
             {
-                return DataService.GetPlatformInfo(context.Index);
+                return DataService.GetPlatformInfo(context.Index, false);
             }
 
             if (infos.Count == 1)
@@ -1106,9 +1108,9 @@ namespace JumpDemoPlus.ViewModel
                 return null;
             }
 
-            // The copy excludes the Guid, so the saved record does not reuse the live recording's
-            // identity.
-            var recording = context.Recording?.CopyRecord(EntityPart.AllButGuid | EntityPart.Externals);
+            // A full copy with its embedded links; it keeps the live recording's id, which the
+            // jumps' recording links refer to.
+            var recording = context.Recording?.CopyRecord(EntityParts.All | EntityPart.Embedded);
             if (recording == null)
             {
                 return null;
@@ -1175,7 +1177,7 @@ namespace JumpDemoPlus.ViewModel
 
                 // Only groups that succeeded and whose context is still saving get the saved
                 // athlete.
-                context.SavedAthlete = await ClientService.Athletes.GetByIdAsync(groupResult.AthleteId, RegisterType.ReadOnly);
+                context.SavedAthlete = await ClientService.Athletes.GetByIdAsync(groupResult.AthleteId, RegisterType.Basic);
             }
             if (!cleared)
             {
@@ -1297,7 +1299,7 @@ namespace JumpDemoPlus.ViewModel
                     // Monitor sources monitor, file sources load, and platforms start and move to
                     // Running on first data.
                     AppState.Activity = e.PlatformType == DataServicePlatformEnum.Monitor ? ActivityTypeEnum.Monitoring : e.PlatformType == DataServicePlatformEnum.File ? ActivityTypeEnum.Loading : ActivityTypeEnum.Starting;
-                    AppState.State = e.PlatformType == DataServicePlatformEnum.Monitor ? StateTypeEnum.Monitor : StateTypeEnum.Live;
+                    AppState.State = e.PlatformType == DataServicePlatformEnum.Monitor ? StateTypeEnum.Monitoring : StateTypeEnum.Active;
                     SetLiveViewModel();
                     break;
 
@@ -1314,14 +1316,14 @@ namespace JumpDemoPlus.ViewModel
                     if (e.PlatformType == DataServicePlatformEnum.Monitor)
                     {
                         AppState.Activity = ActivityTypeEnum.Stopped;
-                        AppState.State = AppState.TrialCount > 0 ? StateTypeEnum.Saveable : StateTypeEnum.Ready;
+                        AppState.State = AppState.TrialCount > 0 ? StateTypeEnum.Results : StateTypeEnum.Ready;
                         Completed();
                     }
                     break;
 
                 case DataServiceActionEnum.Completed:
                     AppState.Activity = ActivityTypeEnum.Completed;
-                    AppState.State = AppState.TrialCount > 0 ? StateTypeEnum.Saveable : StateTypeEnum.Ready;
+                    AppState.State = AppState.TrialCount > 0 ? StateTypeEnum.Results : StateTypeEnum.Ready;
                     if (ConfigService.Config.PlatformRelease)
                     {
                         DataService.Release();
@@ -1373,7 +1375,7 @@ namespace JumpDemoPlus.ViewModel
             {
                 if (e.Monitored)
                 {
-                    context.Athlete = jump.Athlete?.GetRecord(EntityPart.Athlete, RegisterType.ReadOnly);
+                    context.Athlete = jump.Athlete?.GetRecord(EntityPart.Embedded, RegisterType.Basic);
                     context.MergeAttributes(jump);
                     var item = new JumpSelect(context.Index, jump, ConfigService.Config.Dashboard.FindJumpType(e.PlatformRecordingJump.Jump.JumpTypeId));
                     context.Jumps.Add(item);
@@ -1392,7 +1394,7 @@ namespace JumpDemoPlus.ViewModel
                     var jumpItem = context.GetJumpSelect(jump);
                     var localJump = jumpItem.ItemData;
                     var oldTrialCount = localJump.Trials.Count;
-                    var trials = jump.DuplicateTrials(localJump);
+                    var trials = jump.DuplicateTrials(localJump, false, false, replaceDuplicateTrialStarts: true);
                     if (trials > 0)
                     {
                         var rtypeValue = ConfigService.Config.Dashboard.FindJumpType(jump.JumpTypeId);
@@ -1488,7 +1490,7 @@ namespace JumpDemoPlus.ViewModel
             var jumpSel = context.GetJumpSelect(jump);
 
             var localJump = jumpSel.ItemData;
-            jump.DuplicateTrials(localJump, adjustStart: false);
+            jump.DuplicateTrials(localJump, false, false);
             var newTrial = localJump.Trials.LastItem();
             localJump.SortTrials();
             var nindex = localJump.Trials.IndexOf(newTrial);
@@ -1580,20 +1582,20 @@ namespace JumpDemoPlus.ViewModel
             }
 
             var progress = NavigateService.ShowProgress(CommandService, "Redetecting Trials", $"Re-detecting trials for {count} recording{(count == 1 ? "" : "s")}");
-            progress.Update(ProgressState.Busy, count, 0, $"Clearing existing trials");
+            progress.Update(ProgressState.Active, count, 0, $"Clearing existing trials");
             foreach (var context in acontexts)
             {
                 context.IsRedetect = false;
                 context.ClearTrials();
             }
-            progress.Update(ProgressState.Busy, count, 0, $"Redetecting trials");
+            progress.Update(ProgressState.Active, count, 0, $"Redetecting trials");
             for (var index = 0; index < count; index++)
             {
                 var context = acontexts[index];
                 var contextDesc = $"{(context.IsAthlete ? ModelResources.EntityType.Athlete.Lower : ModelResources.EntityType.Recording.Lower)} {index + 1} of {count}{(context.IsAthlete && !string.IsNullOrWhiteSpace(context.Athlete.Name) ? $" - {context.Athlete.Name}" : "")}";
-                progress.Update(ProgressState.Busy, count, index, $"Redetecting trials for {contextDesc}");
+                progress.Update(ProgressState.Active, count, index, $"Redetecting trials for {contextDesc}");
                 await DataService.Redetect(context.Index, context.Recording, context.RawData, context.AcceptedWeight);
-                progress.Update(ProgressState.Busy, count, index + 1, $"Redetected trials for {contextDesc}");
+                progress.Update(ProgressState.Active, count, index + 1, $"Redetected trials for {contextDesc}");
             }
 
             SetLiveViewModelCheck();
@@ -1820,7 +1822,7 @@ namespace JumpDemoPlus.ViewModel
 
                 case ActionTypeEnum.Stop:
                     DataService.Stop();
-                    AppState.State = AppState.TrialCount > 0 ? StateTypeEnum.Saveable : StateTypeEnum.Ready;
+                    AppState.State = AppState.TrialCount > 0 ? StateTypeEnum.Results : StateTypeEnum.Ready;
                     break;
 
                 case ActionTypeEnum.Pause:
@@ -1828,7 +1830,7 @@ namespace JumpDemoPlus.ViewModel
                     {
                         var pause = !DataService.IsPaused;
                         DataService.Pause(pause);
-                        AppState.State = pause ? StateTypeEnum.LivePaused : StateTypeEnum.Live;
+                        AppState.State = pause ? StateTypeEnum.Paused : StateTypeEnum.Active;
                     }
                     break;
 
@@ -1905,13 +1907,13 @@ namespace JumpDemoPlus.ViewModel
                     if (param is Context eContext && eContext.IsExportable)
                     {
                         var jumps = eContext.Jumps.Where(js => js != null && js.IsSaveable && js.ItemData != null).Select(js => js.ItemData).ToList();
-                        var fileName = ExportService.ExportFileName(eContext.Athlete?.Name, jumps);
+                        var fileName = ExportService.ExportFileName(eContext.Athlete?.Name, jumps, null);
                         if (DialogService?.ShowSaveFileDialog(".csv", "CSV Files (*.csv)|*.csv|All Files (*.*)|*.*", ref fileName, null) == true)
                         {
                             try
                             {
                                 var file = _ExportContext(fileName, eContext, jumps);
-                                NavigateService.ShowMessage(CommandService, "Success", "Export Succeeded", $"Exported CSV data - {fileName} - {file.Length} bytes", ProgressState.Ok);
+                                NavigateService.ShowMessage(CommandService, "Success", "Export Succeeded", $"Exported CSV data - {fileName} - {file.Length} bytes", ProgressState.Success);
                             }
                             catch (Exception e)
                             {
@@ -2024,11 +2026,11 @@ namespace JumpDemoPlus.ViewModel
                         {
                             // Blocks on the activation collection with .Result.
                             ELTENOR.Core.Support.SaveSupportFile(supportFileName, ClientService.Activations.GetCollectionAsync().Result);
-                            NavigateService.ShowMessage(CommandService, "Success", "Support File", $"Saved support file:\n\n{supportFileName}", ProgressState.Ok, onClose: SetLiveViewModelCheck);
+                            NavigateService.ShowMessage(CommandService, "Success", "Support File", $"Saved support file:\n\n{supportFileName}", ProgressState.Success, next: SetLiveViewModelCheck);
                         }
                         catch (Exception e)
                         {
-                            NavigateService.ShowMessage(CommandService, "Error", "Support File Error", e.Message, ProgressState.Error, onClose: SetLiveViewModelCheck);
+                            NavigateService.ShowMessage(CommandService, "Error", "Support File Error", e.Message, ProgressState.Error, next: SetLiveViewModelCheck);
                         }
                     }
                     break;
@@ -2038,7 +2040,7 @@ namespace JumpDemoPlus.ViewModel
                     break;
 
                 case ActionTypeEnum.SequenceManage:
-                    NavigateService.OverlayViewModel = new SequenceManageViewModel();
+                    NavigateService.OverlayViewModel = new SequenceManageViewModel(-1);
                     break;
 
                 case ActionTypeEnum.RedetectAll:

@@ -1,5 +1,6 @@
 using System;
 
+using ELTENOR.Model;
 using ELTENOR.WPFLibrary;
 using JumpDemoPlus.Model;
 

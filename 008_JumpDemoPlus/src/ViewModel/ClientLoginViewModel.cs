@@ -22,15 +22,15 @@ namespace JumpDemoPlus.ViewModel
     public ClientLoginViewModel()
       : base()
     {
-      // Every settings type except Authentication is shown, and connection controls are enabled
-      // through the flag.
+      // Every location type is shown, and the login and connection controls are enabled through
+      // the flag.
       ClientSettingsViewModel = new ClientSettingsViewModel(
         ClientSettingsService,
         ClientService,
         null,
         DialogService,
-        ClientSettingsViewModelFlag.ShowConnectionControl,
-        ClientSettingsViewModelTypes.All & ~ClientSettingsViewModelTypes.Authentication,
+        ClientSettingsViewModelFlag.BasicLogin,
+        ClientSettingsViewModelTypes.Local | ClientSettingsViewModelTypes.EngineerLogin | ClientSettingsViewModelTypes.DatabaseService | ClientSettingsViewModelTypes.Testing,
         null
         );
       ClientSettingsViewModel.Title = "Credentials";

@@ -191,7 +191,7 @@ namespace JumpDemoPlus.ViewModel
 
         public int[] SamplingFrequencyChoices { get; } = new int[] { 100, 200, 400, 500, 600, 1000 };
 
-        public PlatformAssignment[] PlatformAssignmentChoices { get; } = new PlatformAssignment[] { PlatformAssignment.Distributed, PlatformAssignment.Independent };
+        public PlatformAssignment[] PlatformAssignmentChoices { get; } = new PlatformAssignment[] { PlatformAssignment.LeftRight, PlatformAssignment.RightLeft };
 
         #endregion
 
@@ -253,8 +253,8 @@ namespace JumpDemoPlus.ViewModel
             // The set of sections shown is fixed here. Only the types change later, with extended
             // mode.
             ClientSettingsViewModel = new ClientSettingsViewModel(ClientSettingsService, ClientService, ClientConsoleService, DialogService,
-                ClientSettingsViewModelFlag.NAME | ClientSettingsViewModelFlag.HARDWARE | ClientSettingsViewModelFlag.CALIBRATE | ClientSettingsViewModelFlag.MASS | ClientSettingsViewModelFlag.MEASUREMENT | ClientSettingsViewModelFlag.IMPORT_EXPORT,
-                AppStateService.IsExtendedMode ? ClientSettingsViewModelTypes.SESSION | ClientSettingsViewModelTypes.PLATFORM : ClientSettingsViewModelTypes.SESSION,
+                ClientSettingsViewModelFlag.ConfigLogin | ClientSettingsViewModelFlag.Import,
+                AppStateService.IsExtendedMode ? ClientSettingsViewModelTypes.BasicLogin | ClientSettingsViewModelTypes.EngineerLogin : ClientSettingsViewModelTypes.BasicLogin,
                 null);
             ClientSettingsViewModel.Title = Resources.ConfigViewTypeEnum_Client;
             ClientStatusViewModel = new ClientStatusViewModel(ClientService, false);
@@ -468,8 +468,8 @@ namespace JumpDemoPlus.ViewModel
             {
                 case nameof(AppStateService.IsExtendedMode):
                     // Must match the expression used when ClientSettingsViewModel is constructed.
-                    // Extended mode adds PLATFORM to SESSION.
-                    ClientSettingsViewModel.Types = AppStateService.IsExtendedMode ? ClientSettingsViewModelTypes.SESSION | ClientSettingsViewModelTypes.PLATFORM : ClientSettingsViewModelTypes.SESSION;
+                    // Extended mode adds the engineer locations to the basic ones.
+                    ClientSettingsViewModel.Types = AppStateService.IsExtendedMode ? ClientSettingsViewModelTypes.BasicLogin | ClientSettingsViewModelTypes.EngineerLogin : ClientSettingsViewModelTypes.BasicLogin;
                     break;
             }
         }
@@ -504,7 +504,7 @@ namespace JumpDemoPlus.ViewModel
             // first change of any option while StartOfMovementType is M, not only when that type
             // itself changes.
             if (_IsWarnedSquatJumpEvaluatorOptions == false &&
-                SquatJumpEvaluatorOptions?.StartOfMovementType == ELTENOR.Model.SquatJumpSoMType.M)
+                SquatJumpEvaluatorOptions?.StartOfMovementType == ELTENOR.Model.SquatJumpSoMType.RectifiedYankInflection)
             {
                 // Set before showing the message, so a change raised while the message is open
                 // cannot show it a second time.
@@ -512,7 +512,8 @@ namespace JumpDemoPlus.ViewModel
                 NavigateService.ShowMessage(CommandService,
                     "Warning",
                     Resources.WINDOW_TITLE_EVAL_OPTIONS_NOTE,
-                    Resources.MESSAGE_WARNING_SQUATJUMP_SOMTYPE);
+                    Resources.MESSAGE_WARNING_SQUATJUMP_SOMTYPE,
+                    ProgressState.Warning);
             }
         }
 

@@ -509,7 +509,7 @@ namespace JumpDemoPlus.ViewModel
                         List<string> errors = _vm.GetAllErrors();
                         _vm.NavigateService.ShowMessage(new MessageContext("Error",
                             Resources.WINDOW_TITLE_INVALID_SETTINGS,
-                            string.Format(errors.Count == 0 ? Resources.MESSAGE_INVALID_SETTING : Resources.MESSAGE_INVALID_SETTINGS, errors.Count, string.Join("\n", errors)),
+                            string.Format(errors.Count == 1 ? Resources.MESSAGE_INVALID_SETTING : Resources.MESSAGE_INVALID_SETTINGS, errors.Count, string.Join("\n", errors)),
                             Error, new MessageContextButton(Resources.BTN_FIX_SETTINGS, _vm.CommandService.ActionConfigCommand,
                                 MessageContextButtonTypeEnum.Dialog, null, MessageContextButtonPosition.Middle)));
                         // This break skips navigation, so the live view is only reached with no

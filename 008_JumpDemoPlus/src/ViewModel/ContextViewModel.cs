@@ -90,7 +90,7 @@ namespace JumpDemoPlus.ViewModel
 
         private void Context_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(Context.Index) || e.PropertyName == nameof(Context.PlatformIdx))
+            if (e.PropertyName == nameof(Context.Index))
             {
                 OnPropertyChanged(nameof(Name));
                 OnPropertyChanged(nameof(PowerStatus));

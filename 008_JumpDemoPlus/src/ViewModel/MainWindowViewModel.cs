@@ -4,6 +4,7 @@ using ELTENOR.Client;
 using ELTENOR.Library;
 using ELTENOR.Model;
 using ELTENOR.WPFClientLibrary;
+using JumpDemoPlus.Service;
 
 
 using AppSettings = ELTENOR.WPFLibrary.AppSettings;

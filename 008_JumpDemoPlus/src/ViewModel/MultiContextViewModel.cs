@@ -151,7 +151,7 @@ public class MultiContextViewModel : MainViewModel
   {
     get
     {
-      if (AppState.Mode != ModeTypeEnum.SingleContext)
+      if (AppState.Mode != ModeTypeEnum.Joined)
       {
         var athlete = SelectedContext?.Context.Athlete;
         // Empty when no athlete; a blank name shows the placeholder rather than an empty suffix.
@@ -410,7 +410,7 @@ public class MultiContextViewModel : MainViewModel
 
   private void AppState_PropertyChanged(object sender, PropertyChangedEventArgs e)
   {
-    if (e.PropertyName == nameof(IAppState.Mode) || e.PropertyName == nameof(IAppState.State) || e.PropertyName == nameof(IAppState.ContextCount))
+    if (e.PropertyName == nameof(AppState.Mode) || e.PropertyName == nameof(AppState.State) || e.PropertyName == nameof(AppState.ContextCount))
     {
       UpdateAddPanel();
       UpdateIsPanelSelectShown();
@@ -476,7 +476,7 @@ public class MultiContextViewModel : MainViewModel
 
   private void Config_PropertyChanged(object sender, PropertyChangedEventArgs e)
   {
-    if (e.PropertyName == nameof(IConfig.AthleteSelectShow))
+    if (e.PropertyName == nameof(Config.AthleteSelectShow))
     {
       UpdateCommand();
     }
@@ -512,7 +512,7 @@ public class MultiContextViewModel : MainViewModel
           var athlete = AthleteSelectService.SelectedAthlete;
           if (athlete == null)
             return false;
-          if (AppState.Mode == ModeTypeEnum.SingleContext)
+          if (AppState.Mode == ModeTypeEnum.Joined)
             return SelectedContext != null && SelectedContext.Context.Athlete != athlete;
           if (AppState.Mode != ModeTypeEnum.Shared)
             return false;
@@ -524,7 +524,7 @@ public class MultiContextViewModel : MainViewModel
         {
           if (!(parameter is ContextViewModel context))
             return false;
-          if (AppState.Mode == ModeTypeEnum.SingleContext)
+          if (AppState.Mode == ModeTypeEnum.Joined)
             return context.Context.Athlete != null;
           if (AppState.Mode != ModeTypeEnum.Shared)
             return false;
@@ -598,7 +598,7 @@ public class MultiContextViewModel : MainViewModel
           var athlete = AthleteSelectService.SelectedAthlete;
           if (athlete == null)
             return;
-          if (AppState.Mode == ModeTypeEnum.SingleContext)
+          if (AppState.Mode == ModeTypeEnum.Joined)
           {
             if (SelectedContext == null)
               return;

@@ -124,9 +124,9 @@ namespace JumpDemoPlus.ViewModel
         /// Shows an indeterminate progress overlay; the caller owns the returned bar to update or
         /// finish it.
         /// </summary>
-        public static IProgressBar ShowProgress(this INavigateService self, ICommandService commandService, String title, string detail, Action next)
+        public static IProgressBar ShowProgress(this INavigateService self, ICommandService commandService, String title, string detail, Action next = null)
         {
-            var progress = new ClientProgressBar(ClientProgressType.Indeterminate);
+            var progress = new ClientProgressBar(ClientProgressType.User);
 
             // hasContinue is false, so Continue appears only when next is given.
             self.ShowMessage(commandService, "Progress", title, detail, ProgressState.Active, null, next, progress, false);

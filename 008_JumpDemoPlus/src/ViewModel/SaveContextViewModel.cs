@@ -21,7 +21,7 @@ namespace JumpDemoPlus.ViewModel
 
             // Attributes are matched by their value entity id, and new ones are built through the
             // client service.
-            AttributeListViewModel = new AttributeListViewModel<Attribute>(clientService, AttributeScope.JS, JumpSelect.ItemData.AttributeList, (a) => a.ValueEntityId, (at, av) => ServiceExtensions.BuildAttribute(clientService, at, av));
+            AttributeListViewModel = new AttributeListViewModel<Attribute>(clientService, AttributeScope.Test, JumpSelect.ItemData.AttributeList, (a) => a.ValueEntityId, (at, av) => ServiceExtensions.BuildAttribute(clientService, at, av));
         }
 
         protected override void Unlink()

@@ -251,7 +251,7 @@ namespace JumpDemoPlus.ViewModel
             {
                 // Edits a deep copy so the stored definition stays unchanged until the edit view
                 // returns it.
-                NavigateService.OverlayViewModel = new SequenceDefnViewModel(ContextIndex, SelectedSequenceDefn.DeepCopy());
+                NavigateService.OverlayViewModel = new SequenceDefnViewModel(ContextIndex, SelectedSequenceDefn.DeepCopy(), false);
             }
         }
         

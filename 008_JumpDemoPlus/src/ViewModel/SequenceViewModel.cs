@@ -41,7 +41,7 @@ namespace JumpDemoPlus.ViewModel
     public bool IsLimbAuto  { get { return Item.DetectLimb == ResultLimb.Both; } }
     public bool IsLimbLeft  { get { return Item.DetectLimb == ResultLimb.Left; } }
     public bool IsLimbRight { get { return Item.DetectLimb == ResultLimb.Right; } }
-    public bool              IsDetectLimbShown { get { return (Item.DetectJumpType != null) && !Item.DetectJumpType.JumpType.IsUnknown && (Item.DetectJumpType.JumpType.PossibleLimb != PossibleLimbs.None); } }
+    public bool              IsDetectLimbShown { get { return (Item.DetectJumpType != null) && !Item.DetectJumpType.JumpType.IsUnknown && (Item.DetectJumpType.JumpType.PossibleLimb != PossibleLimbs.Both); } }
 
     public SequenceDefnItemViewModel(SequenceDefnItem item)
     {
@@ -129,7 +129,7 @@ namespace JumpDemoPlus.ViewModel
         JumpType jumpType = Item.DetectJumpType?.JumpType ?? JumpType.Unknown;
         // Remembered only for jump types with a limb, so Unknown or limbless types never overwrite
         // the shared choice.
-        if (!jumpType.IsUnknown && (jumpType.PossibleLimb != PossibleLimbs.None)) { _LeftRightLimb = Item.DetectLimb; }
+        if (!jumpType.IsUnknown && (jumpType.PossibleLimb != PossibleLimbs.Both)) { _LeftRightLimb = Item.DetectLimb; }
       }
 
       _Update();

@@ -4,7 +4,7 @@ using ELTENOR.Model;
 using ELTENOR.Sample;
 using Serilog;
 
-using static JumpDemoPlus.Service.AppInitService;
+using static JumpDemoPlus.ViewModel.AppControl;
 using static JumpDemoPlus.Service.DataService;
 using Attribute = ELTENOR.Model.Attribute;
 using DataPoint = ELTENOR.Model.DataPoint;
@@ -20,9 +20,9 @@ namespace JumpDemoPlus.ViewModel
         public static Attribute BuildAttribute(this IClientService clientService, AttributeType at, AttributeValue av)
         {
             if (at == null || av == null) return null;
-            at = at.CopyRecord(EntityPart.Update);
-            av = av.CopyRecord(EntityPart.Update);
-            clientService?.RegisterEntities(new IEntity[] { at, av });
+            at = at.CopyRecord(EntityParts.All);
+            av = av.CopyRecord(EntityParts.All);
+            clientService?.RegisterEntities(new IEntity[] { at, av }, RegisterType.Basic);
             return new Attribute(at, av);
         }
     }

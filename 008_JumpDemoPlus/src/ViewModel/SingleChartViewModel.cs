@@ -30,7 +30,7 @@ namespace JumpDemoPlus.ViewModel
             Context = context;
             
             // Works on a copy so changes to this chart don't touch the source chart data.
-            SingleChart = ChartViewModel.Create(chartData.Copy());
+            SingleChart = ChartViewModel.Create(chartData.Copy(), false);
             
             if (Context != null)
             {

@@ -22,7 +22,7 @@ namespace JumpDemoPlus.ViewModel
         public SingleContextViewModel(Context context, ContextViewTypeEnum view)
         {
             // The wrapped context view is owned here and disposed in Unlink.
-            SingleContext = new ContextViewModel(context, view, "Single"); 
+            SingleContext = new ContextViewModel(context, view, "Single", false); 
         }
         
         protected override void Unlink()
