@@ -97,7 +97,7 @@ namespace ELTENOR.Measurement.Tests
                 platform.SamplingAction += (s, e) => { lock (actions) actions.Add(e.PlatformIdx + e.Action.Name); };
                 platform.StartRecording();
                 Assert.True(platform.IsRecording);
-                Thread.Sleep(300);
+                SpinWait.SpinUntil(() => { lock (points) return points.Count > 150; }, 5000);
                 platform.StopRecording();
                 Assert.False(platform.IsRecording);
 

@@ -51,8 +51,12 @@ namespace LorreTra.IxtaLinProvider.Tests
             Assert.Equal(1000, device.Settings.SampleFrequency);
 
             device.StartSampling();
-            Thread.Sleep(200);
-            var samples = device.PopSamples();
+            var samples = new List<ushort[]>();
+            for (int i = 0; i < 250 && samples.Count <= 50; i++)
+            {
+                Thread.Sleep(20);
+                samples.AddRange(device.PopSamples() ?? new List<ushort[]>());
+            }
             device.StopSampling();
 
             Assert.False(device.IsSampling);
@@ -73,7 +77,8 @@ namespace LorreTra.IxtaLinProvider.Tests
             provider.SamplesReceived += (s, e) => { lock (points) points.AddRange(e.SamplePoints); };
             Load(8000, 8000, 8000, 8000);
             Assert.True(provider.StartSampling(1000, RecordingOutput.ForceZ));
-            Thread.Sleep(300);
+            for (int i = 0; i < 250 && points.Count < 50; i++)
+                Thread.Sleep(20);
             Assert.True(provider.StopSampling());
 
             // 4000 counts over the zero at the default slope of 0.063224 N a count

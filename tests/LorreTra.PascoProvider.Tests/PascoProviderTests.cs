@@ -47,7 +47,7 @@ namespace LorreTra.PascoProvider.Tests
                 var samples = new List<SamplePoint>();
                 provider.SamplesReceived += (s, e) => { lock (samples) samples.AddRange(e.SamplePoints); };
                 Assert.True(provider.StartSampling(1000, RecordingOutputs.All));
-                Thread.Sleep(300);
+                SpinWait.SpinUntil(() => { lock (samples) return samples.Count > 150; }, 5000);
                 Assert.True(provider.StopSampling());
                 Thread.Sleep(50);
 
