@@ -158,7 +158,7 @@ namespace ELTENOR.WebClient
                         // returned by that earlier modification, so the request carries the
                         // current server tag rather than the one captured when the batch was
                         // built.
-                        if (action.Update.IsModified() && action.Sync != null && tagSyncs.ContainsKey(action.EntityId))
+                        if ((action.Update.IsModified() || action.Update == UpdateType.Updated) && action.Sync != null && tagSyncs.ContainsKey(action.EntityId))
                         {
                             action.Sync.Tag = tagSyncs.FindValue(action.EntityId);
                         }
@@ -206,10 +206,10 @@ namespace ELTENOR.WebClient
                                     }
                                 }
 
-                                // Only modified results record their returned tag; later actions
+                                // Only modified and updated results record their returned tag; later actions
                                 // on the same entity in this batch pick it up before they are
                                 // sent.
-                                if (result.Update.IsModified() && result.EntityId != null)
+                                if ((result.Update.IsModified() || result.Update == UpdateType.Updated) && result.EntityId != null)
                                 {
                                     tagSyncs[result.EntityId] = result.Tag;
                                 }

@@ -134,6 +134,20 @@ namespace ELTENOR.WebClient.Tests
         }
 
         [Fact]
+        public async Task Actions_TwoModifiesOfOneAthleteInOneBatch()
+        {
+            using (var provider = await ConnectAsync())
+            {
+                var athlete = (await ActAsync(provider, Action(UpdateType.Created, new ClientAthlete(Guid.NewGuid()) { GivenName = "Twice", FamilyName = "Client" }))).FirstAction.Value;
+
+                // The second action takes the tag the first one returned.
+                var both = await ActAsync(provider, Action(UpdateType.Updated, new ClientAthlete(athlete.Id) { GivenName = "Twice", FamilyName = "First" }, athlete.Info.Tag), Action(UpdateType.Updated, new ClientAthlete(athlete.Id) { GivenName = "Twice", FamilyName = "Second" }, athlete.Info.Tag));
+                Assert.True(both.Result.IsOk, both.Result.Message);
+                Assert.Equal("Second", ((ClientAthlete)(await provider.Query(null, ClientQueryInput.Build(athlete.EntityId, false, false, false))).Single.Value).FamilyName);
+            }
+        }
+
+        [Fact]
         public async Task MediaUpload_ThroughOnlineStorage()
         {
             using (var provider = await ConnectAsync())
