@@ -77,11 +77,18 @@ namespace ELTENOR.AccuPowerProvider
 
             var config = AccuPowerConfig;
             if (string.IsNullOrEmpty(config.PortName))
-                config.PortName = SerialPort.GetPortNames().FirstOrDefault(port => _platform.Detect(port, false).Result);
+                config.PortName = SerialPort.GetPortNames().FirstOrDefault(port => _platform.Detect(port, false).GetAwaiter().GetResult());
 
-            if (!_platform.Initialize(config.PortName, config.Assignment, config.CalibrationFilePath, config.SecondCalibrationFilePath).Result)
+            if (!_platform.Initialize(config.PortName, config.Assignment, config.CalibrationFilePath, config.SecondCalibrationFilePath).GetAwaiter().GetResult())
             {
                 ProviderInfo = Properties.Resources.PROVIDER_INFO_NOTPRESENT;
+                return false;
+            }
+            // Connected, but without a readable calibration file no sample would be converted.
+            if (!_platform.IsInitialized)
+            {
+                _platform.CloseComPort();
+                ProviderInfo = Properties.Resources.ERROR_AMTI_CONFIG_NOTSET;
                 return false;
             }
 
@@ -92,6 +99,17 @@ namespace ELTENOR.AccuPowerProvider
             return true;
         }
 
+        /// <summary>
+        /// Closes the serial port; the provider must be initialised again before it samples.
+        /// </summary>
+        public override void Release()
+        {
+            if (IsSampling)
+                throw new InvalidOperationException(Properties.Resources.ERROR_EDIT_CONFIG_SAMPLING);
+            _platform?.CloseComPort();
+            IsInitialized = false;
+        }
+
         public override bool StartSampling(int sampleFrequency, RecordingOutput outputs, RecordingOutput minimumRequiredOutputs = RecordingOutput.ForceZ)
         {
             if (IsSampling)
@@ -100,7 +118,7 @@ namespace ELTENOR.AccuPowerProvider
                 throw new InvalidOperationException(Properties.Resources.ERROR_AMTI_NO_PLATFORMS);
 
             _platform.IsIncludeCustomOutput = outputs.HasFlag(RecordingOutput.CustomComponents);
-            _platform.SetSamplingFrequency(sampleFrequency).Wait();
+            _platform.SetSamplingFrequency(sampleFrequency).GetAwaiter().GetResult();
             _platformActions.Initialise();
             IsSampling = true;
             IsPaused = false;

@@ -397,8 +397,12 @@ namespace ELTENOR.Measurement
                 else
                     return false;
             }
-            // ASC files carry no rate, so a fixed 200 Hz is assumed.
+            // ASC files carry no rate, so a fixed 200 Hz is assumed and times follow from it.
             SamplingFrequency = 200;
+            ResetFileColumns();
+            _columnMap.TimeFromRate = true;
+            _columnMap.FzLeftColumn = 2;
+            _columnMap.FzRightColumn = 3;
             _type = FileTypeEnum.ASC;
             _SetPlatformCount(1, _columnMap.RecordingType, _columnMap.RecordingOutput);
             return true;
@@ -676,10 +680,10 @@ namespace ELTENOR.Measurement
             {
                 get
                 {
-                    // The type is empty without a time column; left and right forces give a
+                    // The type is empty when rows have no time; left and right forces give a
                     // vertical GRF recording and a single total column gives a vertical recording.
                     RecordingType type = 0;
-                    if (TimeColumn < 0)
+                    if (TimeColumn < 0 && !TimeFromRate)
                         return type;
                     if (FzLeftColumn >= 0 && FzRightColumn >= 0)
                         type = RecordingType.Dual;
@@ -696,7 +700,7 @@ namespace ELTENOR.Measurement
             {
                 get
                 {
-                    if (TimeColumn < 0)
+                    if (TimeColumn < 0 && !TimeFromRate)
                         return 0;
                     RecordingOutput output = 0;
                     // Each output flag is set when either the left or the right column for that
@@ -715,6 +719,8 @@ namespace ELTENOR.Measurement
                 }
             }
             public int TimeColumn = -1;
+            // Without a time column, the time of each row is its index over the sampling frequency.
+            public bool TimeFromRate;
             public int FzLeftColumn = -1;
             public int FzRightColumn = -1;
             public int FzColumn = -1;
@@ -785,7 +791,11 @@ namespace ELTENOR.Measurement
                 return ReadAccuswayColumnHeaders(reader.StreamReader, reader.Options);
             reader.Reset("Asc", true, false, true);
             if (CheckAscFile(reader.StreamReader, reader.Options))
+            {
+                // The check reads every line; the data starts at the first.
+                reader.Reset("Asc", true, false, true);
                 return true;
+            }
             reader.Reset("", false, false, true);
             if (ReadImportHeader(reader.ImportReader))
                 return true;
@@ -852,6 +862,7 @@ namespace ELTENOR.Measurement
             bool doRealTime = options.IsRealTime && options.SpeedMultiplier > 0;
 
             double time=0, zLeft=0, zRight=0, z=0;
+            int row = 0;
 
 			bool actionStarted = false;
 
@@ -903,6 +914,8 @@ namespace ELTENOR.Measurement
 							throw new InvalidDataException("Missing time column on a data row");
 						time = fields[_columnMap.TimeColumn].ToDoubleAgnostic();
 					}
+					else if (_columnMap.TimeFromRate)
+						time = (double)row++ / SamplingFrequency;
 					if (_columnMap.FzColumn >= 0)
 					{
 						if (fields.Count <= _columnMap.FzColumn)

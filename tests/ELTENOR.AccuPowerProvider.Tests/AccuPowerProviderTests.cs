@@ -1,5 +1,9 @@
 using System.IO;
+using System.IO.Ports;
 using System.Linq;
+using System.Reflection;
+using ELTENOR.Platform;
+using ELTENOR.Sample;
 using Xunit;
 
 namespace ELTENOR.AccuPowerProvider.Tests
@@ -37,6 +41,36 @@ namespace ELTENOR.AccuPowerProvider.Tests
                 Assert.Equal("AccuPower not present.", provider.ProviderInfo);
                 Assert.Equal(0, provider.PlatformCount);
             }
+        }
+
+        /// <summary>
+        /// Mono never raises SerialPort.DataReceived, so no reply reaches the platform here: the
+        /// provider is given the platform and state that a connected Initialize leaves.
+        /// </summary>
+        static AccuPowerPlatformProvider Connected(AccuPowerPlatform platform)
+        {
+            var provider = new AccuPowerPlatformProvider();
+            typeof(AccuPowerPlatformProvider).GetField("_platform", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(provider, platform);
+            typeof(PlatformProviderBase).GetProperty(nameof(provider.IsInitialized)).SetValue(provider, true);
+            return provider;
+        }
+
+        [Fact]
+        public void StartSampling_AtARateThePlatformLacks_ThrowsThePlatformsError()
+        {
+            var ex = Assert.Throws<AccuPowerException>(() => Connected(new AccuPowerPlatform()).StartSampling(300, RecordingOutput.ForceZ));
+            Assert.Equal("Unsupported sampling frequency - 300Hz", ex.Message);
+        }
+
+        [Fact]
+        public void Release_ClosesThePortSoTheProviderMustBeInitialisedAgain()
+        {
+            var platform = new AccuPowerPlatform();
+            typeof(AccuPowerPlatform).GetField("_platformComPort", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(platform, new SerialPort("/dev/no-accupower"));
+            var provider = Connected(platform);
+            provider.Release();
+            Assert.False(platform.CloseComPort());
+            Assert.False(provider.IsInitialized);
         }
     }
 }

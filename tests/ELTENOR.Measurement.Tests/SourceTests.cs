@@ -64,6 +64,22 @@ namespace ELTENOR.Measurement.Tests
                 Assert.Equal(new[] { "Started@0", "Stopped@0.02" }, _actions);
             }
         }
+
+        [Fact]
+        public void Load_ReplaysTheLeftAndRightForcesOfAnAscFileAt200Hz()
+        {
+            var file = Path.Combine(_dir, "rec.asc");
+            File.WriteAllText(file, "1,2,300,500,0,0,0\n1,2,310,490,0,0,0\n1,2,320,480,0,0,0\n");
+
+            using (var platform = Load(file))
+            {
+                Assert.Equal(200, platform.SamplingFrequency);
+                Assert.Equal(new[] { 0, 0.005, 0.01 }, _points.Select(p => p.Time));
+                Assert.Equal(new[] { 300.0, 310, 320 }, _points.Select(p => p.ZLeft));
+                Assert.Equal(new[] { 500.0, 490, 480 }, _points.Select(p => p.ZRight));
+                Assert.Equal(RecordingType.Dual, platform.Platforms[0].PlatformType);
+            }
+        }
     }
 
     public class VirtualPlatformTests
