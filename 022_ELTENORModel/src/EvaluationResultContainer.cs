@@ -126,12 +126,13 @@ namespace ELTENOR.Model
         }
 
         /// <summary>
-        /// The per-repeat results of the term, in repeat order.
+        /// The results of the term: one without a repeat number (a plain test's single result)
+        /// first, then the per-repeat results in repeat order.
         /// </summary>
         public List<EvaluationResult> FindRepeatResults(Result result, ResultLimb limb = ResultLimb.Both)
         {
-            return Results.Where(r => r.Result == result && r.ResultLimb == limb && r.ResultRepeat != null)
-                .OrderBy(r => r.ResultRepeat.Value).ToList();
+            return Results.Where(r => r.Result == result && r.ResultLimb == limb)
+                .OrderBy(r => r.ResultRepeat).ToList();
         }
 
         /// <summary>

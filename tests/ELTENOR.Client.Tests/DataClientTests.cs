@@ -150,6 +150,22 @@ namespace ELTENOR.Client.Tests
             }
         }
 
+        // Test attribute types and values saved to a local database, loaded into the client's
+        // cache as ClientService loads it, are found for the Test scope (008's AttributesService).
+        [Fact]
+        public async Task TestAttributesSavedLocally_LoadBackForTheTestScope()
+        {
+            var provider = await OpenFile();
+            var type = new AttributeType(Guid.NewGuid(), AttributeScope.Test, "Surface");
+            await Act(provider, Input(UpdateType.Created, type), Input(UpdateType.Created, new AttributeValue(Guid.NewGuid(), type, "Grass")));
+            var cache = new ClientCache(EntitySourceType.Local, null, null, null);
+            cache.ProcessActions((await provider.Load(null, ClientSyncInput.BuildAll(EntityTypeFlags.CoreData))).Actions, null, ClientProcessType.Load);
+
+            Assert.Equal("Surface", cache.GetVisibleAttributeTypesByScope(AttributeScope.Test, false).Single().Name);
+            Assert.Empty(cache.GetVisibleAttributeTypesByScope(AttributeScope.None, false));
+            Assert.Equal(AttributeScope.Test, cache.GetVisibleAttributeValues().Single().TypeScope);
+        }
+
         [Fact]
         public async Task LoadDatabaseFile_IsNotCreated()
         {

@@ -64,6 +64,39 @@ namespace ELTENOR.Model.Tests
             Assert.EndsWith("(Asymmetry)", asym.ResultName);
         }
 
+        // A plain test's single result and a repeat test's per-repeat results (008's charts, 017, 023).
+        [Fact]
+        public void FindRepeatResults_GivesAPlainTestsResult_AndRepeatsInOrder()
+        {
+            var cmj = new EvaluationResultContainer();
+            cmj.AddCombinedResult(Result.JUMP_HEIGHT, 24.9);
+            Assert.Equal(24.9, cmj.FindRepeatResults(Result.JUMP_HEIGHT).Single().ResultValue);
+
+            var hops = new EvaluationResultContainer();
+            hops.AddCombinedResult(Result.HOP_JUMP_HEIGHT, 21.0, 0, 1);
+            hops.AddCombinedResult(Result.HOP_JUMP_HEIGHT, 24.9, 0, 0);
+            Assert.Equal(new int?[] { 0, 1 }, hops.FindRepeatResults(Result.HOP_JUMP_HEIGHT).Select(r => r.ResultRepeat));
+        }
+
+        // A detected jump merged into its context's test as 008's AppControl merges it: its trials
+        // are added, and only held trials of the same start count as replaced.
+        [Fact]
+        public void DuplicateTrials_ReplacingStarts_CountsOnlyReplacedTrials()
+        {
+            Jump Detected(double start)
+            {
+                var jump = new Jump(Guid.NewGuid()) { JumpTypeId = "CMJ" };
+                jump.AddTrial(new Trial(jump.GetEntityLink(), Guid.NewGuid()) { StartTime = start });
+                return jump;
+            }
+            var first = Detected(1);
+            var local = first.DuplicateJump(true, false);
+            Assert.Equal(0, first.DuplicateTrials(local, false, false, replaceDuplicateTrialStarts: true));
+            Assert.Equal(0, Detected(3).DuplicateTrials(local, false, false, replaceDuplicateTrialStarts: true));
+            Assert.Equal(1, Detected(3).DuplicateTrials(local, false, false, replaceDuplicateTrialStarts: true));
+            Assert.Equal(new[] { 1.0, 3.0 }, local.Trials.Select(t => t.StartTime));
+        }
+
         [Fact]
         public void DataPoints_AverageStdDevThresholdsAndSplit()
         {

@@ -116,8 +116,8 @@ namespace JumpDemoPlus.Service
                 // Without force, nothing is fetched when every set is already loaded.
                 if (TestAttributes.All(a => a.IsLoaded)) return;
             }
-            var types = (await ClientService.AttributeTypes.GetCollectionAsync(AttributeScope.None, RegisterType.Basic)).ToDictionary(v => v.EntityId);
-            var values = (await ClientService.AttributeValues.GetCollectionAsync(AttributeScope.None, RegisterType.Basic)).
+            var types = (await ClientService.AttributeTypes.GetCollectionAsync(AttributeScope.Test, RegisterType.Basic)).ToDictionary(v => v.EntityId);
+            var values = (await ClientService.AttributeValues.GetCollectionAsync(AttributeScope.Test, RegisterType.Basic)).
                          Select(v => Tuple.Create(types.FindValue(EntityId.FromValue(EntityType.AttributeType, v.TypeId)), v));
             foreach (var attributes in TestAttributes)
             {

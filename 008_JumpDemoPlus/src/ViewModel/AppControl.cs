@@ -1387,15 +1387,16 @@ namespace JumpDemoPlus.ViewModel
                 }
                 else
                 {
-                    // Redetection: DuplicateTrials appends the updated trials and returns how
-                    // many. The last that many views are removed, then views rebuilt from index
-                    // oldTrialCount - trials, e.g. old 5 and 2 changed → views for indices 3 up to
-                    // the new count.
+                    // DuplicateTrials appends the jump's trials and returns how many held trials
+                    // it replaced (same start; 0 for a new jump). When any trial was added, the
+                    // last that many views are removed, then views rebuilt from index
+                    // oldTrialCount - trials, e.g. old 5 and 2 replaced → views for indices 3 up
+                    // to the new count.
                     var jumpItem = context.GetJumpSelect(jump);
                     var localJump = jumpItem.ItemData;
                     var oldTrialCount = localJump.Trials.Count;
                     var trials = jump.DuplicateTrials(localJump, false, false, replaceDuplicateTrialStarts: true);
-                    if (trials > 0)
+                    if (localJump.Trials.Count > oldTrialCount - trials)
                     {
                         var rtypeValue = ConfigService.Config.Dashboard.FindJumpType(jump.JumpTypeId);
                         foreach (var rtrial in (trials < jumpItem.Trials.Count ? jumpItem.Trials.Skip(jumpItem.Trials.Count - trials) : jumpItem.Trials).Reverse().ToList())

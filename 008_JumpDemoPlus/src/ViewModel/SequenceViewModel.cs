@@ -168,6 +168,7 @@ namespace JumpDemoPlus.ViewModel
     private SequenceDefnItemViewModel _SelectedItemViewModel;
     private AttributeType             _AddAttributeType;
     private AttributeValue            _AddAttributeValue;
+    private ObservableCollectionEx<ELTENOR.Client.AttributeValueExtra> _AttributeValues;
 
     public override OverlayViewTypeEnum ViewType { get { return OverlayViewTypeEnum.SequenceDefn; } }
 
@@ -180,10 +181,20 @@ namespace JumpDemoPlus.ViewModel
     // test
     public ICommand AddAttributeCommand { get; }
     public ICommand DelAttributeCommand { get; }
+    /// <summary>
+    /// The test attribute types to choose from, and the values of the chosen type, taken as
+    /// AttributeListViewModel takes them.
+    /// </summary>
+    public ObservableCollectionEx<ELTENOR.Client.AttributeTypeExtra> AttributeTypes { get; }
+    public ObservableCollectionEx<ELTENOR.Client.AttributeValueExtra> AttributeValues
+    {
+      get { return _AttributeValues; }
+      private set { SetProperty(ref _AttributeValues, value); }
+    }
     public AttributeType AddAttributeType
     {
       get { return _AddAttributeType; }
-      set { SetProperty(ref _AddAttributeType, value); }
+      set { if (SetProperty(ref _AddAttributeType, value)) AttributeValues = (value == null) ? null : ClientService?.AttributeValues.GetObservableCollection(value.Id); }
     }
     public AttributeValue AddAttributeValue
     {
@@ -233,6 +244,7 @@ namespace JumpDemoPlus.ViewModel
       ContextIndex    = contextIndex;
       SequenceDefn    = sequenceDefn;
       IsNew           = isNew;
+      AttributeTypes  = ClientService?.AttributeTypes.GetObservableCollection(AttributeScope.Test);
 
       AddAttributeCommand = new RelayCommand(_AddAttribute, _CanAddAttribute);
       DelAttributeCommand = new RelayCommand<Attributes.Item>(_DelAttribute,    _CanDelAttribute);
