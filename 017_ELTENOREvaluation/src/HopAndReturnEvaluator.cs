@@ -88,10 +88,10 @@ namespace ELTENOR.Evaluation
             results.AddCharacteristicPoint(CharacteristicPoint.TAKEOFF, points[takeoff2]);
             results.AddCharacteristicPoint(CharacteristicPoint.LANDING, points[landing2]);
 
-            // Flight time is taken from the first landing to the second takeoff
+            // Contact time is taken from the first landing to the second takeoff
             int flightTime = takeoff2 - landing1;
             double flightTimeSeconds = SamplingPeriod * flightTime;
-            results.AddResult(EvaluationResult.CombinedResult(Result.FLIGHT_TIME, flightTimeSeconds, points[landing1].Time), true);
+            results.AddResult(EvaluationResult.CombinedResult(Result.CONTACT_TIME, flightTimeSeconds, points[landing1].Time), true);
 
             // Calculate anterior/posterior peak values
             int mid0 = landing1 + (flightTime / 2);

@@ -193,14 +193,14 @@ namespace ELTENOR.Evaluation
             _AddResultSet(Result.HOP_BEST_AVERAGE_FORCE, indexedHop.AveForce, trialPoints[indexedHop.TakeoffIdx].Time, indexedHop.AveForceLeft, trialPoints[indexedHop.TakeoffIdx].Time, indexedHop.AveForceRight, trialPoints[indexedHop.TakeoffIdx].Time, results);
             _AddResultSet(Result.HOP_BEST_LANDING_RFD, indexedHop.RFD, trialPoints[indexedHop.PeakForceIdx].Time, indexedHop.RFDLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, indexedHop.RFDRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
 
-            _AddResultSet(Result.TIME_TO_PEAK_FORCE, indexedHop.TimeToPeakForce, trialPoints[indexedHop.PeakForceIdx].Time, indexedHop.TimeToPeakForceLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, indexedHop.TimeToPeakForceRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
-            results.AddCombinedResult(Result.CONTACT_TIME, indexedHop.ContactTime, trialPoints[indexedHop.TakeoffIdx].Time);
-            results.AddCombinedResult(Result.FLIGHT_TIME, indexedHop.FlightTime, trialPoints[indexedHop.EndIdx].Time);
-            results.AddCombinedResult(Result.JUMP_HEIGHT, indexedHop.JumpHeight, trialPoints[indexedHop.EndIdx].Time);
+            _AddResultSet(Result.HOP_BEST_TIME_TO_PEAK_FORCE, indexedHop.TimeToPeakForce, trialPoints[indexedHop.PeakForceIdx].Time, indexedHop.TimeToPeakForceLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, indexedHop.TimeToPeakForceRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
+            results.AddCombinedResult(Result.HOP_BEST_CONTACT_TIME, indexedHop.ContactTime, trialPoints[indexedHop.TakeoffIdx].Time);
+            results.AddCombinedResult(Result.HOP_BEST_FLIGHT_TIME, indexedHop.FlightTime, trialPoints[indexedHop.EndIdx].Time);
+            results.AddCombinedResult(Result.HOP_BEST_JUMP_HEIGHT, indexedHop.JumpHeight, trialPoints[indexedHop.EndIdx].Time);
             _AddResultSet(Result.HOP_BEST_IMPULSE, indexedHop.Impulse, results);
             _AddResultSet(Result.HOP_BEST_PEAK_FORCE, indexedHop.PeakForceIdx, indexedHop.PeakForceLeftIdx, indexedHop.PeakForceRightIdx, trialPoints, results);
 
-            results.AddCombinedResult(Result.RSI, indexedHop.RSI, trialPoints[indexedHop.TakeoffIdx].Time);
+            results.AddCombinedResult(Result.HOP_BEST_RSI, indexedHop.RSI, trialPoints[indexedHop.TakeoffIdx].Time);
             results.AddCombinedResult(Result.HOP_BEST_RSI_JH, indexedHop.RSI_JH, trialPoints[indexedHop.TakeoffIdx].Time);
             _AddResultSet(Result.HOP_BEST_STIFFNESS, indexedHop.Stiffness, trialPoints[indexedHop.PeakForceIdx].Time, indexedHop.StiffnessLeft, trialPoints[indexedHop.PeakForceLeftIdx].Time, indexedHop.StiffnessRight, trialPoints[indexedHop.PeakForceRightIdx].Time, results);
 

@@ -440,8 +440,9 @@ namespace ELTENOR.Evaluation {
                if (_analysePointBuffer.Count > 0) {
                   var setup = SetupPointTypes( _analysePointBuffer, _nextPointToSetup, runCopy );
 
-                  // Next time, the setup resumes after the last point it classified.
-                  _nextPointToSetup = setup + 1;
+                  // Next time, the setup resumes at the point following the last one it set up
+                  // (the returned index); -1 (nothing set up) starts again from 0.
+                  _nextPointToSetup = Math.Max( 0, setup );
 
                   _DetectWeight();
 

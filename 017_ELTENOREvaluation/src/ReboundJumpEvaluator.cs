@@ -157,17 +157,17 @@ namespace ELTENOR.Evaluation
       results.AddCombinedResult (Result.CMRJ_TAKEOFF_CONTRACTION_TIME, unweightingPhaseDuration, tPoints[takeoff1Index].Time);
       var eccentricPhaseDuration = eccentricPhaseStart.Time - unweightingPoint.Time;
       results.AddResult (EvaluationResult.CombinedResult (Result.CMRJ_TAKEOFF_ECC_DURATION, eccentricPhaseDuration, eccentricPhaseStart.Time), true);
-      // The braking phase is the part of unweighting left after the eccentric part. For example,
-      // 0.60 s minus 0.35 s gives 0.25 s.
+      // The concentric phase is the part of the contraction time left after the eccentric phase.
+      // For example, 0.60 s minus 0.35 s gives 0.25 s.
       var brakingPhaseDuration = unweightingPhaseDuration - eccentricPhaseDuration;
-      results.AddResult (EvaluationResult.CombinedResult (Result.BRAKING_PHASE_DURATION, brakingPhaseDuration, tPoints[takeoff1Index].Time), true);
+      results.AddResult (EvaluationResult.CombinedResult (Result.CMRJ_TAKEOFF_CONCENTRIC_DURATION, brakingPhaseDuration, tPoints[takeoff1Index].Time), true);
 
       var unweightingPhaseImpulse = tPoints.Impulse (BodyForce, eccentricPhaseStartIndex, takeoff1Index);
-      results.AddResultSet (Result.CMRJ_TAKEOFF_ECC_UNLOADING_IMPULSE, unweightingPhaseImpulse);
+      results.AddResultSet (Result.CMRJ_TAKEOFF_CONCENTRIC_IMPULSE, unweightingPhaseImpulse);
 
       var unweightingPhaseForceAverage = tPoints.Average (eccentricPhaseStart.Time, tPoints[takeoff1Index].Time);
-      results.AddResultSet (Result.CMRJ_TAKEOFF_ECC_MEAN_FORCE, unweightingPhaseForceAverage);
-      results.AddCombinedResult (Result.CMRJ_TAKEOFF_BM_REL_ECC_MEAN_FORCE, unweightingPhaseForceAverage.Z / BodyMass, tPoints[takeoff1Index].Time);
+      results.AddResultSet (Result.CMRJ_TAKEOFF_CONCENTRIC_MEAN_FORCE, unweightingPhaseForceAverage);
+      results.AddCombinedResult (Result.CMRJ_TAKEOFF_BM_REL_CONCENTRIC_MEAN_FORCE, unweightingPhaseForceAverage.Z / BodyMass, tPoints[takeoff1Index].Time);
 
       /// calculate concentric phase values
       var (takeoffMaxPoint, takeoffAverage, takeoffAbsolute) = tPoints.MaxPointSet (eccentricPhaseStartIndex, takeoff1Index);
@@ -221,7 +221,7 @@ namespace ELTENOR.Evaluation
       results.AddCombinedResult (Result.CMRJ_TAKEOFF_BM_REL_ECC_PEAK_POWER, powerPoint / BodyMass);
 
       var unweightingPhaseImpulseTotal = tPoints.Impulse (BodyForce, unweightingPointIndex, maximumDownwardVelocityIndex);
-      results.AddResultSet (Result.CMRJ_TAKEOFF_ECC_TOTAL_IMPULSE, unweightingPhaseImpulseTotal);
+      results.AddResultSet (Result.CMRJ_TAKEOFF_ECC_UNLOADING_IMPULSE, unweightingPhaseImpulseTotal);
 
       /// jump height
       var timeInAir = tPoints[landing1Index].Time - tPoints[takeoff1Index].Time;
@@ -244,8 +244,8 @@ namespace ELTENOR.Evaluation
         results.AddCombinedResult (Result.CMRJ_TAKEOFF_RSI_MODIFIED_IMP_MOM, jumpHeightVelocity / unweightingPhaseDuration, tPoints[landing1Index].Time);
       }
 
-      results.AddResultSet (Result.MIN_ECCENTRIC_FORCE, tPoints[eccentricPhaseStartIndex]);
-      results.AddCombinedResult (Result.BODYMASS_RELATIVE_MIN_ECCENTRIC_FORCE, tPoints[eccentricPhaseStartIndex] / BodyMass);
+      results.AddResultSet (Result.CMRJ_TAKEOFF_FORCE_AT_ZERO_VELOCITY, tPoints[eccentricPhaseStartIndex]);
+      results.AddCombinedResult (Result.CMRJ_TAKEOFF_BM_REL_FORCE_AT_ZERO_VELOCITY, tPoints[eccentricPhaseStartIndex] / BodyMass);
 
       /// concentric phase impulse split into halves
       var concentricPhaseMiddleIndex = (eccentricPhaseStartIndex + takeoff1Index) / 2;

@@ -68,7 +68,7 @@ namespace ELTENOR.Evaluation
 			AddRepeatCharPoints(points, trial, CharacteristicPoint.END_OF_ECCENTRIC_PHASE, Result.REPEAT_END);
 			AddRepeatCharPoints(points, trial, CharacteristicPoint.PEAK_ECCENTRIC_VELOCITY, Result.REPEAT_PEAK_ECCENTRIC_VELOCITY, 0);
 			AddRepeatCharPoints(points, trial, CharacteristicPoint.PEAK_CONCENTRIC_VELOCITY, Result.REPEAT_BEGIN_CONCENTRIC_PHASE, 0);
-			AddRepeatCharPoints(points, trial, CharacteristicPoint.PEAK_CONCENTRIC_VELOCITY, Result.REPEAT_END_CONCENTRIC_PHASE, 0);
+			AddRepeatCharPoints(points, trial, CharacteristicPoint.PEAK_CONCENTRIC_VELOCITY, Result.REPEAT_END_ECCENTRIC_PHASE, 0);
 		}
 
 		/// <summary>
@@ -156,10 +156,12 @@ namespace ELTENOR.Evaluation
 			{
 				throw new Exception("Unable to locate concentric phase in one or more reps, please ensure there is sufficient pre-trial steady period for weight estimation");
 			}
-			results.AddCombinedResult(Result.REPEAT_BEGIN_CONCENTRIC_PHASE, powerGraph.DisplacementGraph[concStartIdx].Time, powerGraph.DisplacementGraph[concStartIdx].Time, repIdx);
-			results.AddCombinedResult(Result.REPEAT_END_CONCENTRIC_PHASE, powerGraph.DisplacementGraph[concEndIdx].Time, powerGraph.DisplacementGraph[concEndIdx].Time, repIdx);
+			// concStartIdx (the sample before the first upward velocity) ends the eccentric phase and
+			// concEndIdx (the last downward one) begins the concentric phase; between them is the hold.
+			results.AddCombinedResult(Result.REPEAT_END_ECCENTRIC_PHASE, powerGraph.DisplacementGraph[concStartIdx].Time, powerGraph.DisplacementGraph[concStartIdx].Time, repIdx);
+			results.AddCombinedResult(Result.REPEAT_BEGIN_CONCENTRIC_PHASE, powerGraph.DisplacementGraph[concEndIdx].Time, powerGraph.DisplacementGraph[concEndIdx].Time, repIdx);
 			var concPhaseTime = (concEndIdx - concStartIdx) * SamplingPeriod;
-			results.AddCombinedResult(Result.REPEAT_CONCENTRIC_DURATION, concPhaseTime, powerGraph.DisplacementGraph[concEndIdx].Time, repIdx);
+			results.AddCombinedResult(Result.REPEAT_HOLD_PHASE_DURATION, concPhaseTime, powerGraph.DisplacementGraph[concEndIdx].Time, repIdx);
 			// This value is stored scaled by 100.
 			results.AddCombinedResult(Result.REPEAT_MIN_DISPLACEMENT, powerGraph.DisplacementGraph.MinPoint(rep.OnsetIdx, rep.EndIdx, ResultLimb.Both) * 100, repIdx);
 

@@ -47,10 +47,10 @@ namespace ELTENOR.Evaluation.Tests
                         hops.Contact(0.2, (Mass * ((i == 0 ? G * tf / 2 : G * 0.35 / 2) + G * 0.35 / 2) + BW * 0.2) * Math.PI / 0.4).Hold(0.35, 0);
                     return (new JumpTypeHJ(), hops.Landing().Hold(2, BW).Build(), Mass, null, ResultLimb.Both, Result.HOP_MEAN_CONTACT_TIME, 0.2, 0.003);
                 case "SLHAR":
-                    // hop over, 0.4 s on the other plate, hop back; the evaluator reports that contact as FLIGHT_TIME
+                    // hop over, 0.4 s on the other plate, hop back
                     var har = new ForceData { Left = 1 }.Hold(2, BW).Countermovement().Hold(0.3, 0)
                         .Contact(0.4, (Mass * G * 0.3 + BW * 0.4) * Math.PI / 0.8).Hold(0.3, 0).Landing().Hold(3, BW).Build();
-                    return (new JumpTypeSLHAR(), har, Mass, null, ResultLimb.Left, Result.FLIGHT_TIME, 0.4, 0.005);
+                    return (new JumpTypeSLHAR(), har, Mass, null, ResultLimb.Left, Result.CONTACT_TIME, 0.4, 0.005);
                 case "LAH":
                     return (new JumpTypeLAH(), new ForceData().Hold(1, 0).Landing().Hold(3, BW).Build(), Mass, null, ResultLimb.Both, Result.DROP_LANDING, 1.0, 0.002);
                 case "ISOT":
@@ -59,10 +59,12 @@ namespace ELTENOR.Evaluation.Tests
                     return (new JumpTypeISOT(), pull, Mass, null, ResultLimb.Both, Result.PEAK_VERTICAL_FORCE, 2.5 * BW, 0.5);
                 case "SQT":
                 case "PUSHUPT":
-                    // three reps: dip, push, bounce; push-ups load the plate with 65% of the weight
+                    // three reps: down for 1 s, held 0.5 s (sinking a little), up for 1 s; push-ups load the plate with 65% of the weight
                     double load = family == "SQT" ? BW : 0.65 * BW;
                     var reps = new ForceData().Hold(2, load);
-                    for (int i = 0; i < 3; i++) reps.Phase(1.5, u => load * (1 - 0.3 * Math.Sin(3 * Math.PI * u))).Hold(1, load);
+                    for (int i = 0; i < 3; i++)
+                        reps.Phase(1, u => load * (1 - 0.3 * Math.Sin(2 * Math.PI * u))).Phase(0.5, u => load * (1 - 0.02 * Math.Sin(2 * Math.PI * u)))
+                            .Phase(1, u => load * (1 + 0.3 * Math.Sin(2 * Math.PI * u))).Hold(1, load);
                     JumpType repType = family == "SQT" ? (JumpType)new JumpTypeSQT() : new JumpTypePUSHUPT();
                     return (repType, reps.Hold(1, load).Build(), Mass, 0, ResultLimb.Both, Result.REPEAT_COUNT, 3, 0);
                 case "QSB":
@@ -82,6 +84,21 @@ namespace ELTENOR.Evaluation.Tests
             }
         }
 
+        /// <summary>More results the test type lists, with the values the data implies (of the first repeat).</summary>
+        private static (Result result, int? repeat, double expected, double tolerance)[] Listed(string family)
+        {
+            switch (family)
+            {
+                case "HJ": // the best hop: 0.2 s contact peaking halfway, 0.35 s flight
+                    return new (Result, int?, double, double)[] { (Result.HOP_BEST_TIME_TO_PEAK_FORCE, null, 0.1, 0.003), (Result.HOP_BEST_CONTACT_TIME, null, 0.2, 0.003),
+                        (Result.HOP_BEST_FLIGHT_TIME, null, 0.35, 0.003), (Result.HOP_BEST_JUMP_HEIGHT, null, 100 * G * 0.35 * 0.35 / 8, 0.3), (Result.HOP_BEST_RSI, null, 0.35 / 0.2, 0.03) };
+                case "SQT": // the first rep goes down from 2 s to 3 s and up from 3.5 s
+                    return new (Result, int?, double, double)[] { (Result.REPEAT_END_ECCENTRIC_PHASE, 0, 3, 0.03), (Result.REPEAT_BEGIN_CONCENTRIC_PHASE, 0, 3.5, 0.05), (Result.REPEAT_HOLD_PHASE_DURATION, 0, 0.5, 0.03) };
+                default:
+                    return new (Result, int?, double, double)[0];
+            }
+        }
+
         [Theory]
         [MemberData(nameof(Families))]
         public void Evaluate_EachFamilyGivesResultsConsistentWithTheData(string family)
@@ -94,9 +111,14 @@ namespace ELTENOR.Evaluation.Tests
             var container = Assert.Single(containers);
             Assert.Same(container, jump.Trials[0].ResultContainer);
             Assert.DoesNotContain(container.Messages, m => m.Type == EvaluationMessageType.Error);
-            var result = container.FindResult(c.result);
-            Assert.NotNull(result);
-            Assert.InRange(result.ResultValue, c.expected - c.tolerance, c.expected + c.tolerance);
+            // each result checked is one the test type lists (the ones its dashboards show)
+            foreach (var (listed, repeat, expected, tolerance) in Listed(family).Prepend((c.result, null, c.expected, c.tolerance)))
+            {
+                Assert.True(c.type.IsResultSupported(listed), $"{listed} is not listed");
+                var result = container.FindResult(listed, ResultLimb.Both, repeat);
+                Assert.NotNull(result);
+                Assert.InRange(result.ResultValue, expected - tolerance, expected + tolerance);
+            }
         }
 
         [Fact]
@@ -169,11 +191,14 @@ namespace ELTENOR.Evaluation.Tests
             public event EventHandler<SamplingErrorEventArgs> SamplingError;
             public event EventHandler<PointsReceivedEventArgs> PointsReceived;
 
-            public void Play(IList<DataPoint> points)
+            public void Play(IList<DataPoint> points, int pauseMs = 0)
             {
                 StartedRecording?.Invoke(this, EventArgs.Empty);
                 for (int i = 0; i < points.Count; i += 100)
+                {
                     PointsReceived?.Invoke(this, new PointsReceivedEventArgs(0, points.Skip(i).Take(100).ToList()));
+                    Thread.Sleep(pauseMs);
+                }
                 StoppedRecording?.Invoke(this, EventArgs.Empty);
             }
         }
@@ -203,6 +228,39 @@ namespace ELTENOR.Evaluation.Tests
             Assert.NotNull(jumpEnd);
             Assert.IsType<JumpTypeCMJ>(jumpEnd.JumpType);
             Assert.InRange(3.75, jumpEnd.StartTime, jumpEnd.EndTime);
+        }
+
+        [Fact]
+        public void LiveJumpMonitor_FedAsTheProgramFeedsIt_FindsDropJumpsWithTheirContactTimes()
+        {
+            // weighed on the plate, step off, then two drops from a 30 cm box, each followed by a step off;
+            // the points come in blocks of 100 with a pause after each, as a live platform sends them
+            var d = new ForceData().Hold(4, BW).Hold(1.5, 0);
+            foreach (var contact in new[] { 0.22, 0.28 })
+                d.Contact(contact, (Mass * (Math.Sqrt(2 * G * 0.3) + 2.2) + BW * contact) * Math.PI / (2 * contact)).Hold(2 * 2.2 / G, 0).Landing().Hold(2, BW).Hold(1.5, 0);
+            var points = d.Build();
+            var source = new PointSource();
+            var ends = new List<JumpEndEventArgs>();
+            double weight;
+            var completed = new ManualResetEventSlim();
+            using (var monitor = new LiveJumpMonitor(0))
+            {
+                // as 008's DataService: events, then the platform, then weighing
+                monitor.JumpEnd += (s, e) => { lock (ends) ends.Add(e); };
+                monitor.Completed += (s, e) => completed.Set();
+                monitor.Platform = source;
+                monitor.WeightDetector = new WeightDetector(Fs, new WeightDetectorOptions());
+                monitor.IsWeightWanted = true;
+
+                source.Play(points, 10);
+
+                Assert.True(completed.Wait(TimeSpan.FromSeconds(30)));
+                weight = monitor.AnyWeight;
+            }
+            Assert.Equal(Mass, weight, 0);
+            var trials = ends.Where(e => e.IsComplete).Select(e => EvaluatorFactory.GenerateJump(points, Recording(), e.JumpType, e.Limb, e.StartTime, e.EndTime, Fs, weight, e.JumpType.JumpParamDefaultValue)).ToList();
+            Assert.All(trials, j => Assert.IsType<JumpTypeDJ>(j.JumpType));
+            Assert.Equal(new[] { 0.22, 0.28 }, trials.Select(j => Math.Round(j.Trials[0].ResultContainer.FindResult(Result.CONTACT_TIME).ResultValue, 2)));
         }
 
         [Fact]
