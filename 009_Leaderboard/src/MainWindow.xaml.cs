@@ -168,7 +168,7 @@ namespace Leaderboard
 				image.BeginInit();
 				// OnLoad decodes the image at EndInit, so load errors surface inside this try.
 				image.CacheOption = BitmapCacheOption.OnLoad;
-				image.UriSource = new Uri(imageFile, UriKind.Relative);
+				image.UriSource = new Uri(imageFile, UriKind.RelativeOrAbsolute);
 				image.EndInit();
 				var brush = new System.Windows.Media.ImageBrush(image);
 				brush.Stretch = System.Windows.Media.Stretch.UniformToFill;
@@ -564,6 +564,8 @@ namespace Leaderboard
             // The dialog edits a copy, so cancelling leaves the current filter untouched. It is
             // disposed whichever way the dialog closes.
             dlg.HistoryFilterViewModel = new ELTENOR.WPFClientLibrary.TimeFilterViewModel(_historyFilter?.Copy() ?? new TimeFilterModel());
+			// The value's type is selected first, so that the value is among the type's values.
+			dlg.SelectedAttributeType = dlg.AttributeTypes?.FirstOrDefault(type => type.Id == _athleteAttributeValue?.TypeId);
 			dlg.SelectedAttributeValue = _athleteAttributeValue;
 			dlg.BackgroundImageFile = Properties.Settings.Default.BackgroundImageFile;
 

@@ -29,7 +29,32 @@ namespace Leaderboard
         /// first.
         /// </summary>
         public static readonly DependencyProperty ClientServiceProperty = DependencyProperty.Register(
-            "ClientService", typeof(IClientService), typeof(ResultSelector), new FrameworkPropertyMetadata(null));
+            "ClientService", typeof(IClientService), typeof(ResultSelector), new FrameworkPropertyMetadata(null,
+                (d, e) => ((ResultSelector)d).AttributeTypes = (e.NewValue as IClientService)?.AttributeTypes.GetObservableCollection(AttributeScope.Athlete)));
+
+        /// <summary>
+        /// The athlete attribute types of the client service, for the type picker.
+        /// </summary>
+        public ObservableCollectionEx<AttributeTypeExtra> AttributeTypes
+        {
+            get { return GetValue(AttributeTypesProperty) as ObservableCollectionEx<AttributeTypeExtra>; }
+            private set { SetValue(AttributeTypesProperty, value); }
+        }
+        public static readonly DependencyProperty AttributeTypesProperty = DependencyProperty.Register(
+            "AttributeTypes", typeof(ObservableCollectionEx<AttributeTypeExtra>), typeof(ResultSelector), new FrameworkPropertyMetadata(null));
+
+        /// <summary>
+        /// The values of the selected attribute type, for the value picker; null with no type. A
+        /// new list drops a selected value it lacks, so clearing the type clears the value through
+        /// the picker's binding.
+        /// </summary>
+        public ObservableCollectionEx<AttributeValueExtra> AttributeValues
+        {
+            get { return GetValue(AttributeValuesProperty) as ObservableCollectionEx<AttributeValueExtra>; }
+            private set { SetValue(AttributeValuesProperty, value); }
+        }
+        public static readonly DependencyProperty AttributeValuesProperty = DependencyProperty.Register(
+            "AttributeValues", typeof(ObservableCollectionEx<AttributeValueExtra>), typeof(ResultSelector), new FrameworkPropertyMetadata(null));
 
         public JumpTypeSelectViewModel JumpTypeSelectViewModel { get; }
 
@@ -97,7 +122,8 @@ namespace Leaderboard
         }
         public static readonly DependencyProperty SelectedAttributeTypeProperty = DependencyProperty.Register(
             "SelectedAttributeType", typeof(AttributeType), typeof(ResultSelector), 
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+                (d, e) => ((ResultSelector)d).AttributeValues = e.NewValue is AttributeType type ? ((ResultSelector)d).ClientService?.AttributeValues.GetObservableCollection(type.Id) : null));
 
         public AttributeValue SelectedAttributeValue
         {

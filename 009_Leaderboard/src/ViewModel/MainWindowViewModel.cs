@@ -1,5 +1,7 @@
 using System.ComponentModel;
 using ELTENOR.Client;
+using ELTENOR.Core;
+using ELTENOR.WPFClientLibrary;
 using ELTENOR.WPFLibrary;
 
 namespace Leaderboard.ViewModel
@@ -7,13 +9,21 @@ namespace Leaderboard.ViewModel
     /// <summary>
     /// The main window's view model: the client services the window monitors (taken from Services,
     /// so Services.Init must have run), the line that tells which result, attribute and time range
-    /// are shown, and whether the client's data can be shown at all.
+    /// are shown, and whether the client's data can be shown at all. While it cannot, the window
+    /// shows the client settings (location, login, activation) as 008's login view does; the
+    /// client log is shown in extended mode (CTRL+SHIFT+E).
     /// </summary>
     public class MainWindowViewModel : BaseViewModel
     {
         public IClientService ClientService { get; }
 
         public IClientDownloadTestService DownloadTestService { get; }
+
+        public IAppStateService AppStateService { get; }
+
+        public ClientSettingsViewModel ClientSettingsViewModel { get; }
+
+        public ClientLogViewModel ClientLogViewModel { get; }
 
         private string _TextBlockExtra;
         /// <summary>
@@ -35,15 +45,34 @@ namespace Leaderboard.ViewModel
         {
             ClientService = Services.ClientService;
             DownloadTestService = Services.DownloadTestService;
+            AppStateService = Services.AppStateService;
+
+            // The flags, location types and title of 008's login view (its ClientLoginViewModel):
+            // location, login, connection and the activation code.
+            ClientSettingsViewModel = new ClientSettingsViewModel(
+                Services.ClientSettingsService,
+                ClientService,
+                null,
+                Services.FileDialogService,
+                ClientSettingsViewModelFlag.BasicLogin,
+                ClientSettingsViewModelTypes.Local | ClientSettingsViewModelTypes.EngineerLogin | ClientSettingsViewModelTypes.DatabaseService | ClientSettingsViewModelTypes.Testing,
+                null);
+            ClientSettingsViewModel.Title = "Credentials";
 
             if (ClientService != null)
+            {
+                ClientLogViewModel = new ClientLogViewModel(ClientService);
                 ClientService.PropertyChanged += ClientService_PropertyChanged;
+            }
         }
 
         protected override void Unlink()
         {
             if (ClientService != null)
                 ClientService.PropertyChanged -= ClientService_PropertyChanged;
+
+            ClientLogViewModel?.Dispose();
+            ClientSettingsViewModel.Dispose();
 
             base.Unlink();
         }
