@@ -158,7 +158,7 @@ namespace ELTENOR.WebClient
                         // returned by that earlier modification, so the request carries the
                         // current server tag rather than the one captured when the batch was
                         // built.
-                        if ((action.Update.IsModified() || action.Update == UpdateType.Updated) && action.Sync != null && tagSyncs.ContainsKey(action.EntityId))
+                        if (_ChainsTag(action.Update) && action.Sync != null && tagSyncs.ContainsKey(action.EntityId))
                         {
                             action.Sync.Tag = tagSyncs.FindValue(action.EntityId);
                         }
@@ -209,7 +209,7 @@ namespace ELTENOR.WebClient
                                 // Only modified and updated results record their returned tag; later actions
                                 // on the same entity in this batch pick it up before they are
                                 // sent.
-                                if ((result.Update.IsModified() || result.Update == UpdateType.Updated) && result.EntityId != null)
+                                if (_ChainsTag(result.Update) && result.EntityId != null)
                                 {
                                     tagSyncs[result.EntityId] = result.Tag;
                                 }
@@ -492,6 +492,10 @@ namespace ELTENOR.WebClient
         #endregion
 
         #region Private Methods
+
+        // Modified and updated records return a new tag that later actions in a batch must carry
+        // (001 reports a changed record as Updated).
+        private static bool _ChainsTag(UpdateType update) => update.IsModified() || update == UpdateType.Updated;
 
         private async Task<ClientResult<ClientActionResult>> _Action(IApiRequestContext requestContext, ClientActionInput action, ClientTransferInput input, ClientTransferInputDelegates delegates, ICancel cancel, IProgressUpdater updater, IDisposable start)
         {
