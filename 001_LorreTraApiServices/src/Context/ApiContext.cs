@@ -266,8 +266,8 @@ namespace LorreTra.ApiServices.Context
             if (string.IsNullOrWhiteSpace(endpoint))
                 throw new ArgumentException("Invalid request endpoint", nameof(endpoint));
             // The name and value are escaped but the endpoint is not; a null value throws from
-            // EscapeUriString.
-            return DataUri + endpoint + "?" + Uri.EscapeUriString(name) + "=" + Uri.EscapeUriString(value);
+            // EscapeDataString.
+            return DataUri + endpoint + "?" + Uri.EscapeDataString(name) + "=" + Uri.EscapeDataString(value);
         }
 
         /// <summary>
