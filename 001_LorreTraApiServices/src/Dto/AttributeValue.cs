@@ -31,7 +31,7 @@ namespace LorreTra.ApiServices.Dto
         public Guid? Id { get; set; }
         [JsonProperty(DefaultValueHandling = DefaultValueHandling.Ignore)] public Guid? LegacyId { get; set; }
         public DateTime Created { get; set; }
-        public DateTime LastModified { get; private set; }
+        [JsonProperty] public DateTime LastModified { get; private set; }
         public string ETag { get; set; }
     }
 }
