@@ -39,6 +39,8 @@ namespace LorreTra.ApiServices.Requests
                         throw new ApiTraceException("Invalid record ID");
 
                     var action = await GetRecordAsync().ConfigureAwait(false);
+                    if (action == null)
+                        throw new ApiTraceException($"No result returned for {Info}");
 
                     // The returned action must not be null; a null would be caught below and
                     // reported as a failure.
