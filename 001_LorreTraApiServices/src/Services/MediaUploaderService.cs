@@ -224,11 +224,12 @@ namespace LorreTra.ApiServices.Services
         {
             if (mediaUploadItem == null) return false;
 
+            var linkedCts = CancellationTokenSource.CreateLinkedTokenSource(_cts.Token, cancellationToken);
             try
             {
-                // Captured once so a storage Refresh mid-upload cancels this run, while the
-                // caller's token is only passed to the content upload.
-                var uploaderCancellationToken = _cts.Token;
+                // Captured once so a storage Refresh mid-upload cancels this run, and linked
+                // with the caller's token so the caller can cancel it too.
+                var uploaderCancellationToken = linkedCts.Token;
 
                 ClearState(mediaUploadItem.Id);
                 mediaUploadItem.ErrorMessage = null;
@@ -339,6 +340,10 @@ namespace LorreTra.ApiServices.Services
                 _logger.Warning(ex, "MediaUpload failed for {MediaUploadItem} - {ErrorMessage}", mediaUploadItem, ex.Message);
                 await SetMediaUploadItemErrorStateAsync(mediaUploadItem, ex);
                 return false;
+            }
+            finally
+            {
+                linkedCts.Dispose();
             }
         }
 
