@@ -34,10 +34,10 @@ namespace LorreTra.ClientModel
             IEntity entity,
             EntityPart part = EntityParts.All)
         {
-            // Ids are appended, not replaced, on the target jump.
+            // Ids are replaced, not appended, on the target jump.
             if (part.HasFlag(EntityPart.Attributes))
             {
-                (entity as ClientJump)?.AttributeValueIds.AddRange(AttributeValueIds);
+                (entity as ClientJump)?.AttributeValueIds.CopyRange(AttributeValueIds);
             }
             return base.CopyToEntity(entity, part);
         }
