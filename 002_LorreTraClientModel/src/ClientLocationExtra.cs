@@ -42,10 +42,10 @@ namespace LorreTra.ClientModel
 
             // An explicit second field overrides the guessed server type.
             this.ServerType = split.IndexedItem(1).ParseEnum(defaultServerType);
-            // Field index 2 is not read; scope, client id and secret come from fields 3 to 5.
-            Scope = split.IndexedItem(3)?.Trim().NullIfEmptyOrWhiteSpace();
-            ClientId = split.IndexedItem(4)?.Trim().NullIfEmptyOrWhiteSpace();
-            ClientSecret = split.IndexedItem(5)?.Trim().NullIfEmptyOrWhiteSpace();
+            // Scope, client id and secret come from fields 2 to 4.
+            Scope = split.IndexedItem(2)?.Trim().NullIfEmptyOrWhiteSpace();
+            ClientId = split.IndexedItem(3)?.Trim().NullIfEmptyOrWhiteSpace();
+            ClientSecret = split.IndexedItem(4)?.Trim().NullIfEmptyOrWhiteSpace();
         }
     }
 }

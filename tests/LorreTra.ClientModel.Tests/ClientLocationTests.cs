@@ -82,9 +82,9 @@ namespace LorreTra.ClientModel.Tests
         [Theory]
         [InlineData("", ClientLocationServerType.None, null, null)]
         [InlineData("https://id.example", ClientLocationServerType.Production, null, null)]
-        [InlineData("https://id-staging.example/,,ignored,scope1,client", ClientLocationServerType.Staging, "scope1", "client")]
+        [InlineData("https://id-staging.example/,,scope1,client", ClientLocationServerType.Staging, "scope1", "client")]
         [InlineData("https://id-dev.example , ", ClientLocationServerType.Development, null, null)]
-        [InlineData("https://id-dev.example,staging,,s", ClientLocationServerType.Staging, "s", null)]
+        [InlineData("https://id-dev.example,staging,,s", ClientLocationServerType.Staging, null, "s")]
         public void ClientLocationExtra_Parses(string extra, ClientLocationServerType type, string scope, string clientId)
         {
             var parsed = new ClientLocationExtra(extra);
