@@ -62,7 +62,7 @@ namespace LorreTra.ClientModel
 
         public ClientTeam DeepCopy()
         {
-            return new ClientTeam(Id, Name, RegionCode);
+            return new ClientTeam { Id = Id, Name = Name, RegionCode = RegionCode };
         }
     }
 }
