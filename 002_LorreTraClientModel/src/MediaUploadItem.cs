@@ -63,8 +63,7 @@ namespace LorreTra.ClientModel
         #endregion IMediaItem 
 
         /// <summary>
-        /// Makes a copy with its own BlockFlags array. MediaClass, Duration and UploadUriExpires
-        /// are not copied and keep their defaults.
+        /// Makes a copy with its own BlockFlags array.
         /// </summary>
         public MediaUploadItem Copy()
         {
@@ -73,16 +72,19 @@ namespace LorreTra.ClientModel
                 Id = Id,
                 Created = Created,
                 Modified = Modified,
+                MediaClass = MediaClass,
                 FilePath = FilePath,
                 ContentLength = ContentLength,
                 RecordingId = RecordingId,
                 AthleteId = AthleteId,
                 StartTime = StartTime,
+                Duration = Duration,
                 Notes = Notes,
 
                 State = State,
                 MediaId = MediaId,
                 UploadUri = UploadUri,
+                UploadUriExpires = UploadUriExpires,
 
                 MediaETag = MediaETag,
                 AttemptCount = AttemptCount,
