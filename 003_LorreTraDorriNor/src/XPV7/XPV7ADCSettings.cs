@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace LorreTra.DorriNor.XPV7
 {
@@ -50,13 +51,13 @@ namespace LorreTra.DorriNor.XPV7
     }
 
     /// <summary>
-    /// Parses with the current culture, so a comma decimal separator would not match device output.
+    /// Parses with the invariant culture, so the period decimal separator of device output always matches.
     /// </summary>
     private void _ParseChannel(string offsetStr, string gainStr, out double offset, out double gain)
     {
-      if (!double.TryParse(offsetStr, out offset))
+      if (!double.TryParse(offsetStr, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out offset))
         throw new FormatException("Invalid offset in parameters response (" + offsetStr + ")");
-      if (!double.TryParse(gainStr, out gain))
+      if (!double.TryParse(gainStr, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out gain))
         throw new FormatException("Invalid gain in parameters response (" + gainStr + ")");
     }
   }
