@@ -182,9 +182,10 @@ namespace LorreTra.IxtaLinProvider
 			}
 			foreach (var sample in samples)
 			{
-				if (sample != null)
+				SamplePoint point = this._DeviceSampleToSamplePoint(sample);
+				if (point != null)
 				{
-					points.Add(this._DeviceSampleToSamplePoint(sample));
+					points.Add(point);
 				}
 			}
 			return points;
