@@ -48,12 +48,12 @@ namespace LorreTra.LorreTraProvider
         }
 
         /// <summary>
-        /// Only the finalizer path does this cleanup; an explicit dispose with disposing true stops
+        /// Only an explicit dispose with disposing true does this cleanup; the finalizer path stops
         /// nothing here.
         /// </summary>
         protected override void InternalDispose(bool disposing)
         {
-            if (!disposing)
+            if (disposing)
             {
                 StopSampling();
                 _platformActions.SamplesReceived -= _platformActions_SamplesReceived;
