@@ -81,7 +81,7 @@ namespace LorreTra.LorreTraProvider
 					break;
 
 				case Prirarel.ForceDevice.Sdk.ChargerState.ChargerAttachedPaused:
-					chargerState = PowerChargerState.NotPresent;
+					chargerState = PowerChargerState.Paused;
 					break;
 
 				case Prirarel.ForceDevice.Sdk.ChargerState.Charging:
