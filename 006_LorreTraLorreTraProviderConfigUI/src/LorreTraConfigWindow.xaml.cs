@@ -12,6 +12,7 @@ namespace LorreTra.LorreTraProviderConfigUI.WPF
     public partial class LorreTraConfigWindow
     {
         private readonly LorreTraConfigViewModel _viewModel;
+        private bool _isProviderRestored;
         
         public LorreTraConfigWindow(LorreTraPlatformProvider provider)
         {
@@ -33,8 +34,21 @@ namespace LorreTra.LorreTraProviderConfigUI.WPF
 
         private async void Window_Closing(object sender, CancelEventArgs e)
         {
+            if (_isProviderRestored)
+                return;
+
+            // Hold the close until the provider has been restored
+            var result = DialogResult;
+            e.Cancel = true;
+
             // Check for a modified config and reinit provider if required
             await _viewModel.RestoreProviderAsync();
+
+            _isProviderRestored = true;
+            if (result != null)
+                DialogResult = result;
+            else
+                Close();
         }
 
         private async void OnUpdateFirmwareClick(object sender, RoutedEventArgs e)
