@@ -212,6 +212,7 @@ namespace JumpDemoPlus.Model
 				// This restarts the clock, so a further full INACTIVE_PERIOD is needed before the
 				// slot shows inactive again.
 				if (IsIgnoreInactive) LastForceTime = LiveDataLastTime; // If ignoring inactive, set as active now, so it gets the timeout period again
+				if (IsIgnoreInactive) IsInactive = false;
 			}
 		}
 
