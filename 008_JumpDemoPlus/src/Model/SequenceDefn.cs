@@ -127,8 +127,9 @@ namespace JumpDemoPlus.Model
 			_Items.Add(new SequenceDefnItem(_Dashboard));
 			OnPropertyChanged("Items");
 			// With a previous count of 1 the sequence was already single; the item object differs,
-			// but only Items is raised.
+			// so only SingleItem is raised.
 			if (count != 1) OnPropertiesChanged("IsSingle,SingleItem");
+			else OnPropertyChanged("SingleItem");
 
 			return true;
 		}
