@@ -47,9 +47,9 @@ namespace JumpDemoPlus.Model
 		protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
 		{
 			base.OnCollectionChanged(e);
-			// Reset and Move events carry no item lists on both sides, so no saveable update is
-			// raised for them.
-			if (e.NewItems != null || e.OldItems != null)
+			// Reset events carry no item lists on either side, so the action is checked as well
+			// to raise the saveable update for them.
+			if (e.NewItems != null || e.OldItems != null || e.Action == NotifyCollectionChangedAction.Reset)
 			{
 				SaveableUpdate();
 				OnPropertyChanged(new PropertyChangedEventArgs("SaveableSubCount"));
