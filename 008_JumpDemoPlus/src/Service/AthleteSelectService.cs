@@ -78,6 +78,9 @@ namespace JumpDemoPlus.Service
             }
             var searchTypes = new List<AthleteSearchType>();
             searchTypes.Add(AthleteSearchType.None);
+            searchTypes.Add(new AthleteSearchType(AthleteSearchTypeEnum.Gender));
+            searchTypes.Add(new AthleteSearchType(AthleteSearchTypeEnum.BirthYear));
+            searchTypes.Add(new AthleteSearchType(AthleteSearchTypeEnum.BirthMonth));
             var attributeTypes = _AttributeTypes;
             if (attributeTypes != null)
             {
