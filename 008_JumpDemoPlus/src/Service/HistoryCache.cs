@@ -410,7 +410,6 @@ namespace JumpDemoPlus.Service
       using (Locker.Lock())
       {
         CacheContext context = _KeyMap.FindValue(key);
-        bool newContext = context == null;
         if (context == null)
         {
           int contextHandle = _GetNewHandle();
@@ -425,8 +424,7 @@ namespace JumpDemoPlus.Service
         context.Handles.Add(handle);
         _HandleMap[handle] = context;
 
-        if (newContext)
-          _AthleteSet.Add(EntityId.FromValue(EntityType.Athlete, athleteId));
+        _AthleteSet.Add(EntityId.FromValue(EntityType.Athlete, athleteId));
 
         // Asked for every registration, but a context already queued is not added twice.
         _QueueContext(context, true);
@@ -613,8 +611,8 @@ namespace JumpDemoPlus.Service
       {
         var range = TimeFilter?.Value ?? TimeFilterValue.None;
 
-        // A failed load leaves the list empty, and the context is then stored as complete with no
-        // results.
+        // A failed load leaves the cached result as it was; the context loads again when it is
+        // next queued.
         foreach (ELTENOR.Model.HistoryResult hitem in await (ClientService.Tests.GetAthleteHistoryResultsAsync(key.AthleteId, jumpType, resultTerm, limit, range.Start ?? DateTimeExtensions.RecentValue, range.End, key.TrialLimb, key.JumpParam, key.TestAttributes?.ToList()).ConfigureAwait(false)))
         {
           items.Add(new ChartDataHistoryItem(hitem));
@@ -622,6 +620,7 @@ namespace JumpDemoPlus.Service
       }
       catch (Exception)
       {
+        return;
       }
 
       // check if context is still valid, it might have changed
