@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using ELTENOR.Client;
 using ELTENOR.Library;
@@ -43,6 +44,7 @@ namespace JumpDemoPlus.Service
 
         private bool _IsJumpRunning;
         private int _JumpCount;
+        private int _RefillVersion;
 
         /// <summary>
         /// Guards both cache dictionaries, since refills can overlap: each property change or flush
@@ -205,6 +207,7 @@ namespace JumpDemoPlus.Service
         }
         private async Task _RefillJumpsTask(bool release)
         {
+            var version = Interlocked.Increment(ref _RefillVersion);
             try
             {
                 // Count, running flag and client are read once so the whole pass uses one
@@ -248,6 +251,8 @@ namespace JumpDemoPlus.Service
                         // Cache misses load one by one in history order, so events keep the order
                         // of the id collection.
                         jump = await clientService.Tests.LoadByIdAsync(jumpId.Id);
+                        if (version != Volatile.Read(ref _RefillVersion))
+                            return;
                         _CacheJump(jumpId.Id, jump);
                     }
 
@@ -266,6 +271,8 @@ namespace JumpDemoPlus.Service
                     {
                         // load recording
                         recording = await clientService.Recordings.LoadByIdAsync(recordingId.Id);
+                        if (version != Volatile.Read(ref _RefillVersion))
+                            return;
                         _CacheRecording(recordingId.Id, recording);
                     }
 
@@ -275,6 +282,8 @@ namespace JumpDemoPlus.Service
                         continue;
 
                     // return jump event
+                    if (version != Volatile.Read(ref _RefillVersion))
+                        return;
                     Jump?.Invoke(this, new MonitorServiceJumpEventArgs(new PlatformRecordingJump(index++, recording, jump)));
                 }
             }
