@@ -71,14 +71,14 @@ namespace JumpDemoPlus.Service
         public event EventHandler<ExceptionEventArgs> Exception;
         /// <summary>
         /// Every call adds one link to a single chain. The first action starts the chain, and each
-        /// later action runs only if the link before it did not fault. A fault raises Exception and
-        /// then rethrows, so the chain stays faulted. From then on every queued action is skipped
-        /// and only reaches the fault handler, and no further action runs on this object.
+        /// later action runs after the link before it, whether or not that link faulted. A fault
+        /// raises Exception for the action that threw, so a later action, such as a retry, still
+        /// runs.
         /// </summary>
         private void SetTask(Action action)
         {
             if (_Task == null) { _Task = Task.Run(action).ContinueWith((t) => { Exception?.Invoke(this, new ExceptionEventArgs(t.Exception)); throw t.Exception; }, TaskContinuationOptions.OnlyOnFaulted); }
-            else { _Task = _Task.ContinueWith((t) => { action.Invoke(); }, TaskContinuationOptions.NotOnFaulted).ContinueWith((t) => { Exception?.Invoke(this, new ExceptionEventArgs(t.Exception)); throw t.Exception; }, TaskContinuationOptions.OnlyOnFaulted); }
+            else { _Task = _Task.ContinueWith((t) => { action.Invoke(); }).ContinueWith((t) => { Exception?.Invoke(this, new ExceptionEventArgs(t.Exception)); throw t.Exception; }, TaskContinuationOptions.OnlyOnFaulted); }
         }
         public bool Initialize()
         {
