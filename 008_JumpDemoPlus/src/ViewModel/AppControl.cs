@@ -1631,6 +1631,8 @@ namespace JumpDemoPlus.ViewModel
 
                 case ActionTypeEnum.Offline:
                 case ActionTypeEnum.Online:
+                    return ClientService.IsAvailable;
+
                 case ActionTypeEnum.BeginCreateAthlete:
                     return ClientService.IsAvailable && !NavigateService.IsOverlayShown && ClientService.IsCreateAthletePossiblePermission;
 
