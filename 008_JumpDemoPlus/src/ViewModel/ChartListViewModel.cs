@@ -123,6 +123,7 @@ namespace JumpDemoPlus.ViewModel
       _ClearSelectedTrial();
       _ClearTestAttributes();
       _ClearCharts();
+      _ClearJumpType();
 
       Context.PropertyChanged -= Context_PropertyChanged;
 
