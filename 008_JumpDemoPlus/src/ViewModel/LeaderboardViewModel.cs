@@ -424,7 +424,15 @@ public class LeaderboardViewModel : ELTENOR.WPFLibrary.BaseViewModel
       TimeFilterValue timeFilterValue = this.TimeFilter.Value;
       // With no start time, MinValue from DateTimeExtensions is passed so the range is open at the
       // start.
-      IList<LeaderboardEntry> entries = await this.ClientService.Tests.GetLeaderboardAsync((JumpType) this.JumpTypeSelectViewModel.SelectedItem, this.ResultTerm, this.AttributeValue?.Id, this.LeaderCount, timeFilterValue.Start ?? DateTimeExtensions.MinValue, timeFilterValue.End);
+      IList<LeaderboardEntry> entries;
+      try
+      {
+        entries = await this.ClientService.Tests.GetLeaderboardAsync((JumpType) this.JumpTypeSelectViewModel.SelectedItem, this.ResultTerm, this.AttributeValue?.Id, this.LeaderCount, timeFilterValue.Start ?? DateTimeExtensions.MinValue, timeFilterValue.End);
+      }
+      catch (Exception)
+      {
+        return;
+      }
       // Rows that were history-only are dropped; rows with other flags survive with History
       // removed and Position reset to 0.
       this.RawItems.RemoveWhereReverse<LeaderboardItem>((Func<LeaderboardItem, bool>) (item => item.Flags == LeaderboardFlag.History));
@@ -475,5 +483,6 @@ public class LeaderboardViewModel : ELTENOR.WPFLibrary.BaseViewModel
       return;
     this.RawItems.Clear();
     this.OnPropertyChanged("RawItems");
+    this._UpdateItems();
   }
 }
