@@ -18,7 +18,13 @@ public class LiveGraphViewModel : BaseContextViewModel
     get { return _IsPerformance; }
     set
     {
+      if (value == _IsPerformance)
+        return;
       SetProperty(ref _IsPerformance, value);
+      if (value)
+        IsLiveAsymGraphShown = false;
+      if (IsLiveGraphShown)
+        LiveForceGraphViewModel = CreateLiveGraph();
     }
   }
 
@@ -107,8 +113,7 @@ public class LiveGraphViewModel : BaseContextViewModel
 
   private IBaseContextViewModel CreateLiveGraph()
   {
-    // Only read when the graph is created, so changing IsPerformance later does not swap a graph
-    // already shown.
+    // Read when the graph is created; changing IsPerformance recreates a graph already shown.
     if (IsPerformance)
       return new LivePerformanceGraphViewModel(Context);
     else
