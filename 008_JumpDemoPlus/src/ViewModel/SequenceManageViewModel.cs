@@ -67,7 +67,7 @@ namespace JumpDemoPlus.ViewModel
                 Config.SetSelectedSequenceDefn(SelectedSequenceDefn, ContextIndex, AppState.ContextCount);
                 // Changing the sequence can change how trials are detected, so the close path asks
                 // about redetection while this flag is set.
-                IsPromptReDetect = SelectedSequenceDefn.IsSingle;
+                IsPromptReDetect = true;
             }
         }
         public bool IsSelectedSequenceDefn => SelectedSequenceDefn != null && !SelectedSequenceDefn.IsNone;
