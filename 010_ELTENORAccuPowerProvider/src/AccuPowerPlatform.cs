@@ -192,11 +192,13 @@ namespace ELTENOR.AccuPowerProvider
 
             Trace.TraceInformation(Properties.Resources.STATUS_DETECTING_PLATFORM);
 
-            // The result of loading the first file is not checked here. IsDualMode is set only
+            // Coefficients count as available only if the first file loaded. IsDualMode is set only
             // when a second path is given and that file loads.
-            ReadCalibrationFile(0, calibrationFilePath);
+            var firstLoaded = ReadCalibrationFile(0, calibrationFilePath);
             if (!secondCalibrationFilePath.IsEmptyOrWhiteSpace())
                 IsDualMode = ReadCalibrationFile(1, secondCalibrationFilePath);
+            if (!firstLoaded)
+                _coefficientsAvailable = false;
 
             if (string.IsNullOrEmpty(SerialPortName) || !await TryComPort().ConfigureAwait(false))
             {
