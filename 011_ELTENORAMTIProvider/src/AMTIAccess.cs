@@ -631,8 +631,8 @@ namespace ELTENOR.AMTIProvider
                     throw new AMTIException(ex, "AMTI get data failed - " + ex.Message);
                 }
             }
-            // The restart runs outside the lock because Start can sleep; its errors are swallowed
-            // and this read returns 0.
+            // The restart runs outside the lock because Start can sleep; its errors are passed on
+            // to the caller, otherwise this read returns 0.
             try
             {
                 if (IsStopStart)
@@ -640,8 +640,10 @@ namespace ELTENOR.AMTIProvider
                 // The start delay is applied only when the plate was also stopped.
                 Start(true, IsStopStart);
             }
-            catch (Exception )
+            catch (Exception ex)
             {
+                TraceException("Get Data Restart", ex);
+                throw;
             }
             return 0;
         }
