@@ -278,6 +278,9 @@ namespace ELTENOR.AMTIProvider
 			}
 			catch (Exception ex)
 			{
+				// Clear sampling state so the timer stops after its next tick
+				IsSampling = false;
+
 				// Throw inner error message
 				throw new AMTIException(Properties.Resources.ERROR_AMTI_START_RECORDING_FAILED, ex.InnermostException().Message);
 			}
@@ -721,7 +724,7 @@ namespace ELTENOR.AMTIProvider
 		/// <summary>
 		/// Set up platform configurations as defined in registered providerConfig
 		/// </summary>
-		/// <param name="setInitialisedOnSuccess">Requested initialisation state update (the provider is marked initialised on success)</param>
+		/// <param name="setInitialisedOnSuccess">Requested initialisation state update (the provider is marked initialised on success when set)</param>
 		/// <exception cref="AMTIException">Failed to set up AMTI devices</exception>
 		private void _SetupPlatforms(bool setInitialisedOnSuccess)
 		{
@@ -789,7 +792,7 @@ namespace ELTENOR.AMTIProvider
 			AMTIAccess.Scale = AMTIProviderConfig.Scale;
 
 			// Set initialisation success
-			IsInitialized = true;
+			IsInitialized = setInitialisedOnSuccess;
 		}
 		#endregion
 
