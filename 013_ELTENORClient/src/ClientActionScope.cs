@@ -157,8 +157,13 @@ namespace ELTENOR.Client
 
             // For Delete and Hide-like updates the entity order flips, so dependants are removed
             // before their parents. Otherwise parents come first. Both sides share the same update
-            // rank here, so testing lhs alone is enough.
-            int retHidden = lhs.Update.IsRemovedOrHidden() ? -1 : 1;
+            // rank here; when only one side is hide-like, it comes first.
+            bool leftHidden = lhs.Update.IsRemovedOrHidden();
+            if (leftHidden != rhs.Update.IsRemovedOrHidden())
+            {
+                return leftHidden ? -1 : 1;
+            }
+            int retHidden = leftHidden ? -1 : 1;
 
             //~~
 
