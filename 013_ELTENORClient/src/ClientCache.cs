@@ -2513,7 +2513,7 @@ namespace ELTENOR.Client
                     {
                         var recording = GetRecord<Recording>(test.Recording?.EntityId);
                         if (recording == null)
-                            return;
+                            continue;
 
                         // We use a copy of the athlete to ensure that the attributes are refreshed in the test
                         if (recording.Athlete != null &&
