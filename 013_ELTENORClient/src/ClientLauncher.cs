@@ -60,6 +60,7 @@ namespace ELTENOR.Client {
 				if (ClientTrace.IsTraceMutex) Trace.TraceVerbose("Locked Mutex for "+Name);
 				return ClientResult.Ok;
 			} catch (Exception ex) {
+				Mutex = null;
 				if (ClientTrace.IsTraceMutex) Trace.TraceError("Failed Mutex for " + Name);
 				return new ClientResult(ex);
 			}
