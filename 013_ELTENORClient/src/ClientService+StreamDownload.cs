@@ -129,7 +129,7 @@ namespace ELTENOR.Client
                                         if (localProvider == null)
                                             throw new ClientException($"Invalid provider");
 
-                                        await _launcher.LockMutex(_downloadSaveMutex).ConfigureAwait(false);
+                                        (await _launcher.LockMutex(_downloadSaveMutex).ConfigureAwait(false)).ThrowIfError();
 
                                         context.CheckCancel(nameof(_taskDownloadSave));
 
