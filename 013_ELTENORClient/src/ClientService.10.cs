@@ -440,6 +440,7 @@ namespace ELTENOR.Client
                             outer.Information("No tests and recordings required loading");
                         }
                         outer.Sync();
+                        forcedCompletion?.TrySetResult(ClientResult.Ok);
                         return ClientResult.Ok;
                     }
                     context.CheckCancel(nameof(_taskTestLoader));
