@@ -777,8 +777,8 @@ namespace ELTENOR.Client
 						{
 							Trace.TraceError("Failed to load " + name + " - " + ex.Message);
 						}
-						// On error the value is null, and _LoadAllPermissions reads master.Value
-						// without checking it.
+						// On error the value is null, and _LoadAllPermissions skips a null value
+						// when merging.
 						return new ClientResult<EffectivePermissions>(ex);
 					}
 				}
@@ -805,8 +805,14 @@ namespace ELTENOR.Client
 				{
 					// Stored permissions are merged into the current sets rather than replacing
 					// them. Any permissions already held are kept.
-					_masterPermissions.Update(master.Value.Permissions);
-					_effectivePermissions.Update(local.Value.Permissions);
+					if (master.Value != null)
+					{
+						_masterPermissions.Update(master.Value.Permissions);
+					}
+					if (local.Value != null)
+					{
+						_effectivePermissions.Update(local.Value.Permissions);
+					}
 				}
 				if (ClientTrace.IsTracePermission)
 				{
