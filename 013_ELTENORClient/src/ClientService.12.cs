@@ -237,6 +237,7 @@ namespace ELTENOR.Client
                     {
                         foreach (var item in removeIds)
                         {
+                            if (_GetRegisteredEntityMapList(item, false)?.Count > 0) continue;
                             _RemoveRegisteredEntity(item);
                         }
                     }
