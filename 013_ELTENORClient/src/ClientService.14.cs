@@ -241,7 +241,7 @@ namespace ELTENOR.Client
                         // The permission merge is deferred and passed to _taskSync as a post
                         // action. The outer progress info is saved at the start and restored at
                         // the end, so the merge messages do not replace the sync status.
-                        postAction = async () =>
+                        postAction = () =>
                         {
                           var preInfo = outer.ProgressInfo;
 
@@ -251,7 +251,7 @@ namespace ELTENOR.Client
 
                           if(mergeaccess == true)
                           {
-                            await _SaveAllPermissions(context, localProvider).ConfigureAwait(false);
+                            _SaveAllPermissions(context, localProvider).GetAwaiter().GetResult();
 
                             _UpdatePermissions(true);
 
