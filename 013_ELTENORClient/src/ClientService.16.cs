@@ -295,7 +295,10 @@ namespace ELTENOR.Client {
 							if (newTeam != null && newTeam.Id != Guid.Empty) {
 								// The team is reselected only if the user picks a different,
 								// non-empty team.
-								if (newTeam.Id != location.TeamId) await directProvider.SelectTeamAsync(newTeam, outer).ConfigureAwait(false);
+								if (newTeam.Id != location.TeamId) {
+									var selTeam = await directProvider.SelectTeamAsync(newTeam, outer).ConfigureAwait(false);
+									if (selTeam != null) selTeam.CopyTo(location);
+								}
 							}
 						} else {
 							outer.Skip(1);
