@@ -88,12 +88,12 @@ namespace ELTENOR.Client
 			{
 				// Build a distincted merge dictionary of id to UpdateType for merge actions only
 				Dictionary<EntityId, UpdateType> mergeActions =
-					txDownResult.Actions
+					txDownResult?.Actions
 					.Where((a) => a.EntityId != null && a.IsMerge)
 					.ToDictionaryDistinct(k => k.EntityId, e => e.Update);
 
 				// Build a hash of all actions that should be marked as permitted on upload
-				HashSet<EntityId> upActives = txDownResult.GetUnhiddenIds();
+				HashSet<EntityId> upActives = txDownResult?.GetUnhiddenIds();
 
 				// We need to collect all id merges so we can then update the local cached children for any masters that are being merged
 				mergeList = new MergeList();
