@@ -301,7 +301,7 @@ namespace ELTENOR.Client
             Int32 totalTrialsSaved,
             Int32 totalRecordingsExported,
             Int32 totalRecordingExportsFailed) : base(
-                totalJumpsFailed < totalJumpsSaved && totalRecordingsFailed < totalRecordingsSaved
+                groupFailed == 0 && totalJumpsFailed == 0 && totalRecordingsFailed == 0
                 ? ClientResultType.Ok
                 : ClientResultType.Error,
                 msg)
