@@ -535,9 +535,9 @@ namespace ELTENOR.Client
                 // The cache may already be gone when a late event arrives; in that case leave the
                 // list as it is.
                 if (_cache == null) { return; }
-                // An id that is already shown is treated as a removal and an id that is not shown
-                // as an addition, so an updated entity that is still visible ends up removed here.
-                List<EntityId> gets = ids.Where(id => !(checkType && id.Entity != type) && !current.ContainsKey(id)).ToList();
+                // An id that is already shown is removed and every id is fetched again, so an
+                // updated entity that is still visible is replaced by its current record.
+                List<EntityId> gets = ids.Where(id => !(checkType && id.Entity != type)).ToList();
                 removes = ids.Where(id => !(checkType && id.Entity != type) && current.ContainsKey(id)).ToList();
                 if (gets.Count == 0 && removes.Count == 0) { return; }
                 if (gets.Count > 0)
@@ -547,9 +547,9 @@ namespace ELTENOR.Client
             }
             if (removes.Count > 0)
             {
-                // Removal goes through get(id), so an item whose record can no longer be fetched
-                // from the cache returns null and stays in the list.
-                collection.RemoveRange(removes.Select(id => get(id)).Where(item => item != null));
+                // Removal uses the item currently shown, so an item whose record can no longer be
+                // fetched from the cache is still taken out of the list.
+                collection.RemoveRange(removes.Select(id => current[id]));
             }
             if (additions != null && additions.Count > 0)
             {
