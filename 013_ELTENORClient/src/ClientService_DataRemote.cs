@@ -692,21 +692,20 @@ namespace ELTENOR.Client
         #endregion
         #region Tasks - Application Access
 
-        internal Task<SoftwareUpdate> GetSoftwareUpdateAsync(string appId)
+        internal async Task<SoftwareUpdate> GetSoftwareUpdateAsync(string appId)
         {
-            // The updater is disposed when this method returns, which is before the returned task
-            // may complete.
+            // The updater is disposed once the request task has completed.
             using (var mainUpdater = CreateMainUpdater())
             {
-                return _getSoftwareUpdateAsync(GetCreateContext(), appId, MainProvider?.GetOnline(), mainUpdater);
+                return await _getSoftwareUpdateAsync(GetCreateContext(), appId, MainProvider?.GetOnline(), mainUpdater).ConfigureAwait(false);
             }
         }
 
-        internal Task<IClientIdentity> GetClientIdentityAsync()
+        internal async Task<IClientIdentity> GetClientIdentityAsync()
         {
             using (var mainUpdater = CreateMainUpdater())
             {
-                return _getClientIdentityAsync(GetCreateContext(), MainProvider?.GetOnline(), mainUpdater);
+                return await _getClientIdentityAsync(GetCreateContext(), MainProvider?.GetOnline(), mainUpdater).ConfigureAwait(false);
             }
         }
 
