@@ -341,6 +341,7 @@ namespace ELTENOR.Client
                 using (var key = bkey.OpenSubKey(_BuildRegKey(false), true)) {
                     if (key == null) {
                         Trace.TraceWarning("Unable to open client settings registry key for reading, default settings used.");
+                        settings.IsHistoryLoaded = false;
                         return false;
                     }
                     try {
