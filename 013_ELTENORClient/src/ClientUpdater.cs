@@ -58,7 +58,7 @@ namespace ELTENOR.Client
                 // was a cancel.
                 _runState = state;
 
-                var item = run(state, info, 0, process);
+                var item = run(state, info, RunGrouper, process);
 
                 if (item != null)
                     LastActionLogItem = item;
