@@ -35,8 +35,7 @@ namespace ELTENOR.Core
         }
 
         /// <summary>
-        /// An empty id writes nothing, not even a null, so the caller must not rely on a value
-        /// being present.
+        /// An empty id writes a null, so the caller must not rely on an object being present.
         /// </summary>
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
@@ -47,6 +46,10 @@ namespace ELTENOR.Core
             {
                 object _obj = GetObject(_id);
                 serializer.Serialize(writer, _obj);
+            }
+            else
+            {
+                writer.WriteNull();
             }
         }
 
