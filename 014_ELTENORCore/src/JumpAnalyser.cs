@@ -90,6 +90,7 @@ namespace ELTENOR.Core
             {
                 _multiProgress.UpdateProgress(0, Resources.MSG_LOADING_TEST_STATUS);
                 _jump = null;
+                _analysisInfo.Clear();
 
                 try
                 {
