@@ -229,12 +229,20 @@ namespace ELTENOR.Data
             set
             {
                 AttributeType previousValue = this._AttributeType.Entity;
-                // Unlike Athlete, this setter only swaps the reference. AttributeTypeId is not
-                // copied, and no collection on the other side is updated.
+                // Unlike Athlete, this setter updates no collection on the other side.
+                // AttributeTypeId is copied from the assigned entity.
                 if ((previousValue != value))
                 {
                     this.SendPropertyChanging();
                     this._AttributeType.Entity = value;
+                    if ((value != null))
+                    {
+                        this._AttributeTypeId = value.Id;
+                    }
+                    else
+                    {
+                        this._AttributeTypeId = default(System.Guid);
+                    }
                     this.SendPropertyChanged("AttributeType");
                 }
             }
@@ -250,12 +258,20 @@ namespace ELTENOR.Data
             set
             {
                 AttributeValue previousValue = this._AttributeValue.Entity;
-                // This setter only swaps the reference, like AttributeType. AttributeValueId is
-                // left as it was.
+                // Like AttributeType, this setter updates no collection on the other side.
+                // AttributeValueId is copied from the assigned entity.
                 if ((previousValue != value))
                 {
                     this.SendPropertyChanging();
                     this._AttributeValue.Entity = value;
+                    if ((value != null))
+                    {
+                        this._AttributeValueId = value.Id;
+                    }
+                    else
+                    {
+                        this._AttributeValueId = default(System.Guid);
+                    }
                     this.SendPropertyChanged("AttributeValue");
                 }
             }
