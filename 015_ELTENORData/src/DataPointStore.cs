@@ -61,9 +61,9 @@ namespace ELTENOR.Data
                     lastTime = time;
                 }
 
-                // Predicts the next time from the raw time plus dt, rounded the same way the
-                // decoder rounds its running sum.
-                lastTime = Math.Round(dataPoints[i].Time + dt, RAWDATA_TIME_NPS);
+                // Predicts the next time from the rounded time plus the stored interval, rounded
+                // the same way the decoder rounds its running sum.
+                lastTime = MathHelper.RoundTo(time + MathHelper.RoundTo(dt, RAWDATA_TIME_NPS + 1), RAWDATA_TIME_NPS);
 
                 line += MathHelper.RoundTo(dataPoints[i].ZLeft, RAWDATA_FORCE_NPS).ToString(nf) + ",";
                 line += MathHelper.RoundTo(dataPoints[i].ZRight, RAWDATA_FORCE_NPS).ToString(nf);
