@@ -228,7 +228,7 @@ namespace ELTENOR.Data
                 // all lack raw data yields null rather than an empty recording.
                 if (samplePoints == null) samplePoints = new SampleList<ELTENOR.Sample.SamplePoint>();
 
-                var ts = 0.0d;
+                var ts = Convert.ToDouble(trd.StartTime);
                 var constantRate = true;
                 var gotOne = false;
 
