@@ -181,7 +181,13 @@ namespace ELTENOR.Data
                 msi.Position = 0;
                 using (GZipStream sourceStream = new GZipStream(msi, CompressionMode.Decompress))
                 {
-                    sourceStream.Read(bytes, 0, bytes.Length);
+                    int offset = 0;
+                    while (offset < bytes.Length)
+                    {
+                        int read = sourceStream.Read(bytes, offset, bytes.Length - offset);
+                        if (read == 0) break;
+                        offset += read;
+                    }
                 }
                 return Encoding.UTF8.GetString(bytes);
             }
