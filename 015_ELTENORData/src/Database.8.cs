@@ -428,6 +428,7 @@ namespace ELTENOR.Data
                         Id = newJump.DatabaseId,
                         JumpOrder = jumpOrder++,
                         JumpType = newJump.JumpTypeId,
+                        Comments = newJump.Comments,
                     };
                     _UpdateProtocolJumpAttributes(newJump, dbJump);
                     dbProtocol.ProtocolJumps.Add(dbJump);
@@ -710,9 +711,11 @@ namespace ELTENOR.Data
                     throw new ArgumentException("AthleteProtocol record does not exist");
                 EntityTypeFlag changes = EntityTypeFlag.AthleteProtocol;
                 // Jumps of this athlete protocol survive the delete with their protocol links
-                // cleared. keepJumps is not consulted here.
+                // cleared. Unless keepJumps is set, they are also hidden.
                 foreach (Jump jump in DB.Jumps.Where(j => j.AthleteProtocolId == athleteProtocolId))
                 {
+                    if (!keepJumps)
+                        SetDataUpdate(new DatabaseUpdate(0L, EntityType.Test, jump.Id, UpdateType.Hidden, DateTime.Now, DateTime.Now, null, Sync.Keep, null, null, null), EntityPart.None);
                     jump.AthleteProtocolId = null;
                     jump.ProtocolJumpId = null;
                 }
