@@ -30,10 +30,10 @@ namespace ELTENOR.Data
         /// </summary>
         public bool IsSet => !string.IsNullOrWhiteSpace ( DatabaseName ) || IsServerDatabase;
         /// <summary>
-        /// A blank name also counts as local. This is checked before the server test, so a name
+        /// A blank name also counts as local when ServerName is blank too. This is checked before the server test, so a name
         /// ending in the file extension is local even when ServerName is set.
         /// </summary>
-        public bool IsLocalDatabase => string.IsNullOrWhiteSpace ( DatabaseName ) || DatabaseName.EndsWith ( Database.DATABASE_FILE_EXTN );
+        public bool IsLocalDatabase => string.IsNullOrWhiteSpace ( DatabaseName ) ? string.IsNullOrWhiteSpace ( ServerName ) : DatabaseName.EndsWith ( Database.DATABASE_FILE_EXTN );
         public bool IsServerDatabase => !string.IsNullOrWhiteSpace ( ServerName ) && !string.IsNullOrWhiteSpace ( DatabaseName );
         public string ConnectionString
         {
