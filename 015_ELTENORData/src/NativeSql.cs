@@ -73,7 +73,7 @@ namespace ELTENOR.Data
                           "DateOfOccurence DATETIME," + Environment.NewLine +
 
                           "DateOfRecovery DATETIME," + Environment.NewLine +
-                          "CONSTRAINT PK_InjuryNames PRIMARY KEY(Id)," + Environment.NewLine +
+                          "CONSTRAINT PK_AthleteInjuries PRIMARY KEY(Id)," + Environment.NewLine +
                           "CONSTRAINT FK_AthleteInjuriesAthlete FOREIGN KEY(AthleteId) REFERENCES Athletes(Id)," + Environment.NewLine +
                           "CONSTRAINT FK_AthleteInjuriesInjuryName FOREIGN KEY(InjuryNameId) REFERENCES InjuryNames(Id)" + Environment.NewLine +
                           ");";
@@ -118,7 +118,7 @@ namespace ELTENOR.Data
             ExecuteNativeSqlNonQuery(connection, commandText);
 
             // The new column allows NULL, so jumps already stored stay valid without a value.
-            commandText = "ALTER TABLE Jumps ADD COLUMN GroupTestInstanceId UNIQUEIDENTIFIER;";
+            commandText = "ALTER TABLE Jumps ADD GroupTestInstanceId UNIQUEIDENTIFIER;";
             ExecuteNativeSqlNonQuery(connection, commandText);
 
             // The constraint is added after the column exists and after GroupTestInstances has
