@@ -789,13 +789,21 @@ namespace ELTENOR.Data
 			}
 			set
 			{
-				// This setter only swaps the reference. It does not copy the key into
-				// _AttributeValueId and touches no collection on the attribute-value side, unlike
-				// the Protocol setter below.
+				// This setter swaps the reference and copies the key into _AttributeValueId, but
+				// touches no collection on the attribute-value side, unlike the Protocol setter
+				// below.
 				if ((this._AttributeValue.Entity != value))
 				{
 					this.SendPropertyChanging();
 					this._AttributeValue.Entity = value;
+					if ((value != null))
+					{
+						this._AttributeValueId = value.Id;
+					}
+					else
+					{
+						this._AttributeValueId = default(System.Guid);
+					}
 					this.SendPropertyChanged("AttributeValue");
 				}
 			}
