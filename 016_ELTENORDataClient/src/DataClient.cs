@@ -1279,6 +1279,7 @@ namespace ELTENOR.DataClient
                                     foreach (ClientActionInput b in a)
                                         preAction(clientCancel, b, start);
 
+                                bool isBulkDone = false;
                                 try
                                 {
                                     // Pass bulk operation list to database.
@@ -1291,6 +1292,7 @@ namespace ELTENOR.DataClient
                                     List<ClientResult> postResults = a.Select((action, index) => _PostAction(tx, action,
                                         results[index], updater, delegates, clientCancel, progress, start,
                                         ref innerException, ref failCount)).ToList();
+                                    isBulkDone = true;
 
                                     // Unless dropped results are configured to be ignored, a
                                     // dropped result aborts the whole transfer. The exception
@@ -1303,7 +1305,7 @@ namespace ELTENOR.DataClient
                                             result?.ThrowIfDropped();
                                     }
                                 }
-                                catch (Exception ex)
+                                catch (Exception ex) when (!isBulkDone)
                                 {
                                     updater?.Update($"Bulk operation failed - {ex.CompositeMessage()}", ProgressState.Warning);
                                     foreach (ClientActionInput action in a)
