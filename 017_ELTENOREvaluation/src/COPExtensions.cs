@@ -211,9 +211,9 @@ namespace ELTENOR.Evaluation
 
 			COPPoint prev = null;
 
-			// The loop end is rounded down from index zero, not from startIndex, so a trailing
+			// The loop end is rounded down from startIndex, so a trailing
 			// partial block is dropped.
-			int nDatapoints = nPointsPerAverage * ((endIndex + 1) / nPointsPerAverage);
+			int nDatapoints = startIndex + nPointsPerAverage * ((endIndex + 1 - startIndex) / nPointsPerAverage);
 			int startPoint = startIndex;
 			for (int i = startPoint; i < nDatapoints; i += nPointsPerAverage)
 			{
