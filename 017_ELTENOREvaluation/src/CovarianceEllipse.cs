@@ -149,7 +149,7 @@ namespace ELTENOR.Evaluation
 
             // determine the angle between major axis and X axis; the top row of the first eigenvector gives the cos -> angle between X axis and this vector
             // (the primary/major axis of the ellipse, since we've sorted his ascending order of variance)
-            var angle = Math.Atan2(decomp.Eigenvectors[1, 1], decomp.Eigenvectors[1, 0]);
+            var angle = Math.Atan2(decomp.Eigenvectors[1, 1], decomp.Eigenvectors[0, 1]);
 
             return new COPEllipse() { CentreX = centreX, CentreY = centreY, Angle = angle, MinorRadius = minorRadius, MajorRadius = majorRadius, Area = area };
         }
