@@ -25,14 +25,11 @@ namespace ELTENOR.Evaluation
             // The stored drop height is in cm and is turned into metres here, e.g. 40 → 0.40. A
             // missing result gives 0, and the graphs then start without an impact velocity.
             double dropHeight = dropHeightResult is null ? 0d : dropHeightResult.ResultValue / 100d;
-            // Without a drop height, regeneration stops only when take-off or landing is missing.
-            // With a drop height, pTakeoff and pLand are dereferenced below even if they are null.
-            if (dropHeightResult is null)
+            // Regeneration stops whenever take-off or landing is missing, with or without a drop
+            // height.
+            if (pTakeoff is null || pLand is null)
             {
-                if (pTakeoff is null || pLand is null)
-                {
-                    return;
-                }
+                return;
             }
 
             DataPoint pDropLanding = FindResultPoint(sampleData, trial, Result.DROP_LANDING);
@@ -258,10 +255,9 @@ namespace ELTENOR.Evaluation
             double concentricDuration = pTakeoff.Time - pLowest.Time;
             results.AddResult(EvaluationResult.CombinedResult(Result.CONCENTRIC_DURATION, concentricDuration, pTakeoff.Time), true);
 
-            // This dereferences pDropLandingVelocity outside the null check above. The ratio is
-            // skipped when the landing velocity is exactly zero, so the division never runs on
-            // zero.
-            if (pDropLandingVelocity.Z != 0d)
+            // The ratio is skipped when no landing velocity was found, or when it is exactly zero,
+            // so the division never runs on zero.
+            if (!(pDropLandingVelocity is null) && pDropLandingVelocity.Z != 0d)
             {
                 double velocityRatio = Math.Abs(velocity[iTakeoff].Z / pDropLandingVelocity.Z);
                 results.AddCombinedResult(Result.COEFFICIENT_OF_RESTITUTION, velocityRatio, pTakeoff.Time);
