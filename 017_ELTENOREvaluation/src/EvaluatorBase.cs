@@ -514,6 +514,7 @@ namespace ELTENOR.Evaluation
                     }
 
                     velocityGraph[idx].Z += velocityDrop;
+                    powerGraph[idx].Z = Math.Abs(points[idx].Z * velocityGraph[idx].Z);
                 }
 
                 // dispOld holds the previous, already offset velocity, so displacement uses the
