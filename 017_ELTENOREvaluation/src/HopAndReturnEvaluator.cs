@@ -154,6 +154,12 @@ namespace ELTENOR.Evaluation
                 results.AddCharacteristicPoint(CharacteristicPoint.START_OF_CONCENTRIC_PHASE, points[dip2].Time, 0.0);
             }
 
+            // If we failed to find a second dip then fall back to the first landing.
+            if (dip2 < 0)
+            {
+                dip2 = landing1;
+            }
+
             // Work out the recalculated characteristic points based on zero displacement
             double zeroDisplacementTime1 = (dip2 - landing1) * SamplingPeriod;
             double zeroDisplacementTime2 = (takeoff2 - dip2) * SamplingPeriod;
