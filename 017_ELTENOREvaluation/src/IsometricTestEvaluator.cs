@@ -519,7 +519,7 @@ namespace ELTENOR.Evaluation
 
 			// The RFD window is converted from milliseconds to a sample count. Each output point
 			// is the force change over that many samples ahead.
-			double sampleInterval = SETUP_POINT_TYPES_FAST_SLOPE / samplingFrequency;
+			double sampleInterval = 1000d / samplingFrequency;
 			int rfdWindowIdx = (int)(slopeMS / sampleInterval);
 			int rfdMaxLimit = inPoints.Count - rfdWindowIdx - 1;
 
