@@ -590,7 +590,7 @@ namespace ELTENOR.Evaluation
                     }
 
                     //Continue for next jump.
-                    idx = jumpEndIdx; // so that next cycle of loop repeats from here.
+                    idx = Math.Min(jumpEndIdx, points.Count - 1); // so that next cycle of loop repeats from here.
                     // A landing-and-hold ends on the hold, so the scan must move to the next
                     // unloaded point or the same hold would be detected again.
                     if (lahJump) // Ending with unloaded period for LAH, but MUST move forwards
