@@ -64,30 +64,30 @@ namespace ELTENOR.Evaluation
             ISampleList<DataPoint> displacementGraph = graphs.DisplacementGraph;
 
             // get the times of interest first
+            int startOfMovementIndex = accelGraph.IndexByTime(startOfMovementTime);
             int startOfConcMovementIndex = accelGraph.IndexByTime(startOfConcentricPhase);
             int takeOffIndex = accelGraph.IndexByTime(takeOffTime);
             int landingIndex = accelGraph.IndexByTime(landingTime);
-            // The landing window runs from landing to the last sample, so samples recorded after
-            // the athlete settles also count towards the landing means.
+            // Index of the last sample in the recording.
             int endIndex = accelGraph.Count - 1;
 
             MaxTakeOffAccel = accelGraph.MaxPoint(startOfConcMovementIndex, takeOffIndex);
             MeanTakeOffAccel = accelGraph.Average(startOfConcMovementIndex, takeOffIndex);
 
-            MaxLandingAccel = accelGraph.MaxPoint(landingIndex, endIndex);
-            MeanLandingAccel = accelGraph.Average(landingIndex, endIndex);
+            MaxLandingAccel = accelGraph.MaxPoint(startOfMovementIndex, startOfConcMovementIndex);
+            MeanLandingAccel = accelGraph.Average(startOfMovementIndex, startOfConcMovementIndex);
 
             MaxTakeOffVelocity = velocityGraph.MaxPoint(startOfConcMovementIndex, takeOffIndex);
             MeanTakeOffVelocity = velocityGraph.Average(startOfConcMovementIndex, takeOffIndex);
 
-            MaxLandingVelocity = velocityGraph.MaxPoint(landingIndex, endIndex);
-            MeanLandingVelocity = velocityGraph.Average(landingIndex, endIndex);
+            MaxLandingVelocity = velocityGraph.MaxPoint(startOfMovementIndex, startOfConcMovementIndex);
+            MeanLandingVelocity = velocityGraph.Average(startOfMovementIndex, startOfConcMovementIndex);
 
             MaxTakeOffPower = powerGraph.MaxPoint(startOfConcMovementIndex, takeOffIndex);
             MeanConPower = powerGraph.Average(startOfConcMovementIndex, takeOffIndex);
 
-            MaxLandingPower = powerGraph.MaxPoint(landingIndex, endIndex);
-            MeanLandingPower = powerGraph.Average(landingIndex, endIndex);
+            MaxLandingPower = powerGraph.MaxPoint(startOfMovementIndex, startOfConcMovementIndex);
+            MeanLandingPower = powerGraph.Average(startOfMovementIndex, startOfConcMovementIndex);
 
             TakeoffDisplacement = displacementGraph.AtTime(takeOffTime);
             // The peak is searched only between take-off and landing, so it is the flight apex and
