@@ -157,6 +157,11 @@ namespace ELTENOR.Evaluation {
       }
 
       public virtual void Dispose() {
+         if (_platform != null) {
+            _platform.StartedRecording -= _OnStartedRecording;
+            _platform.StoppedRecording -= _OnStoppedRecording;
+            _platform.PointsReceived -= _OnPointsReceived;
+         }
          _DisposeJumpDetect();
       }
 
@@ -599,6 +604,7 @@ namespace ELTENOR.Evaluation {
          _analysePointBuffer.RemoveRange( index, count );
          _nextPointToSetup = Math.Max( 0, _nextPointToSetup - count );
          _lastJumpEnd = Math.Max( 0, _lastJumpEnd - count );
+         _lastNotifiedJumpEnd = Math.Max( 0, _lastNotifiedJumpEnd - count );
          _lastPointWeighed = Math.Max( 0, _lastPointWeighed - count );
          _activePointWeighed = Math.Max( 0, _activePointWeighed - count );
       }
