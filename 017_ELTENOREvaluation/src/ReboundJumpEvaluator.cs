@@ -292,7 +292,7 @@ namespace ELTENOR.Evaluation
         ? tPoints.MinPointIndex (unweightingPhase2Range.Start, unweightingPhase2Range.End,
           ResultLimb.Both)
         : eccentricPhaseStart2Index;
-      var unweightingPointDisplacement2 = tPoints[unweightingPhase2StartIndex];
+      var unweightingPointDisplacement2 = performanceGraphs.DisplacementGraph[unweightingPhase2StartIndex];
       results.AddCombinedResult (Result.CMRJ_REBOUND_UNWEIGHTING_DISPLACEMENT, unweightingPointDisplacement2);
       results.AddCharacteristicPoint (CharacteristicPoint.START_OF_CONCENTRIC_PHASE, unweightingPointDisplacement2);
 
