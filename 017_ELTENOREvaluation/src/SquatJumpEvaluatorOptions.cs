@@ -247,6 +247,7 @@ namespace ELTENOR.Evaluation
       settings.SquatJumpStartOfTrialStablePeriod = StartOfTrialStablePeriod;
       settings.SquatJumpSoIType = (int)StartOfIntegrationType;
       settings.SquatJumpSoITimeOffset = StartOfIntegrationPeriodOffset;
+      settings.Save();
     }
   }
 }
