@@ -197,7 +197,7 @@ namespace ELTENOR.ImportExport
 
         private static Stream _InputStream(string filePath)
         {
-            return new FileStream(filePath, FileMode.Open);
+            return new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
         }
     }
 }
