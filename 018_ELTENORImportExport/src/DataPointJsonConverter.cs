@@ -109,7 +109,10 @@ namespace ELTENOR.ImportExport
             else if (reader.TokenType == JsonToken.Null)
                 throw new Exception("Invalid compact DataPoint JSON");
             else
+            {
+                reader.Skip();
                 return new DataPoint();
+            }
         }
     }
 }
