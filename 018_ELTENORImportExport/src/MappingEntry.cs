@@ -10,7 +10,7 @@ namespace ELTENOR.ImportExport
     {
         public ImportMapping<Athlete> AthleteMapping;
 
-        public readonly Jump SourceJump;
+        public Jump SourceJump;
 
         public MappingEntry()
         {
