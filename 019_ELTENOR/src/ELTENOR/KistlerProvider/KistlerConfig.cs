@@ -179,15 +179,15 @@ namespace ELTENOR.KistlerProvider
          // check for all devices configured as different channels
          var chanset = new HashSet<int>();
          // Each DAQ plate number may appear only once across all left and right devices, e.g. two
-         // platforms both using channel 2 are rejected. A right device is counted whenever it is
-         // non-null, even if it is unset.
+         // platforms both using channel 2 are rejected. A right device is counted only when it is
+         // set.
          foreach( var pl in Platforms )
          {
             if( pl.LeftDevice != null && !chanset.Add( pl.LeftDevice.DAQPlateNo ) )
             {
                throw new KistlerException( $"Channel number {pl.LeftDevice.DAQPlateNo} is used in multiple platform definitions" );
             }
-            if( pl.RightDevice != null && !chanset.Add( pl.RightDevice.DAQPlateNo ) )
+            if( pl.RightDevice != null && pl.RightDevice.IsSet && !chanset.Add( pl.RightDevice.DAQPlateNo ) )
             {
                throw new KistlerException( $"Channel number {pl.RightDevice.DAQPlateNo} is used in multiple platform definitions" );
             }
@@ -337,11 +337,12 @@ namespace ELTENOR.KistlerProvider
       /// </summary>
       public void DeepCopyTo( KistlerConfig copy )
       {
-         // Platforms is not copied here, so the copy keeps its own Platforms collection.
+         // Platforms is copied element by element, so the copy has its own Platforms collection.
          copy.BoardType = BoardType;
          copy.BoardNo = BoardNo;
          copy.RangeType = RangeType;
          copy.ForcePlates = ForcePlates?.DeepCopy();
+         copy.Platforms = Platforms == null ? null : new ObservableCollection<KistlerPlatformConfig>( Platforms.Select( p => p.DeepCopy() ) );
       }
 
       public KistlerConfig DeepCopy()
@@ -393,7 +394,7 @@ namespace ELTENOR.KistlerProvider
 
       // if the right device is not set then treat as a single platform
       [Newtonsoft.Json.JsonIgnore]
-      public bool IsSingle => IsSet && (_rightDevice == null || !_rightDevice.IsSet);
+      public bool IsSingle => _leftDevice != null && _leftDevice.IsSet && (_rightDevice == null || !_rightDevice.IsSet);
 
       /// <summary>
       /// Constructors
