@@ -246,7 +246,7 @@ namespace ELTENOR.Library
         /// </summary>
         public static int ContentHash<T>(this IReadOnlyList<T> self)
         {
-            return self.Sum(v => v.GetHashCode()) + self.Count.GetHashCode();
+            return self.Aggregate(0, (acc, v) => acc + v.GetHashCode()) + self.Count.GetHashCode();
         }
 
         /// <summary>
