@@ -103,6 +103,9 @@ namespace ELTENOR.Library
 
         private void BindingList_ListChanged(object sender, ListChangedEventArgs e)
         {
+            // Item property changes are already reported through the helper, filter included.
+            if (e.ListChangedType == ListChangedType.ItemChanged && e.PropertyDescriptor != null)
+                return;
             // ListChanged does not say which items changed in a form usable here, so every item is
             // relinked and a Reset is raised instead.
             if (_helper != null)
