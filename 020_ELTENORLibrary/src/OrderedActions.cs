@@ -36,7 +36,7 @@ namespace ELTENOR.Library
 
         public void Run(T value)
         {
-            if (Equals(value, Current))
+            if (CurrentIndex >= 0 && Equals(value, Current))
                 return;
 
             var index = Order.IndexOf(value);
