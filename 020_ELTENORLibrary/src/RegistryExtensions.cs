@@ -46,7 +46,7 @@ namespace ELTENOR.Library
       try
       {
         // Parsing uses the current culture; any parse failure gives the default.
-        return (value is string ret ? DateTime.Parse(ret) : def);
+        return (value is string ret ? DateTime.Parse(ret, null, System.Globalization.DateTimeStyles.RoundtripKind) : def);
       }
       catch (Exception) { return def; }
     }
