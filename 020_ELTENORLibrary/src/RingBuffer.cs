@@ -89,9 +89,9 @@ namespace ELTENOR.Library
       // The index is relative to the oldest item and is not checked against Count, so it wraps
       // into stale slots.
       get { return (buffer[(readPos + index) % size]); }
-      // The setter is relative to the write position, not the read position, so it addresses a
-      // different slot than the getter for the same index.
-      set { buffer[(writePos + index) % size] = value; }
+      // The setter is relative to the oldest item as well, so it addresses the same slot as the
+      // getter for the same index.
+      set { buffer[(readPos + index) % size] = value; }
     }
 
     public T[] ToArray()
