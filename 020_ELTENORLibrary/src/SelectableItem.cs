@@ -195,9 +195,9 @@ namespace ELTENOR.Library
             // The base handler runs first, so collection-change listeners see the change before
             // the derived count notifications are raised.
             base.OnCollectionChanged(e);
-            // Only changes that carry added or removed items, such as Add, Remove, Replace and
-            // Move, refresh the selection counts here.
-            if (e.NewItems is object || e.OldItems is object)
+            // Changes that carry added or removed items, such as Add, Remove, Replace and
+            // Move, and Reset changes such as Clear, refresh the selection counts here.
+            if (e.NewItems is object || e.OldItems is object || e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset)
             {
                 SelectionUpdate();
             }
