@@ -268,20 +268,20 @@ namespace ELTENOR.Library
     public void TraceEvent(TraceEventTypeEx eventType, int id, string format, params object[] args) { TraceEvent((TraceEventType)eventType, id, format, args); }
 
     [Conditional("TRACE")]
-    public void TraceVerbose(string message) { TraceEvent(TraceEventType.Verbose, 0, message); }
+    public void TraceVerbose(string message) { TraceEvent(TraceEventType.Verbose, 0, "{0}", message); }
 
     [Conditional("TRACE")]
     public void TraceVerbose(string format, params object[] args) { TraceEvent(TraceEventType.Verbose, 0, format, args); }
 
     [Conditional("TRACE")]
-    public void TraceSuccess(string message) { TraceEvent(TraceEventTypeEx.Success, 0, message); }
+    public void TraceSuccess(string message) { TraceEvent(TraceEventTypeEx.Success, 0, "{0}", message); }
 
     [Conditional("TRACE")]
     public void TraceSuccess(string format, params object[] args) { TraceEvent(TraceEventTypeEx.Success, 0, format, args); }
 
 
     [Conditional("TRACE")]
-    public void TraceImportantSuccess(string message) { TraceEvent(TraceEventTypeEx.ImportantSuccess, 0, message); }
+    public void TraceImportantSuccess(string message) { TraceEvent(TraceEventTypeEx.ImportantSuccess, 0, "{0}", message); }
 
     [Conditional("TRACE")]
     public void TraceImportantSuccess(string format, params object[] args) { TraceEvent(TraceEventTypeEx.ImportantSuccess, 0, format, args); }
@@ -289,7 +289,7 @@ namespace ELTENOR.Library
 
 
     [Conditional("TRACE")]
-    public void TraceAction(string message) { TraceEvent(TraceEventTypeEx.Action, 0, message); }
+    public void TraceAction(string message) { TraceEvent(TraceEventTypeEx.Action, 0, "{0}", message); }
 
     [Conditional("TRACE")]
     public void TraceAction(string format, params object[] args) { TraceEvent(TraceEventTypeEx.Action, 0, format, args); }
@@ -297,7 +297,7 @@ namespace ELTENOR.Library
 
 
     [Conditional("TRACE")]
-    public void TraceImportantAction(string message) { TraceEvent(TraceEventTypeEx.ImportantAction, 0, message); }
+    public void TraceImportantAction(string message) { TraceEvent(TraceEventTypeEx.ImportantAction, 0, "{0}", message); }
 
     [Conditional("TRACE")]
     public void TraceImportantAction(string format, params object[] args) { TraceEvent(TraceEventTypeEx.ImportantAction, 0, format, args); }
@@ -305,7 +305,7 @@ namespace ELTENOR.Library
 
 
     [Conditional("TRACE")]
-    public void TraceCancel(string message) { TraceEvent(TraceEventTypeEx.Cancel, 0, message); }
+    public void TraceCancel(string message) { TraceEvent(TraceEventTypeEx.Cancel, 0, "{0}", message); }
 
     [Conditional("TRACE")]
     public void TraceCancel(string format, params object[] args) { TraceEvent(TraceEventTypeEx.Cancel, 0, format, args); }
@@ -313,13 +313,13 @@ namespace ELTENOR.Library
 
 
     [Conditional("TRACE")]
-    public void TraceWarning(string message) { TraceEvent(TraceEventType.Warning, 0, message); }
+    public void TraceWarning(string message) { TraceEvent(TraceEventType.Warning, 0, "{0}", message); }
 
     [Conditional("TRACE")]
     public void TraceWarning(string format, params object[] args) { TraceEvent(TraceEventType.Warning, 0, format, args); }
 
     [Conditional("TRACE")]
-    public void TraceError(string message) { TraceEvent(TraceEventType.Error, 0, message); }
+    public void TraceError(string message) { TraceEvent(TraceEventType.Error, 0, "{0}", message); }
 
     [Conditional("TRACE")]
     public void TraceError(string format, params object[] args) { TraceEvent(TraceEventType.Error, 0, format, args); }
