@@ -102,7 +102,7 @@ namespace ELTENOR.Library.Utils
       if (string.IsNullOrWhiteSpace(clientInfo))
         return null;
 
-      var nameVersion = clientInfo.Trim().Split(";/ ");
+      var nameVersion = clientInfo.Trim().Split(";/ ".ToCharArray());
 
       var appId = nameVersion.Length > 0 ? nameVersion[0] : null;
 
