@@ -61,11 +61,14 @@ namespace ELTENOR.Library.Utils
 
     public Task WaitAsync()
     {
-      // Already at Waited, so a completed task is returned.
-      if (Equals(Current, Waited))
-        return Task.CompletedTask;
+      lock (Lock)
+      {
+        // Already at Waited, so a completed task is returned.
+        if (Equals(Current, Waited))
+          return Task.CompletedTask;
 
-      return GetCreateTCS().Task;
+        return GetCreateTCS().Task;
+      }
     }
 
   }
