@@ -227,9 +227,9 @@ namespace ELTENOR.Measurement
                     else if (field.Equals(ACCUSWAYFILE_COLUMN_FZ))
                         _columnMap.FzColumn = i;
                     else if (field.Equals(ACCUSWAYFILE_COLUMN_FX))
-                        _columnMap.FzLeftColumn = i;
+                        _columnMap.XLeftColumn = i;
                     else if (field.Equals(ACCUSWAYFILE_COLUMN_FY))
-                        _columnMap.FzRightColumn = i;
+                        _columnMap.YLeftColumn = i;
                     ++i;
                 }
                 // Accusway files need both the Time and the Fz columns.
@@ -571,9 +571,15 @@ namespace ELTENOR.Measurement
                 Trace.TraceVerbose("Loading file '" + filename + "', " + FileInfo);
                 IsRecording = true;
                 OnStartedRecording();
-                _RunRecording(reader, false);
-                IsRecording = false;
-                OnStoppedRecording();
+                try
+                {
+                    _RunRecording(reader, false);
+                }
+                finally
+                {
+                    IsRecording = false;
+                    OnStoppedRecording();
+                }
             }
 
             Trace.TraceInformation("Loaded file '" + filename + "', " + FileInfo);
@@ -1116,7 +1122,12 @@ namespace ELTENOR.Measurement
 
                 // Notify of new datapoints
                 for (int pf = 0; pf < platformsPerBlock; ++pf)
+                {
+                    var lastTime = pointsBlock[pf]?.LastItem()?.Time;
+                    if (lastTime.HasValue && pf < platOffsetTimes.Count)
+                        platOffsetTimes[pf] = lastTime.Value;
                     base.OnPointsReceived(pf, pointsBlock[pf]);
+                }
 
             }
 			if (platOffsetTimes != null)
