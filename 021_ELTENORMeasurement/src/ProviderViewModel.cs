@@ -244,13 +244,13 @@ namespace ELTENOR.Measurement
 		}
 
 		/// <summary>
-		/// Clearing SelectedProviderId runs UpdateSelected; it returns at once when no provider is
-		/// found, so it must not assume Providers is set.
+		/// Clearing the selected id here does not run UpdateSelected, so the shared enablers keep
+		/// the state the user gave them.
 		/// </summary>
 		public void Dispose()
 		{
 			ProviderChoices = null;
-			SelectedProviderId = null;
+			SetPropertyWithDependants( ref _SelectedProviderId, null, nameof( IsSelectAll ) + "," + nameof( SelectedProvider ), nameof( SelectedProviderId ) );
 			Providers = null;
 			ProviderEnablers = null;
 		}
