@@ -270,7 +270,7 @@ namespace ELTENOR.Measurement
                 if (count < 1)
                     return platforms.Select((info, index) => buildPlatformInfo(string.Empty, index)).ToList().AsReadOnly();
                 if (count == 1)
-                    return new List<PlatformInfo>() { buildPlatformInfo(string.Empty, 0) }.AsReadOnly();
+                    return IsVirtualMulti ? platforms.ToList().AsReadOnly() : new List<PlatformInfo>() { buildPlatformInfo(string.Empty, 0) }.AsReadOnly();
 
                 bool isMulti = IsVirtualMulti;
                 var list = new List<PlatformInfo>();
