@@ -907,13 +907,13 @@ public class AthleteProtocol : INotifyPropertyChanged
                 var matches = false;
 
                 matches = matches || this.Athlete.Name.ToLowerInvariant().Contains(part);
-                matches = matches || this.Protocol.Name.ToLowerInvariant().Contains(part);
+                matches = matches || (this.Protocol != null && this.Protocol.Name.ToLowerInvariant().Contains(part));
                 matches = matches || this.Comments.ToLowerInvariant().Contains(part);
                 // The date text follows the current culture, and an unset date is
                 // DateTime.MinValue.
                 matches = matches || this.ProtocolDate.ToString().ToLowerInvariant().Contains(part);
 
-                foreach (var member in this.Attributes)
+                foreach (var member in this.Attributes ?? Enumerable.Empty<Attribute>())
                 {
                     matches = matches || member.ValueName.ToLowerInvariant().Contains(part);
                 }
