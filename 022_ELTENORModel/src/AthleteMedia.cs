@@ -132,7 +132,7 @@ namespace ELTENOR.Model
       if (copyMembers)
       {
         copy.Athlete = Athlete?.UpdateCopy(Access, true, false);
-        copy.IsPhoto = IsPhoto;
+        copy.AthleteMediaType = AthleteMediaType;
 
         copy.IsGenerated = IsGenerated;
       }
