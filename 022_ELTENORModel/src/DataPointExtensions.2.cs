@@ -1192,10 +1192,9 @@ namespace ELTENOR.Model
                 var z = (i >= iFrom && i < iTo) ? (points[i].Z + points[i + 1].Z) : 0;
                 var zLeft = (i >= iFromLeft && i < iToLeft) ? (points[i].ZLeft + points[i + 1].ZLeft) : 0;
                 var zRight = (i >= iFromRight && i < iToRight) ? (points[i].ZRight + points[i + 1].ZRight) : 0;
-                // bodyForce is subtracted over every interval of the union, even where z is 0
-                // outside the Z range, so a wider left or right range lowers the Z impulse by
-                // bodyForce times the extra time.
-                result.Z += (z / 2 - bodyForce) * t;
+                // bodyForce is subtracted only over intervals inside the Z range, so a wider left
+                // or right range does not change the Z impulse.
+                result.Z += (z / 2 - ((i >= iFrom && i < iTo) ? bodyForce : 0)) * t;
                 result.ZLeft += (zLeft / 2) * t;
                 result.ZRight += (zRight / 2) * t;
             }
