@@ -365,8 +365,8 @@ namespace ELTENOR.Model
 
             if (copyState)
             {
-                // Copies the combined state, including derived flags, into the stored field.
-                copy.FullDataState = DataState;
+                // Copies every stored flag, unmasked, into the stored field.
+                copy.FullDataState = _dataState;
             }
             else
             {
