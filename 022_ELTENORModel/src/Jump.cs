@@ -725,7 +725,7 @@ namespace ELTENOR.Model
                     // method returns true on the first term whose parts all match. Text is
                     // lower-cased before the ordinal Contains, so parts must already be lower-case
                     // to match. An empty list returns false, and a term with no parts matches.
-                    var partFound = JumpTypeNameWithParam.ToLowerInvariant().Contains(part);
+                    var partFound = (JumpTypeNameWithParam ?? FormatJumpTypeNameWithParams(JumpType, Metadata, false, false)).ToLowerInvariant().Contains(part);
                     if (!partFound && Notes != null)
                         partFound = Notes.ToLowerInvariant().Contains(part);
                     if (!partFound && Weight >= 0.0)
