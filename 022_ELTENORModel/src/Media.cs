@@ -362,7 +362,7 @@ namespace ELTENOR.Model
                 // The copy shares the same byte array. Writing the fields directly keeps the
                 // source hash instead of computing one.
                 copy._content = Content;
-                copy._contentHash = ContentHash;
+                copy._contentHash = _contentHash;
                 copy.OnPropertiesChanged("Content,IsContent,IsContentLoaded,DataState,ContentHash,IsContentRequested");
             }
             else
