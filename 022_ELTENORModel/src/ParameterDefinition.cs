@@ -31,11 +31,12 @@ namespace ELTENOR.Model
         [JsonProperty(PropertyName = "MAX", DefaultValueHandling = DefaultValueHandling.Include, Required = Required.Default)]
         public double? MaxValue { get; }
 
+        [JsonConstructor]
         public ParameterDefinition(
-            ResultTerm resultTerm, 
-            double? defaultValue = null, 
-            double? minValue = null,
-            double? maxValue = null)
+            [JsonProperty("R")] ResultTerm resultTerm, 
+            [JsonProperty("D")] double? defaultValue = null, 
+            [JsonProperty("MIN")] double? minValue = null,
+            [JsonProperty("MAX")] double? maxValue = null)
         {
             // A null term is rejected here, so Equals and GetHashCode can dereference ResultTerm.
             ResultTerm = resultTerm ?? throw new ArgumentNullException(nameof(resultTerm));
