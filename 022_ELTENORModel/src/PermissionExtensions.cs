@@ -199,7 +199,7 @@ namespace ELTENOR.Model
 
                 if ( ( permission & ( Permission.ReadTest | Permission.CreateTest | Permission.UpdateTest | Permission.DeleteTest ) ) != 0 )
                 {
-                    if ( !permission.HasFlag( Permission.ReadAthlete ) )
+                    if ( !permission.HasFlag( Permission.ReadTest ) )
                     {
                         descriptions.Add( "Inaccessible " + ModelResources.EntityType.Test.Lower + " access" );
                     }
