@@ -79,7 +79,7 @@ namespace ELTENOR.Model
 			new ResultDefinition(Result.MEAN_LANDING_ACCELERATION, UnitType.MeterPerSecondPerSecond, false, ResultGroup.LANDING, 2),
 			new ResultDefinition(Result.MEAN_LANDING_POWER, UnitType.Watt, false, ResultGroup.LANDING, 2),
 			new ResultDefinition(Result.MEAN_LANDING_VELOCITY, UnitType.MeterPerSecond, false, ResultGroup.LANDING, 2),
-			new ResultDefinition(Result.MEAN_TAKEOFF_ACCELERATION, UnitType.MeterPerSecondPerSecond, false, ResultGroup.LANDING, TrendDirection.Positive, 2),
+			new ResultDefinition(Result.MEAN_TAKEOFF_ACCELERATION, UnitType.MeterPerSecondPerSecond, false, ResultGroup.TAKEOFF, TrendDirection.Positive, 2),
 			new ResultDefinition(Result.MEAN_TAKEOFF_FORCE, UnitType.Newton, true, ResultGroup.TAKEOFF, TrendDirection.Positive, 0),
 			new ResultDefinition(Result.MEAN_ECCENTRIC_FORCE, UnitType.Newton, true, ResultGroup.TAKEOFF, TrendDirection.Positive, 0),
 			new ResultDefinition(Result.MEAN_ECCENTRIC_POWER, UnitType.Watt, false, ResultGroup.TAKEOFF, TrendDirection.Positive, 0),
