@@ -58,8 +58,8 @@ namespace ELTENOR.WPFClientLibrary
                 if (!_isAutoScrolling) { return; }
 
                 var item = Service.LinearLog.LastItem();
-                // On an empty log the flag stays set, so later changes queue no new scroll.
-                if (item == null) { return; }
+                // On an empty log the flag is cleared and no scroll is raised.
+                if (item == null) { _isAutoScrolling = false; return; }
 
                 AutoScroll?.Invoke(this, new ClientActionLogEventArgs(item));
                 _isAutoScrolling = false;
