@@ -99,7 +99,14 @@ namespace ELTENOR.WPFClientLibrary
         {
             Service = clientProblemService;
             
-            DismissSelectedCommand = new RelayCommand(() => Service.Dismiss(Service.SelectedProblem.Problem));
+            DismissSelectedCommand = new RelayCommand(
+                () =>
+                {
+                    if (Service.SelectedProblem == null) return;
+                    Service.Dismiss(Service.SelectedProblem.Problem);
+                },
+                () => Service.SelectedProblem != null
+            );
             
             SelectLatestCommand = new RelayCommand(
                 () =>
