@@ -821,11 +821,11 @@ namespace ELTENOR.WPFClientLibrary {
 			DialogService != null;
 		/// <summary>
 		/// The backup choice is offered only while the service has not decided whether a local copy
-		/// is needed, that is while IsLocalCopyNeeded is null. This property reads ClientService
-		/// without a null check.
+		/// is needed, that is while IsLocalCopyNeeded is null. Without a client service it counts
+		/// as not decided.
 		/// </summary>
 		public bool IsBackupWantedShown =>
-			IsSyncLocalFlag && Settings.Current.IsBackupAvailable && !IsHistoryShown && ClientService.IsLocalCopyNeeded == null;
+			IsSyncLocalFlag && Settings.Current.IsBackupAvailable && !IsHistoryShown && ClientService?.IsLocalCopyNeeded == null;
 
 		private bool _IsSyncOptionsShown =>
 			IsSyncOptionsFlag && Settings.Current.IsBackupAvailable && !IsHistoryShown;
@@ -840,12 +840,12 @@ namespace ELTENOR.WPFClientLibrary {
 				(Settings.Current.IsBackupWanted && !Settings.Current.IsFullSync) ||
 				Settings.Current.IsRefillSync
 			) &&
-			ClientService.IsLocalCopyNeeded != false;
+			ClientService?.IsLocalCopyNeeded != false;
 		public bool IsFullSyncShown =>
 			_IsSyncOptionsShown &&
 			Settings.Current.IsBackupWanted &&
 			!Settings.Current.IsRefillSync &&
-			ClientService.IsLocalCopyNeeded != false;
+			ClientService?.IsLocalCopyNeeded != false;
 		public bool IsSubmitShown =>
 			IsSubmitFlag && IsShowSubmitFlag && !IsHistoryShown;
 		public bool IsSubmitEnabled =>
