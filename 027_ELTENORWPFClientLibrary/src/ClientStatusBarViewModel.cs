@@ -226,7 +226,7 @@ namespace ELTENOR.WPFClientLibrary
             // Only IsLinearLog is relayed, because it is the only service value the
             // IsActionLogShown getter depends on.
             if (e.PropertyName == "IsLinearLog")
-                OnPropertiesChanged("IsActionLogShown,IsActionLogOrProblemShown");
+                OnPropertiesChanged("IsActionLogShown,IsActionLogOrProblemShown,ShownActionLogViewModel");
         }
         //*******************************************************************
         /// <summary>
