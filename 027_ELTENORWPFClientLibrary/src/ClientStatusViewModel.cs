@@ -154,8 +154,9 @@ namespace ELTENOR.WPFClientLibrary
                     return;
 
                 // The forced flag feeds every "shown" flag below, so they are recomputed at once.
-                // The overall and extra bars are not recomputed here and change only on their next
-                // IsActive event.
+                // The overall and extra bars are recomputed here as well.
+                _UpdateOverallProgressShown();
+                _UpdateExtraProgressShown();
                 _UpdateProgressShown();
                 // The delay getters return 0 while forcing is on, so their bindings must re-read
                 // the values. OverallHideDelay and ExtraHideDelay are not notified here.
