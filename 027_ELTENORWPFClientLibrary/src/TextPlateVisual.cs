@@ -183,6 +183,8 @@ namespace ELTENOR.WPFClientLibrary
             // instance.
             if (_textBlockVisual == null)
                 _textBlockVisual = new TextBlock();
+            else if (_textBlockVisual.Parent is Border oldBorder)
+                oldBorder.Child = null;
 
             return new Border() { Child = _textBlockVisual };
         }
