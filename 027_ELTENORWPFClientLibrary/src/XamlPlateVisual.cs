@@ -48,10 +48,10 @@ namespace ELTENOR.WPFClientLibrary
             {
                 return;
             }
-            // Area is in plate units. With inverted Y the top edge is mirrored, but the height
-            // still extends downward.
+            // Area is in plate units. With inverted Y the edges are mirrored, so the upper of the
+            // two mapped edges is used as top and the height still extends downward.
             Canvas.SetLeft(border, CalcPosX(zoom, Area.Left)); 
-            Canvas.SetTop(border, CalcPosY(zoom, Area.Top));
+            Canvas.SetTop(border, Math.Min(CalcPosY(zoom, Area.Top), CalcPosY(zoom, Area.Bottom)));
 
             border.Width = CalcWidth(zoom, Area.Width);
             border.Height = CalcHeight(zoom, Area.Height);
