@@ -71,8 +71,9 @@ namespace ELTENOR.WPFLibrary
 					return enumValues;
 				// For a nullable type the array is one longer, with the values starting at index
 				// 1: 3 values give length 4.
-				Array tempArray = Array.CreateInstance(actualEnumType, enumValues.Length + 1);
-				enumValues.CopyTo(tempArray, 1);
+				Array tempArray = Array.CreateInstance(_enumType, enumValues.Length + 1);
+				for (int i = 0; i < enumValues.Length; i++)
+					tempArray.SetValue(enumValues.GetValue(i), i + 1);
 				return tempArray;
 			}
 
