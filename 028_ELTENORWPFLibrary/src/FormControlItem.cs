@@ -268,8 +268,8 @@ namespace ELTENOR.WPFLibrary
         /// <summary>
         /// Re-runs the update with the unchanged IsShown. A delay set to zero applies the current
         /// state at once and makes any pending timer stale. A positive delay schedules one more
-        /// timer, and a pending timer keeps its old interval. Of timers scheduled with no applied
-        /// update between them, the first to fire wins and the rest are dropped.
+        /// timer, and a pending timer keeps its old interval. Only the latest scheduled timer
+        /// applies; earlier pending ones are dropped.
         /// </summary>
         static private void OnShowHideDelayChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
@@ -566,7 +566,7 @@ namespace ELTENOR.WPFLibrary
         /// </summary>
         private bool _linked = false;
         /// <summary>
-        /// Every applied update increments the counter. A timer applies its value only if the
+        /// Every applied or scheduled update increments the counter. A timer applies its value only if the
         /// counter still equals the value it captured when scheduled.
         /// </summary>
         private bool _isShownDelayedUsed = false;
@@ -690,9 +690,9 @@ namespace ELTENOR.WPFLibrary
             }
 
             // Example: hide with HideDelay 500 at t=0, then show with ShowDelay 200 at t=100. The
-            // show tick at 300 ms moves the counter from 0 to 1 and shows the row. The hide tick
-            // at 500 ms captured 0, so it is dropped.
-            int change = _isShownDelayedChange;
+            // hide moves the counter from 0 to 1 and the show to 2. The show tick at 300 ms shows
+            // the row. The hide tick at 500 ms captured 1, so it is dropped.
+            int change = ++_isShownDelayedChange;
 
             DispatcherTimer timer = new DispatcherTimer();
 
