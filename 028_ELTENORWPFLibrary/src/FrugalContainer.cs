@@ -16,6 +16,9 @@ namespace ELTENOR.WPFLibrary
 
         protected override Size ArrangeOverride(Size arrangeSize)
         {
+            if (Child == null)
+                return arrangeSize;
+
             Child.Measure(arrangeSize);
             Child.Arrange(new Rect(arrangeSize));
 
