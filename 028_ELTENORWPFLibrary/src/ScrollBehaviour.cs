@@ -707,7 +707,7 @@ namespace ELTENOR.WPFLibrary
         private static void ScrollViewer_ScrollChanged(object sender, ScrollChangedEventArgs e)
         {
             ScrollViewer scrollViewer = e.OriginalSource as ScrollViewer;
-            if (scrollViewer == null)
+            if (scrollViewer == null || !ReferenceEquals(scrollViewer, sender))
                 return;
             // The nearest ItemsControl above the ScrollViewer is taken as its owner; a viewer in a
             // nested template reports to the closest one.
