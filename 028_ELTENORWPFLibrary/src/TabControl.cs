@@ -132,7 +132,13 @@ namespace ELTENOR.WPFLibrary
 
 		public TabControl() {
 			Loaded += TabControl_Loaded;
+			Loaded += TabControl_SingleLoaded;
 			Unloaded += TabControl_Unloaded;
+		}
+
+		private void TabControl_SingleLoaded(object sender, RoutedEventArgs e) {
+			if (SingleContent != null && _SingleCurrentTab == null)
+				_SingleContentChanged(SingleContent, null);
 		}
 
 		private void TabControl_Loaded(object sender, RoutedEventArgs e) {
