@@ -73,9 +73,16 @@ namespace Prirarel.ForceDevice.Firmware
 
                   var firwmareReader = entry.OpenReader();
                   var buffer = new byte[firwmareReader.Length];
-                  // A single ReadAsync may return fewer bytes than asked for; the buffer is sized
-                  // from the entry length and the count returned is not checked.
-                  await firwmareReader.ReadAsync(buffer, 0, (int)firwmareReader.Length);
+                  // A single ReadAsync may return fewer bytes than asked for, so reads repeat
+                  // until the buffer, sized from the entry length, is full.
+                  int total = 0;
+                  while (total < buffer.Length)
+                  {
+                     int read = await firwmareReader.ReadAsync(buffer, total, buffer.Length - total);
+                     if (read == 0)
+                        throw new FirmwarePackageException("Unable to read firmware file " + file.FirmwareFile + " within package");
+                     total += read;
+                  }
 
                   images.Add(buffer);
                }
