@@ -111,6 +111,7 @@ namespace Prirarel.ForceDevice.Firmware
       {
          using (var zipFile = new ZipFile(filePath))
          {
+            zipFile.Password = zipPassword;
             var appFile = zipFile.FindEntry("app.bin");
             if (appFile == null)
                throw new FirmwarePackageException("Multi-part firmware file does not contain an app.bin image");
