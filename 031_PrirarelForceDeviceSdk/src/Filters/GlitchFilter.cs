@@ -185,7 +185,8 @@ namespace Prirarel.ForceDevice.Sdk.Filters
                     {
                         // Replaces the sample in the list; the force array was already changed, so
                         // the replacement carries the corrected values.
-                        e.Samples[index] = sample.ToDeviceSampleMarker(marker);
+                        sample = sample.ToDeviceSampleMarker(marker);
+                        e.Samples[index] = sample;
                     }
                 }
 
