@@ -577,15 +577,14 @@ public class ForceDevice : IForceDevice, IDisposable
                 // The reply must be exactly 21 bytes.
                 var packet = await ReadPacketExpectedLengthAsync(DeviceCommand.AnsComsStatus, 21).ConfigureAwait(false);
                 lastAnsComsStatus = packet.Data.ToDeviceComsStatus();
+                return lastAnsComsStatus;
             }
-            else
-            {
-                // An AsyncAutoResetEvent set with no waiter stays set. A reply recorded before
-                // this wait releases it at once.
-                await TaskHelpers.WithTimeout(cancelToken => ansComsStatusReceivedEvent.WaitAsync(cancelToken), COMS_STATUS_TIMEOUT).ConfigureAwait(false);
-            }
-            return lastAnsComsStatus;
         }
+        // The lock is released before waiting so the timer can read the reply. An
+        // AsyncAutoResetEvent set with no waiter stays set. A reply recorded before this wait
+        // releases it at once.
+        await TaskHelpers.WithTimeout(cancelToken => ansComsStatusReceivedEvent.WaitAsync(cancelToken), COMS_STATUS_TIMEOUT).ConfigureAwait(false);
+        return lastAnsComsStatus;
     }
 
     public async Task StartBootModeAsync(int plateIndex)
@@ -999,6 +998,7 @@ public class ForceDevice : IForceDevice, IDisposable
             measureKeepAliveInterval = deviceFunctions.KeepAliveIntervalMS;
         }
         measureSampleTracker.Restart();
+        measureTimerLastSample = 0;
         // The value acts as both a flag and a timestamp. 1 means enabled, measured from tracker
         // time 1 ms; 0 means disabled. With the tracker just restarted, the first keep-alive goes
         // out after about measureKeepAliveInterval ms.
