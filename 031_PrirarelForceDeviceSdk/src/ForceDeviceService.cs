@@ -197,6 +197,7 @@ namespace Prirarel.ForceDevice.Sdk
                 _foundBootDevices = new List<IBootDevice>();
 
                 await PlatformFindDevicesAsync(connectionTypes, null, findTimeout, cancelToken).ConfigureAwait(false);
+                await WaitUntilNoConnectionsInProgress(cancelToken).ConfigureAwait(false);
 
                 return _foundBootDevices;
             }
@@ -324,6 +325,7 @@ namespace Prirarel.ForceDevice.Sdk
                     // without going through OnDeviceDiscoveredAsync.
                     if ((_findDeviceId != null) && (deviceIO.DeviceProperties.DeviceId != _findDeviceId))
                     {
+                        deviceIO.Dispose();
                         return false;
                     }
 
