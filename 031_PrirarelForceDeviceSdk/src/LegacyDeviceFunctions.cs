@@ -68,7 +68,7 @@ namespace Prirarel.ForceDevice.Sdk
         /// </summary>
         public void OnBeginMeasuring(DeviceCommand measureCommand, MeasureMode measureMode, bool keepAlive)
         {
-            var kaSupported = (ForceDevice.DeviceInfo.Version.FirmwareVersion >= KeepTestAliveFirmwareVersion);
+            var kaSupported = (ForceDevice.DeviceInfo.Version != null) && (ForceDevice.DeviceInfo.Version.FirmwareVersion >= KeepTestAliveFirmwareVersion);
             keepAliveCommand = kaSupported ? DeviceCommand.KeepTestAlive : measureCommand;
             isStopping = false;
         }
