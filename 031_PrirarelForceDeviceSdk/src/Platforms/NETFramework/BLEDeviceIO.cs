@@ -25,6 +25,7 @@ namespace Prirarel.ForceDevice.Sdk.Platforms.NETFramework {
         private readonly ILogger _logger = Log.ForContext<BLEDeviceIO>();
         private List<byte> _readBuffer = new List<byte>();
         private List<byte> _incomingBuffer = new List<byte>();
+        private readonly object _incomingLock = new object();
         private byte[] _peekBuffer = new byte[1];
         /// <summary>
         /// The two counters are read separately without a shared lock, so BytesAvailable can
@@ -171,7 +172,7 @@ namespace Prirarel.ForceDevice.Sdk.Platforms.NETFramework {
 
             while (stopwatch.ElapsedMilliseconds < ReadTimeout && (stopwatch.ElapsedMilliseconds - flushStartTime) < 250) {
                 if (BytesAvailable > 0) {
-                    lock (_incomingBuffer)
+                    lock (_incomingLock)
                     {
                         _incomingBuffer.Clear();
                         _incomingBytesAvailable = 0;
@@ -272,7 +273,11 @@ namespace Prirarel.ForceDevice.Sdk.Platforms.NETFramework {
 
                     // Notifications are enabled on the device before the handler is attached. A
                     // failure here still runs the catch, which closes and disposes.
-                    await _readCharacteristic.WriteClientCharacteristicConfigurationDescriptorAsync(GattClientCharacteristicConfigurationDescriptorValue.Notify).AsTask().ConfigureAwait(false);
+                    var notifyStatus = await _readCharacteristic.WriteClientCharacteristicConfigurationDescriptorAsync(GattClientCharacteristicConfigurationDescriptorValue.Notify).AsTask().ConfigureAwait(false);
+
+                    if (notifyStatus != GattCommunicationStatus.Success) {
+                        throw new DeviceIOException($"Enabling notifications failed - {notifyStatus}");
+                    }
 
                     _readCharacteristic.ValueChanged += CharRead_ValueChanged;
 
@@ -331,7 +336,7 @@ namespace Prirarel.ForceDevice.Sdk.Platforms.NETFramework {
             byte[] data = new byte[dataReader.UnconsumedBufferLength];
             dataReader.ReadBytes(data);
 
-            lock (_incomingBuffer) {
+            lock (_incomingLock) {
                 _incomingBuffer.AddRange(data);
                 _incomingBytesAvailable += data.Length;
             }
@@ -350,7 +355,7 @@ namespace Prirarel.ForceDevice.Sdk.Platforms.NETFramework {
             if (_readBytesAvailable < count) {
                 List<byte> incomingBuffer = null;
 
-                lock (_incomingBuffer) {
+                lock (_incomingLock) {
                     incomingBuffer = _incomingBuffer;
                     _incomingBuffer = new List<byte>();
                     _incomingBytesAvailable = 0;
