@@ -251,9 +251,12 @@ namespace Prirarel.ForceDevice.Sdk.Platforms.NETFramework {
       // one failed attempt.
       while (iretry < 3 && !cancelToken.IsCancellationRequested) {
         try {
-          using (BluetoothLEDevice bleDevice = await BluetoothLEDevice.FromBluetoothAddressAsync(
-                                                  bluetoothAddress).AsTask(cancelToken)
-                                                  .ConfigureAwait(false)) {
+          BluetoothLEDevice bleDevice = null;
+          bool deviceHandedOff = false;
+          try {
+            bleDevice = await BluetoothLEDevice.FromBluetoothAddressAsync(
+                          bluetoothAddress).AsTask(cancelToken)
+                          .ConfigureAwait(false);
             if (bleDevice == null) {
               throw new DeviceIOException($"Device at address 0x{bluetoothAddress:x} could not " +
                                           "be found");
@@ -278,14 +281,20 @@ namespace Prirarel.ForceDevice.Sdk.Platforms.NETFramework {
             }
 
             if (gattDeviceServices.Services?.Count > 0) {
-              // BLEDeviceIO is given bleDevice, but the using block disposes bleDevice when this
-              // return leaves it.
-              return new BLEDeviceIO(bleDevice, manufacturerData, deviceConfig);
+              // BLEDeviceIO is given bleDevice, which stays open for it after this return.
+              BLEDeviceIO device = new BLEDeviceIO(bleDevice, manufacturerData, deviceConfig);
+              deviceHandedOff = true;
+              return device;
             }
 
             _logger.Debug("Skipping device 0x{BluetoothAddress} - device did not match filter service criteria", bluetoothAddress.ToString("x"));
 
             return null;
+          }
+          finally {
+            if (!deviceHandedOff) {
+              bleDevice?.Dispose();
+            }
           }
         }
         catch (Exception e) {
