@@ -317,6 +317,7 @@ public class SerialDeviceIO : IDeviceIO
                 var n = serialPort.Read(buffer, 0, count);
                 if (n > 0)
                 {
+                    Array.Resize(ref buffer, n);
                     readBuffer.AddRange(buffer);
                     Interlocked.Add(ref bytesAvailable, n);
 
