@@ -127,8 +127,11 @@ namespace Prirarel.ForceDevice.Sdk
                 if (isDeltaSample)
                 {
                     // Delta packets carry no counter, so the counter is inferred by incrementing
-                    // the last one.
-                    sample.Counter = ++this.lastSequenceCounter;
+                    // the last one, wrapping at the counter width.
+                    this.lastSequenceCounter = measureCounterBytes < 4
+                        ? (this.lastSequenceCounter + 1) & ((1u << (8 * measureCounterBytes)) - 1)
+                        : this.lastSequenceCounter + 1;
+                    sample.Counter = this.lastSequenceCounter;
                     return 0;
                 }
 
