@@ -140,8 +140,8 @@ namespace Prirarel.ForceDevice.Sdk
 		/// <returns>A <see cref="VersionNumber"/> instance matching the version number string provided.</returns>
 		public static VersionNumber Parse(string versionString)
 		{
-			// Checks run in order and the first match wins. An 'R' or 'P' at index 3 selects
-			// firmware format even if the string holds a colon, and any string that matches no
+			// Checks run in order and the first match wins. An 'R' or 'P' after the major digits
+			// selects firmware format even if the string holds a colon, and any string that matches no
 			// rule falls through to image format. Null throws, and every other failure returns an
 			// unset value.
 			if (versionString == null)
@@ -168,6 +168,17 @@ namespace Prirarel.ForceDevice.Sdk
 
 			// Firmware format version with 'P' separator
 			if (versionStringLength >= 5 && versionString[3] == 'P')
+			{
+				return ParseFirmwareFormat(versionString);
+			}
+
+			// Firmware format version with a multi-digit major
+			int majorEnd = 2;
+			while (majorEnd < versionStringLength && char.IsDigit(versionString[majorEnd]))
+			{
+				majorEnd++;
+			}
+			if (majorEnd > 3 && majorEnd < versionStringLength - 1 && (versionString[majorEnd] == 'R' || versionString[majorEnd] == 'P'))
 			{
 				return ParseFirmwareFormat(versionString);
 			}
@@ -222,13 +233,19 @@ namespace Prirarel.ForceDevice.Sdk
 				string identifier = versionString.Substring(0, 2);
 
 				// Now the wildcard part - this could either be a number or a wildcard character...
-				string wildcard = versionString.Substring(2, 1);
+				int separator = versionString.IndexOfAny(new[] { 'R', 'P' }, 3);
+				string wildcard = versionString.Substring(2, separator - 2);
 
 				// Followed by the version characters...
-				string versionChars = versionString.Substring(4, 1);
+				int minorEnd = separator + 1;
+				while (minorEnd < versionString.Length && char.IsDigit(versionString[minorEnd]))
+				{
+					minorEnd++;
+				}
+				string versionChars = versionString.Substring(separator + 1, Math.Max(minorEnd - separator - 1, 1));
 
-				// Only one character is read for the major and one for the minor, and the
-				// separator at index 3 is never checked. So "FW1R12" gives 1.1, and "FW1P0" parses
+				// The major runs up to the first 'R' or 'P' and the minor is the run of digits
+				// after it, or one wildcard character. So "FW1R12" gives 1.12, and "FW1P0" parses
 				// the same as "FW1R0".
 				return new VersionNumber(identifier, ParseWildcardString(wildcard), ParseMinorString(versionChars));
 			}
@@ -489,7 +506,7 @@ namespace Prirarel.ForceDevice.Sdk
 
 		public override int GetHashCode()
 		{
-			return (Id?.GetHashCode() ?? 0) ^ (Major.GetHashCode()) ^ (Minor.GetHashCode());
+			return (Major.GetHashCode()) ^ (Minor.GetHashCode());
 		}
 
 		// Private methods
