@@ -248,10 +248,13 @@ namespace JumpDemoPlus.Service
 
         private void Contexts_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // Clamps the selection when contexts are removed. If the collection becomes empty, the
-            // index becomes -1. SelectedContext is raised either way, because the item at the same
-            // index may have changed.
-            if (SelectedContextIndex >= AppState.ContextCount)
+            // A selection above removed contexts moves down with its context; otherwise the
+            // selection is clamped. If the collection becomes empty, the index becomes -1.
+            // SelectedContext is raised either way, because the item at the same index may have
+            // changed.
+            if (e.Action == NotifyCollectionChangedAction.Remove && e.OldStartingIndex >= 0 && SelectedContextIndex >= e.OldStartingIndex + e.OldItems.Count)
+                SelectedContextIndex -= e.OldItems.Count;
+            else if (SelectedContextIndex >= AppState.ContextCount)
                 SelectedContextIndex = AppState.ContextCount - 1;
             OnPropertyChanged(nameof(SelectedContext));
             _UpdateVisibleContexts();
