@@ -167,7 +167,13 @@ namespace ELTENOR.Data
             byte[] outData = new byte[outLength];
             using (var zip = new BZip2InputStream(ms))
             {
-                zip.Read(outData, 0, outLength);
+                int offset = 0;
+                while (offset < outLength)
+                {
+                    int read = zip.Read(outData, offset, outLength - offset);
+                    if (read == 0) break;
+                    offset += read;
+                }
                 return Encoding.UTF8.GetString(outData);
             }
         }

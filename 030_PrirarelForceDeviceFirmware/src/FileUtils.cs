@@ -39,7 +39,13 @@ namespace Prirarel.ForceDevice.Firmware
                         return null;
 
                     var entryData = new byte[entryStream.Length];
-                    await entryStream.ReadAsync(entryData, 0, (int) entryStream.Length);
+                    int total = 0;
+                    while (total < entryData.Length)
+                    {
+                        int read = await entryStream.ReadAsync(entryData, total, entryData.Length - total);
+                        if (read == 0) break;
+                        total += read;
+                    }
                     return entryData;
                 }
             }
