@@ -104,12 +104,12 @@ namespace LorreTra.IxtaLinProvider
         }
 
 		/// <summary>
-		/// Sampling is stopped and events unhooked only on the finalizer path; the timer is
+		/// Sampling is stopped and events unhooked only on an explicit dispose; the timer is
 		/// released on both paths.
 		/// </summary>
 		protected override void InternalDispose(bool disposing)
 		{
-			if (!disposing)
+			if (disposing)
 			{
 				this._StopSampling(true);
 

@@ -136,11 +136,11 @@ namespace ELTENOR.KistlerProvider
         // if disposing = false, the run-time called the finalizer
         protected override void InternalDispose(bool disposing)
         {
-            // Managed references are dropped only during finalisation. The timer is disposed on
+            // Managed references are dropped only on an explicit dispose. The timer is disposed on
             // both paths.
-            if (!disposing)
+            if (disposing)
             {
-                // Clean up as not called by consumer
+                // Clean up as called by consumer
                 _StopSampling(true);
 
                 // Clean up references for garbage collection
