@@ -189,6 +189,10 @@ namespace ELTENOR.Data.Tests
             var points = new List<DataPoint> { new DataPoint(0, 1.5, 2), new DataPoint(0.001, 1.25, 2.5), new DataPoint(0.005, 3, 4) };
             var unpacked = DataPointStore.DecompressPoints(DataPointStore.CompressPoints(points));
             Assert.Equal(points.Select(p => (p.Time, p.ZLeft, p.ZRight)), unpacked.Select(p => (p.Time, p.ZLeft, p.ZRight)));
+
+            // a clock slightly off 1 kHz: every time comes back as stored, to the microsecond
+            var offClock = Enumerable.Range(0, 10).Select(i => new DataPoint(i * 0.0010004, 1, 1)).ToList();
+            Assert.Equal(offClock.Select(p => Math.Round(p.Time, 6)), DataPointStore.DecompressPoints(DataPointStore.CompressPoints(offClock)).Select(p => p.Time));
         }
 
         [Fact]

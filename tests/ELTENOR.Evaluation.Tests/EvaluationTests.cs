@@ -122,6 +122,16 @@ namespace ELTENOR.Evaluation.Tests
         }
 
         [Fact]
+        public void DropJump_EccentricPeaksFallInTheContactBeforeTakeoff()
+        {
+            // the 0.25 s contact runs from 1 s to take-off at 1.25 s
+            var c = Case("DJ");
+            var container = EvaluatorFactory.Evaluate(c.points, Recording(), MakeJump(c.type, c.points, c.weight, c.param, c.limb)).Single();
+            foreach (var result in new[] { Result.ECCENTRIC_PEAK_ACCELERATION, Result.ECCENTRIC_PEAK_POWER })
+                Assert.InRange(container.FindResult(result).ResultTime, 1.0, 1.25);
+        }
+
+        [Fact]
         public void BuildEvaluatorForJump_HasNoEvaluatorForUnknownTypes()
         {
             var cmj = Cmj(out _);

@@ -30,6 +30,13 @@ namespace ELTENOR.KistlerProvider.Tests
         }
 
         [Fact]
+        public void Config_CopyForEditingKeepsThePlatforms()
+        {
+            var copy = KistlerConfig.Deserialize(Config(2)).DeepCopy();
+            Assert.Equal("Jump", Assert.Single(copy.Platforms).Name);
+        }
+
+        [Fact]
         public void Provider_TaresThenSamplesForcesComponentsAndCop()
         {
             Read(20, 5, 0);

@@ -53,6 +53,19 @@ namespace ELTENOR.Library.Tests
             Assert.Equal(4, ring.Get());
             Assert.True(ring.IsEmpty());
             Assert.Throws<InvalidOperationException>(() => ring.Get());
+
+            // an index addresses the same item whether it is read or written
+            var partial = new RingBuffer<int>(3);
+            partial.Put(1); partial.Put(2); partial.Get();
+            partial[0] = 5;
+            Assert.Equal(5, partial.Get());
+        }
+
+        [Fact]
+        public void ContentHash_IgnoresOrderAndDoesNotOverflow()
+        {
+            var list = new System.Collections.Generic.List<int> { int.MaxValue, 1 };
+            Assert.Equal(list.ContentHash(), new System.Collections.Generic.List<int> { 1, int.MaxValue }.ContentHash());
         }
 
         [Fact]

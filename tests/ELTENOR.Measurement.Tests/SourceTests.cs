@@ -66,6 +66,20 @@ namespace ELTENOR.Measurement.Tests
         }
 
         [Fact]
+        public void Load_ReplaysTheHorizontalForcesOfAnAccuswayFileAsHorizontal()
+        {
+            var file = Path.Combine(_dir, "sway.txt");
+            File.WriteAllText(file, "AccuSway\nSubject\n1\n\nSampling rate@100\n70.5\n\n\nTime\tFx\tFy\tFz\n0.00\t5\t-3\t800\n0.01\t6\t-2\t810\n");
+
+            using (Load(file))
+            {
+                Assert.Equal(new[] { 400.0, 405 }, _points.Select(p => p.ZLeft));
+                Assert.Equal(new[] { 5.0, 6 }, _points.Select(p => p.XLeft));
+                Assert.Equal(new[] { -3.0, -2 }, _points.Select(p => p.YLeft));
+            }
+        }
+
+        [Fact]
         public void Load_ReplaysTheLeftAndRightForcesOfAnAscFileAt200Hz()
         {
             var file = Path.Combine(_dir, "rec.asc");

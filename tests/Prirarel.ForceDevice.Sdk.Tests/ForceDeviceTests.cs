@@ -50,6 +50,13 @@ namespace Prirarel.ForceDevice.Sdk.Tests
         }
 
         [Fact]
+        public void VersionNumber_ParsesWhatItWrites()
+        {
+            foreach (var version in new[] { new VersionNumber("FW", 1, 12), new VersionNumber("FW", 12, 3) })
+                Assert.Equal(version, VersionNumber.Parse(version.ToString()));
+        }
+
+        [Fact]
         public async Task VersionAndPowerStatus()
         {
             var (_, device) = await ConnectAsync();
