@@ -21,7 +21,7 @@ namespace ELTENOR.Data
 	/// </summary>
 	public partial class Database : IDisposable
 	{
-        #region Data Updates for Jumps // PT-1179
+        #region Data Updates for Jumps
 
         #region Implementation
 

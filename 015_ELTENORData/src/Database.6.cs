@@ -11,7 +11,7 @@ namespace ELTENOR.Data {
     /// Database interface implementation.
     /// </summary>
     public partial class Database: IDisposable {
-        #region Иные сущности
+        #region Other entities
 
         /// <summary>
         /// Builds one photo entry per pending athlete-media change, joined to its athlete. Changes
