@@ -10,16 +10,16 @@ namespace ELTENOR.Evaluation
     {
         public DataPoint MaxTakeOffAccel { get; private set; }
         public DataPoint MeanTakeOffAccel { get; private set; }
-        public DataPoint MaxLandingAccel { get; private set; }
-        public DataPoint MeanLandingAccel { get; private set; }
+        public DataPoint MaxEccentricAccel { get; private set; }
+        public DataPoint MeanEccentricAccel { get; private set; }
         public DataPoint MaxTakeOffVelocity { get; private set; }
         public DataPoint MeanTakeOffVelocity { get; private set; }
-        public DataPoint MaxLandingVelocity { get; private set; }
-        public DataPoint MeanLandingVelocity { get; private set; }
+        public DataPoint MaxEccentricVelocity { get; private set; }
+        public DataPoint MeanEccentricVelocity { get; private set; }
         public DataPoint MaxTakeOffPower { get; private set; }
         public DataPoint MeanConPower { get; private set; }
-        public DataPoint MaxLandingPower { get; private set; }
-        public DataPoint MeanLandingPower { get; private set; }
+        public DataPoint MaxEccentricPower { get; private set; }
+        public DataPoint MeanEccentricPower { get; private set; }
         public DataPoint TakeoffDisplacement { get; private set; }
         public DataPoint PeakDisplacement { get; private set; }
         public DataPoint TakeoffVelocity { get; private set; }
@@ -74,20 +74,20 @@ namespace ELTENOR.Evaluation
             MaxTakeOffAccel = accelGraph.MaxPoint(startOfConcMovementIndex, takeOffIndex);
             MeanTakeOffAccel = accelGraph.Average(startOfConcMovementIndex, takeOffIndex);
 
-            MaxLandingAccel = accelGraph.MaxPoint(startOfMovementIndex, startOfConcMovementIndex);
-            MeanLandingAccel = accelGraph.Average(startOfMovementIndex, startOfConcMovementIndex);
+            MaxEccentricAccel = accelGraph.MaxPoint(startOfMovementIndex, startOfConcMovementIndex);
+            MeanEccentricAccel = accelGraph.Average(startOfMovementIndex, startOfConcMovementIndex);
 
             MaxTakeOffVelocity = velocityGraph.MaxPoint(startOfConcMovementIndex, takeOffIndex);
             MeanTakeOffVelocity = velocityGraph.Average(startOfConcMovementIndex, takeOffIndex);
 
-            MaxLandingVelocity = velocityGraph.MaxPoint(startOfMovementIndex, startOfConcMovementIndex);
-            MeanLandingVelocity = velocityGraph.Average(startOfMovementIndex, startOfConcMovementIndex);
+            MaxEccentricVelocity = velocityGraph.MaxPoint(startOfMovementIndex, startOfConcMovementIndex);
+            MeanEccentricVelocity = velocityGraph.Average(startOfMovementIndex, startOfConcMovementIndex);
 
             MaxTakeOffPower = powerGraph.MaxPoint(startOfConcMovementIndex, takeOffIndex);
             MeanConPower = powerGraph.Average(startOfConcMovementIndex, takeOffIndex);
 
-            MaxLandingPower = powerGraph.MaxPoint(startOfMovementIndex, startOfConcMovementIndex);
-            MeanLandingPower = powerGraph.Average(startOfMovementIndex, startOfConcMovementIndex);
+            MaxEccentricPower = powerGraph.MaxPoint(startOfMovementIndex, startOfConcMovementIndex);
+            MeanEccentricPower = powerGraph.Average(startOfMovementIndex, startOfConcMovementIndex);
 
             TakeoffDisplacement = displacementGraph.AtTime(takeOffTime);
             // The peak is searched only between take-off and landing, so it is the flight apex and
@@ -125,14 +125,14 @@ namespace ELTENOR.Evaluation
             results.AddCombinedResult(Result.PEAK_TAKEOFF_ACCELERATION, System.Math.Round(MaxTakeOffAccel.Z, 3), MaxTakeOffAccel.Time);
             results.AddCombinedResult(Result.MEAN_TAKEOFF_ACCELERATION, System.Math.Round(MeanTakeOffAccel.Z, 3), MeanTakeOffAccel.Time);
 
-            results.AddCombinedResult(Result.ECCENTRIC_PEAK_ACCELERATION, System.Math.Round(MaxLandingAccel.Z, 3), MaxLandingAccel.Time);
-            results.AddCombinedResult(Result.ECCENTRIC_MEAN_ACCELERATION, System.Math.Round(MeanLandingAccel.Z, 3), MeanLandingAccel.Time);
+            results.AddCombinedResult(Result.ECCENTRIC_PEAK_ACCELERATION, System.Math.Round(MaxEccentricAccel.Z, 3), MaxEccentricAccel.Time);
+            results.AddCombinedResult(Result.ECCENTRIC_MEAN_ACCELERATION, System.Math.Round(MeanEccentricAccel.Z, 3), MeanEccentricAccel.Time);
 
             results.AddCombinedResult(Result.PEAK_TAKEOFF_VELOCITY, System.Math.Round(MaxTakeOffVelocity.Z, 3), MaxTakeOffVelocity.Time);
             results.AddCombinedResult(Result.MEAN_TAKEOFF_VELOCITY, System.Math.Round(MeanTakeOffVelocity.Z, 3), MeanTakeOffVelocity.Time);
 
-            results.AddCombinedResult(Result.ECCENTRIC_PEAK_VELOCITY, System.Math.Round(MaxLandingVelocity.Z, 3), MaxLandingVelocity.Time);
-            results.AddCombinedResult(Result.ECCENTRIC_MEAN_VELOCITY, System.Math.Round(MeanLandingVelocity.Z, 3), MeanLandingVelocity.Time);
+            results.AddCombinedResult(Result.ECCENTRIC_PEAK_VELOCITY, System.Math.Round(MaxEccentricVelocity.Z, 3), MaxEccentricVelocity.Time);
+            results.AddCombinedResult(Result.ECCENTRIC_MEAN_VELOCITY, System.Math.Round(MeanEccentricVelocity.Z, 3), MeanEccentricVelocity.Time);
 
             results.AddCombinedResult(Result.PEAK_TAKEOFF_POWER, System.Math.Round(MaxTakeOffPower.Z, 3), MaxTakeOffPower.Time);
             // Relative power is divided by bodyMass, so a bodyMass of zero gives an infinite or
@@ -142,8 +142,8 @@ namespace ELTENOR.Evaluation
             results.AddCombinedResult(Result.MEAN_CONCENTRIC_POWER, System.Math.Round(MeanConPower.Z, 3), MeanConPower.Time);
             results.AddCombinedResult(Result.BODYMASS_RELATIVE_MEAN_CONCENTRIC_POWER, System.Math.Round(MeanConPower.Z / bodyMass, 3), MeanConPower.Time);
 
-            results.AddCombinedResult(Result.ECCENTRIC_PEAK_POWER, System.Math.Round(MaxLandingPower.Z, 3), MaxLandingPower.Time);
-            results.AddCombinedResult(Result.MEAN_ECCENTRIC_POWER, System.Math.Round(MeanLandingPower.Z, 3), MeanLandingPower.Time);
+            results.AddCombinedResult(Result.ECCENTRIC_PEAK_POWER, System.Math.Round(MaxEccentricPower.Z, 3), MaxEccentricPower.Time);
+            results.AddCombinedResult(Result.MEAN_ECCENTRIC_POWER, System.Math.Round(MeanEccentricPower.Z, 3), MeanEccentricPower.Time);
 
             // add time to max power from movement start
             double timeFromMovementStart = MaxTakeOffPower.Time - startOfMovementTime;
