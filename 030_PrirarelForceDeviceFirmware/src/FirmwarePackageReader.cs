@@ -71,14 +71,14 @@ namespace Prirarel.ForceDevice.Firmware
                   if (entry == null)
                      throw new FirmwarePackageException("Unable to locate firmware file " + file.FirmwareFile + " within package");
 
-                  var firwmareReader = entry.OpenReader();
-                  var buffer = new byte[firwmareReader.Length];
+                  var firmwareReader = entry.OpenReader();
+                  var buffer = new byte[firmwareReader.Length];
                   // A single ReadAsync may return fewer bytes than asked for, so reads repeat
                   // until the buffer, sized from the entry length, is full.
                   int total = 0;
                   while (total < buffer.Length)
                   {
-                     int read = await firwmareReader.ReadAsync(buffer, total, buffer.Length - total);
+                     int read = await firmwareReader.ReadAsync(buffer, total, buffer.Length - total);
                      if (read == 0)
                         throw new FirmwarePackageException("Unable to read firmware file " + file.FirmwareFile + " within package");
                      total += read;
