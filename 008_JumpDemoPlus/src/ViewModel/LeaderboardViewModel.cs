@@ -23,9 +23,9 @@ public class LeaderboardItem
 {
   public LeaderboardFlag Flags { get; set; }
 
-  public bool IsHistory => Flags.HasFlag((Enum) LeaderboardFlag.History);
+  public bool IsHistory => Flags.HasFlag(LeaderboardFlag.History);
 
-  public bool IsLive => Flags.HasFlag((Enum) LeaderboardFlag.Live);
+  public bool IsLive => Flags.HasFlag(LeaderboardFlag.Live);
 
   public int Position { get; set; }
 
@@ -173,7 +173,7 @@ public class LeaderboardViewModel : ELTENOR.WPFLibrary.BaseViewModel
     this.AppStateService = appStateService;
     this.AthleteSelectService = athleteSelectService;
     this.ClientService = clientService;
-    this.JumpTypeSelectViewModel = new JumpTypeSelectViewModel((IEnumerable<JumpType>) this.Config.Dashboard.JumpTypes.Select<DashboardJumpType, JumpType>((Func<DashboardJumpType, JumpType>) (jt => jt.JumpType)), (JumpType) null, true, (JumpType) null, false);
+    this.JumpTypeSelectViewModel = new JumpTypeSelectViewModel(this.Config.Dashboard.JumpTypes.Select<DashboardJumpType, JumpType>(jt => jt.JumpType), (JumpType) null, true, (JumpType) null, false);
     this.Config.PropertyChanged += new PropertyChangedEventHandler(this.Config_PropertyChanged);
     this.Config.Dashboard.PropertyChanged += new PropertyChangedEventHandler(this.Dashboard_PropertyChanged);
     this.TimeFilter.PropertyChanged += new PropertyChangedEventHandler(this.TimeFilter_PropertyChanged);
@@ -260,8 +260,8 @@ public class LeaderboardViewModel : ELTENOR.WPFLibrary.BaseViewModel
   {
     // Old items are unlinked before new ones are linked, so a replaced context ends up subscribed
     // exactly once.
-    this._LinkContexts(e.OldItems?.SelectObject<Context>((Func<object, Context>) (item => item as Context)), false);
-    this._LinkContexts(e.NewItems?.SelectObject<Context>((Func<object, Context>) (item => item as Context)), true);
+    this._LinkContexts(e.OldItems?.SelectObject<Context>(item => item as Context), false);
+    this._LinkContexts(e.NewItems?.SelectObject<Context>(item => item as Context), true);
   }
 
   private void _LinkContexts(IEnumerable<Context> contexts, bool link)
@@ -374,7 +374,7 @@ public class LeaderboardViewModel : ELTENOR.WPFLibrary.BaseViewModel
 
   private void _UpdateAthletes()
   {
-    this.ContextAthleteIds = this.AppState.ContextAthletes?.Select<Athlete, EntityId>((Func<Athlete, EntityId>) (a => a.EntityId)).OrderBy<EntityId, EntityId>((Func<EntityId, EntityId>) (id => id), (IComparer<EntityId>) new EntityIdComparer()).ToList<EntityId>();
+    this.ContextAthleteIds = this.AppState.ContextAthletes?.Select<Athlete, EntityId>(a => a.EntityId).OrderBy<EntityId, EntityId>(id => id, new EntityIdComparer()).ToList<EntityId>();
   }
 
   private void _UpdateTrials()
@@ -419,7 +419,7 @@ public class LeaderboardViewModel : ELTENOR.WPFLibrary.BaseViewModel
     this._promptLeaderboardFlag = LeaderboardFlag.None;
     if (flags == LeaderboardFlag.None || !this.IsRunning)
       return;
-    if (flags.HasFlag((Enum) LeaderboardFlag.History))
+    if (flags.HasFlag(LeaderboardFlag.History))
     {
       TimeFilterValue timeFilterValue = this.TimeFilter.Value;
       // With no start time, MinValue from DateTimeExtensions is passed so the range is open at the
@@ -435,7 +435,7 @@ public class LeaderboardViewModel : ELTENOR.WPFLibrary.BaseViewModel
       }
       // Rows that were history-only are dropped; rows with other flags survive with History
       // removed and Position reset to 0.
-      this.RawItems.RemoveWhereReverse<LeaderboardItem>((Func<LeaderboardItem, bool>) (item => item.Flags == LeaderboardFlag.History));
+      this.RawItems.RemoveWhereReverse<LeaderboardItem>(item => item.Flags == LeaderboardFlag.History);
       foreach (LeaderboardItem leaderboardItem in this.RawItems)
       {
         leaderboardItem.Flags &= ~LeaderboardFlag.History;
@@ -448,7 +448,7 @@ public class LeaderboardViewModel : ELTENOR.WPFLibrary.BaseViewModel
           LeaderboardEntry entry = enumerator.Current;
           // A surviving row for the same athlete takes the History flag and new score instead of
           // being duplicated.
-          LeaderboardItem leaderboardItem = this.RawItems.Where<LeaderboardItem>((Func<LeaderboardItem, bool>) (item => item.AthleteId == entry.AthleteId)).FirstOrDefault<LeaderboardItem>();
+          LeaderboardItem leaderboardItem = this.RawItems.Where<LeaderboardItem>(item => item.AthleteId == entry.AthleteId).FirstOrDefault<LeaderboardItem>();
           if (leaderboardItem != null)
           {
             leaderboardItem.Flags |= LeaderboardFlag.History;
@@ -473,7 +473,7 @@ public class LeaderboardViewModel : ELTENOR.WPFLibrary.BaseViewModel
   private void _UpdateItems()
   {
     // Sorted by Position, so rows reset to 0 come before ranked history rows.
-    this.Items = this.RawItems.Where<LeaderboardItem>((Func<LeaderboardItem, bool>) (item => true)).OrderBy<LeaderboardItem, int>((Func<LeaderboardItem, int>) (item => item.Position)).ToList<LeaderboardItem>();
+    this.Items = this.RawItems.Where<LeaderboardItem>(item => true).OrderBy<LeaderboardItem, int>(item => item.Position).ToList<LeaderboardItem>();
   }
 
   private void _Clear()
