@@ -68,8 +68,6 @@ namespace ELTENOR.Evaluation
             int startOfConcMovementIndex = accelGraph.IndexByTime(startOfConcentricPhase);
             int takeOffIndex = accelGraph.IndexByTime(takeOffTime);
             int landingIndex = accelGraph.IndexByTime(landingTime);
-            // Index of the last sample in the recording.
-            int endIndex = accelGraph.Count - 1;
 
             MaxTakeOffAccel = accelGraph.MaxPoint(startOfConcMovementIndex, takeOffIndex);
             MeanTakeOffAccel = accelGraph.Average(startOfConcMovementIndex, takeOffIndex);
