@@ -538,7 +538,7 @@ namespace ELTENOR.Client
                 // An id that is already shown is removed and every id is fetched again, so an
                 // updated entity that is still visible is replaced by its current record.
                 List<EntityId> gets = ids.Where(id => !(checkType && id.Entity != type)).ToList();
-                removes = ids.Where(id => !(checkType && id.Entity != type) && current.ContainsKey(id)).ToList();
+                removes = gets.Where(id => current.ContainsKey(id)).ToList();
                 if (gets.Count == 0 && removes.Count == 0) { return; }
                 if (gets.Count > 0)
                 {
