@@ -211,8 +211,7 @@ namespace JumpDemoPlus.Model
 				if (!SetProperty(ref _IsIgnoreInactive, value, nameof(IsIgnoreInactive))) return;
 				// This restarts the clock, so a further full INACTIVE_PERIOD is needed before the
 				// slot shows inactive again.
-				if (IsIgnoreInactive) LastForceTime = LiveDataLastTime; // If ignoring inactive, set as active now, so it gets the timeout period again
-				if (IsIgnoreInactive) IsInactive = false;
+				if (IsIgnoreInactive) IsInactive = false; // If ignoring inactive, set as active now, so it gets the timeout period again
 			}
 		}
 
