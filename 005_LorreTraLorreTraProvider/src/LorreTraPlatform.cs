@@ -422,26 +422,35 @@ namespace LorreTra.LorreTraProvider
 
       Trace.TraceInformation($"{Platform.Name} starting tare @ {_tareSampleFrequency}Hz, minimum {_tareMinSamples} samples, timeout {TARE_TIMEOUT}ms");
 
-      // start sampling to collect the tare samples
-      bool requiresComponents = SupportsMultiComponentSampling(tareFrequency);
-      await this.StartSamplingAsync(tareFrequency,
-        outputs: RecordingOutput.ForceZ | (requiresComponents ? RecordingOutput.ForceComponents : 0),
-        minimumRequiredOutputs: RecordingOutput.ForceZ);
+      try
+      {
+        // start sampling to collect the tare samples
+        bool requiresComponents = SupportsMultiComponentSampling(tareFrequency);
+        await this.StartSamplingAsync(tareFrequency,
+          outputs: RecordingOutput.ForceZ | (requiresComponents ? RecordingOutput.ForceComponents : 0),
+          minimumRequiredOutputs: RecordingOutput.ForceZ);
 
-      Stopwatch abortTareTimer = Stopwatch.StartNew();
-      // The loop polls every 100 ms until enough samples arrive, the timeout passes or
-      // cancellation is requested. Cancellation does not throw here, so CompleteTare then reports
-      // too few samples.
-      while (_tareSampleCount < _tareMinSamples &&
-            !(abortTareTimer.ElapsedMilliseconds >= TARE_TIMEOUT || cancelToken.IsCancellationRequested))
-        await Task.Delay(100);
+        Stopwatch abortTareTimer = Stopwatch.StartNew();
+        // The loop polls every 100 ms until enough samples arrive, the timeout passes or
+        // cancellation is requested. Cancellation does not throw here, so CompleteTare then reports
+        // too few samples.
+        while (_tareSampleCount < _tareMinSamples &&
+              !(abortTareTimer.ElapsedMilliseconds >= TARE_TIMEOUT || cancelToken.IsCancellationRequested))
+          await Task.Delay(100);
 
-      abortTareTimer.Stop();
+        abortTareTimer.Stop();
 
-      // Wait until stopped - TareAsync may be called again immediately
-      await this.StopSamplingAsync();
+        // Wait until stopped - TareAsync may be called again immediately
+        await this.StopSamplingAsync();
 
-      CompleteTare();
+        CompleteTare();
+      }
+      finally
+      {
+        // A tare that fails, times out or is cancelled ends here too, so later samples are not
+        // taken into the tare.
+        _isTareActive = false;
+      }
     }
 
     /// Resets the tare values.
@@ -688,10 +697,10 @@ namespace LorreTra.LorreTraProvider
       for (var i = 0; i < maxPlates; i++)
       {
         PlateDetails info = ForceDevice.DeviceInfo.PlatformTable[i];
-        // Plate sizes arrive in mm and are stored divided by ten, so 431 mm becomes 43.1. Values
-        // of 0 or less keep the defaults.
-        if (info.PlateWidth > 0) this._plateWidth[i] = info.PlateWidth * 0.1;   // value is received in mm, but expected to be cm
-        if (info.PlateLength > 0) this._plateDepth[i] = info.PlateLength * 0.1; // value is received in mm, but expected to be cm
+        // Plate sizes arrive in mm and are stored as they are, like the defaults. Values of 0 or
+        // less keep the defaults.
+        if (info.PlateWidth > 0) this._plateWidth[i] = info.PlateWidth;   // value is received in mm, as expected
+        if (info.PlateLength > 0) this._plateDepth[i] = info.PlateLength; // value is received in mm, as expected
 
         plateInfo.Add(new LorreTraPlateInfo(info));
 

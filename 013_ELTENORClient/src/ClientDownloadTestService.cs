@@ -101,8 +101,8 @@ namespace ELTENOR.Client {
             Task.Run(_RunTask, CancellationToken);
         }
         private async Task _RunTask() {
+            bool exception = false;
             while(true) {
-                bool exception = false;
                 try {
                     // The one-second wait lets several quick filter changes merge into one pass.
                     await Task.Delay(1000, CancellationToken).ConfigureAwait(false);

@@ -16,8 +16,8 @@ using System.Linq;
 namespace ELTENOR.Client
 {
     /// <summary>
-    /// Three-way merge of a jump: each remote property change is first copied into the Compare
-    /// baseline, then into Local only when favouring remote or when Local still matched the old
+    /// Three-way merge of a jump: each remote property change is copied into Local only when
+    /// favouring remote or when Local still matches the old Compare baseline, then into the
     /// baseline, so unsaved local edits survive.
     /// </summary>
     public class ClientMergeJump : ClientMerge<Model.Jump>
@@ -51,93 +51,93 @@ namespace ELTENOR.Client
             var compare = Compare;
             switch (e.PropertyName)
             {
-                // The local test runs after compare is updated, so "local equals compare" here
-                // means local already holds the new remote value.
+                // The local test runs before compare is updated, so "local equals compare" here
+                // means local still holds the last seen remote value.
                 case "Id":
                     if (Remote.Id != compare.Id)
                     {
-                        compare.Id = Remote.Id;
                         if (IsFavourRemote || local.Id == compare.Id)
                         {
                             local.Id = Remote.Id;
                         }
+                        compare.Id = Remote.Id;
                     }
                     break;
 
                 case "JumpType":
                     if (Remote.JumpTypeId != compare.JumpTypeId)
                     {
-                        compare.JumpType = Remote.JumpType;
                         if (IsFavourRemote || local.JumpTypeId == compare.JumpTypeId)
                         {
                             local.JumpType = Remote.JumpType;
                         }
+                        compare.JumpType = Remote.JumpType;
                     }
                     break;
 
                 case "Athlete":
                     if (!EntityLink.IsEqualIds(Remote.Athlete, compare.Athlete))
                     {
-                        compare.Athlete = Remote.Athlete;
                         if (IsFavourRemote || EntityLink.IsEqualIds(local.Athlete, compare.Athlete))
                         {
                             local.Athlete = Remote.Athlete;
                         }
+                        compare.Athlete = Remote.Athlete;
                     }
                     break;
 
                 case "Param":
                     if (Remote.Param != compare.Param)
                     {
-                        compare.Param = Remote.Param;
                         if (IsFavourRemote || local.Param == compare.Param)
                         {
                             local.Param = Remote.Param;
                         }
+                        compare.Param = Remote.Param;
                     }
                     break;
 
                 case "Param2":
                     if (Remote.Param2 != compare.Param2)
                     {
-                        compare.Param2 = Remote.Param2;
                         if (IsFavourRemote || local.Param2 == compare.Param2)
                         {
                             local.Param2 = Remote.Param2;
                         }
+                        compare.Param2 = Remote.Param2;
                     }
                     break;
 
                 case "ParamJson":
                     if (Remote.ParamJson != compare.ParamJson)
                     {
-                        compare.ParamJson = Remote.ParamJson;
                         if (IsFavourRemote || local.ParamJson == compare.ParamJson)
                         {
                             local.ParamJson = Remote.ParamJson;
                         }
+                        compare.ParamJson = Remote.ParamJson;
                     }
                     break;
 
                 case "Weight":
                     if (Remote.Weight != compare.Weight)
                     {
-                        compare.Weight = Remote.Weight;
                         if (IsFavourRemote || local.Weight == compare.Weight)
                         {
                             local.Weight = Remote.Weight;
                         }
+                        compare.Weight = Remote.Weight;
                     }
                     break;
 
                 case "Notes":
                     if (Remote.Notes != compare.Notes)
                     {
-                        compare.Notes = Remote.Notes;
                         if (IsFavourRemote || local.Notes == compare.Notes)
                         {
                             local.Notes = Remote.Notes;
                         }
+                        compare.Notes = Remote.Notes;
                     }
                     break;
 
@@ -148,11 +148,11 @@ namespace ELTENOR.Client
                 case "AnalysedTimezone":
                     if (Remote.Analysed != compare.Analysed || Remote.AnalysedOffset != compare.AnalysedOffset || Remote.AnalysedTimezone != compare.AnalysedTimezone)
                     {
-                        compare.CopyAnalysed(Remote);
                         if (IsFavourRemote || (local.Analysed == compare.Analysed && local.AnalysedOffset == compare.AnalysedOffset && local.AnalysedTimezone == compare.AnalysedTimezone))
                         {
                             local.CopyAnalysed(Remote);
                         }
+                        compare.CopyAnalysed(Remote);
                     }
                     break;
 
@@ -161,44 +161,44 @@ namespace ELTENOR.Client
                 case "Metadata.Recorded":
                     if (Remote.Metadata.Recorded != compare.Metadata.Recorded || Remote.Metadata.RecordedOffset != compare.Metadata.RecordedOffset || Remote.Metadata.RecordedTimezone != compare.Metadata.RecordedTimezone)
                     {
-                        compare.Metadata.CopyRecorded(Remote.Metadata);
                         if (IsFavourRemote || (local.Metadata.Recorded == compare.Metadata.Recorded && local.Metadata.RecordedOffset == compare.Metadata.RecordedOffset && local.Metadata.RecordedTimezone == compare.Metadata.RecordedTimezone))
                         {
                             local.Metadata.CopyRecorded(Remote.Metadata);
                         }
+                        compare.Metadata.CopyRecorded(Remote.Metadata);
                     }
                     break;
 
                 case "AnalysisInfo":
                     if (Remote.AnalysisInfo != compare.AnalysisInfo)
                     {
-                        compare.AnalysisInfo = Remote.AnalysisInfo;
                         if (IsFavourRemote || local.AnalysisInfo == compare.AnalysisInfo)
                         {
                             local.AnalysisInfo = Remote.AnalysisInfo;
                         }
+                        compare.AnalysisInfo = Remote.AnalysisInfo;
                     }
                     break;
 
                 case "AnalysedBy":
                     if (Remote.AnalysedBy != compare.AnalysedBy)
                     {
-                        compare.AnalysedBy = Remote.AnalysedBy;
                         if (IsFavourRemote || local.AnalysedBy == compare.AnalysedBy)
                         {
                             local.AnalysedBy = Remote.AnalysedBy;
                         }
+                        compare.AnalysedBy = Remote.AnalysedBy;
                     }
                     break;
 
                 case "Recording":
                     if (!EntityLink.IsEqualIds(Remote.Recording, compare.Recording))
                     {
-                        compare.Recording = Remote.Recording;
                         if (IsFavourRemote || EntityLink.IsEqualIds(local.Recording, compare.Recording))
                         {
                             local.Recording = Remote.Recording;
                         }
+                        compare.Recording = Remote.Recording;
                     }
                     break;
 
@@ -207,22 +207,22 @@ namespace ELTENOR.Client
                 case "Attributes":
                     if (!Remote.Attributes.ContentEquals(compare.Attributes, _attributeComparer))
                     {
-                        compare.SetAttributes(Remote.Attributes.Select(a => a?.DeepCopy()));
                         if (IsFavourRemote || local.Attributes.ContentEquals(compare.Attributes, _attributeComparer))
                         {
                             local.SetAttributes(Remote.Attributes.Select(a => a?.DeepCopy()));
                         }
+                        compare.SetAttributes(Remote.Attributes.Select(a => a?.DeepCopy()));
                     }
                     break;
 
                 case "Trials":
                     if (!Remote.Trials.ContentEquals(compare.Trials, _trialComparer))
                     {
-                        compare.CopyTrials(Remote);
                         if (IsFavourRemote || local.Trials.ContentEquals(compare.Trials, _trialComparer))
                         {
                             local.CopyTrials(Remote);
                         }
+                        compare.CopyTrials(Remote);
                     }
                     break;
 
@@ -231,11 +231,11 @@ namespace ELTENOR.Client
                 case "Info":
                     if (!Object.ReferenceEquals(Remote.Info, compare.Info))
                     {
-                        compare.Info = Remote.Info;
                         if (IsFavourRemote || Object.ReferenceEquals(local.Info, compare.Info))
                         {
                             local.Info = Remote.Info;
                         }
+                        compare.Info = Remote.Info;
                     }
                     break;
             }

@@ -7,8 +7,8 @@ namespace ELTENOR.Client;
 /// <summary>
 /// This class resolves recordings that have been changed concurrently remote and local.
 /// 
-/// When a remote property changes, the compare copy takes the remote value, and the
-/// local copy takes it too when remote is favoured or the local value matches the compare copy.
+/// When a remote property changes, the local copy takes the remote value when remote is favoured
+/// or the local value matches the compare copy, and the compare copy takes it too.
 /// </summary>
 public class ClientMergeRecording : ClientMerge<Recording>
 {
@@ -28,23 +28,23 @@ public class ClientMergeRecording : ClientMerge<Recording>
 		switch (e.PropertyName)
 		{
 			case nameof(Recording.Id):
-				// Every case follows the same order: update Compare first, then test Local against
-				// the new Compare. In non-favoured mode Local is overwritten only when it already
-				// equals the new remote value.
+				// Every case follows the same order: test Local against the old Compare, then update
+				// Compare. In non-favoured mode Local is overwritten only when it still equals the
+				// last seen remote value.
 				if (Remote.Id != Compare.Id)
 				{
-					Compare.Id = Remote.Id;
 					if (IsFavourRemote || Local.Id == Compare.Id)
 						Local.Id = Remote.Id;
+					Compare.Id = Remote.Id;
 				}
 				break;
 
 			case nameof(Recording.Athlete):
 				if (EntityLink.IsEqualIds(Remote.Athlete, Compare.Athlete) == false)
 				{
-					Compare.Athlete = Remote.Athlete;
 					if (IsFavourRemote || EntityLink.IsEqualIds(Local.Athlete, Compare.Athlete))
 						Local.Athlete = Remote.Athlete;
+					Compare.Athlete = Remote.Athlete;
 				}
 				break;
 
@@ -55,68 +55,68 @@ public class ClientMergeRecording : ClientMerge<Recording>
 			case nameof(Recording.RecordedTimezone):
 				if (Remote.Recorded != Compare.Recorded || Remote.RecordedOffset != Compare.RecordedOffset || Remote.RecordedTimezone != Compare.RecordedTimezone)
 				{
-					Compare.CopyRecorded(Remote);
 					if (IsFavourRemote || (Local.Recorded == Compare.Recorded && Local.RecordedOffset == Compare.RecordedOffset && Local.RecordedTimezone == Compare.RecordedTimezone))
 					{
 						Local.CopyRecorded(Remote);
 					}
+					Compare.CopyRecorded(Remote);
 				}
 				break;
 
 			case nameof(Recording.RecordingInfo):
 				if (Remote.RecordingInfo != Compare.RecordingInfo)
 				{
-					Compare.RecordingInfo = Remote.RecordingInfo;
 					if (IsFavourRemote || Local.RecordingInfo == Compare.RecordingInfo)
 						Local.RecordingInfo = Remote.RecordingInfo;
+					Compare.RecordingInfo = Remote.RecordingInfo;
 				}
 				break;
 			case nameof(Recording.DataSource):
 				if (Remote.DataSource != Compare.DataSource)
 				{
-					Compare.DataSource = Remote.DataSource;
 					if (IsFavourRemote || Local.DataSource == Compare.DataSource)
 						Local.DataSource = Remote.DataSource;
+					Compare.DataSource = Remote.DataSource;
 				}
 				break;
 			case nameof(Recording.RecordingType):
 				if (Remote.RecordingType != Compare.RecordingType)
 				{
-					Compare.RecordingType = Remote.RecordingType;
 					if (IsFavourRemote || Local.RecordingType == Compare.RecordingType)
 						Local.RecordingType = Remote.RecordingType;
+					Compare.RecordingType = Remote.RecordingType;
 				}
 				break;
 			case nameof(Recording.RecordingOutput):
 				if (Remote.RecordingOutput != Compare.RecordingOutput)
 				{
-					Compare.RecordingOutput = Remote.RecordingOutput;
 					if (IsFavourRemote || Local.RecordingOutput == Compare.RecordingOutput)
 						Local.RecordingOutput = Remote.RecordingOutput;
+					Compare.RecordingOutput = Remote.RecordingOutput;
 				}
 				break;
 			case nameof(Recording.SamplingFrequency):
 				if (Remote.SamplingFrequency != Compare.SamplingFrequency)
 				{
-					Compare.SamplingFrequency = Remote.SamplingFrequency;
 					if (IsFavourRemote || Local.SamplingFrequency == Compare.SamplingFrequency)
 						Local.SamplingFrequency = Remote.SamplingFrequency;
+					Compare.SamplingFrequency = Remote.SamplingFrequency;
 				}
 				break;
 			case nameof(Recording.Duration):
 				if (Remote.Duration != Compare.Duration)
 				{
-					Compare.Duration = Remote.Duration;
 					if (IsFavourRemote || Local.Duration == Compare.Duration)
 						Local.Duration = Remote.Duration;
+					Compare.Duration = Remote.Duration;
 				}
 				break;
 			case nameof(Recording.File):
                 if (Remote.File != Compare.File)
 				{
-					Compare.File = Remote.File;
 					if (IsFavourRemote || Local.File == Compare.File)
 						Local.File = Remote.File;
+					Compare.File = Remote.File;
 				}
 				break;
 			case nameof(Recording.Tests):
@@ -124,18 +124,18 @@ public class ClientMergeRecording : ClientMerge<Recording>
 				{
 					// Tests are copied into the existing collections, not replaced by reference,
 					// so Compare and Local keep their own lists.
-					Compare.Tests.CopyRange(Remote.Tests);
 					if (IsFavourRemote || Local.Tests.ContentEquals(Compare.Tests, _jumpComparer))
 						Local.Tests.CopyRange(Remote.Tests);
+					Compare.Tests.CopyRange(Remote.Tests);
 				}
 				break;
 
 			case nameof(Recording.Info):
 				if (Remote.Info != Compare.Info)
 				{
-					Compare.Info = Remote.Info;
 					if (IsFavourRemote || Local.Info == Compare.Info)
 						Local.Info = Remote.Info;
+					Compare.Info = Remote.Info;
 				}
 				break;
 		}

@@ -501,7 +501,10 @@ namespace ELTENOR.Client
                 // Tests are loaded one at a time, in order, without registration, so each await
                 // completes before the next id is read.
                 var test = await LoadTestAsync(testIds[itest], RegisterType.No, false);
-                if( test.JumpType.PossibleLimb != PossibleLimbs.Both )
+                // A test that cannot be loaded adds nothing to the maxima.
+                if( test == null )
+                    continue;
+                if( test.JumpType.PossibleLimb == PossibleLimbs.Both )
                 {
                     max_both = Math.Max( max_both, test.Trials.Count );
                     if( test.Trials.Count > max_both )

@@ -200,7 +200,7 @@ namespace ELTENOR.ImportExport
             if (recordingData.SamplingFrequency <= 0.0)
                 return;
 
-            double samplingPeriod = 1 / recordingData.SamplingFrequency;
+            double samplingPeriod = 1.0 / recordingData.SamplingFrequency;
 
             // How many points to add. Not interested in overlap points so half period added.
             int addToCount = points.Count;

@@ -107,7 +107,7 @@ namespace ELTENOR.Measurement
           Trace.TraceInformation(
             Properties.Resources.STATUS_PLATFORM_INITIALISED,
             _provider.PlatformCount,
-            string.Join(", ", _provider.Platforms.Select(p => $"{p.Name} [{p.PlatformType}]"))
+            string.Join(", ", _provider.Platforms.Select(p => $"{p?.Name} [{p?.PlatformType}]"))
           );
 
           // Platform and plate numbers in the trace are one-based, so the first plate of the
@@ -182,7 +182,7 @@ namespace ELTENOR.Measurement
           Trace.TraceInformation(
             Properties.Resources.STATUS_PLATFORM_INITIALISED,
             _provider.PlatformCount,
-            string.Join(", ", _provider.Platforms.Select(p => $"{p.Name} [{p.PlatformType}]"))
+            string.Join(", ", _provider.Platforms.Select(p => $"{p?.Name} [{p?.PlatformType}]"))
           );
 
           _provider.StatusUpdated += _OnProviderStatusUpdated;

@@ -240,10 +240,10 @@ namespace ELTENOR.Report
         /// </printsummary>
         public void RenameProfile(string profileName, string newProfileName)
         {
-            if (this.Profiles.ContainsKey(profileName))
+            // Renaming to the same name leaves the profile as it is.
+            if (this.Profiles.ContainsKey(profileName) && profileName != newProfileName)
             {
-                // An existing profile with the new name is overwritten. Renaming to the same name
-                // would add then remove it, deleting it.
+                // An existing profile with the new name is overwritten.
                 this.Profiles[newProfileName] = this.Profiles[profileName];
                 this.Profiles.Remove(profileName);
             }

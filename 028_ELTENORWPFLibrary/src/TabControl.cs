@@ -194,6 +194,9 @@ namespace ELTENOR.WPFLibrary
 				return false;
 			}
 			_TemplateRoot.RaiseEvent(new RoutedEventArgs(TransitionEvent, this));
+			// Direct events reach only the element they are raised on, so handlers on the control
+			// hear of the transition too.
+			RaiseEvent(new RoutedEventArgs(TransitionEvent, this));
 			_TransitionFailed = false;
 			return true;
 		}

@@ -187,6 +187,7 @@ namespace ELTENOR.Report.Tests
             profiles.SetProfile("B", new BulkExportOptions());
             options.ExportResults.Clear();  // the profile keeps its own copy
             profiles.RenameProfile("B", "C");
+            profiles.RenameProfile("A", "A");  // keeps the profile
 
             var serializer = new XmlSerializer(typeof(BulkExportProfiles));
             var text = new StringWriter();

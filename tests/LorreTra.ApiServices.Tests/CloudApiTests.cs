@@ -218,6 +218,19 @@ namespace LorreTra.ApiServices.Tests
             Assert.Equal(UpdateType.Created, fromServer.Update);
             var fromClient = await ActAsync(cloud.Api(ApiCreateIdStrategies.Client), UpdateType.Created, new ClientAthlete(Guid.NewGuid()) { GivenName = "Id", FamilyName = "Kept" });
             Assert.Equal("Kept", ((ClientAthlete)(await cloud.Api().CreateGetRecordByIdRequest(fromClient.EntityId).ExecuteAsync()).Value.Value).FamilyName);
+
+            // A type said to need a server id gets one.
+            var context = new LorreTraApiContext(cloud.State, cloud.Factory, cloud.Runner);
+            foreach (var entity in new[] { EntityType.Test, EntityType.Trial })
+                if (ApiCreateIdStrategies.Server.IsFetchIdRequired(entity))
+                    Assert.True((await ApiCreateIdStrategies.Server.FetchIdAsync(entity, context, ApiRequestContext.NoRetry, null)).IsOk);
+        }
+
+        [Fact]
+        public async Task ConvertedRequest_DeliversTheSourceFailure()
+        {
+            var converted = new ApiRequestConverter<string, int>(new ApiErrorRequest<string>("Get", "Unavailable"), s => s.Length);
+            Assert.True((await converted.ExecuteAsync()).IsError);
         }
 
         [Fact]

@@ -107,6 +107,8 @@ namespace LorreTra.LorreTraProvider.Tests
             await Assert.ThrowsAsync<InvalidOperationException>(() => provider.TareAsync());
 
             await provider.InitializeAsync();
+            // A tare that fails (here at a rate the plate lacks) leaves no tare running behind it.
+            await Assert.ThrowsAsync<LorreTraException>(() => provider.TareAsync(123));
             // Sampling needs a tare at the same frequency first.
             await Assert.ThrowsAsync<LorreTraException>(() => provider.StartSamplingAsync(500, RecordingOutput.ForceZ));
             Assert.False(provider.IsSampling);

@@ -72,9 +72,8 @@ namespace LorreTra.ApiServices.Requests
 		public async Task<ClientResult<T>> ExecuteAsync() 
 		{
 			var result = await SourceRequest.ExecuteAsync().ConfigureAwait(false);
-			// Converter is called on result.Value even when the source request failed, so it must
-			// handle a default or null value.
-			return result.Derived(Converter(result.Value));
+			// A failed source request is delivered as it is, without converting its missing value.
+			return result.IsError ? result.Derived(default(T)) : result.Derived(Converter(result.Value));
 		}                                                                                      
 	}
 }

@@ -6,6 +6,7 @@ using System;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 
@@ -56,8 +57,9 @@ namespace LorreTra.ApiServices.Services
 				handler.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
 			}
 
-			// Set for a customer's own data server (e.g. a LOCALHOST one with its own certificate).
-			if (ignoreCertificateValidationFailures && IgnoreCertificateValidationFailures) handler.ServerCertificateCustomValidationCallback = (message, certificate, chain, errors) => true;
+			// Set for a customer's own data server (e.g. a LOCALHOST one with its own certificate):
+			// a failed certificate check is ignored only for a server on this machine.
+			if (ignoreCertificateValidationFailures && IgnoreCertificateValidationFailures) handler.ServerCertificateCustomValidationCallback = (message, certificate, chain, errors) => errors == SslPolicyErrors.None || message.RequestUri.IsLoopback;
 
 			// The client owns the handler and disposes it with itself.
 			var client = new HttpClient(handler, true);

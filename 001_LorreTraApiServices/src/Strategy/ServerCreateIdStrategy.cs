@@ -52,7 +52,7 @@ namespace LorreTra.ApiServices.Strategy
                 EntityType.AttributeValue => true,
                 EntityType.Recording => true,
                 EntityType.Test => true,
-                EntityType.Trial => true,
+                EntityType.Trial => false,
                 _ => false
             };
         }
@@ -171,7 +171,7 @@ namespace LorreTra.ApiServices.Strategy
                 EntityType.AttributeValue => true,
                 EntityType.Recording => true,
                 EntityType.Test => true,
-                EntityType.Trial => true,
+                EntityType.Trial => false,
                 _ => false
             };
         }
@@ -250,8 +250,6 @@ namespace LorreTra.ApiServices.Strategy
                         ids = await apiContext.FetchTestIds(new IdsRequest() {Count = reqcount}, requestContext)
                             .ConfigureAwait(false);
                         break;
-                    // Trials need a server ID but have no fetch call here, so they always end in
-                    // this exception.
                     default:
                         throw new ApiTraceException("Unsupported ID pre-fetch for " + entity.ToValueString());
                 }

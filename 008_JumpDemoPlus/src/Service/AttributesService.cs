@@ -116,9 +116,12 @@ namespace JumpDemoPlus.Service
                 // Without force, nothing is fetched when every set is already loaded.
                 if (TestAttributes.All(a => a.IsLoaded)) return;
             }
-            var types = (await ClientService.AttributeTypes.GetCollectionAsync(AttributeScope.Test, RegisterType.Basic)).ToDictionary(v => v.EntityId);
-            var values = (await ClientService.AttributeValues.GetCollectionAsync(AttributeScope.Test, RegisterType.Basic)).
+            var clientService = ClientService;
+            var types = (await clientService.AttributeTypes.GetCollectionAsync(AttributeScope.Test, RegisterType.Basic)).ToDictionary(v => v.EntityId);
+            var values = (await clientService.AttributeValues.GetCollectionAsync(AttributeScope.Test, RegisterType.Basic)).
                          Select(v => Tuple.Create(types.FindValue(EntityId.FromValue(EntityType.AttributeType, v.TypeId)), v));
+            // The service may have been unlinked while the load awaited the server.
+            if (TestAttributes == null) return;
             foreach (var attributes in TestAttributes)
             {
                 attributes.Load(values);

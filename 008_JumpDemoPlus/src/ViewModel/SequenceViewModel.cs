@@ -20,10 +20,10 @@ namespace JumpDemoPlus.ViewModel
   public class SequenceDefnItemViewModel : BaseViewModel
   {
     /// <summary>
-    /// Static, so every step shares the last limb picked for a jump type that has a limb. A later
-    /// step can restore it when Both is not allowed.
+    /// Static, so every step shares the last left or right limb picked for a jump type that has a
+    /// limb (Left until one is picked). A later step can restore it when Both is not allowed.
     /// </summary>
-    private static ResultLimb _LeftRightLimb;
+    private static ResultLimb _LeftRightLimb = ResultLimb.Left;
 
     public JumpTypeSelectViewModel JumpTypeSelectViewModel { get; }
     public SequenceDefnItem        Item                    { get; }
@@ -54,12 +54,10 @@ namespace JumpDemoPlus.ViewModel
         },
         () =>
         {
-          // Auto is offered for a jump type that supports any limb, not only Both.
+          // Auto is offered only for a jump type that supports Both.
           return (Item.DetectLimb != ResultLimb.Both) && 
                  (Item.DetectJumpType != null) && 
-                 (Item.DetectJumpType.JumpType.IsLimbSupported(ResultLimb.Both)  || 
-                  Item.DetectJumpType.JumpType.IsLimbSupported(ResultLimb.Left)  || 
-                  Item.DetectJumpType.JumpType.IsLimbSupported(ResultLimb.Right));
+                 Item.DetectJumpType.JumpType.IsLimbSupported(ResultLimb.Both);
         });
 
       LeftLimbCommand = new RelayCommand(() =>
@@ -127,9 +125,9 @@ namespace JumpDemoPlus.ViewModel
         OnPropertiesChanged(nameof(IsLimbAuto) + "," + nameof(IsLimbLeft) + "," + nameof(IsLimbRight));
 
         JumpType jumpType = Item.DetectJumpType?.JumpType ?? JumpType.Unknown;
-        // Remembered only for jump types with a limb, so Unknown or limbless types never overwrite
-        // the shared choice.
-        if (!jumpType.IsUnknown && (jumpType.PossibleLimb != PossibleLimbs.Both)) { _LeftRightLimb = Item.DetectLimb; }
+        // Remembered only for a left or right pick on jump types with a limb, so Auto, Unknown or
+        // limbless types never overwrite the shared choice.
+        if (!jumpType.IsUnknown && (jumpType.PossibleLimb != PossibleLimbs.Both) && (Item.DetectLimb != ResultLimb.Both)) { _LeftRightLimb = Item.DetectLimb; }
       }
 
       _Update();
