@@ -358,7 +358,12 @@ namespace LorreTra.ClientModel
             return new ClientResult<R>( new ClientException( "Null value converter" ) );
          }
 
-         // The converter is also called for error results, so it must handle a default Value.
+         // An error result is delivered as it is: its missing value is not converted.
+         if ( IsError )
+         {
+            return base.Derived<R>( default( R ) );
+         }
+
          return Derived( convert( Value ) );
       }
 

@@ -73,7 +73,7 @@ namespace LorreTra.ApiServices.Requests
 		{
 			var result = await SourceRequest.ExecuteAsync().ConfigureAwait(false);
 			// A failed source request is delivered as it is, without converting its missing value.
-			return result.IsError ? result.Derived(default(T)) : result.Derived(Converter(result.Value));
+			return result.Derived(Converter);
 		}                                                                                      
 	}
 }
