@@ -600,9 +600,10 @@ namespace ELTENOR.Client
                 )
             );
             var ltResult = await localProvider.Actions(localUpdater, input).ConfigureAwait(false);
-            // If no token value comes back, an empty set with the same name is kept, so Tokens is
-            // never null afterwards. The Boolean is true only when at least one action succeeded.
-            tokens.Tokens = ltResult.FirstAction?.Value as Tokens ?? new Tokens { Name = name };
+            // If no token value comes back, the tokens held are kept (or an empty set with the same
+            // name), so Tokens is never null afterwards. The Boolean is true only when at least one
+            // action succeeded.
+            tokens.Tokens = ltResult.FirstAction?.Value as Tokens ?? tokens.Tokens ?? new Tokens { Name = name };
             return Tuple.Create(tokens, ltResult.NonErrorCount > 0);
         }
 

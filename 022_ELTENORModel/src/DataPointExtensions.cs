@@ -1066,10 +1066,9 @@ namespace ELTENOR.Model
             return -1;
         }
 
-        public static int BackToStdDevBelowThreshold(this ISampleList<DataPoint> points, int stdDevWindow, double stdDevThreshold, int iStart = 0, int iEnd = -1)
+        public static int BackToStdDevBelowThreshold(this ISampleList<DataPoint> points, int stdDevWindow, double stdDevThreshold, int iStart = -1, int iEnd = -1)
         {
-            // The defaults are iStart 0 and iEnd -1. iStart 0 is not negative, so by default the
-            // loop runs only when stdDevWindow is 0.
+            // A negative iStart means starting from the last sample, a negative iEnd stopping at 0.
             if (iStart < 0) { iStart = points.Count - 1; }
             if (iEnd < 0) { iEnd = 0; }
             for (int i = iStart; i >= iEnd + stdDevWindow; i--)

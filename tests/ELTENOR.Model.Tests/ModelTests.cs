@@ -112,6 +112,8 @@ namespace ELTENOR.Model.Tests
             Assert.Equal(1, below.Start);
             Assert.Equal(5, below.End);
             Assert.Equal(-1, points.RangeToBelowThreshold(-1, 3).End);
+            // By default the backward search starts at the last sample.
+            Assert.Equal(5, Points(5, 0, 10, 20, 20, 20).BackToStdDevBelowThreshold(2, 1));
 
             // A step of 5 periods splits before it; a backward step always splits.
             var ctx = new SplitIndexContext();
